@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using AlteRix;
+
+namespace SYDALIX
+{
+    public interface CausesBreadCrumViewModelDelegate
+    {
+        void CausesBreadCrumViewModel(CausesBreadCrumViewModel causesBreadCrumViewModel, List<BreadCrumModel> selectedCauses);
+    }
+}

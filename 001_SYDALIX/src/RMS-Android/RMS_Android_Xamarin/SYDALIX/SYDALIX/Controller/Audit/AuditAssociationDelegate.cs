@@ -1,0 +1,7 @@
+namespace SYDALIX.Controller.Audit
+{
+    public interface AuditAssociationDelegate
+    {
+        void ValueChanged();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYDALIX.Controller.Audit
+{
+    public enum AuditCheckListType
+    {
+        ListViewType,
+        SingleSelectionType
+    }
+}

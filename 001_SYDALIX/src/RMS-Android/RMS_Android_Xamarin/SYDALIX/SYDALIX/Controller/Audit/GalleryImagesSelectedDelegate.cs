@@ -1,0 +1,4 @@
+namespace SYDALIX.Controller.Audit
+{
+    public delegate void GalleryImagesSelectedDelegate();
+}

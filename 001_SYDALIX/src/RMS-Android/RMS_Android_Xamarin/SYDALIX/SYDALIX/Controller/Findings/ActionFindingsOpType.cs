@@ -1,0 +1,8 @@
+namespace SYDALIX.Controller.Findings
+{
+    public enum ActionFindingsOpType
+    {
+        ViewOnly,
+        Editable
+    }
+}

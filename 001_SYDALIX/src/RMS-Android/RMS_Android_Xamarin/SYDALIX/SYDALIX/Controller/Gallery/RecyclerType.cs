@@ -1,0 +1,8 @@
+namespace SYDALIX.Controller.Gallery
+{
+    public enum RecyclerType
+    {
+        Preview,
+        Grid
+    }
+}

@@ -1,0 +1,10 @@
+using System.IO;
+using Android.Content;
+
+namespace SYDALIX.Controller.Incident
+{
+    public interface EventImageActionListener
+    {
+        void Edited_img_to_save(Stream stream, Intent intent, CameraEdit cameraEdit);
+    }
+}

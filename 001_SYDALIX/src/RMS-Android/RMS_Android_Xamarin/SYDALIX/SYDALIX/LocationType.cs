@@ -1,0 +1,8 @@
+namespace SYDALIX
+{
+    public enum LocationType
+    {
+        Internal,
+        External
+    }
+}

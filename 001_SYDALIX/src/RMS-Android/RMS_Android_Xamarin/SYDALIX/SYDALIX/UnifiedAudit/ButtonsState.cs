@@ -1,0 +1,9 @@
+namespace SYDALIX.UnifiedAudit
+{
+    enum ButtonsState
+    {
+        GONE,
+        LEFT_VISIBLE,
+        RIGHT_VISIBLE
+    }
+}

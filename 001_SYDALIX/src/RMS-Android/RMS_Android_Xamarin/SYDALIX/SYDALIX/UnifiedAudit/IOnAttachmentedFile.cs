@@ -1,0 +1,9 @@
+using AlteRix;
+
+namespace SYDALIX.UnifiedAudit
+{
+    interface IOnAttachmentedFile
+    {
+        void OnAttachmentedFile(AuditDetailAttachments attachmentFileData);
+    }
+}

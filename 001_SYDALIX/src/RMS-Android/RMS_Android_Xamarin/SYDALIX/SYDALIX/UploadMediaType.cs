@@ -1,0 +1,9 @@
+namespace SYDALIX
+{
+    public enum UploadMediaType
+    {
+        GalleryAsset,
+        CameraImage,
+        CameraVideo
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYDALIX.Views.Fragments
+{
+    public enum AuditCheckListType
+    {
+        ListViewType,
+        SingleSelectionType
+    }
+}

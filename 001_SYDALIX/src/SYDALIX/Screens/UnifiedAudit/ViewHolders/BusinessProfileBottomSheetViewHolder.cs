@@ -1,0 +1,19 @@
+using System;
+using Android.Views;
+using SYDALIX.ReusableListAdapter;
+using SYDALIX.Views;
+using SYDALIX.Utility;
+using FFImageLoading;
+using FFImageLoading.Views;
+
+namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
+{
+	public class BusinessProfileBottomSheetViewHolder : BaseViewHolder
+	{
+
+		public BusinessProfileBottomSheetViewHolder(View itemView, Action<ListAdapterClickEventArgs> clickListener, int position) : base(itemView, clickListener, position)
+		{
+
+		}
+	}
+}

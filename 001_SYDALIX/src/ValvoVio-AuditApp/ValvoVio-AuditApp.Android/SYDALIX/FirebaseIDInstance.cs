@@ -1,0 +1,24 @@
+using Android.App;
+using Firebase.Iid;
+
+namespace SYDALIX
+{
+    [Service]
+    [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
+    public class FirebaseIDInstance : FirebaseInstanceIdService
+    {
+        // Called if InstanceID token is updated. This may occur if the security of
+        // the previous token had been compromised. Note that this is called when the InstanceID token
+        // is initially generated so this is where you would retrieve the token.
+        public override void OnTokenRefresh()
+        {
+            // Get updated InstanceID token.
+            var refreshedToken = FirebaseInstanceId.Instance.Token;
+
+            SendTokenToServer(refreshedToken);
+        }
+        void SendTokenToServer(string refreshedToken)
+        {
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Realms;
+
+namespace AlteRix
+{
+    [JsonObject(MemberSerialization.OptIn)]
+    public class AuditCheckListResponse : RealmObject
+    {
+        [JsonProperty]
+        public string ResultType { get; set; }
+
+        [JsonProperty]
+        public string Message { get; set; }
+
+        [JsonProperty]
+        public IList<ErrorsModel> Errors { get; }
+
+        [JsonProperty]
+        public IList<AuditCheckListModel> rows { get; }
+
+        [JsonProperty]
+        public int RecordCount { get; set; }
+
+        [JsonProperty]
+        public int rowCount { get; set; }
+
+        [JsonProperty]
+        public int pageSize { get; set; }
+
+        [JsonProperty]
+        public int pageCount { get; set; }
+
+        [JsonProperty]
+        public int currentPage { get; set; }
+
+        [JsonProperty]
+        public int startRow { get; set; }
+
+        [JsonProperty]
+        public int endRow { get; set; }
+
+        [PrimaryKey]
+        public string Tag { get; set; }
+
+        public string Username { get; set; }
+    }
+}

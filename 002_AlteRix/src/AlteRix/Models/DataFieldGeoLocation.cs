@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+using Realms;
+
+namespace AlteRix
+{
+	[JsonObject (MemberSerialization.OptIn)]
+	[Preserve(AllMembers = true)]
+	public class DataFieldGeoLocation : RealmObject
+	{
+		[JsonProperty]
+		public string Latitude { get; set; }
+		[JsonProperty]
+		public string Longitude { get; set; }
+	}
+}

@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+using Realms;
+using static AlteRix.API;
+
+namespace AlteRix
+{
+    public class CurrenciesDetailModel : RealmObject
+    {
+        public string Name { get; set; }
+        public int Id { get; set; }
+        public bool IsDefault { get; set; }
+
+        public CurrenciesDetailModel()
+        {
+        }
+    }
+
+}

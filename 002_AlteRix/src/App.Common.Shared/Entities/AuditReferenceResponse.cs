@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Realms;
+using Realms.Schema;
+using Newtonsoft.Json;
+
+namespace AlteRix
+{
+    [JsonObject(MemberSerialization.OptIn)]
+    public class AuditReferenceResponse : RealmObject
+    {
+        [JsonProperty]
+        public RecordReferenceModel RecordReferenceModel { get; set; }
+
+        [JsonProperty]
+        public string ResultType { get; set; }
+
+        [JsonProperty]
+        public string Message { get; set; }
+
+        [JsonProperty]
+        public IList<ErrorsModel> Errors { get; }
+
+        [PrimaryKey]
+        public string Tag { get; set; }
+
+        public string Username { get; set; }
+
+    }
+}

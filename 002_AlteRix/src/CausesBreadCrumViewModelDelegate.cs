@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AlteRix
+{
+    public interface CausesBreadCrumViewModelDelegate
+    {
+        public void CausesBreadCrumViewModel(CausesBreadCrumViewModel causesBreadCrumViewModel, List<BreadCrumModel> selectedCauses);
+    }
+}

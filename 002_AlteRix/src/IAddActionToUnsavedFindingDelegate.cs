@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IAddActionToUnsavedFindingDelegate
+    {
+        public void AddNewActionToUnsavedFinding(AuditDetailActionFinding action);
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IAuditCreateViewModel
+    {
+        void ReloadTableView(int itemIndex, int section);
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IAuditDetailViewModel
+    {
+        void ReloadTableView(int itemIndex, int section);
+    }
+}

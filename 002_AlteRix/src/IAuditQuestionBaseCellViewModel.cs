@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IAuditQuestionBaseCellViewModel
+    {
+        void CheckForConditionalOption(AuditElement question);
+    }
+}

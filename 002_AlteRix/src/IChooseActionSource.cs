@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IChooseActionSource
+    {
+        void OptionSelected(int index);
+    }
+}

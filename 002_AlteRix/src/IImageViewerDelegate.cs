@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface IImageViewerDelegate
+    {
+        void UpdateMediaAttachment(AuditDetailAttachments mediaAttachment);
+    }
+}

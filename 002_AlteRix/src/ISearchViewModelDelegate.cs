@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public interface ISearchViewModelDelegate
+    {
+        void ShowResultForRecentSearchTap(string text);
+    }
+}

@@ -1,0 +1,9 @@
+namespace AlteRix
+{
+    public enum ImageAccessType
+    {
+        ViewOnly,
+        CanAddNew,
+        CanEdit
+    }
+}

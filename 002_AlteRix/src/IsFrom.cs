@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace AlteRix
+{
+    public enum IsFrom
+    {
+        Detail,
+        List,
+        Preview
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using AlteRix.Models;
+
+namespace AlteRix
+{
+    public class IncidenceResponseModel : ResponseModel
+    {
+        public List<IncidenceDetailsModel> EventTypes { get; set; }
+    }
+}

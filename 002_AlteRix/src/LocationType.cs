@@ -1,0 +1,7 @@
+namespace AlteRix
+{
+    public enum LocationType {
+        Internal,
+        External
+    }
+}

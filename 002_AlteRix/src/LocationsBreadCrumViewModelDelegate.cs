@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AlteRix
+{
+    public interface LocationsBreadCrumViewModelDelegate
+    {
+        void LocationsBreadCrumViewModel(LocationsBreadCrumViewModel locationsBreadCrumViewModel, List<BreadCrumModel> selectedLocations);
+    }
+}

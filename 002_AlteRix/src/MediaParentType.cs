@@ -1,0 +1,11 @@
+using System;
+
+namespace AlteRix
+{
+    public enum MediaParentType
+    {
+        Action,
+        Finding,
+        Audit
+    }
+}

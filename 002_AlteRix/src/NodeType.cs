@@ -1,0 +1,12 @@
+namespace AlteRix
+{
+    //Enums used for types 
+    public enum NodeType {
+        OrganisationType,
+        LocationType,
+        Categories,
+        Causes,
+        PersonType,
+        ProcessType
+    }
+}

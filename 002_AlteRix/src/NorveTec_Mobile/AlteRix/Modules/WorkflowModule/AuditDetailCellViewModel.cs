@@ -1,0 +1,11 @@
+using System.Data.Common;
+
+namespace AlteRix
+{
+    public class AuditDetailCellViewModel
+    {
+        public AuditDetailCellViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+namespace AlteRix
+{
+    public interface OrganisationScopeBreadCrumDelegate
+    {
+        void OrganisationScopeBreadCrumViewModel(OrganisationScopeBreadCrumViewModel locationsBreadCrumViewModel, List<BreadCrumModel> selectedLocations);
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace AlteRix
+{
+    public enum OverviewTypes
+    {
+        ActionOverview,
+        NORLANIAFindingsOverview,
+        FindingsOverview
+    }
+}

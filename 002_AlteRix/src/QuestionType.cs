@@ -1,0 +1,11 @@
+namespace AlteRix
+{
+    public enum QuestionType
+    {
+        DropDown,
+        RadioButton,
+        Text,
+        TickBox,
+        Numeric
+    }
+}

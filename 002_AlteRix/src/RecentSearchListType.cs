@@ -1,0 +1,10 @@
+namespace AlteRix
+{
+    public enum RecentSearchListType
+    {
+        AuditList,
+        AuditDetail,
+        AuditQuestion,
+        Task
+    }
+}

@@ -1,0 +1,15 @@
+namespace AlteRix
+{
+    public enum ScreenType
+    {
+        Capture,
+        AuditList,
+        AuditDetail,
+        AuditDetailDefaultGallery,
+        EditAction,
+        EditFinding,
+        ActionDefaultGallery,
+        FindingDefaultGallery,
+        CreateAudit
+    }
+}

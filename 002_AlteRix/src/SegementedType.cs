@@ -1,0 +1,12 @@
+using System;
+
+namespace AlteRix
+{
+    //For Action 
+    public enum SegementedType
+    {
+        Default,
+        New,
+        Edit
+    }
+}

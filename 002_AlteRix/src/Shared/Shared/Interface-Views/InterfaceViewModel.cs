@@ -1,0 +1,6 @@
+namespace AlteRix
+{
+    public class InterfaceViewModel
+    {
+    }
+}

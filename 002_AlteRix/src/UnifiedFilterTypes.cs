@@ -1,0 +1,5 @@
+namespace AlteRix {
+    public static class UnifiedFilterTypes {
+        public const string UnifiedAudit = "UnifiedAudit";
+    }
+}

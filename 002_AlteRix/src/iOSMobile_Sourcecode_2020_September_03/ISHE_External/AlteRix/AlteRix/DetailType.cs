@@ -1,0 +1,6 @@
+namespace AlteRix {
+    public enum DetailsType {
+        ViewOnly,
+        Editable
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlteRix.Services
+{
+    public static class HomeGenerics
+    {
+        public static bool IsLogOutNotificationTriggered;
+    }
+}

@@ -1,0 +1,5 @@
+namespace AlteRix {
+    public interface PreviewViewModelPopUpDelegate {
+        void ShowActionView(ChooseActionViewModel model, IChooseActionSource chooseActionSource, bool showDetailScreen);
+    }
+}
