@@ -20,13 +20,60 @@ namespace AlteRix
         UnifiedAudit,
         UnifiedQuestionFilter,
         UnifiedCategoryFilter,
-        Generic
+        Generic,
+        Action,
+        ActionForm,
+        ActionListRelatedToFinding,
+        ActionRecordType,
+        AlphaNumerical,
+        AuditQuestions,
+        Audits,
+        BasicFilters,
+        ChangeStatus,
+        Filter,
+        FindingForm,
+        FindingRecordTypes,
+        MULTI,
+        None,
+        Question,
+        SORTING,
+        SelectActionFindings,
+        SelectAudits,
+        SettingsSchemas,
+        SingleButton,
+        SingleSelection,
+        Sort,
+        SortFindings,
+        SortNORLANIAFindings,
+        Status,
+        Text,
+        UpdatesList
     }
     //Identify whether the Screen is Sorting or Filter
     public enum FilterOperationType
     {
         Filter,
-        Sort
+        Sort,
+        AND,
+        And,
+        AndOr,
+        Any,
+        CONTAINS,
+        EqualTo,
+        FILTER = Filter,
+        Filtering = Filter,
+        In,
+        List,
+        Merge,
+        MultipleSelection,
+        NewEntry,
+        Or,
+        SORT = Sort,
+        Single,
+        SingleSelect,
+        Sorting = Sort,
+        StatusFilter,
+        String
     }
 
     //This is used for same module ...For Eg : one is used for AuditList another is used for AuditQuestionList.

@@ -4,6 +4,23 @@ namespace AlteRix
     {
         ViewOnly,
         CanAddNew,
-        CanEdit
+        CanEdit,
+        AccessTypeEditableShortFormPreview,
+        AccessTypeMobile,
+        ActionSheetMedia,
+        Add,
+        Attaching,
+        COMMUNITY_AUDITS,
+        Capture,
+        Custom,
+        Edit,
+        Editable,
+        Fetching,
+        File,
+        Initial,
+        Local,
+        Read,
+        captureRightsNEdit,
+        viewOnly
     }
 }

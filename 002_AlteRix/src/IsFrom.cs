@@ -6,6 +6,17 @@ namespace AlteRix
     {
         Detail,
         List,
-        Preview
+        Preview,
+        ActionsList,
+        AddFindingsScreen,
+        Audit,
+        BaseDetails,
+        CaptureView,
+        DetailScreen,
+        FindingBaseAddEdit,
+        FindingsBaseDetails,
+        FindingsList,
+        NorlaniaAudit,
+        UpdateActionFindingScreen
     }
 }

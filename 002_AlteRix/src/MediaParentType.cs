@@ -6,6 +6,7 @@ namespace AlteRix
     {
         Action,
         Finding,
-        Audit
+        Audit,
+        Single
     }
 }

@@ -4,6 +4,11 @@ namespace AlteRix
     {
         ActionOverview,
         NORLANIAFindingsOverview,
-        FindingsOverview
+        FindingsOverview,
+        Actions,
+        AuditOverview,
+        Audits,
+        Findings,
+        NORLANIAFindings
     }
 }

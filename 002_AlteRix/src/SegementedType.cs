@@ -7,6 +7,22 @@ namespace AlteRix
     {
         Default,
         New,
-        Edit
+        Edit,
+        Action,
+        ActionFindings,
+        Add,
+        COMMON,
+        CreateActivity,
+        Custom,
+        DecisionTree,
+        Detail,
+        Initial,
+        List,
+        Normal,
+        Readonly,
+        ShortForm,
+        Single,
+        View,
+        ViewActivity
     }
 }

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DisplayStrings;
-using DisplayStrings.Resources;
 using Plugin.Connectivity;
 using AlteRix;
 

@@ -213,7 +213,7 @@ namespace AlteRix
 		/// <param name="auditID">Audit id whose saved objects are returned</param>
 		/// <param name="questionID">Question id to filter by, 0 for all</param>
 		/// <returns>Saved objects</returns>
-		public static List<AuditDetailActionFinding> GetSavedObjects(ActionFindingType type, int auditID, int questionID)
+		public static List<AuditDetailActionFinding> GetSavedObjects(ActionFindingType type, int auditID, int questionID = 0)
 		{
 			//Fetch locally saved actions and findings
 			var localSavedAuditDetail = GetLocalListForAuditID(auditID);

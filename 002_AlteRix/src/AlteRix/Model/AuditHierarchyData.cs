@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Realms;
-using AlteRix.Realm;
-using MongoDB.Bson;
 using System.ComponentModel;
 
 namespace AlteRix

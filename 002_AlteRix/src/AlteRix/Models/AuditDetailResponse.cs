@@ -1,4 +1,4 @@
-using AlteRix.DisplayStrings;
+using static AlteRix.DisplayStrings;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AlteRix.DisplayStrings;
 using Newtonsoft.Json;
 using Realms;
 

@@ -65,10 +65,10 @@ namespace AlteRix
 			OrderType = orderType;
 		}
 
-		public FilterOption(string name, int statusCode, string statusString, string orderType = "")
+		public FilterOption(string name, int ItemsType, string statusString, string orderType = "")
 		{
 			Name = name;
-			StatusCode = statusCode;
+			StatusCode = ItemsType;
 			StatusString = statusString;
 			OrderType = orderType;
 		}

@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Realms;
 using System.ComponentModel;
-using SharedFormModels;
-using StepActionsModels;
 using RestSharp;
 
 namespace AlteRix

@@ -1,4 +1,3 @@
-using DisplayStrings = AlteRix.Resources.Strings.DisplayStrings;
 using AlteRix.Services;
 using Plugin.Connectivity;
 using System;

@@ -2,7 +2,6 @@ using AlteRix.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AlteRix.Models.PushNotification;
 using AlteRix.Services;
 
 

@@ -3,10 +3,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using RestSharp;
 using Newtonsoft.Json;
-using Compliance;
 using Realms;
-using AlteRix.Sharing;
-using AlteRix.Utilities;
 
 namespace AlteRix
 {

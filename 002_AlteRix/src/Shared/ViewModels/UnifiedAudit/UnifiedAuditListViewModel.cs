@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using AlteRix.ViewModels;
 using AlteRix.Models;
 using AlteRix.Services;
 using Plugin.Connectivity;

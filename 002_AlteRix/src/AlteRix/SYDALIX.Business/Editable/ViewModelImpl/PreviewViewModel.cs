@@ -1,4 +1,3 @@
-using AlteRix.Extensions;
 using AlteRix.Models;
 using AlteRix.Services;
 using Newtonsoft.Json;

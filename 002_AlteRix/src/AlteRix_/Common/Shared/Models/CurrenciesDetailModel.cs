@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 
 using Realms;
-using static AlteRix.API;
 
 namespace AlteRix
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AlteRix.Services;
 using AlteRix.Models;
 using System;
 using System.Linq;

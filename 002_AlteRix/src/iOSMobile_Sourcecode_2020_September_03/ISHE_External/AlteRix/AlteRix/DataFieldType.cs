@@ -14,7 +14,9 @@ namespace AlteRix
         eFTStringList,
         eFTIntList,
         eFTMSCategoryList,
-        eFTCAPAttachmentList
+        eFTCAPAttachmentList,
+        eFTLocation = eFTGeoLocation,
+        eFTStatusInfo = eFTSTatusInfo
     }
 
     public static class DatafieldType {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using AlteRix.Services.ModelServices;
 using System.Collections.Generic;
 
 namespace AlteRix {

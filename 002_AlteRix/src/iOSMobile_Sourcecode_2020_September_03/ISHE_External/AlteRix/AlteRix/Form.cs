@@ -63,5 +63,5 @@ namespace AlteRix {
     }
 
     ///These are the different models we currently have
-    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings }
+    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, Action, ActionNotCreated, ActionQuery, Actions, ActionsCreate, ActionsUpdate, Add, Audit, Bsis, Disclaimer, Edit, Finding, Findings, FindingsCreate, FindingsUpdate, Incident, NORLANIAFinding, NORLANIAFindings, NORLANIAFindingsUpdate, Observation, Request, Update, View }
 }
