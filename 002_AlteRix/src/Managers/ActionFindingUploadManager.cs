@@ -257,7 +257,7 @@ namespace AlteRix
 		/// <param name="auditID">Audit id whose saved objects are counted</param>
 		/// <param name="questionID">Question id to filter by, 0 for all</param>
 		/// <returns>No of objects saved</returns>
-		public static int GetSavedObjectCount(ActionFindingType type, int auditID, int questionID)
+		public static int GetSavedObjectCount(ActionFindingType type, int auditID, int questionID = 0)
 		{
 			var savedObjects = GetSavedObjects(type,auditID, questionID);
 			if (savedObjects != null)

@@ -100,7 +100,7 @@ namespace AlteRix
             }
         }
 
-        public static List<AuditDetailAttachments> GetSavedObjects(MediaParentType type, int auditID, int questionID, int actionFindingID)
+        public static List<AuditDetailAttachments> GetSavedObjects(MediaParentType type, int auditID, int questionID = 0, int actionFindingID = 0)
         {
             AuditDetailMediaList mediaList = GetLocalListForAuditID(auditID);
             if (mediaList == null)
@@ -134,7 +134,7 @@ namespace AlteRix
             }
         }
 
-        public static int GetSavedObjectCount(MediaParentType type, int auditID, int questionID, int actionFindingID)
+        public static int GetSavedObjectCount(MediaParentType type, int auditID, int questionID = 0, int actionFindingID = 0)
         {
             List<AuditDetailAttachments> attachmentList = GetSavedObjects(type, auditID, questionID, actionFindingID);
 

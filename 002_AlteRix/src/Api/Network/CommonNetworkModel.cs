@@ -47,7 +47,7 @@ namespace AlteRix
             }
         }
 
-        public static RecordLastUpdatedModel CallRecordLastUpdateAPI(string recordId, ProgressChangedHandler handler)
+        public static RecordLastUpdatedModel CallRecordLastUpdateAPI(string recordId, ProgressChangedHandler handler = null)
         {
             try
             {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Realms;
-using Realms.Schema;
 using Newtonsoft.Json;
 
 namespace AlteRix

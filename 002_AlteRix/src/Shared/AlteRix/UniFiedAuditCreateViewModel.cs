@@ -158,7 +158,7 @@ namespace AlteRix
             {
                 
                 UnifiedAuditSections section = Response.AuditModel?.Sections[sectionPos];
-                List<AuditDatafield> DataFields = section.DataFields;
+                IList<AuditDatafield> DataFields = section.DataFields;
                 foreach (var datafield in DataFields)
                 {
                     if (datafield.IsMandatory)
@@ -225,7 +225,7 @@ namespace AlteRix
             try
             {
                 UnifiedAuditSections section = Response.AuditModel?.Sections[sectionPos];
-                List<AuditDatafield> DataFields = section.DataFields;
+                IList<AuditDatafield> DataFields = section.DataFields;
                 foreach (var datafield in DataFields)
                 {
                     if (datafield.IsMandatory)

@@ -14,14 +14,14 @@ namespace AlteRix.Services
         public delegate void HandleServiceError(int statusCode, string message);
         public static event HandleServiceError ServiceError;
 
-        public static T GetResponse<T>(RequestParams ReqParams, bool isxml = false, ProgressChangedHandler pHandler = null)
+        public static T GetResponse<T>(RequestParams requestParams, bool isxml = false, ProgressChangedHandler handler = null)
         {
             try
             {
                 //If access token is not present/after refresh token call
-                if(ReqParams.AdditionalHeaders.ContainsKey("Authorization"))
+                if(requestParams.AdditionalHeaders.ContainsKey("Authorization"))
                 {
-                    var token = ReqParams.AdditionalHeaders["Authorization"] as string;
+                    var token = requestParams.AdditionalHeaders["Authorization"] as string;
                     if(string.IsNullOrEmpty(token))
                     {
                         int object1TimeoutMilli = 500;
@@ -38,9 +38,9 @@ namespace AlteRix.Services
 
                 }
 
-                var serReq = new ServiceRequest(pHandler);
+                var serReq = new ServiceRequest(handler);
                 var Result = string.Empty;
-                Result = serReq.GetResponse(ReqParams);
+                Result = serReq.GetResponse(requestParams);
 
                 if (typeof(T).Equals(typeof(string)))
                 {

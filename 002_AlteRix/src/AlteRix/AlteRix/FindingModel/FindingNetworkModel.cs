@@ -1028,7 +1028,7 @@ namespace AlteRix
             {
                 if (obj?.Entity?.Properties != null && obj?.Entity?.Properties?.InternalId != 0)
                 {
-                    await previewViewModel.UploadMediaAttachments(obj.Entity.Properties.InternalId.GetValueOrDefault());
+                    await previewViewModel.UploadMediaAttachments(obj.Entity.Properties.InternalId);
                 }
             }
             catch (Exception) { }

@@ -902,7 +902,7 @@ namespace AlteRix
             return breadCrumModels;
         }
 
-        public async Task UploadMediaAttachments(int recordId, bool IsCreateForm, Action<bool, string> completion)
+        public async Task UploadMediaAttachments(int recordId, bool IsCreateForm = false, Action<bool, string> completion = null)
         {
             await UploadMediaAttachments(recordId, IsCreateForm, dataSource?.GetMediaAttachments(), dataSource?.GetRemovedMediaAttachments(), completion);
         }

@@ -85,7 +85,7 @@ namespace AlteRix
             get => SectionItems[CurrentSection].ViewModel.Section;
         }
 
-        public AuditQuestionsViewModel(List<AuditSectionItem> sectionItems, int section, AuditDetailModel model, Conditional conObj, AuditElement questionToScrollTo)
+        public AuditQuestionsViewModel(List<AuditSectionItem> sectionItems, int section, AuditDetailModel model, Conditional conObj, AuditElement questionToScrollTo = null)
         {
             SectionItems = sectionItems;
             CurrentSection = section;
