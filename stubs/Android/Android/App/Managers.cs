@@ -1,0 +1,168 @@
+// Stand-in for Android (Mono.Android): Android.App system services (keyguard, notifications) and PendingIntent.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+
+namespace Android.App
+{
+    public class KeyguardManager : Java.Lang.Object
+    {
+        /// <summary>Whether the phone has a lock screen set (the Device may change it).</summary>
+        public static bool Secure { get; set; } = true;
+
+        public bool IsKeyguardSecure
+        {
+            get { return Secure; }
+        }
+
+        public bool IsDeviceSecure
+        {
+            get { return Secure; }
+        }
+
+        public bool IsKeyguardLocked
+        {
+            get { return false; }
+        }
+    }
+
+    public enum NotificationImportance
+    {
+        Unspecified = -1000,
+        None = 0,
+        Min = 1,
+        Low = 2,
+        Default = 3,
+        High = 4,
+        Max = 5
+    }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, Java.Lang.ICharSequence name, NotificationImportance importance)
+        {
+            Id = id;
+            Name = name?.ToString();
+            Importance = importance;
+        }
+
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+            Name = name;
+            Importance = importance;
+        }
+
+        public string Id { get; }
+
+        public string Name { get; }
+
+        public string Description { get; set; }
+
+        public NotificationImportance Importance { get; set; }
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        public string ChannelId { get; set; }
+
+        public string Title { get; set; }
+
+        public string Text { get; set; }
+    }
+
+    /// <summary>Keeps posted notifications so the Device can show them.</summary>
+    public class NotificationManager : Java.Lang.Object
+    {
+        internal static readonly NotificationManager Instance = new NotificationManager();
+
+        public static readonly Dictionary<int, Notification> Posted = new Dictionary<int, Notification>();
+        public static readonly List<NotificationChannel> Channels = new List<NotificationChannel>();
+
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            lock (Channels)
+            {
+                Channels.Add(channel);
+            }
+        }
+
+        public void Notify(int id, Notification notification)
+        {
+            lock (Posted)
+            {
+                Posted[id] = notification;
+            }
+        }
+
+        public void Notify(string tag, int id, Notification notification)
+        {
+            Notify(id, notification);
+        }
+
+        public void Cancel(int id)
+        {
+            lock (Posted)
+            {
+                Posted.Remove(id);
+            }
+        }
+
+        public void CancelAll()
+        {
+            lock (Posted)
+            {
+                Posted.Clear();
+            }
+        }
+
+        public bool AreNotificationsEnabled()
+        {
+            return true;
+        }
+    }
+
+    [Flags]
+    public enum PendingIntentFlags
+    {
+        OneShot = 1073741824,
+        NoCreate = 536870912,
+        CancelCurrent = 268435456,
+        UpdateCurrent = 134217728,
+        Immutable = 67108864,
+        Mutable = 33554432
+    }
+
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        private PendingIntent(Context context, Intent intent)
+        {
+            Context = context;
+            Intent = intent;
+        }
+
+        public Context Context { get; }
+
+        public Intent Intent { get; }
+
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(context, intent);
+        }
+
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(context, intent);
+        }
+
+        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(context, intent);
+        }
+
+        public void Send()
+        {
+            Context.StartActivity(Intent);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+// Stand-in for Android (Mono.Android): Android.Media (ThumbnailUtils, ExifInterface, MediaScannerConnection).
+using System;
+using Android.Content;
+using Android.Graphics;
+
+namespace Android.Media
+{
+    public static class ThumbnailUtils
+    {
+        public static Bitmap CreateVideoThumbnail(string filePath, Android.Provider.ThumbnailKind kind)
+        {
+            return System.IO.File.Exists(filePath) ? Bitmap.CreateBitmap(96, 96, Bitmap.Config.Argb8888) : null;
+        }
+
+        public static Bitmap ExtractThumbnail(Bitmap source, int width, int height)
+        {
+            return source == null ? null : Bitmap.CreateScaledBitmap(source, width, height, true);
+        }
+    }
+
+    public enum Orientation
+    {
+        Undefined = 0,
+        Normal = 1,
+        Rotate180 = 3,
+        Rotate90 = 6,
+        Rotate270 = 8
+    }
+
+    public class ExifInterface : Java.Lang.Object
+    {
+        public const string TagOrientation = "Orientation";
+
+        public ExifInterface(string filename)
+        {
+        }
+
+        public ExifInterface(System.IO.Stream stream)
+        {
+        }
+
+        public int GetAttributeInt(string tag, int defaultValue)
+        {
+            return defaultValue;
+        }
+
+        public string GetAttribute(string tag)
+        {
+            return null;
+        }
+
+        public void SetAttribute(string tag, string value)
+        {
+        }
+
+        public void SaveAttributes()
+        {
+        }
+    }
+
+    public static class MediaScannerConnection
+    {
+        public static void ScanFile(Context context, string[] paths, string[] mimeTypes, object callback)
+        {
+        }
+    }
+
+    public class MediaPlayer : Java.Lang.Object
+    {
+        public void SetDataSource(string path)
+        {
+        }
+
+        public void Prepare()
+        {
+        }
+
+        public void Start()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+
+        public void Release()
+        {
+        }
+    }
+}
