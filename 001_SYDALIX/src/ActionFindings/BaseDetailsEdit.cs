@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Widget;
-using SYDALIX.Controller.AuditsAndInspections;
 using SYDALIX.ReusableListAdapter;
 using AlteRix;
 using AndroidX.RecyclerView.Widget;

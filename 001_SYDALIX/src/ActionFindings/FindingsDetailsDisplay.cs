@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Widget;
-using SYDALIX.Controller.AuditsAndInspections;
 using SYDALIX.ReusableListAdapter;
 using AlteRix;
 using AndroidX.RecyclerView.Widget;
@@ -17,8 +16,6 @@ using Android.Runtime;
 using Android.Text;
 using Android.Views.InputMethods;
 using Android.Content.Res;
-using Android.Views.Accessibility;
-using AndroidX.Core.View.Accessibility;
 
 namespace SYDALIX.Controller.ActionFindings
 {

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Widget;
-using SYDALIX.Controller.AuditsAndInspections;
 using SYDALIX.ReusableListAdapter;
 using AlteRix;
 using AndroidX.RecyclerView.Widget;

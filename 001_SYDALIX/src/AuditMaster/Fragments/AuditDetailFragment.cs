@@ -5,6 +5,7 @@ using Android.OS;
 using Android.Views;
 
 using SYDALIX.ReusableListAdapter;
+using SYDALIX.Controller.Audit;
 
 using AndroidX.RecyclerView.Widget;
 using AndroidX.Fragment.App;

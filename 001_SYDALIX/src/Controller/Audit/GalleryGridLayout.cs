@@ -21,7 +21,6 @@ using SYDALIX.Controller.BaseActivity;
 using SYDALIX.Controller.Gallery;
 using SYDALIX.Controller.Incident;
 using SYDALIX.ReusableListAdapter;
-using SYDALIX.Services.MediaProvider;
 using SYDALIX.Utility;
 using SYDALIX.Views;
 using SYDALIX.Views.Gallery;
@@ -253,7 +252,7 @@ namespace SYDALIX.Controller.Audit
                 string[] options = {AlteRix.DisplayStrings.Gallery.ChooseFromGallery.Localised(),
                     AlteRix.DisplayStrings.Gallery.OpenCamera.Localised(),
                 };
-                this.ShowAlertListDialog(options, "", (senderAlert, args) =>
+                CommonFunctionality.ShowAlertListDialog(this, options, "", (senderAlert, args) =>
                 {
                     SelectedAction(args.Which, GalleryViewModel.QuestionID);
                 });

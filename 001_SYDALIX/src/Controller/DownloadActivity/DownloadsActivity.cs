@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content.PM;
-using EMA.Shared.ListFunctionality.Cells;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -16,25 +15,19 @@ using AndroidX.RecyclerView.Widget;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views.Audit;
 using AlteRix;
-using File = AlteRix.File;
+using ContentType = AlteRix.ActionFindingType;
 using Android;
 using Android.Graphics;
 using Android.Provider;
 using Android.Text;
 using AlteRix.Services;
 using Environment = Android.OS.Environment;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
 using Newtonsoft.Json;
 using SYDALIX.Controller.BaseActivity;
 using Plugin.Connectivity;
-using SYDALIX.Controller.Findings.Actions;
 using SYDALIX.Controller.Audit;
 using AndroidX.Core.Content;
-using AlteRix.ListFunctionality.Cells;
 using SYDALIX.Views;
-using EMA.ClientCache;
-using static SYDALIX.Utility.EnumTypes;
 
 namespace SYDALIX.Controller.DownloadActivity
 {

@@ -11,7 +11,6 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
-using Com.Syncfusion.Imageeditor;
 using SYDALIX.Controller.ActionFindings;
 using SYDALIX.Controller.Audit;
 using SYDALIX.ReusableListAdapter;

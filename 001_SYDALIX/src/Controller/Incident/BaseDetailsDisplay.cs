@@ -33,7 +33,7 @@ using Realms;
 using Color = Android.Graphics.Color;
 using Uri = Android.Net.Uri;
 using Xamarin.Essentials;
-using static AlteRix.CommonFunctionalitySharedContent;
+using BreadCrumTabTypes = AlteRix.NodeType;
 
 namespace SYDALIX
 {

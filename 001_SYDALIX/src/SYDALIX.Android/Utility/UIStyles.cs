@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Android.Content.Res;
 using SYDALIX.Utility;
-using Android.Bluetooth;
 
 namespace SYDALIX
 {

@@ -14,7 +14,7 @@ using SYDALIX.UnifiedAudit;
 using SYDALIX.UnifiedAudit.AuditListing;
 using SYDALIX.Unified.AuditMasterActivity;
 using SYDALIX.Controller.Incident;
-using SYDALIX.Unified.CameraEditor;
+using SYDALIX.Controller.BaseActivity;
 using Android.Views;
 using SYDALIX.UnifiedAudit.AuditMaster;
 using SYDALIX.ReusableListAdapter;

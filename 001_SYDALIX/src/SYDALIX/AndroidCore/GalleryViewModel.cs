@@ -11,7 +11,6 @@ using SYDALIX.Views;
 using Plugin.Connectivity;
 using Android.Database;
 using System.IO;
-using Square.Picasso;
 using Android.Net;
 using Android.OS;
 using System.Runtime.InteropServices;

@@ -4,7 +4,6 @@ using Android.Runtime;
 using Crashlytics;
 using AlteRix;
 using Fabric;
-using Fabric.Answers;
 using Firebase;
 using Syncfusion.Licensing;
 

@@ -8,7 +8,6 @@ using SYDALIX.ReusableListAdapter;
 using SYDALIX.UnifiedAudit.AuditListing;
 using SYDALIX.Utility;
 using AlteRix;
-using AlteRix.RealmClasses;
 using System;
 using AndroidX.RecyclerView.Widget;
 

@@ -15,12 +15,12 @@ using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using SYDALIX.Controller.BaseActivity;
 using SYDALIX.ReusableListAdapter;
-using SYDALIX.Unified.AuditCompletionCertification;
 using SYDALIX.Unified.AuditLanding;
 using SYDALIX.Unified.AuditMaster.Fragments;
 using SYDALIX.UnifiedAudit.AuditListing;
 using SYDALIX.Utility;
 using AlteRix;
+using SYDALIX.UnifiedAudit.AuditLanding;
 using Newtonsoft.Json;
 
 namespace SYDALIX.Unified.AuditMasterActivity

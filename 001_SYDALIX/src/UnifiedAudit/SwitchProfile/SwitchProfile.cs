@@ -17,7 +17,6 @@ using SYDALIX.ReusableListAdapter;
 using SYDALIX.UnifiedAudit.AuditListing;
 using SYDALIX.UnifiedAudit.SwitchProfile;
 using AlteRix;
-using AlteRix.ModelValidation;
 using Google.Android.Material.Tabs;
 using Plugin.Connectivity;
 

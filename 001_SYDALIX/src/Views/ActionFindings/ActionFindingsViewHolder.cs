@@ -19,7 +19,6 @@ using Android.Text;
 
 using SYDALIX.Views.Audit;
 using FFImageLoading;
-using FFImageLoading.Transformations;
 
 
 namespace SYDALIX.Views.ActionFindings

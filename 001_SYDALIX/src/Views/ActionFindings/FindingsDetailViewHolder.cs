@@ -10,7 +10,6 @@ using AndroidX.Core.Text;
 
 using AlteRix;
 using SYDALIX.ReusableListAdapter;
-using AlteRix.Controller.OptionChecklist;
 using Android.Views.InputMethods;
 using Android.App;
 using Android.Text;
@@ -22,7 +21,6 @@ using SYDALIX.Views.Audit;
 using SYDALIX.Controller.Findings;
 
 using FFImageLoading;
-using FFImageLoading.Transformations;
 
 namespace SYDALIX.Views.ActionFindings
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Android.Content.Res;
 using Android.OS;
 using Android.Text;
-using Android.Transitions;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;

@@ -10,10 +10,7 @@ using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views.Audit;
 using AlteRix;
 using FFImageLoading;
-using FFImageLoading.Transformations;
-using FFImageLoading.Views;
 using Google.Android.Material.BottomSheet;
-using static SYDALIX.Utility.ImageExtension;
 
 namespace SYDALIX.Views.Fragments
 {

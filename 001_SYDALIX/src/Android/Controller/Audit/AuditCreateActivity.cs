@@ -8,16 +8,14 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using SYDALIX.Controller.ActionFindings;
-using SYDALIX.Controller.Authentication;
 using SYDALIX.Controller.Findings;
-using SYDALIX.Controller.Forms;
 using SYDALIX;
 using SYDALIX.Controller.BaseActivity;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
 using SYDALIX.Views.Audit;
 using AlteRix;
-using AlteRix.DisplayStrings;
+using static AlteRix.DisplayStrings;
 using Newtonsoft.Json;
 
 namespace SYDALIX.Controller.Audit

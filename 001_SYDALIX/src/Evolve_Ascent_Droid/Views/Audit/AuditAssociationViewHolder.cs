@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using Realms;
 using Android.Views.InputMethods;
 using Android.Content;
-using EMA.CrossPlatform;
 using Android.Util;
 using Intent = Android.Content.Intent;
 using AndroidX.Core.Content;

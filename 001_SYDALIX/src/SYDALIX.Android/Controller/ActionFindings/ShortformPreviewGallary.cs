@@ -15,6 +15,7 @@ using SYDALIX.Controller.Incident;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
 using SYDALIX.Views.Incident;
+using SYDALIX.Controller.BaseActivity;
 using AlteRix;
 using Java.IO;
 

@@ -10,16 +10,12 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using SYDALIX.Controller.BaseActivity;
 using SYDALIX.Controller.Incident;
-using EMA.Delegates;
-using EMA.MobileApp.Helpers;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
 using SYDALIX.Views.Audit;
 using AlteRix;
 using AlteRix.Services;
 using Plugin.Connectivity;
-using FilterSection = SYDALIX.Controller.BaseActivity.FilterSection;
-using AlertView = SYDALIX.Views.Incident.AlertView;
 using Android.App;
 
 namespace SYDALIX.Controller.Audit

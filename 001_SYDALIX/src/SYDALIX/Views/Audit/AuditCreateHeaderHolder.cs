@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AlteRix;
-using EMA.Helpers;
 using Java.Util;
 using System.Collections.Generic;
 using SYDALIX.Utility;

@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
-using EMA.ViewHolders;
 using SYDALIX.Views;
 using AlteRix;
 using Java.Net;

@@ -97,7 +97,7 @@ namespace SYDALIX
                 {
                     Url = AlteRix.SharedAppManager.Instance.GetMSABaseURL() + string.Format(AppAPI.UpdateEventCreateAPI, SharedAppManager.Instance.UserName, Id),
                     AdditionalHeaders = additionalHeaders,
-                    Method = AlteRix.Services.eHttpMethod.Post,
+                    Method = AlteRix.Services.eHttpMethod.POST,
                     PostData = pairs,
                     ContentType = AlteRix.Services.eContentType.JSON,
                 };

@@ -13,24 +13,18 @@ using Android.Webkit;
 using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
-using EMA.CustomControls;
-using EMA.Extensions;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views;
 using SYDALIX.Views.Audit;
 using SYDALIX.Views.Fragments;
 
-using Excd.Support.V4.Widget;
 
 using Plugin.Connectivity;
 
-using Square.OkHttp3;
-using Square.Picasso;
 
 using static Android.Widget.AdapterView;
 
 using AlertDialog = Android.App.AlertDialog;
-using AuditInspectionApp;
 using AndroidX.Core.App;
 using static AndroidX.Core.App.ActivityCompat;
 
@@ -41,36 +35,20 @@ using SYDALIX.Controller.Gallery;
 using AlteRix.Services;
 using SYDALIX.Controller.BaseActivity;
 using System.Net;
-using EMA.Services;
 
 namespace SYDALIX.Controller.Audit
 {
-	[Activity(Label = "AuditCreateActivity", ScreenOrientation = ScreenOrientation.Portrait)]
-	public class AuditCreateActivity : CreateActivity, IAuditCreateViewModel, Android.Widget.AbsListView.IOnScrollListener, EventImageActionListener, ExpandableListView.IOnGroupClickListener ,
+	public partial class AuditCreateActivity : CreateActivity, IAuditCreateViewModel, Android.Widget.AbsListView.IOnScrollListener, EventImageActionListener, ExpandableListView.IOnGroupClickListener ,
 	                                   IImageViewerDelegate, FindingsSaveInterface, FindingsActionChooseModel, PreviewViewModelPopUpDelegate, PreviewViewModelDelegate, IChooseActionSource
 	{
 		#region Variables
-		static int internalId = 0;
-		AuditReferenceModel referenceModel;
-		bool showprogressbar;
-
-		public bool AddButtonClicked = false;
 
 
-		protected EditText NewAudit;
-		protected ExpandableGenericListAdapter listAdapter;
-
-		protected BottomSheetFragment<FilterOption, Views.Audit.SortItemViewHolder> DialogFragment;
-
-		BottomSheetFragment<FilterOption, ListAdapterViewHolder> dialogFragment;
 
 
-		public static AuditCreateViewModel ViewModel;
-		protected readonly int SelectedReference;
-		protected readonly int ShortformPreviewItem;
-		private bool isFileDownloading;
-		public static ImageViewerViewModel imageViewerViewModel;
-		PreviewViewModel CurrentPreviewViewModel;
+
+
+
 		#endregion
 
 		void SelectedItem(int groupPosition, int childPosition)
@@ -307,7 +285,7 @@ namespace SYDALIX.Controller.Audit
 			if (auditReference is FindingsActionSysRecordCellViewModel)
 			{
 				var detailObj = (auditReference as FindingsActionSysRecordCellViewModel).actionReference;
-				if (detailObj.Detail?.Type == Filters.FilterTypes.Action)
+				if (detailObj.Detail?.Type == FilterTypes.Action)
 				{
 					var internalId = detailObj.Detail?.Id ?? 0;
 					ViewActionShortForm(internalId.ToString());

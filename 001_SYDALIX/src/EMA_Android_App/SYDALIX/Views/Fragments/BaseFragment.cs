@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using EMA.Singletons;
 using AlteRix;
 using System;
 using Fragment = AndroidX.Fragment.App.Fragment;

@@ -5,7 +5,6 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using AlteRix.DisplayStrings;
 using AlteRix;
 using System;
 using System.Collections.Generic;

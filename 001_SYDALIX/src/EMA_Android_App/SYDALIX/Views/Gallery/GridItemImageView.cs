@@ -11,7 +11,6 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using EMA.Singletons;
 using AlteRix;
 using Object = Java.Lang.Object;
 

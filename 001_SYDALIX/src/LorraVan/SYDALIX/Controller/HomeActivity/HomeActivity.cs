@@ -21,15 +21,7 @@ using SYDALIX.Controller.ActionFindings;
 using SYDALIX.Controller.BaseActivity;
 using SYDALIX.Controller.DownloadActivity;
 using SYDALIX.Controller.Incident;
-using SYDALIX.Controller.Login;
-using SYDALIX.Controller.Media;
-using SYDALIX.Controller.Menu;
 using SYDALIX.Controller.TaskList;
-using SYDALIX.Controller.TemperatureCapture;
-using SYDALIX.Controller.TyreAirPressure;
-using SYDALIX.Controller.UserFeedback;
-using SYDALIX.Controller.WorkManager;
-using EMA.Home;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
 using Firebase;
@@ -39,14 +31,11 @@ using Plugin.Connectivity.Abstractions;
 using SYDALIX.UnifiedAudit.AuditListing;
 using SYDALIX.UnifiedAudit;
 using SYDALIX.Configuration;
-using SYDALIX.UnifiedAudit.Findings;
 using AlteRix;
 using AlteRix.Models.Home;
-using AlteRix.Master;
 using static AlteRix.RealmManager;
 using Android.Graphics;
 using SYDALIX.Views.Home;
-using AlteRix.Events;
 using Android.Locations;
 
 namespace SYDALIX.Controller.HomeActivity
@@ -535,7 +524,7 @@ namespace SYDALIX.Controller.HomeActivity
                         if (logout)
                         {
                             Finish();
-                            Intent intent = new Intent(this, typeof(Login.Login));
+                            Intent intent = new Intent(this, typeof(Login));
                             StartActivity(intent);
                         }
                     });
@@ -550,7 +539,7 @@ namespace SYDALIX.Controller.HomeActivity
             CommonFunctionality.alertDialogShow(this, AlteRix.DisplayStrings.Common.Confirm.Localised(), DisplayStrings.Logout.LogoutTitle.Localised(), () =>
             {
                 Logout();
-                Intent intent = new Intent(this, typeof(Login.Login));
+                Intent intent = new Intent(this, typeof(Login));
                 StartActivity(intent);
             }, null, true, DisplayStrings.Common.Yes.Localised(), DisplayStrings.Common.No.Localised());
         }
@@ -608,7 +597,7 @@ namespace SYDALIX.Controller.HomeActivity
                         if (logout)
                         {
                             Finish();
-                            Intent intent = new Intent(this, typeof(Login.Login));
+                            Intent intent = new Intent(this, typeof(Login));
                             StartActivity(intent); 
                             }
                     });

@@ -9,13 +9,12 @@ using Android.Content;
 using AlteRix;
 using SYDALIX.Utility;
 using AlteRix.Services;
-using static SYDALIX.ReusableListAdapter;
+using SYDALIX.ReusableListAdapter;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.View.Menu;
 using AndroidX.Core.Content;
 using Android.Content.Res;
-using AlteRix.Model.Client;
 using PopupMenu = AndroidX.AppCompat.Widget.PopupMenu;
 
 namespace SYDALIX.Views.Audit

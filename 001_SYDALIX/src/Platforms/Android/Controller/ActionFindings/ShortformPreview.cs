@@ -17,7 +17,6 @@ using Android.Net;
 using AndroidX.Core.Widget;
 using AndroidX.Core.App;
 using AndroidX.RecyclerView.Widget;
-using Com.Syncfusion.Sfimageeditor;
 using SYDALIX;
 using SYDALIX.Controller.Audit;
 using SYDALIX.Controller.BaseActivity;
@@ -429,7 +428,7 @@ namespace SYDALIX.Controller.ActionFindings
                     }
                     break;
                 case FindingsViewModel.DataFieldOrganisationUnit:
-                case RecordOptionFilter.PrivateGroup:
+                case DatafieldType.PrivateGroup:
                 case FindingsViewModel.DataFieldManagementSystemCategory:
                     {
                         HideKeyBoard(dataField, args);

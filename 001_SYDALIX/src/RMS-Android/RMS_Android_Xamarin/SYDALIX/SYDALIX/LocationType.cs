@@ -3,6 +3,7 @@ namespace SYDALIX
     public enum LocationType
     {
         Internal,
-        External
+        External,
+        InternalLocations = Internal, ExternalLocations = External, LocationTypeInternal = Internal, LocationTypeExternal = External
     }
 }

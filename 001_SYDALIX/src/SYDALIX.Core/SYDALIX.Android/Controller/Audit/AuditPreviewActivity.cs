@@ -25,7 +25,7 @@ using Plugin.Connectivity.Abstractions;
 namespace SYDALIX.Controller.Audit
 {
     [Activity(Label = "AuditPreviewActivity", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class AuditPreviewActivity : BaseActivity
+    public class AuditPreviewActivity : BaseActivity.BaseActivity
     {
         public static AuditPreviewViewModel ViewModel;
 

@@ -5,7 +5,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using SYDALIX;
-using EMA.CustomControls;
 using SYDALIX.ReusableListAdapter;
 using AlteRix;
 using Newtonsoft.Json;
@@ -14,8 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using static SYDALIX.CustomControls.CustomEditText;
-using static SYDALIX.Media;
 
 namespace SYDALIX.Controller.Audit
 {

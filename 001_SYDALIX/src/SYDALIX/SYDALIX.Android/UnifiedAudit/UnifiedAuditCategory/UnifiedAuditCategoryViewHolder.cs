@@ -12,13 +12,11 @@ using FFImageLoading;
 using Android.Graphics;
 using Android.Text;
 using Android.Text.Style;
-using FFImageLoading.Transformations;
 using Android.Content;
 using Android.App;
 using Android.Content.PM;
 using Android.Net;
 using SYDALIX.Views.Audit;
-using SYDALIX.Views.MV;
 using SYDALIX.Views;
 
 namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory

@@ -26,7 +26,6 @@ using static Android.Widget.ExpandableListView;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
-using FFImageLoading.Extensions;
 using Android.Runtime;
 
 namespace SYDALIX.Controller.Audit

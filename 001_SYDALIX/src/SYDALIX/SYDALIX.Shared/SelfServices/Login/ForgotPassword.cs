@@ -12,7 +12,6 @@ using SYDALIX.UnifiedAudit.AuditListing;
 using AlteRix;
 using Plugin.Connectivity;
 using Xamarin.Essentials;
-using static Android.Provider.Contacts;
 
 namespace SYDALIX
 {

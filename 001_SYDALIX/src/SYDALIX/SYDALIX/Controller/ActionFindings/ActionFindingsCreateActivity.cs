@@ -16,13 +16,10 @@ using Button = Android.Widget.Button;
 using Plugin.Connectivity;
 
 using AlteRix;
+using AlteRix.Services;
 
 using SYDALIX.Controller.Audit;
 using SYDALIX.Controller.BaseActivity;
-using SYDALIX.Controller.Search;
-using SYDALIX.Controller.ThreeDee;
-using SYDALIX.StaticValues;
-using SYDALIX.Utilities;
 using SYDALIX;
 
 using Syncfusion.SfImageEditor.Android;

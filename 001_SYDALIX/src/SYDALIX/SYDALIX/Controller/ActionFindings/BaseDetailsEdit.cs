@@ -11,6 +11,7 @@ using AndroidX.Core.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using SYDALIX.ReusableListAdapter;
+using SYDALIX.Controller.Findings;
 using AlteRix;
 using AlteRix.Models;
 using Newtonsoft.Json;
@@ -20,6 +21,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using SYDALIX.Controller.BaseActivity;
+using SYDALIX.Views.Incident;
 
 namespace SYDALIX.Controller.ActionFindings
 {

@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 using AlteRix;
 using SYDALIX.ReusableListAdapter;
+using SYDALIX.Controller.BaseActivity;
 namespace SYDALIX.Controller.Audit
 {
     [Activity(Label = "AuditCreateActivity", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]

@@ -17,6 +17,7 @@ using AndroidX.Core.Hardware.Fingerprint;
 using AndroidX.RecyclerView.Widget;
 using SYDALIX.Account;
 using SYDALIX.BagroundService.AuditListing;
+using EMA.CryptLib;
 using SYDALIX.Configuration;
 using SYDALIX.Controller.HomeActivity;
 using SYDALIX.ReusableListAdapter;

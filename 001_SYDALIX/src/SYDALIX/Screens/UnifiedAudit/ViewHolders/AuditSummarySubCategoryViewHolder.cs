@@ -8,7 +8,6 @@ using AndroidX.RecyclerView.Widget;
 using SYDALIX;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.UnifiedAudit;
-using SYDALIX.UnifiedAudit.AuditDetails;
 using SYDALIX.Views;
 using AlteRix;
 

@@ -4,7 +4,6 @@ using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views;
 using SYDALIX.Utility;
 using FFImageLoading;
-using FFImageLoading.Views;
 
 namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
 {

@@ -15,7 +15,6 @@ using SYDALIX.UnifiedAudit.UnifiedAuditCategory;
 using SYDALIX.Utility;
 using SYDALIX.Views.Audit;
 using AlteRix;
-using FFImageLoading.Views;
 using Realms;
 using System;
 using System.Collections.Generic;

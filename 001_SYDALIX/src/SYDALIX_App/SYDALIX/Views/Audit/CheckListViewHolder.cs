@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using AndroidX.AppCompat.Content;
 using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.View.Menu;
 

@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
-using Android.Print;
 using Android.Runtime;
 using Android.Speech;
 using Android.Text;
@@ -18,8 +17,6 @@ using Android.Views;
 using Android.Widget;
 
 using AndroidX.Core.Content;
-using AndroidX.Core.Graphics;
-using AndroidX.Core.View;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager.Widget;
 using Newtonsoft.Json;
@@ -32,6 +29,7 @@ using SYDALIX.Utility;
 using Xamarin.Auth;
 using Plugin.Connectivity;
 using SYDALIX.Views;
+using SYDALIX.Controller.BaseActivity;
 
 namespace SYDALIX.Controller.Audit
 {

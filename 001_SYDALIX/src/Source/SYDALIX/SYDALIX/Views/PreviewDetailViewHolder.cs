@@ -6,7 +6,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Text;
 using AlteRix;
-using static SYDALIX.ReusableListAdapter;
+using SYDALIX.ReusableListAdapter;
 
 namespace SYDALIX.Views.ActionFindings
 {

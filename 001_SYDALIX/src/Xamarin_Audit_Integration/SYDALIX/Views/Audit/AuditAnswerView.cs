@@ -14,7 +14,6 @@ using Android.Text.Style;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using static AlteRix.StringExtensionClass;
-using AlteRix.Repository.Audit;
 using Android.Views.InputMethods;
 
 

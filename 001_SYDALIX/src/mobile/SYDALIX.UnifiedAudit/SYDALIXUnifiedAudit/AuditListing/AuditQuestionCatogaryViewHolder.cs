@@ -5,12 +5,10 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using SYDALIX.Activities;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views;
 using AlteRix;
 using FFImageLoading;
-using Square.Picasso;
 using AndroidX.RecyclerView.Widget;
 
 

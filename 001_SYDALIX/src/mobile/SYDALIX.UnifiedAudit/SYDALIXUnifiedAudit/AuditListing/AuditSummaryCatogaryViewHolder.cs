@@ -6,12 +6,10 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
-using SYDALIX.Adapter;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views;
 using AlteRix;
 using FFImageLoading;
-using Square.Picasso;
 using static Android.Views.ViewGroup;
 using AndroidX.RecyclerView.Widget;
 

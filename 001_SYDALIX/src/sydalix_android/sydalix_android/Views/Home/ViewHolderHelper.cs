@@ -10,7 +10,6 @@ using SYDALIX.ReusableListAdapter;
 using AlteRix.Models.Home;
 using FFImageLoading;
 using Plugin.Connectivity;
-using Square.Picasso;
 
 namespace SYDALIX.Views.Home
 {

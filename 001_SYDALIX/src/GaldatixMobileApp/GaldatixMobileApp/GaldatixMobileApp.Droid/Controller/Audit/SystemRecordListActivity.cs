@@ -9,7 +9,6 @@ using System;
 using System.Net.Http;
 using Android.Text;
 using Newtonsoft.Json;
-using SYDALIX.Controller.CustomControl;
 using Plugin.Connectivity;
 using System.Collections.Generic;
 using SYDALIX.Views.RecordList;

@@ -21,7 +21,6 @@ namespace SYDALIX.Controller.Audit
     using Android.Net;
     using Android.Runtime;
     using Android.Speech;
-    using EMA.Core;
     using SYDALIX.ReusableListAdapter;
     using Android.Util;
     using SYDALIX.Controller.Gallery;

@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.OS;
 using AndroidX.RecyclerView.Widget;
 using AlteRix;
-using EMA.CustomExceptionHandler;
 using SYDALIX.UnifiedAudit;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.UnifiedAudit.MyProfile;

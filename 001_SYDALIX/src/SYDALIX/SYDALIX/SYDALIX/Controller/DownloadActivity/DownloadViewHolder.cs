@@ -9,16 +9,10 @@ using Android.Graphics.Drawables;
 using Android.Widget;
 using Android.Views;
 using Android.Content;
-using Android.Transitions;
-using App_InspectionTwo.Model;
 using SYDALIX;
 using AlteRix;
 using AlteRix.Services;
 using FFImageLoading;
-using FFImageLoading.Views;
-using Square.Picasso;
-using DisplayValueConverters = AlteRix.DisplayValueConverters;
-using Search = AlteRix.Search;
 
 namespace SYDALIX.Controller.DownloadActivity
 {

@@ -18,7 +18,6 @@ using AlteRix;
 using FFImageLoading;
 using Java.Lang;
 using SearchableSpinner.Droid.Controls;
-using Square.Picasso;
 using AlteRix.Models;
 using Com.Tomergoldst.Tooltips;
 

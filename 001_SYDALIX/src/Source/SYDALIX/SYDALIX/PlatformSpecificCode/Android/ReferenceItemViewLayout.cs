@@ -1,7 +1,7 @@
 using System;
 using Android.OS;
 using Android.Widget;
-using static SYDALIX.ReusableListAdapter;
+using SYDALIX.ReusableListAdapter;
 using AlteRix;
 using Android.Views;
 using Android.Text;

@@ -545,7 +545,7 @@ namespace SYDALIX.Unified.AuditLanding
                 if (section.SectionID == "Payment")
                 {
                     isPaymentSection = true;
-                    var intent = AuditMasterActivity.getIntent(this, index, id, payment, false, true);
+                    var intent = AuditMasterActivity.AuditMasterActivity.getIntent(this, index, id, payment, false, true);
                     intent.PutExtra("title", displayName);
                     StartActivity(intent);
                     Finish();
@@ -555,7 +555,7 @@ namespace SYDALIX.Unified.AuditLanding
             }
             if (!isPaymentSection)
             {
-                var intent = AuditMasterActivity.getIntent(this, index, id, payment, false, true);
+                var intent = AuditMasterActivity.AuditMasterActivity.getIntent(this, index, id, payment, false, true);
                 intent.PutExtra("title", displayName);
                 StartActivity(intent);
                 Finish();
@@ -758,7 +758,7 @@ namespace SYDALIX.Unified.AuditLanding
             {
                 if (auditSection.SectionID == "BusinessProfile")
                 {
-                    var intent = AuditMasterActivity.getIntent(this, index, id, null, true, false);
+                    var intent = AuditMasterActivity.AuditMasterActivity.getIntent(this, index, id, null, true, false);
                     intent.PutExtra("title", displayName);
                     StartActivity(intent);
                 }
@@ -791,7 +791,7 @@ namespace SYDALIX.Unified.AuditLanding
         }
         internal void SelectedItem(object sender, ListAdapterClickEventArgs arg2)
         {
-            var intent = AuditMasterActivity.getIntent(this, arg2.Position, id, null, false, false);
+            var intent = AuditMasterActivity.AuditMasterActivity.getIntent(this, arg2.Position, id, null, false, false);
             intent.PutExtra("title", displayName);
             intent.PutExtra("position", arg2.Position);
             intent.PutExtra("title", displayName);

@@ -126,7 +126,7 @@ namespace SYDALIX
                 {
                     Url = SharedAppManager.Instance.GetMSABaseURL() + string.Format(AppAPI.GetTree, SharedAppManager.Instance.UserName),
                     AdditionalHeaders = headers,
-                    Method = eHttpMethod.Post,
+                    Method = eHttpMethod.POST,
                     ContentType = eContentType.Json,
                     PostData = getTreeData,
                 }, false, null);

@@ -3,6 +3,7 @@ namespace SYDALIX.Controller.Audit
     public enum AuditCheckListType
     {
         ListViewType,
-        SingleSelectionType
+        SingleSelectionType,
+        CreateType
     }
 }

@@ -3,6 +3,7 @@ namespace SYDALIX.Controller.Findings
     public enum ActionFindingsOpType
     {
         ViewOnly,
-        Editable
+        Editable,
+        View = ViewOnly, ReadOnly = ViewOnly, Readonly = ViewOnly, Non_Editable = ViewOnly, Create = Editable
     }
 }

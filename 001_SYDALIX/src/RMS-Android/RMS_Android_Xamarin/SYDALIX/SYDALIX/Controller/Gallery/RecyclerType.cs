@@ -3,6 +3,7 @@ namespace SYDALIX.Controller.Gallery
     public enum RecyclerType
     {
         Preview,
-        Grid
+        Grid,
+        Gallery
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using Android.Content;
+using SYDALIX.Controller.BaseActivity;
 
 namespace SYDALIX.Controller.Incident
 {

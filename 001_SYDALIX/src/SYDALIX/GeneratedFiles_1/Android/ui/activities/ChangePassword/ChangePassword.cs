@@ -193,7 +193,7 @@ namespace SYDALIX
                         if (CrossConnectivity.Current.IsConnected)
                         {
                             ShowLoading();
-                            await Task.Factory.StartNew(() =>
+                            await System.Threading.Tasks.Task.Factory.StartNew(() =>
                             {
                                 result = change.ChangePassword(change);
                             });

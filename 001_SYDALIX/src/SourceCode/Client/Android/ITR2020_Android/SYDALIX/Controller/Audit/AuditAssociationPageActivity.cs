@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.ViewPager.Widget;
 using SYDALIX.Controller.BaseActivity;
-using SYDALIX.Resources;
 using SYDALIX.Utility;
 using SYDALIX.Views.Audit;
 using AlteRix;

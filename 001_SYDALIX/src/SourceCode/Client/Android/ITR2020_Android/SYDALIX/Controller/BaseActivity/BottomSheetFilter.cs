@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager.Widget;
-using SYDALIX.FilterViewHolder;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Utility;
 using SYDALIX.Views.Audit;

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
-using SYDALIX.Resources;
 
 namespace SYDALIX.Controller.BaseActivity
 {

@@ -1,0 +1,480 @@
+// Stand-in for the phone: the Device does Android's part for the app. It reads the app assembly's manifest and its
+// [Application] and [Activity(MainLauncher = true)] classes, creates the Application, starts the launcher activity,
+// pumps the main-thread queue, shows the current screen as text and takes a user's typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace Android
+{
+    public class Device
+    {
+        private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        public Device(Assembly app, string dataFolder = null)
+        {
+            App = app;
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "sydalix-device");
+        }
+
+        public Assembly App { get; }
+
+        public string DataFolder { get; }
+
+        /// <summary>How long (real milliseconds) the main queue must stay idle before a step is over.</summary>
+        public int QuietMillis { get; set; } = 400;
+
+        /// <summary>The longest a step waits for the app to settle (real milliseconds).</summary>
+        public int StepTimeoutMillis { get; set; } = 20000;
+
+        public Activity Current
+        {
+            get { return ActivityStack.Top; }
+        }
+
+        /// <summary>The app's own folder: HOME (so MyDocuments) and Android's data folder point into it.</summary>
+        public void Prepare()
+        {
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
+            System.Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Application.DataFolder = Path.Combine(DataFolder, "data");
+            ResourceTable.AppAssembly = App;
+            ReadManifest();
+        }
+
+        /// <summary>Android's start: the Application, then the launcher activity.</summary>
+        public Activity Start()
+        {
+            Prepare();
+            MainThreadQueue.BindToCurrentThread();
+            var types = App.GetTypes();
+            var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null && typeof(Application).IsAssignableFrom(t));
+            if (appType != null)
+            {
+                Application.Create(appType);
+            }
+            var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            if (launcher == null)
+            {
+                throw new InvalidOperationException("The app has no [Activity(MainLauncher = true)]");
+            }
+            ActivityStack.Launch(launcher);
+            Settle();
+            return Current;
+        }
+
+        private void ReadManifest()
+        {
+            using (var stream = App.GetManifestResourceStream("AndroidManifest.xml"))
+            {
+                if (stream == null)
+                {
+                    return;
+                }
+                var manifest = XDocument.Load(stream).Root;
+                PackageManager.PackageNameValue = (string)manifest.Attribute("package") ?? PackageManager.PackageNameValue;
+                PackageManager.VersionName = (string)manifest.Attribute(AndroidNs + "versionName") ?? PackageManager.VersionName;
+                int code;
+                if (int.TryParse((string)manifest.Attribute(AndroidNs + "versionCode"), out code))
+                {
+                    PackageManager.VersionCode = code;
+                }
+            }
+        }
+
+        /// <summary>The activities that Android would start by name: the app's [Activity] classes.</summary>
+        public Type FindActivity(string name)
+        {
+            return App.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttribute<ActivityAttribute>() != null && (t.Name == name || t.FullName == name));
+        }
+
+        #region Main thread
+
+        /// <summary>Runs the main queue until it has been idle for QuietMillis (background work posts back to it).</summary>
+        public void Settle()
+        {
+            var started = DateTime.UtcNow;
+            var idleSince = DateTime.UtcNow;
+            while ((DateTime.UtcNow - started).TotalMilliseconds < StepTimeoutMillis)
+            {
+                if (MainThreadQueue.RunPending() > 0)
+                {
+                    idleSince = DateTime.UtcNow;
+                    continue;
+                }
+                if ((DateTime.UtcNow - idleSince).TotalMilliseconds >= QuietMillis)
+                {
+                    return;
+                }
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Lets time pass on the device's clock (delayed posts become due), then settles.</summary>
+        public void Wait(long millis)
+        {
+            Settle();
+            MainThreadQueue.AdvanceTime(millis);
+            Settle();
+        }
+
+        /// <summary>Pumps until the condition holds or the time is up; true when it holds.</summary>
+        public bool WaitUntil(Func<bool> condition, int timeoutMillis = 20000)
+        {
+            var started = DateTime.UtcNow;
+            while ((DateTime.UtcNow - started).TotalMilliseconds < timeoutMillis)
+            {
+                MainThreadQueue.RunPending();
+                if (condition())
+                {
+                    return true;
+                }
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        #endregion
+
+        #region Hardware
+
+        /// <summary>The phone's network: what the connectivity services report.</summary>
+        public bool Network
+        {
+            get { return Android.Net.ConnectivityManager.IsConnected; }
+            set
+            {
+                Android.Net.ConnectivityManager.IsConnected = value;
+                Settle();
+            }
+        }
+
+        #endregion
+
+        #region Finding views
+
+        private IEnumerable<View> Roots()
+        {
+            foreach (var dialog in Dialog.Showing.Reverse())
+            {
+                var root = dialog.Window?.DecorView;
+                if (root != null)
+                {
+                    yield return root;
+                }
+            }
+            var top = Current;
+            if (top?.Window?.DecorView != null)
+            {
+                yield return top.Window.DecorView;
+            }
+        }
+
+        private static IEnumerable<View> Walk(View view)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible)
+            {
+                yield break;
+            }
+            yield return view;
+            var group = view as ViewGroup;
+            if (group != null)
+            {
+                foreach (var child in group.Children.ToList())
+                {
+                    foreach (var v in Walk(child))
+                    {
+                        yield return v;
+                    }
+                }
+            }
+        }
+
+        public static string IdName(View view)
+        {
+            return view.Id > 0 ? ResourceTable.NameOfAny(view.Id) : null;
+        }
+
+        /// <summary>The shown view with that id name (an open dialog first, then the current screen).</summary>
+        public View Find(string idName)
+        {
+            foreach (var root in Roots())
+            {
+                var view = Walk(root).FirstOrDefault(v => IdName(v) == idName);
+                if (view != null)
+                {
+                    return view;
+                }
+            }
+            return null;
+        }
+
+        public T Find<T>(string idName) where T : View
+        {
+            return Find(idName) as T;
+        }
+
+        /// <summary>The shown view whose text is that text (for buttons without an id).</summary>
+        public View FindByText(string text)
+        {
+            foreach (var root in Roots())
+            {
+                var view = Walk(root).OfType<TextView>().FirstOrDefault(v => string.Equals(v.Text, text, StringComparison.OrdinalIgnoreCase));
+                if (view != null)
+                {
+                    return view;
+                }
+            }
+            return null;
+        }
+
+        #endregion
+
+        #region Commands
+
+        public void Tap(string idName)
+        {
+            var view = Find(idName) ?? FindByText(idName);
+            if (view == null)
+            {
+                throw new InvalidOperationException("No view '" + idName + "' on the screen");
+            }
+            MainThreadQueue.RunOnMainThread(() => view.Tap());
+            Settle();
+        }
+
+        public void Type(string idName, string text)
+        {
+            var view = Find<TextView>(idName);
+            if (view == null)
+            {
+                throw new InvalidOperationException("No text field '" + idName + "' on the screen");
+            }
+            view.RequestFocus();
+            view.Text = text;
+            Settle();
+        }
+
+        public void Item(string listIdName, int index)
+        {
+            var list = Find(listIdName);
+            var adapterView = list as AdapterView;
+            if (adapterView != null)
+            {
+                adapterView.TapItem(index);
+            }
+            else
+            {
+                var items = ((ViewGroup)list).Children.Where(c => c.Visibility == ViewStates.Visible).ToList();
+                items[index].Tap();
+            }
+            Settle();
+        }
+
+        public void DialogButton(string text)
+        {
+            var dialog = Dialog.Showing.LastOrDefault() as AlertDialog;
+            var button = dialog?.Buttons.FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+            if (button == null)
+            {
+                throw new InvalidOperationException("No dialog button '" + text + "'");
+            }
+            button.Tap();
+            Settle();
+        }
+
+        public void Menu(string title)
+        {
+            var menu = Current?.OptionsMenu as Android.Views.Menu;
+            var item = menu?.FindItemByTitle(title);
+            if (item == null)
+            {
+                throw new InvalidOperationException("No menu item '" + title + "'");
+            }
+            Current.PerformOptionsItemSelected(item);
+            Settle();
+        }
+
+        public void Back()
+        {
+            var dialog = Dialog.Showing.LastOrDefault();
+            if (dialog != null)
+            {
+                dialog.Cancel();
+            }
+            else
+            {
+                Current?.OnBackPressed();
+            }
+            Settle();
+        }
+
+        /// <summary>Starts a registered activity by name, as `am start` does.</summary>
+        public Activity StartActivity(string name)
+        {
+            var type = FindActivity(name);
+            if (type == null)
+            {
+                throw new InvalidOperationException("No registered activity '" + name + "'");
+            }
+            ActivityStack.Launch(type);
+            Settle();
+            return Current;
+        }
+
+        /// <summary>Runs one typed command; false for quit.</summary>
+        public bool Run(string line)
+        {
+            var parts = (line ?? "").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string arg = parts.Length > 1 ? parts[1] : null;
+            string rest = parts.Length > 2 ? parts[2] : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "tap":
+                    Tap(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "type":
+                    Type(arg, rest);
+                    break;
+                case "item":
+                    Item(arg, int.Parse(rest));
+                    break;
+                case "menu":
+                    Menu(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "dialog":
+                    DialogButton(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "back":
+                    Back();
+                    break;
+                case "wait":
+                    Wait(arg == null ? 1000 : long.Parse(arg));
+                    break;
+                case "start":
+                    StartActivity(arg);
+                    break;
+                case "network":
+                    Network = arg == "on";
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    throw new InvalidOperationException("Unknown command '" + parts[0] + "'");
+            }
+            return true;
+        }
+
+        #endregion
+
+        #region Screen
+
+        /// <summary>The current screen as text: each shown view with its id, type and text or state; dialogs and toasts.</summary>
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            var top = Current;
+            text.AppendLine("== " + (top == null ? "(no activity)" : top.GetType().Name));
+            if (top?.Window?.DecorView != null)
+            {
+                Describe(top.Window.DecorView, text, 0);
+            }
+            foreach (var dialog in Dialog.Showing)
+            {
+                var alert = dialog as AlertDialog;
+                text.AppendLine("-- dialog: " + alert?.Title + (string.IsNullOrEmpty(alert?.Message) ? "" : " | " + alert.Message));
+                if (dialog.Window?.DecorView != null)
+                {
+                    Describe(dialog.Window.DecorView, text, 1);
+                }
+            }
+            var toast = Toast.Current;
+            if (toast != null)
+            {
+                text.AppendLine("-- toast: " + toast.Text);
+            }
+            return text.ToString();
+        }
+
+        private static void Describe(View view, StringBuilder text, int depth)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            string line = Line(view);
+            if (line != null)
+            {
+                text.Append(new string(' ', depth * 2)).AppendLine(line);
+            }
+            var group = view as ViewGroup;
+            if (group == null)
+            {
+                return;
+            }
+            bool isList = view is AdapterView || view is AndroidX.RecyclerView.Widget.RecyclerView;
+            var children = group.Children.ToList();
+            for (int i = 0; i < children.Count; i++)
+            {
+                if (isList)
+                {
+                    text.Append(new string(' ', (depth + 1) * 2)).AppendLine("[" + i + "]");
+                }
+                Describe(children[i], text, depth + (line != null || isList ? 1 : 0) + (isList ? 1 : 0));
+            }
+        }
+
+        private static string Line(View view)
+        {
+            string id = IdName(view);
+            string state = null;
+            var textView = view as TextView;
+            if (textView != null)
+            {
+                state = "\"" + textView.Text + "\"";
+                if (string.IsNullOrEmpty(textView.Text) && !string.IsNullOrEmpty(textView.Hint))
+                {
+                    state = "hint \"" + textView.Hint + "\"";
+                }
+                var check = view as CompoundButton;
+                if (check != null)
+                {
+                    state += check.Checked ? " [x]" : " [ ]";
+                }
+            }
+            var image = view as ImageView;
+            if (image != null && image.ImageResource != 0)
+            {
+                state = "image " + ResourceTable.NameOfAny(image.ImageResource);
+            }
+            if (id == null && state == null)
+            {
+                return null;
+            }
+            if (!view.Enabled)
+            {
+                state += " (disabled)";
+            }
+            return (id ?? "-") + " " + view.GetType().Name + (state == null ? "" : " " + state);
+        }
+
+        #endregion
+    }
+}
