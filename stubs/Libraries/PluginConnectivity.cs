@@ -124,6 +124,18 @@ namespace Plugin.Connectivity
         {
             connected = value;
             Implementation.IsConnected = value;
+            Android.Net.ConnectivityManager.IsConnected = value;
+        }
+
+        /// <summary>
+        /// Follows the phone's network (the Device switches it and Android broadcasts the change).
+        /// </summary>
+        private class NetworkReceiver : Android.Content.BroadcastReceiver
+        {
+            public override void OnReceive(Android.Content.Context context, Android.Content.Intent intent)
+            {
+                SetConnected(Android.Net.ConnectivityManager.IsConnected);
+            }
         }
 
         private static ConnectivityImplementation Implementation
@@ -135,7 +147,9 @@ namespace Plugin.Connectivity
                     if (current == null)
                     {
                         current = new ConnectivityImplementation();
+                        connected = Android.Net.ConnectivityManager.IsConnected;
                         current.IsConnected = connected;
+                        Android.App.Application.Context.RegisterReceiver(new NetworkReceiver(), new Android.Content.IntentFilter(Android.Net.ConnectivityManager.ConnectivityAction));
                     }
                     return current;
                 }

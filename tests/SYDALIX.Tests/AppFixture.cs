@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    /// <summary>
+    /// One app process for all tests, as on a phone: the server stand-in on a free port, the app pointed at it
+    /// through its setting, and the Device that starts the app.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        public AppFixture()
+        {
+            Server = SYDALIX.Server.ServerHost.Start("http://127.0.0.1:0");
+            Environment.SetEnvironmentVariable("SYDALIX_BASE_URI", Server.Urls.First().TrimEnd('/') + "/msa/");
+            DataFolder = Path.Combine(Path.GetTempPath(), "sydalix-tests-" + Guid.NewGuid().ToString("N"));
+            Device = new Device(typeof(SYDALIX.App).Assembly, DataFolder);
+        }
+
+        public WebApplication Server { get; }
+
+        public Device Device { get; }
+
+        public string DataFolder { get; }
+
+        /// <summary>Starts the app as Android does and waits out the splash: the Login screen.</summary>
+        public void StartToLogin()
+        {
+            Android.App.ActivityStack.Reset();
+            Device.Start();
+            Device.Wait(3000);
+        }
+
+        /// <summary>From the Login screen, logs in as a user would and waits for Home.</summary>
+        public void LogIn(string user = "demo", string password = "Demo@123", string licence = "151515")
+        {
+            Device.Type("usernametextbox", user);
+            Device.Type("passwordtextbox", password);
+            Device.Type("customeridedittext", licence);
+            Device.Tap("btnLogin");
+            Device.WaitUntil(() => Device.Current?.GetType().Name == "HomeActivity");
+        }
+
+        public void Dispose()
+        {
+            Server.StopAsync().Wait();
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
