@@ -33,7 +33,7 @@ namespace AlteRix
             screenType = screen;
         }
         public ImageViewerViewModel(List<AuditDetailAttachments> mediaAttachementList, ImageAccessType type,
-                                    ScreenType screen, int audit, int question, int actionFindingID, int selIndex,bool fromCamera = false)
+                                    ScreenType screen, int audit, int question, int actionFindingID, int selIndex = 0,bool fromCamera = false)
         {
             MediaAttachementList = new List<AuditDetailAttachments>();
             if (mediaAttachementList != null && mediaAttachementList.Count > 0)

@@ -42,11 +42,11 @@ namespace AlteRix
             return rObject.All<T>().ToList();
         }
 
-        public static void DeleteObject<T>(string primaryKey) where T : RealmObject
+        public static void DeleteObject<T>(string key) where T : RealmObject
         {
             var rObject = GetInstance();
 
-            T item = rObject.Find<T>(primaryKey);
+            T item = rObject.Find<T>(key);
             if (item != null)
             {
                 rObject.Write((() => rObject.Remove(item)));

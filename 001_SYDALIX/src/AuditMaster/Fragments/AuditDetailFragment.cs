@@ -64,7 +64,7 @@ namespace SYDALIX.UnifiedAudit.AuditLanding
                       new AlteRix.UniFiedAuditCreateViewModel(id).GetObjectFromRealm(id).AuditModel.Sections[position].DataFields.ToList(),
                             (item, holder) =>
                             {
-                                holder.SetData(item);
+                                holder.SetDataFields(item, new AlteRix.ActionFindingDetailTVCellViewModel(item));
                             },
                             Resource.Layout.detail_recycler_item, SelectedItem, false);
                 recyclerView.SetAdapter(adapter);

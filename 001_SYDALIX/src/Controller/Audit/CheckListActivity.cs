@@ -244,7 +244,7 @@ namespace SYDALIX.Controller.Audit
                 {
                     listAdapter = null;
                     listAdapter = new ListAdapter<AuditCheckListModel, CheckListViewHolder>(ViewModel.CheckListModelArray,
-                        viewHolderAction: (checkListArray, holder) =>
+                        binder: (checkListArray, holder) =>
                         {
                             var Position = holder.AdapterPosition;
                             cellViewHolder = ViewModel.AuditListCellViewModel(Position);

@@ -155,7 +155,7 @@ namespace SYDALIX.Controller.Audit
             DialogFragment = null;
 
             DialogFragment = new BottomSheetFragment<FilterOption, AuditAnswerLayout>(_filterlist.Filters, Resource.Layout.RefDetail_List_Layout, ViewModel.DataSource[currentItem].SectionTitle,
-            AlteRix.DisplayStrings.Common.Done.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), 1, isMultiFileSelection: false);
+            AlteRix.DisplayStrings.Common.Done.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), 1);
 
             DialogFragment.ApplyChanges = ApplyChanges;
             DialogFragment.removeIremDecoration();
@@ -164,7 +164,7 @@ namespace SYDALIX.Controller.Audit
             {
                 holder.ChangedField = FieldsUpdated;
                 holder.SetReference(item, holder.AdapterPosition, EnableDone);
-            }, Resource.Layout.AnswerCell, showDeleteButton: false);
+            }, Resource.Layout.AnswerCell);
 
             DialogFragment.Show(SupportFragmentManager, DialogFragment.Tag);
             DialogFragment.EnableApply(false);
@@ -175,7 +175,7 @@ namespace SYDALIX.Controller.Audit
             FileDialogFragment = null;
 
             FileDialogFragment = new BottomSheetFragment<AuditDetailAttachments, FileListLayout>(DocumentPicker.FileReferences, Resource.Layout.RefDetail_List_Layout, ViewModel.DataSource[currentItem].SectionTitle,
-            AlteRix.DisplayStrings.Common.Done.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), 0, isMultiFileSelection: true);
+            AlteRix.DisplayStrings.Common.Done.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), 0);
 
             FileDialogFragment.ApplyChanges = ApplyFileChanges;
             FileDialogFragment.removeIremDecoration();
@@ -183,7 +183,7 @@ namespace SYDALIX.Controller.Audit
              FileDialogFragment.Adapter = new ListAdapter<AuditDetailAttachments, FileListLayout> (DocumentPicker.FileReferences, (item, holder) =>
              {
                  holder.SetData(item, holder.AdapterPosition, DoneEnable);
-             }, Resource.Layout.FileList_Layout,showDeleteButton: false);
+             }, Resource.Layout.FileList_Layout);
 
             FileDialogFragment.Show(SupportFragmentManager, FileDialogFragment.Tag);
             FileDialogFragment.EnableApply(false);

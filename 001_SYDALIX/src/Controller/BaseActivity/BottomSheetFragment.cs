@@ -75,6 +75,10 @@ namespace SYDALIX.Controller.BaseActivity
         public View underLine;
         private bool isNotVisible = false;
         private bool isNotVisibleOne = false;
+        public BottomSheetFragment() : this(new List<T>(), Resource.Layout.bottomSheetItemView, "", "")
+        {
+        }
+
         public BottomSheetFragment(List<T> data, int layoutId, string titleText,
             string applyText, string cancelText = "", int orientation = LinearLayoutManager.Vertical,
             bool dismiss = true, string subtitleText = "")

@@ -961,7 +961,7 @@ namespace SYDALIX.Controller.DownloadActivity
             filterViewModel2.IsRadioButtonViewEnabled = true;
             filterViewModel2.DialogTile = title;
             filterViewModel2.ApplyFilterDelegate = new FilterViewModel.OnApplyFilter(ApplyStatusChange);
-            UpdatetoWebDialogFragment = new Controller.BaseActivity.BottomSheetFragment<FilterOption, SortItemViewHolder>(Filters, Resource.Layout.SortItemLayout, "", AlteRix.DisplayStrings.Common.NORLANIAContinue.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), radioButtons: 1, enableItemClick: true, title);
+            UpdatetoWebDialogFragment = new Controller.BaseActivity.BottomSheetFragment<FilterOption, SortItemViewHolder>(Filters, Resource.Layout.SortItemLayout, "", AlteRix.DisplayStrings.Common.NORLANIAContinue.Localised(), AlteRix.DisplayStrings.Common.Cancel.Localised(), orientation: 1, dismiss: true, title);
 
             if (web)
             {
@@ -981,7 +981,7 @@ namespace SYDALIX.Controller.DownloadActivity
          
             UpdatetoWebDialogFragment.Adapter = new ListAdapter<FilterOption, SortItemViewHolder>(Filters, (item, holder) =>
             {
-                holder.SetData(item, onClickCheckbox: (x) =>
+                holder.SetData(item, false, enableDone: (x) =>
                 {
                     DoneEnable(x);
                 });

@@ -57,7 +57,7 @@ namespace SYDALIX {
 		/// <param name="screen"></param>
 		/// <param name="op"></param>
 		/// <param name="isSheet"></param>
-		public GalleryViewModel(int audit, int question, int actionFindingID, List<AuditDetailAttachments> list, ScreenType screen, GalleryMediaOpType op, bool isSheet) {
+		public GalleryViewModel(int audit, int question, int actionFindingID, List<AuditDetailAttachments> list, ScreenType screen, GalleryMediaOpType op = GalleryMediaOpType.Editable, bool isSheet = false) {
 			AuditID = audit;
 			QuestionID = question;
 			ActionFindingInternalID = actionFindingID;

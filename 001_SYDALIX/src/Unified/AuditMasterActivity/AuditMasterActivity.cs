@@ -13,6 +13,7 @@ using Android.Widget;
 using Android.Webkit;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
+using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 using SYDALIX.Controller.BaseActivity;
 using SYDALIX.ReusableListAdapter;
 using SYDALIX.Unified.AuditLanding;

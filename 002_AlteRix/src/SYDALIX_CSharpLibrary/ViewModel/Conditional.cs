@@ -198,7 +198,7 @@ namespace AlteRix
 
         private Pair<bool, int> IsOptionSelectedHasNextQuestionId(AuditElement question)
         {
-            if (!(question?.Answer?.Value).IsNotNullOrEmpty())
+            if (!AuditDatafieldValues.IsNotNullOrEmpty(question?.Answer?.Value))
             {
                 return new Pair<bool, int>(false, 0);
             }

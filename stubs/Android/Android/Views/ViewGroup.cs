@@ -194,6 +194,12 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Asks to scroll a child's rectangle into view; nothing scrolls here, so nothing moved.</summary>
+        public virtual bool RequestChildRectangleOnScreen(View child, Android.Graphics.Rect rectangle, bool immediate)
+        {
+            return false;
+        }
+
         protected internal override View FindViewTraversal(int id)
         {
             if (id == Id)

@@ -780,6 +780,14 @@ namespace Android.Widget
             RequestItemsLayout();
         }
 
+        /// <summary>The group last selected with SetSelectedGroup (-1 when none).</summary>
+        public int SelectedGroup { get; private set; } = -1;
+
+        public void SetSelectedGroup(int groupPosition)
+        {
+            SelectedGroup = groupPosition;
+        }
+
         public void SetGroupIndicator(Android.Graphics.Drawables.Drawable groupIndicator)
         {
         }

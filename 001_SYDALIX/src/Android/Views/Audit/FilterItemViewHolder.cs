@@ -43,7 +43,7 @@ namespace SYDALIX.Views.Audit
             this.RadioButton = itemView.FindViewById<RadioButton>(Resource.Id.threeRadioButton);
         }
 
-        public void SetData(FilterCellViewModel viewModel, bool canSelectMultiple)
+        public void SetData(FilterCellViewModel viewModel, bool canSelectMultiple = false)
         {
             this.Title.Text = viewModel.filterOptions.Name;
             this.CheckBox.Visibility = canSelectMultiple ? ViewStates.Visible : ViewStates.Gone;
@@ -122,7 +122,7 @@ namespace SYDALIX.Views.Audit
 
 
 
-        public void SetFilterData(FlatListOptionsModel flatListOptionsModel, bool canSelectMultiple)
+        public void SetFilterData(FlatListOptionsModel flatListOptionsModel, bool canSelectMultiple = true)
         {
             this.Title.Text = flatListOptionsModel.value;
             this.CheckBox.Visibility = canSelectMultiple ? ViewStates.Visible : ViewStates.Gone;

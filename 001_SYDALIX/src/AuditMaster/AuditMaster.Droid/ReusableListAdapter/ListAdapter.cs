@@ -27,12 +27,12 @@ namespace SYDALIX.ReusableListAdapter
         }
 
 
-        public ListAdapter(List<T> list, Action<T, V> binder, int viewLayoutId, Action<T, ListAdapterClickEventArgs> clickListener, bool canMultiSelect = false)
+        public ListAdapter(List<T> list, Action<T, V> binder, int viewLayoutId, Action<T, ListAdapterClickEventArgs> selectedCallback = null, bool canMultiSelect = false)
         {
             _list = list;
             _binder = binder;
             _viewLayoutId = viewLayoutId;
-            ItemClick = clickListener;
+            ItemClick = selectedCallback;
             ItemSelected = OnClick;
             _canMultiSelect = canMultiSelect;
         }

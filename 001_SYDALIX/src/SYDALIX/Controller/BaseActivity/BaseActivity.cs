@@ -277,7 +277,7 @@ namespace SYDALIX.Controller.BaseActivity
             CommonFunctionality.alertDialogWithOkButtonShow(context, DisplayStrings.Common.Error.Localised(), (message).Localised(), () => { completion?.Invoke(); });
         }
 
-        public static void ShowResponseError(Context context, List<ErrorsModel> errorList, Action completion = null)
+        public static void ShowResponseError(Context context, List<ErrorsModel> errorList, Action onDismissed = null)
         {
             string message = "";
             for (int index = 0; index < errorList.Count; index++)
@@ -288,7 +288,7 @@ namespace SYDALIX.Controller.BaseActivity
                     message += "\n";
                 }
             }
-            CommonFunctionality.alertDialogShow(context, DisplayStrings.Common.Error.Localised(), (message).Localised(), () => { completion?.Invoke(); });
+            CommonFunctionality.alertDialogShow(context, DisplayStrings.Common.Error.Localised(), (message).Localised(), () => { onDismissed?.Invoke(); });
         }
 
         public static void ShowResponseWithoutTitle(Context context, List<string> errorList, bool showTitle = false, Action completion = null)
@@ -305,7 +305,7 @@ namespace SYDALIX.Controller.BaseActivity
             CommonFunctionality.alertDialogShow(context, showTitle ? DisplayStrings.Common.Error.Localised() : "", (message).Localised(), () => { completion?.Invoke(); });
         }
 
-        public static void ShowResponseWithoutTitle(Context context, List<ErrorsModel> errorList, bool showTitle = false, Action completion = null)
+        public static void ShowResponseWithoutTitle(Context context, List<ErrorsModel> errorList, bool showTitle = false, Action onDismissed = null)
         {
             string message = "";
             for (int index = 0; index < errorList.Count; index++)
@@ -318,7 +318,7 @@ namespace SYDALIX.Controller.BaseActivity
             }
             if(!string.IsNullOrEmpty(message))
             {
-            CommonFunctionality.alertDialogShow(context, showTitle ? DisplayStrings.Common.Error.Localised() : "", (message).Localised(), () => { completion?.Invoke(); }, null, false);
+            CommonFunctionality.alertDialogShow(context, showTitle ? DisplayStrings.Common.Error.Localised() : "", (message).Localised(), () => { onDismissed?.Invoke(); }, null, false);
             }
             // Show message instead of showing nothing
             else

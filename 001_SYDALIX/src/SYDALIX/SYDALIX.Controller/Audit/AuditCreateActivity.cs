@@ -140,7 +140,7 @@ namespace SYDALIX.Controller.Audit
                     {
                         if (errorModel.IsNoContentError())
                         {
-                            ShowResponseWithoutTitle(this, errorModel, shouldNavigateBackOnFinished: true, onDismissed: () =>
+                            ShowResponseWithoutTitle(this, errorModel, onDismissed: () =>
                             {
                                 NavigateToAuditListPageOnSubmit();
                             });
@@ -253,7 +253,7 @@ namespace SYDALIX.Controller.Audit
                         {
                             if (errorModel.IsNoContentError())
                             {
-                                ShowResponseWithoutTitle(this, errorModel, shouldNavigateBackOnFinished: true, onDismissed: () =>
+                                ShowResponseWithoutTitle(this, errorModel, onDismissed: () =>
                                 {
                                     NavigateToAuditListPageOnSubmit();
                                 });
@@ -596,13 +596,13 @@ namespace SYDALIX.Controller.Audit
                 {
                     if (errorList != null && errorList.IsNoContentError())
                     {
-                        ShowResponseWithoutTitle(this, errorList, shouldNavigateBackOnFinished: true, onDismissed: () =>
+                        ShowResponseWithoutTitle(this, errorList, onDismissed: () =>
                         {
                             ReloadParentView();
                         });
                     }
                     else {
-                        ShowResponseWithoutTitle(this, errorList, shouldNavigateBackOnFinished: false);
+                        ShowResponseWithoutTitle(this, errorList);
                     }
                 }
             }
@@ -610,14 +610,14 @@ namespace SYDALIX.Controller.Audit
             {
                 if (errorList != null && errorList.IsNoContentError())
                 {
-                    ShowResponseWithoutTitle(this, errorList, shouldNavigateBackOnFinished: true, onDismissed: () =>
+                    ShowResponseWithoutTitle(this, errorList, onDismissed: () =>
                     {
                         ReloadParentView();
                     });
                 }
                 else
                 {
-                    ShowResponseWithoutTitle(this, errorList, shouldNavigateBackOnFinished: false);
+                    ShowResponseWithoutTitle(this, errorList);
                 }
             }
         }

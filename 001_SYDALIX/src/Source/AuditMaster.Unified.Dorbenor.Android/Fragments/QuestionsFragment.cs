@@ -187,7 +187,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
                 StringExtensionClass.Localised(DisplayStrings.Common.Filter),
                 StringExtensionClass.Localised(DisplayStrings.Common.Done),
                 StringExtensionClass.Localised(DisplayStrings.Common.Cancel),
-                mBehaviorPeekHeight: 1);
+                orientation: 1);
             DialogFragment.ApplyChanges = ApplyFilter;
             DialogFragment.cancelChanges = cancelFilter;
             DialogFragment.Adapter = new ListAdapter<FilterOption, FilterItemViewHolder>

@@ -252,7 +252,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
             arg2.action.Position = AdapterPosition;
             clickListener(new ListAdapterClickEventArgs { action = arg2.action });
         }
-        public void SetData(object attachment, IList<Actions> gridActions)
+        public void SetData(object attachment, IList<Actions> gridActions = null)
         {
             companyDetails.Visibility = ViewStates.Gone;
             BusinessAttachItem.Visibility = ViewStates.Gone;

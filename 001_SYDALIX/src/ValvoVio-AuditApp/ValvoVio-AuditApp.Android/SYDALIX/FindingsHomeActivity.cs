@@ -484,7 +484,7 @@ namespace SYDALIX
         private void ShowNewAuditController(string templateId, AuditCreateResponse response)
         {
             var detailsIntent = new Intent(this, typeof(Controller.Audit.AuditCreateActivity));
-            Controller.Audit.AuditCreateActivity.ViewModel = new AuditCreateViewModel(response.Entity)
+            Controller.Audit.AuditCreateActivity.ViewModel = new AuditCreateViewModel((Form)response.Entity)
             {
                 RecordSubTypeKey = templateId
             };

@@ -402,7 +402,7 @@ namespace AlteRix
         /// <param name="recordId">Findings record Id</param>
         /// <param name="handler">Process handler</param>
         /// <returns>The actions list response, or null if the call failed</returns>
-        public static ActionsListResponse CallRecordActionPopupAPI(string recordId, ProgressChangedHandler handler)
+        public static ActionsListResponse CallRecordActionPopupAPI(string recordId, ProgressChangedHandler handler = null)
         {
             try
             {

@@ -76,14 +76,14 @@ namespace AlteRix
             }
         }
 
-        public ActionFindingsViewModel(ActionFindingType type, SegementedType opType, AuditDetailModel completeAuditdetail, int questionID, int selectedIndex, AuditDefaultFinding defaultFinding)
+        public ActionFindingsViewModel(ActionFindingType type, SegementedType opType, AuditDetailModel completeAuditdetail, int questionID, int selectedIndex = 0, AuditDefaultFinding defaultAction = null)
         {
             this.contentType = type;
             this.responseModel = completeAuditdetail;
             this.SelectedQuestionID = questionID;
             this.SegmentType = opType;
             this._SelectedActionTypeIndex = selectedIndex;
-            this.DefaultFinding = defaultFinding;
+            this.DefaultFinding = defaultAction;
         }
 
         public ActionFindingsViewModel()

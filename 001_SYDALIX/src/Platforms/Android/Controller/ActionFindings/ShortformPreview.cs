@@ -1007,11 +1007,11 @@ namespace SYDALIX.Controller.ActionFindings
                                 {
                                     if (firstViewModel == null && ((MultiSelectViewPager.ViewModel.CrumViewModels.First() as LocationsBreadCrumViewModel).LocationType == 0))
                                     {
-                                        ViewModel.UpdateInternalLocationValues(location: loc, index: SelectedIndex);
+                                        ViewModel.UpdateInternalLocationValues(internalLocation: loc, indexPath: SelectedIndex);
                                     }
                                     else
                                     {
-                                        ViewModel.UpdateExternalLocationValues(location: loc, index: SelectedIndex);
+                                        ViewModel.UpdateExternalLocationValues(externalLocation: loc, indexPath: SelectedIndex);
                                     }
                                     FindingsDetailsListAdapter.NotifyDataSetChanged();
                                 }
@@ -1036,7 +1036,7 @@ namespace SYDALIX.Controller.ActionFindings
                             var list = JsonConvert.DeserializeObject<List<BreadCrumModel>>(results);
                             if (list != null)
                             {
-                                ViewModel.UpdateCategoryValues(list.DistinctBy(x=>x.Id).ToList(), index:SelectedIndex);
+                                ViewModel.UpdateCategoryValues(list.DistinctBy(x=>x.Id).ToList(), indexPath:SelectedIndex);
                                 FindingsDetailsListAdapter.NotifyDataSetChanged();
                             }
                         }
@@ -1052,7 +1052,7 @@ namespace SYDALIX.Controller.ActionFindings
                             {
                                 
                                 bool isvalid = false;
-                                string message= FileSizeHelper.IsFileSizeExceeded(new File((data as Intent).Data.GetPath(this)), filemaxsize);
+                                string message= FileSizeHelper.IsFileSizeExceeded(new File(FileUtils.getPath(this, (data as Intent).Data)), filemaxsize);
                                 if (!string.IsNullOrEmpty(message))
                                 {
                                     isvalid = true;
@@ -1145,7 +1145,7 @@ namespace SYDALIX.Controller.ActionFindings
                             var list = JsonConvert.DeserializeObject<List<BreadCrumModel>>(results);
                             if (list != null)
                             {
-                                ViewModel.UpdateCategoryValues(list.DistinctBy(x => x.Id).ToList(), index: SelectedIndex);
+                                ViewModel.UpdateCategoryValues(list.DistinctBy(x => x.Id).ToList(), indexPath: SelectedIndex);
                                 FindingsDetailsListAdapter.NotifyDataSetChanged();
                             }
                         }

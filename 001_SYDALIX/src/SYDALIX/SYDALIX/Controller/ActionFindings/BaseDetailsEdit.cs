@@ -710,7 +710,7 @@ namespace SYDALIX.Controller.ActionFindings
                                 AnswereImage.ContentDescription = "btn" + AnswereTitle.Text + "Category";
                                 BaseActivity.MultiSelectViewPager.ViewModel = null;
                                 Intent intent = new Intent(this, typeof(BaseActivity.MultiSelectViewPager));
-                                BaseActivity.MultiSelectViewPager.ViewModel = new BreadCrumTabViewModel(dataField.FieldLabel, new List<string>() { "Categories" }, selectedOptions: BaseViewModel.GetCategoriesValue(args.Position), isEditable: dataField.IsEditable, allowMultipleSelection: true, versionItemID: 0, fieldName: null, isFilterEnabled: true) { Title = dataField.FieldLabel };
+                                BaseActivity.MultiSelectViewPager.ViewModel = new BreadCrumTabViewModel(dataField.FieldLabel, new List<string>() { "Categories" }, selectedBreadCrumModels: BaseViewModel.GetCategoriesValue(args.Position), IsEditable: dataField.IsEditable, isMultiSelectionEnabled: true, versionitemId: 0, fieldname: null, defaultTree: true) { Title = dataField.FieldLabel };
                                 BaseActivity.MultiSelectViewPager.selectedCreateIndex = new CIndexPath(0, args.Position);
                                 intent.PutExtra("doneVisible", BaseViewModel.IsUserInteractionEnabled());
                                 StartActivityForResult(intent, CategoryItem);
@@ -720,7 +720,7 @@ namespace SYDALIX.Controller.ActionFindings
                                 AnswereImage.ContentDescription = "btn" + AnswereTitle.Text + "Owner";
                                 BaseActivity.MultiSelectViewPager.ViewModel = null;
                                 Intent intent = new Intent(this, typeof(BaseActivity.MultiSelectViewPager));
-                                BaseActivity.MultiSelectViewPager.ViewModel = new BreadCrumTabViewModel(dataField.FieldLabel, new List<string>() { "PersonType" }, selectedOptions: BaseViewModel.GetSelectedValues(new CIndexPath(0, args.Position), "PersonType"), isEditable: dataField.IsEditable, allowMultipleSelection: true, versionItemID: BaseViewModel.DrafActionFinding.VersionItemId, fieldName: dataField.FieldName, isFilterEnabled: false) { Title = dataField.FieldLabel };
+                                BaseActivity.MultiSelectViewPager.ViewModel = new BreadCrumTabViewModel(dataField.FieldLabel, new List<string>() { "PersonType" }, selectedBreadCrumModels: BaseViewModel.GetSelectedValues(new CIndexPath(0, args.Position), "PersonType"), IsEditable: dataField.IsEditable, isMultiSelectionEnabled: true, versionitemId: BaseViewModel.DrafActionFinding.VersionItemId, fieldname: dataField.FieldName, defaultTree: false) { Title = dataField.FieldLabel };
                                 BaseActivity.MultiSelectViewPager.selectedCreateIndex = new CIndexPath(0, args.Position);
                                 intent.PutExtra("doneVisible", BaseViewModel.IsUserInteractionEnabled());
                                 StartActivityForResult(intent, CategoryItem);
@@ -807,7 +807,7 @@ namespace SYDALIX.Controller.ActionFindings
         }
         void DisplayMediaGalleryView(List<AuditDetailAttachments> images, int questionID, int actionFindingID, ScreenType screenType)
         {
-            GalleryViewModel viewModel = new GalleryViewModel(BaseViewModel.AFAuditID, questionID: questionID, actionFindingID: actionFindingID, attachments: images, screenType: screenType, galleryMediaOpType: GalleryMediaOpType.Editable, allowMultipleSelection: false);
+            GalleryViewModel viewModel = new GalleryViewModel(BaseViewModel.AFAuditID, question: questionID, actionFindingID: actionFindingID, list: images, screen: screenType, op: GalleryMediaOpType.Editable, isSheet: false);
             Intent galleryGridIntent = new Intent(this, typeof(Controller.Audit.GalleryGridLayout));
             galleryGridIntent.PutExtra("GalleryViewModel", JsonConvert.SerializeObject(viewModel));
             Controller.Audit.GalleryGridLayout.ImageCarousal = UpdateMediaAttachment;
@@ -1280,7 +1280,7 @@ namespace SYDALIX.Controller.ActionFindings
                             }
                             else
                             {
-                                GalleryViewModel galleryObj = new GalleryViewModel(BaseViewModel.AFAuditID, questionID: BaseViewModel.AFQuestionID, actionFindingID: BaseViewModel.AFActionFindingID, attachments: BaseViewModel.GetMediaList().ToList(), screenType: BaseViewModel.AFContentType == ActionFindingType.Actions ? ScreenType.ActionDetailScreen : ScreenType.FindingDetailScreen, galleryMediaOpType: GalleryMediaOpType.Editable, allowMultipleSelection: false);
+                                GalleryViewModel galleryObj = new GalleryViewModel(BaseViewModel.AFAuditID, question: BaseViewModel.AFQuestionID, actionFindingID: BaseViewModel.AFActionFindingID, list: BaseViewModel.GetMediaList().ToList(), screen: BaseViewModel.AFContentType == ActionFindingType.Actions ? ScreenType.ActionDetailScreen : ScreenType.FindingDetailScreen, op: GalleryMediaOpType.Editable, isSheet: false);
                                 galleryObj.GetSelectedMediaFromGallery(BaseContext, data, () =>
                                 {
                                     try

@@ -299,7 +299,7 @@ namespace SYDALIX.Controller.Audit
             {
                 RunOnUiThread(() => { ShowLoading(); });
 
-                var deleteSignature = await AuditReferenceModel.DeleteAuditImages(AuditQuestionnaireActivity.ViewModel.DetailModel.InternalId.GetValueOrDefault(), id: auditDetailAttachments.ID);
+                var deleteSignature = await AuditReferenceModel.DeleteAuditImages(AuditQuestionnaireActivity.ViewModel.DetailModel.InternalId.GetValueOrDefault(), fileReferenceId: auditDetailAttachments.ID);
 
                 if (deleteSignature != null)
                 {
@@ -368,7 +368,7 @@ namespace SYDALIX.Controller.Audit
                 FilterViewModel.ApplyFilterDelegate = ApplySelectedFilterList;
                 var filters = FilterViewModel.DataSource.First().Filters;
                 DialogFragment = new BottomSheetFragment<FilterOption, Views.Audit.FilterItemViewHolder>(filters, Resource.Layout.FilterDialog,
-                    DisplayStrings.Common.Filter.Localised(), DisplayStrings.Common.Done.Localised(), DisplayStrings.Common.Cancel.Localised(), isClearEnabled: true, rowSectionsType: 1);
+                    DisplayStrings.Common.Filter.Localised(), DisplayStrings.Common.Done.Localised(), DisplayStrings.Common.Cancel.Localised());
                 DialogFragment.ApplyChanges = ApplyFilter;
                 DialogFragment.removeIremDecoration();
                 DialogFragment.SetVisibilityGoneOne();
@@ -958,7 +958,7 @@ namespace SYDALIX.Controller.Audit
                         var attachments = ViewModel.GetAttachments(cellViewModel.QuestionId);
                         var viewModelReferences = new AuditReferenceModel(ViewModel.GetFileSizeLimitInBytes(), attachments, ViewModel.DetailModel.InternalId.GetValueOrDefault(), cellViewModel.QuestionId, false, () =>
                         {
-                        }, viewModel: ViewModel);
+                        }, ativity: ViewModel);
 
                         Intent refPageIntent2 = new Intent(this, typeof(ReferenceListActivity));
                         ReferenceListActivity.ViewModel = null;

@@ -1424,7 +1424,7 @@ namespace SYDALIX.Controller.Audit
 
             if (CrossConnectivity.Current.IsConnected)
             {
-                AuditReferenceModel.UploadSavedAttachmentsData(Android.App.Application.Context.GetExternalFilesDir(null).ToString(), auditId, this.ViewModel, (isSuccess, refrenceErrorMessage) =>
+                AuditReferenceModel.UploadSavedAttachmentsData(Android.App.Application.Context.GetExternalFilesDir(null).ToString(), auditId, ViewModel, (isSuccess, refrenceErrorMessage) =>
                 {
                     if (!isSuccess)
                     {
@@ -1466,7 +1466,7 @@ namespace SYDALIX.Controller.Audit
             if (CrossConnectivity.Current.IsConnected)
             {
 
-                AuditReferenceModel.UploadSavedAttachmentsData(Android.App.Application.Context.GetExternalFilesDir(null).ToString(), auditId, this.ViewModel, (isSuccess, refrenceErrorMessage) =>
+                AuditReferenceModel.UploadSavedAttachmentsData(Android.App.Application.Context.GetExternalFilesDir(null).ToString(), auditId, ViewModel, (isSuccess, refrenceErrorMessage) =>
                 {
                     if (!isSuccess)
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
@@ -370,7 +371,7 @@ namespace SYDALIX.Controller.Audit
         }
 
 
-        public virtual void UpdateReferenceOnly(bool withPhotos, int internalId = 0)
+        public virtual void UpdateReferenceOnly(bool withPhotos = false, int internalId = 0)
         {
         }
 

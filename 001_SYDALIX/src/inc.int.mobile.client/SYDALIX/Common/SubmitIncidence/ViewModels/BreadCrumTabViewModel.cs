@@ -37,7 +37,7 @@ namespace SYDALIX
         private string displayName;
 
         // Global filter case
-        public BreadCrumTabViewModel(string displayName, List<string> group, List<BreadCrumModel> selectedBreadCrumModels, bool IsEditable, bool isMultiSelectionEnabled, int versionitemId, string fieldname, bool defaultTree = true)
+        public BreadCrumTabViewModel(string displayName, List<string> group, List<BreadCrumModel> selectedBreadCrumModels, bool IsEditable, bool isMultiSelectionEnabled = false, int versionitemId = 0, string fieldname = null, bool defaultTree = true)
         {
             this.displayName = displayName;
             this.IsMultiSelectionEnabled = isMultiSelectionEnabled;

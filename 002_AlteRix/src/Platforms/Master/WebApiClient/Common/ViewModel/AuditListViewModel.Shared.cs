@@ -1149,7 +1149,7 @@ namespace AlteRix
             return chooseActionViewModel;
         }
 
-        public virtual void NavigateToRecordDetailPage(string internalId, bool shouldSaveToServer)
+        public virtual void NavigateToRecordDetailPage(string internalId, bool shouldSaveToServer = false)
         {
             var index = FilteredRecordModelArray.FindIndex(item => item.Id == internalId);
 
