@@ -7,6 +7,8 @@ namespace AlteRix
         Categories,
         Causes,
         PersonType,
-        ProcessType
+        ProcessType,
+        CauseCategory = Causes,
+        Control = 6
     }
 }

@@ -6,6 +6,13 @@ namespace AlteRix
         RadioButton,
         Text,
         TickBox,
-        Numeric
+        Numeric,
+        Radio = RadioButton,
+        MultipleChoice = TickBox,
+        MultiChoice = TickBox,
+        SelectMultiple = TickBox,
+        Boolean = DropDown,
+        MultiText = 5,
+        Image = 6
     }
 }

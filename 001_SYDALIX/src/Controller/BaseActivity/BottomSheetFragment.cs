@@ -43,7 +43,7 @@ namespace SYDALIX.Controller.BaseActivity
         private TextView CountLabel;
         private TextView SubTitle;
         public TabLayout tabLayout = null;
-        public readonly string TitleText;
+        public string TitleText;
         public readonly string ApplyText;
         public readonly string CancelText;
         public readonly string SubTitleText;
@@ -54,6 +54,31 @@ namespace SYDALIX.Controller.BaseActivity
         public Action cancelChanges;
         public Action ApplyReset;
         public Action HideKeyBoard;
+        public DialogApplyActionListener_SortFindings ApplyButtonActionListener;
+
+        public bool isCancel
+        {
+            get => Cancelable;
+            set => Cancelable = value;
+        }
+
+        public List<T> ItemList
+        {
+            get => _Filters;
+            set => _Filters = value;
+        }
+
+        public string titleText
+        {
+            get => TitleText;
+            set => TitleText = value;
+        }
+
+        public event Action HideBottomSheetClick
+        {
+            add => cancelChanges += value;
+            remove => cancelChanges -= value;
+        }
 
 
         private EditText SearchTextBox;
@@ -254,6 +279,22 @@ namespace SYDALIX.Controller.BaseActivity
             ColorStateList colorDarkGrey = ColorStateList.ValueOf(new Color(ContextCompat.GetColor(contentView.Context, Resource.Color.colorDarkGrey)));
             Apply.SetTextColor(ApplyText == DisplayStrings.Common.Cancel.Localised() ? colorRed : colorDarkGrey);
             CloseButton.Text = CancelText;
+        }
+
+        public void CommonClickFunctionality(IAttachedTopNavigation topNavigation, bool dismiss)
+        {
+            _dismiss = dismiss;
+        }
+
+        public void SetApplyButtonActionListener(DialogApplyActionListener_SortFindings listener)
+        {
+            ApplyButtonActionListener = listener;
+        }
+
+        public void ReloadData(List<T> data, int contentHeight = 0)
+        {
+            _Filters = data;
+            Adapter?.NotifyDataSetChanged();
         }
 
         public void SetVisibilityGone()

@@ -16,6 +16,7 @@ using SYDALIX.ReusableListAdapter;
 using SYDALIX.Views.Audit;
 using AlteRix;
 using ContentType = AlteRix.ActionFindingType;
+using Shared = AlteRix;
 using Android;
 using Android.Graphics;
 using Android.Provider;

@@ -28,6 +28,10 @@ namespace SYDALIX
             }
             return false;
         }
+        public static bool IsVideoFileExtension(this string extension)
+        {
+            return extension.IsVideo();
+        }
         //getting mimetype of file
         public static string getMimeType(this string url)
         {

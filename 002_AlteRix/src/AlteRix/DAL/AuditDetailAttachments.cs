@@ -74,6 +74,12 @@ namespace AlteRix
 
         public string percentage { get; set; }
 
+        public bool IsRemoved { get; set; }
+
+        public string Filename => FileName;
+
+        public int Id => ID;
+
         public AuditDetailAttachments() { }
         
         public AuditDetailAttachments(AuditDetailAttachments attachment)

@@ -7,6 +7,11 @@ namespace AlteRix
     public static class StringExtensionClass
     {
 
+        public static string GetMimeType(this string url)
+        {
+            return global::SYDALIX.String_Extension.getMimeType(url);
+        }
+
         public static string FormattedDate(this string str)
         {
             try

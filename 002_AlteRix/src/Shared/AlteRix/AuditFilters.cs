@@ -37,6 +37,13 @@ namespace AlteRix
 
 		[JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
 		public List<FilterOption> Filters { get; set; }
+
+		public int LastUsedOption { get; set; }
+
+		public List<FilterOption> GetDisplayOption()
+		{
+			return Filters;
+		}
 	}
 
 	public class FilterOption
@@ -48,6 +55,18 @@ namespace AlteRix
 		public string OrderType { get; set; }
         public bool IsSelected { get; set; }
         public UnifiedAuditFilterModel Filter { get; set; }
+		[JsonIgnore]
+		public string OptionName { get => Name; set => Name = value; }
+		public string OptionSubText { get; set; }
+		public string Icon { get; set; }
+		public FilterOption()
+		{
+		}
+		public FilterOption(string name, int statusCode)
+		{
+			Name = name;
+			StatusCode = statusCode;
+		}
 		public FilterOption(string name, int statusCode, string statusString, bool isSelected, string orderType = "")
 		{
 			Name = name;
@@ -72,6 +91,12 @@ namespace AlteRix
 			StatusString = statusString;
 			OrderType = orderType;
 		}
+	}
+
+	public static class Icons
+	{
+		public const string Save = "Save";
+		public const string SaveChangesAndStatus = "SaveChangesAndStatus";
 	}
 
 }

@@ -22,6 +22,16 @@ namespace SYDALIX.Controller.Audit
 {
     public class CreateActivity : BaseActivity.BaseActivity
     {
+        public void showLoader(Action onCancel)
+        {
+            ShowLoading();
+        }
+
+        public void hideLoader()
+        {
+            HideLoading();
+        }
+
         public SpannableString setSpannableString(string text, int start1, int end1, Color color1, int start2, int end2, Color color2)
         {
             SpannableString styledQuestion = new SpannableString(text);

@@ -8,12 +8,19 @@ namespace AlteRix
     {
         ViewOnly = 0,
         Editable = 1,
+        View = ViewOnly,
+        Edit = Editable,
+        Readonly = ViewOnly,
+        Custom = Editable,
+        Draft = ViewOnly,
     }
 
     public enum ActionFindingType
     {
         Action = 0,
         Finding = 1,
+        Actions = Action,
+        Findings = Finding,
     }
 
     public enum AttachmentOpType
@@ -31,7 +38,14 @@ namespace AlteRix
     {
         Add = 0,
         Edit = 1,
-        Delete = 2
+        Delete = 2,
+        EditAttchment = Edit,
+        DeleteAttachment = Delete,
+        CertifcateView = Edit,
+        DeleteCertifcateView = Delete,
+        None = 3,
+        ShowQuestion = 4,
+        DownloadAttachment = 5
     }
     public enum AuditCheckListStatus
     {
@@ -60,20 +74,41 @@ namespace AlteRix
         Section = 5,
         Subsection = 6,
         CreateDetails = 7,
+        AuditSection = Section,
+        AuditSubsection = Subsection,
+        AuditQuestion = Question,
+        AuditCreateSection = Section,
+        REGULAR = Section,
+        AuditHeader = Associations,
+        NestedSubheader = Subsection,
+        Header = 8,
+        Subheader = 9,
+        BottomButtons = 10,
     }
 
     public enum AuditPreviewCell
     {
         Finding = 0,
         Action = 1,
-        MediaAttachment = 2
+        MediaAttachment = 2,
+        Findings = Finding,
+        Actions = Action,
+        MediaAttachments = MediaAttachment,
+        PHOTO = MediaAttachment,
+        LOCATION = 3,
+        SIGNATURE = 4
     }
 
     public enum AuditReferenceTypeEnum
     {
         Url = 0,
         File = 1,
-        SystemRecord = 2
+        SystemRecord = 2,
+        URL = Url,
+        Link = Url,
+        Attachment = File,
+        Document = File,
+        Record = SystemRecord
     }
 
     public static class AuditReferencesTypes
@@ -111,7 +146,12 @@ namespace AlteRix
         /// <summary>
         /// Item has been archived.
         /// </summary>
-        Archived
+        Archived,
+        Complete = Completed,
+        Unfinished = InProgress,
+        Closed = 6,
+        Planned = 7,
+        None = 8
     }
 
     #endregion 

@@ -19,6 +19,7 @@ namespace AlteRix
         public AuditReferencesResponseModel? Detail { get; set; }
         public bool IsOffline { get; set; }
         public bool AlreadyAdded { get; set; }
+        public bool IsRemoved { get; set; }
         public string Type {
             get{
                 return "System Record";

@@ -16,7 +16,15 @@ namespace AlteRix
         eFTMSCategoryList,
         eFTCAPAttachmentList,
         eFTLocation = eFTGeoLocation,
-        eFTStatusInfo = eFTSTatusInfo
+        eFTStatusInfo = eFTSTatusInfo,
+        Array = eFTList,
+        Dict = eFTDict,
+        Measure = eFTMeasureUnit,
+        Double = eFTFloat,
+        Int = eFTInt,
+        Status = eFTSTatusInfo,
+        StringList = eFTStringList,
+        RelatedDocuments = eFTMSCategoryList
     }
 
     public static class DatafieldType {

@@ -1,6 +1,8 @@
 namespace AlteRix {
     public enum DetailsType {
         ViewOnly,
-        Editable
+        Editable,
+        Audit = Editable,
+        Preview = ViewOnly
     }
 }

@@ -3,7 +3,8 @@ namespace AlteRix.Services {
     public enum eContentType { JSON, 
                                XML, 
                                TEXT, 
-                               FORMDATA }
+                               FORMDATA,
+                               Json = JSON }
     public enum eHttpMethod { GET, 
                               POST, 
                               PUT, 

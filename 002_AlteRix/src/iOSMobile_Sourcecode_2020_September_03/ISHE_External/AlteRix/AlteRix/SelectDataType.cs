@@ -6,6 +6,8 @@ namespace AlteRix
     public enum SelectDataType {
         UnSelected,
         Selected,
-        PartiallySelected
+        PartiallySelected,
+        SelectChecked = Selected,
+        SelectUnChecked = UnSelected
     }
 }
