@@ -286,8 +286,8 @@ namespace Android
 
         public void DialogButton(string text)
         {
-            var dialog = Dialog.Showing.LastOrDefault() as AlertDialog;
-            var button = dialog?.Buttons.FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+            var button = Dialog.Showing.Reverse().OfType<AlertDialog>().SelectMany(d => d.Buttons)
+                .FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
             if (button == null)
             {
                 throw new InvalidOperationException("No dialog button '" + text + "'");
@@ -298,6 +298,13 @@ namespace Android
 
         public void Menu(string title)
         {
+            var popup = AndroidX.AppCompat.View.Menu.MenuPopupHelper.Showing.LastOrDefault();
+            if (popup != null)
+            {
+                popup.Pick(title);
+                Settle();
+                return;
+            }
             var menu = Current?.OptionsMenu as Android.Views.Menu;
             var item = menu?.FindItemByTitle(title);
             if (item == null)
@@ -305,6 +312,18 @@ namespace Android
                 throw new InvalidOperationException("No menu item '" + title + "'");
             }
             Current.PerformOptionsItemSelected(item);
+            Settle();
+        }
+
+        /// <summary>Taps item n of the open list popup (a drop-down menu).</summary>
+        public void Popup(int index)
+        {
+            var popup = AndroidX.AppCompat.Widget.ListPopupWindow.Showing.LastOrDefault();
+            if (popup == null)
+            {
+                throw new InvalidOperationException("No popup list is open");
+            }
+            popup.ItemViews[index].Tap();
             Settle();
         }
 
@@ -359,6 +378,9 @@ namespace Android
                 case "menu":
                     Menu(parts.Length > 2 ? arg + " " + rest : arg);
                     break;
+                case "popup":
+                    Popup(int.Parse(arg));
+                    break;
                 case "dialog":
                     DialogButton(parts.Length > 2 ? arg + " " + rest : arg);
                     break;
@@ -404,6 +426,19 @@ namespace Android
                 {
                     Describe(dialog.Window.DecorView, text, 1);
                 }
+            }
+            foreach (var popup in AndroidX.AppCompat.Widget.ListPopupWindow.Showing)
+            {
+                text.AppendLine("-- popup list:");
+                for (int i = 0; i < popup.ItemViews.Count; i++)
+                {
+                    text.AppendLine("  [" + i + "]");
+                    Describe(popup.ItemViews[i], text, 2);
+                }
+            }
+            foreach (var popup in AndroidX.AppCompat.View.Menu.MenuPopupHelper.Showing)
+            {
+                text.AppendLine("-- menu: " + string.Join(" | ", popup.Menu.VisibleItems.Select(i => i.Title())));
             }
             var toast = Toast.Current;
             if (toast != null)
