@@ -43,6 +43,28 @@ namespace SYDALIX.Tests
             Device.Type("customeridedittext", licence);
             Device.Tap("btnLogin");
             Device.WaitUntil(() => Device.Current?.GetType().Name == "HomeActivity");
+            DismissDialogs();
+        }
+
+        /// <summary>Answers the questions Home asks after a login (fingerprint next time, notifications) with no.</summary>
+        public void DismissDialogs()
+        {
+            foreach (var answer in new[] { "Cancel", "Don't allow" })
+            {
+                if (Device.Screen().Contains("\"" + answer + "\""))
+                {
+                    Device.DialogButton(answer);
+                }
+            }
+        }
+
+        /// <summary>Logs out from Home's menu as a user would: the menu, Logout, Yes.</summary>
+        public void LogOut()
+        {
+            Device.Tap("home_toolbarMenu");
+            Device.Popup(2);
+            Device.DialogButton("Yes");
+            Device.WaitUntil(() => Device.Current?.GetType().Name == "Login");
         }
 
         public void Dispose()
