@@ -31,6 +31,7 @@ namespace SYDALIX.Tests
         public void StartToLogin()
         {
             Android.App.ActivityStack.Reset();
+            Android.App.Dialog.DismissAll();
             Device.Start();
             Device.Wait(3000);
         }
@@ -42,7 +43,11 @@ namespace SYDALIX.Tests
             Device.Type("passwordtextbox", password);
             Device.Type("customeridedittext", licence);
             Device.Tap("btnLogin");
-            Device.WaitUntil(() => Device.Current?.GetType().Name == "HomeActivity");
+            if (Device.WaitUntil(() => Device.Current?.GetType().Name == "HomeActivity"))
+            {
+                Device.WaitUntil(() => Device.Screen().Contains("tab_title"), 10000);
+                Device.Settle();
+            }
             DismissDialogs();
         }
 

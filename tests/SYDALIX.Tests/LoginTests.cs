@@ -43,6 +43,19 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void ServerOlderThanTheAppNeedsIsRefused()
+        {
+            app.Device.Type("usernametextbox", "legacy");
+            app.Device.Type("passwordtextbox", "Legacy@123");
+            app.Device.Type("customeridedittext", "373737");
+            app.Device.Tap("btnLogin");
+            string refusal = "Mobile:EntropyVersionComapatibility:Fail".Localised();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(refusal)));
+            app.Device.DialogButton("OK");
+            Assert.Equal("Login", app.Device.Current.GetType().Name);
+        }
+
+        [Fact]
         public void OfflineLoginWithStoredCredentials()
         {
             app.LogIn();
