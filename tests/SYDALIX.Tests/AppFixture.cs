@@ -37,11 +37,15 @@ namespace SYDALIX.Tests
         }
 
         /// <summary>From the Login screen, logs in as a user would and waits for Home.</summary>
-        public void LogIn(string user = "demo", string password = "Demo@123", string licence = "151515")
+        public void LogIn(string user = "demo", string password = "Demo@123", string licence = "151515", bool remember = false)
         {
             Device.Type("usernametextbox", user);
             Device.Type("passwordtextbox", password);
             Device.Type("customeridedittext", licence);
+            if (Device.Find<Android.Widget.CheckBox>("checkBox1").Checked != remember)
+            {
+                Device.Tap("checkBox1");
+            }
             Device.Tap("btnLogin");
             if (Device.WaitUntil(() => Device.Current?.GetType().Name == "HomeActivity"))
             {

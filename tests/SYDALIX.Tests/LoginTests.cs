@@ -18,13 +18,16 @@ namespace SYDALIX.Tests
         [Fact]
         public void OnlineLoginOpensHomeAndStoresTheSession()
         {
-            app.LogIn();
+            app.LogIn(remember: true);
             Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
             Assert.Contains("Audits", app.Device.Screen());
             Assert.Equal("demo", SharedAppManager.Instance.UserName);
             Assert.False(string.IsNullOrEmpty(SharedAppManager.Instance.AccessToken));
             Assert.NotNull(new UserLoggedInDetails().GetLoggedInUser("demo", "151515"));
             app.LogOut();
+            app.StartToLogin();
+            Assert.Equal("demo", app.Device.Find<Android.Widget.EditText>("usernametextbox").Text);
+            Assert.Equal("151515", app.Device.Find<Android.Widget.EditText>("customeridedittext").Text);
         }
 
         [Fact]
