@@ -82,6 +82,26 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void SessionTimeoutAlertReturnsToLogin()
+        {
+            var licence = SYDALIX.Server.ServerHost.GetStore(app.Server).FindLicence("151515");
+            int minutes = licence.SessionExpireMinutes;
+            licence.SessionExpireMinutes = 1;
+            try
+            {
+                app.LogIn();
+                string title = DisplayStrings.SessionTimeout.SessionTimeoutTitle.Localised();
+                Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(title), 90000));
+                app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+                Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "Login"));
+            }
+            finally
+            {
+                licence.SessionExpireMinutes = minutes;
+            }
+        }
+
+        [Fact]
         public void LogoutReturnsToLoginAndClearsTheSession()
         {
             app.LogIn();
