@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using AlteRix;
 using Android;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -58,12 +59,9 @@ namespace SYDALIX.Tests
         /// <summary>Answers the questions Home asks after a login (fingerprint next time, notifications) with no.</summary>
         public void DismissDialogs()
         {
-            foreach (var answer in new[] { "Cancel", "Don't allow" })
+            foreach (var dialog in Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>().Reverse().ToList())
             {
-                if (Device.Screen().Contains("\"" + answer + "\""))
-                {
-                    Device.DialogButton(answer);
-                }
+                Device.DialogButton(dialog.Buttons.Last().Text);
             }
         }
 
@@ -72,7 +70,7 @@ namespace SYDALIX.Tests
         {
             Device.Tap("home_toolbarMenu");
             Device.Popup(2);
-            Device.DialogButton("Yes");
+            Device.DialogButton(AlteRix.DisplayStrings.Common.Yes.Localised());
             Device.WaitUntil(() => Device.Current?.GetType().Name == "Login");
         }
 

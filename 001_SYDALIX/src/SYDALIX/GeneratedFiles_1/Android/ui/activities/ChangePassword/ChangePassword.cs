@@ -207,9 +207,10 @@ namespace SYDALIX
                                 AlteRix.LoginUserViewModel user = new AlteRix.LoginUserViewModel
                                 {
                                     UserName = change.UserName,
-                                    Password = Crypto.Encrypt(change.NewPassword)
+                                    Password = Crypto.Encrypt(change.NewPassword),
+                                    UserSelectedCustomerLicenseId = sharedObject.CustomerLicenseId
                                 };
-                                user.DeleteCredentials(sharedObject.CustomerLicenseId, change.UserName);
+                                user.DeleteCredentials(change.UserName, sharedObject.CustomerLicenseId);
                                 user.SaveCredentials(user, "", false);
                                 RunOnUiThread(() => {
                                     RedirectPreviousScreenAlert(result.Message);

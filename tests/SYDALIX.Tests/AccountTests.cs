@@ -1,0 +1,103 @@
+using System.Linq;
+using AlteRix;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class AccountTests
+    {
+        private readonly AppFixture app;
+
+        public AccountTests(AppFixture app)
+        {
+            this.app = app;
+            app.StartToLogin();
+        }
+
+        private string Ok
+        {
+            get { return DisplayStrings.Common.Ok.Localised(); }
+        }
+
+        [Fact]
+        public void ForgotPasswordSendsTheInstructionsAndReturnsToLogin()
+        {
+            app.Device.Tap("btnForgotPassword");
+            app.Device.Type("usernameTxt", "demo");
+            app.Device.Type("clidTxt", "151515");
+            app.Device.Tap("btnSubmitRequest");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Login.InstructionSent.Localised())));
+            app.Device.DialogButton(Ok);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "Login"));
+            var store = SYDALIX.Server.ServerHost.GetStore(app.Server);
+            Assert.Contains(store.GetTenant("151515").PasswordResetRequests, r => (string)r["UserName"] == "demo");
+        }
+
+        [Fact]
+        public void CheckedMistakesOfForgotAndChangePassword()
+        {
+            app.Device.Tap("btnForgotPassword");
+            app.Device.Type("usernameTxt", "nobody");
+            Assert.False(app.Device.Find("btnSubmitRequest").Enabled);
+            app.Device.Type("clidTxt", "151515");
+            app.Device.Tap("btnSubmitRequest");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("nobody")));
+            app.Device.DialogButton(Ok);
+            app.Device.Back();
+
+            app.LogIn();
+            app.Device.Tap("home_toolbarMenu");
+            app.Device.Popup(0);
+            app.Device.Tap("changepasswordlbl");
+            app.Device.Type("txt_CurrentPassword", "Demo@123");
+            app.Device.Type("txt_NewPassword", "Other@2026");
+            app.Device.Type("txt_ConfirmPassword", "Another@2026");
+            app.Device.Tap("btn_changepassword");
+            Assert.Contains(DisplayStrings.ChangePassword.MismatchError.Localised(), app.Device.Screen());
+            app.Device.DialogButton(Ok);
+
+            app.Device.Type("txt_CurrentPassword", "not-the-password");
+            app.Device.Type("txt_ConfirmPassword", "Other@2026");
+            app.Device.Tap("btn_changepassword");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("-- dialog")));
+            Assert.DoesNotContain(DisplayStrings.Common.Success.Localised(), app.Device.Screen());
+            app.Device.DialogButton(Ok);
+        }
+
+        [Fact]
+        public void ChangedPasswordIsTheOneThatLogsIn()
+        {
+            app.LogIn("kbauer", "Kontrolle42", "262626");
+            app.Device.Tap("home_toolbarMenu");
+            app.Device.Popup(0);
+            app.Device.Tap("changepasswordlbl");
+            app.Device.Type("txt_CurrentPassword", "Kontrolle42");
+            app.Device.Type("txt_NewPassword", "Neu@2026x");
+            app.Device.Type("txt_ConfirmPassword", "Neu@2026x");
+            app.Device.Tap("btn_changepassword");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.Success.Localised())));
+            app.Device.DialogButton(Ok);
+
+            app.StartToLogin();
+            app.LogIn("kbauer", "Kontrolle42", "262626");
+            Assert.Equal("Login", app.Device.Current.GetType().Name);
+            app.LogIn("kbauer", "Neu@2026x", "262626");
+            Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+            app.LogOut();
+
+            app.Device.Network = false;
+            try
+            {
+                app.LogIn("kbauer", "Kontrolle42", "262626");
+                Assert.Equal("Login", app.Device.Current.GetType().Name);
+                app.LogIn("kbauer", "Neu@2026x", "262626");
+                Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+    }
+}
