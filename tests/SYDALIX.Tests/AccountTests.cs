@@ -99,5 +99,28 @@ namespace SYDALIX.Tests
                 app.Device.Network = true;
             }
         }
+    
+        [Fact]
+        public void RegisteredUserCanLogIn()
+        {
+            app.Device.Tap("btnRegister");
+            app.Device.Tap("registerSubmit");
+            Assert.Equal(DisplayStrings.Common.DataNotEntered.Localised(), app.Device.Find<Android.Widget.TextView>("registerError").Text);
+
+            app.Device.Type("registerUserName", "newcomer");
+            app.Device.Type("registerPassword", "Welcome@2026");
+            app.Device.Type("registerConfirmPassword", "Welcome@2026");
+            app.Device.Type("registerCustomerLicenseId", "151515");
+            app.Device.Tap("registerTimeZone");
+            app.Device.Item("timezonelist", 0);
+            app.Device.Tap("registerSubmit");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.Success.Localised())));
+            app.Device.DialogButton(Ok);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "Login"));
+
+            app.LogIn("newcomer", "Welcome@2026", "151515");
+            Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+            app.LogOut();
+        }
     }
 }
