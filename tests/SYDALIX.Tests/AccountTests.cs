@@ -122,5 +122,30 @@ namespace SYDALIX.Tests
             Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
             app.LogOut();
         }
+    
+        [Fact]
+        public void FingerprintLoginAfterTheHomePrompt()
+        {
+            app.Device.Type("usernametextbox", "lee");
+            app.Device.Type("passwordtextbox", "Lee@2026x");
+            app.Device.Type("customeridedittext", "151515");
+            app.Device.Tap("btnLogin");
+            string prompt = DisplayStrings.Biometry.ShouldEnableTouchID.Localised();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(prompt)));
+            var dialog = Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>().First(d => d.Message == prompt);
+            app.Device.DialogButton(dialog.Buttons.First().Text);
+            app.DismissDialogs();
+            app.LogOut();
+
+            app.Device.Tap("imgTouchid");
+            Assert.Equal("TouchidScreen", app.Device.Current.GetType().Name);
+            app.Device.Fingerprint(false);
+            Assert.NotEqual("HomeActivity", app.Device.Current.GetType().Name);
+            app.Device.Fingerprint(true);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"));
+            Assert.Equal("lee", SharedAppManager.Instance.UserName);
+            app.DismissDialogs();
+            app.LogOut();
+        }
     }
 }

@@ -162,6 +162,13 @@ namespace Android
             }
         }
 
+        /// <summary>A finger on the sensor: answers the pending fingerprint authentication.</summary>
+        public void Fingerprint(bool recognised)
+        {
+            Android.Hardware.Fingerprints.FingerprintManager.Touch(recognised);
+            Settle();
+        }
+
         #endregion
 
         #region Finding views
@@ -392,6 +399,9 @@ namespace Android
                     break;
                 case "start":
                     StartActivity(arg);
+                    break;
+                case "fingerprint":
+                    Fingerprint(arg == "ok");
                     break;
                 case "network":
                     Network = arg == "on";
