@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -24,9 +25,10 @@ namespace SYDALIX.Server
 
         /// <summary>
         /// Starts the server on the address given (e.g. "http://127.0.0.1:5080"; port 0 takes a free port) with the records
-        /// seeded from dataDir (by default the data folder beside the binary) and returns the running app.
+        /// seeded from dataDir (by default the data folder beside the binary) and returns the running app. An https address
+        /// is served with the certificate given (an on-premise server is reached by https).
         /// </summary>
-        public static WebApplication Start(string url, string dataDir = null)
+        public static WebApplication Start(string url, string dataDir = null, X509Certificate2 certificate = null)
         {
             if (string.IsNullOrWhiteSpace(dataDir))
             {
@@ -42,6 +44,11 @@ namespace SYDALIX.Server
             builder.Logging.ClearProviders();
             builder.Services.AddSingleton(store);
             builder.WebHost.UseUrls(url);
+            if (certificate != null)
+            {
+                builder.WebHost.UseKestrelHttpsConfiguration();
+                builder.WebHost.ConfigureKestrel(options => options.ConfigureHttpsDefaults(https => https.ServerCertificate = certificate));
+            }
 
             var app = builder.Build();
             var gate = new SemaphoreSlim(1, 1);

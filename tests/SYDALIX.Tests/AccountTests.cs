@@ -1,4 +1,8 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using AlteRix;
 using Xunit;
 
@@ -146,6 +150,56 @@ namespace SYDALIX.Tests
             Assert.Equal("lee", SharedAppManager.Instance.UserName);
             app.DismissDialogs();
             app.LogOut();
+        }
+    
+        [Fact]
+        public void OnPremiseServerTakesTheLicenceCalls()
+        {
+            var certificate = LocalCertificate();
+            var onPremise = SYDALIX.Server.ServerHost.Start("https://127.0.0.1:0", null, certificate);
+            try
+            {
+                string domain = onPremise.Urls.First().Replace("https://", "").TrimEnd('/') + "/msa/";
+                app.Device.StartActivity("AdvancedSettings");
+                app.Device.Type("somecontain", "262626");
+                app.Device.Type("MSADomainET", domain);
+                app.Device.Tap("btnDone");
+                app.Device.DialogButton(Ok);
+                Assert.Equal("https://" + domain, new OnPremiseMSA().GetOnPremise("262626").OnPremiseMSADomain);
+                app.StartToLogin();
+                app.LogIn("kbauer", "Kontrolle42", "262626");
+                Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+                Assert.NotNull(SYDALIX.Server.ServerHost.GetStore(onPremise).FindSession(SharedAppManager.Instance.AccessToken.Replace("Bearer ", "")));
+                app.LogOut();
+            }
+            finally
+            {
+                app.Device.StartActivity("AdvancedSettings");
+                app.Device.Type("somecontain", "262626");
+                app.Device.Type("MSADomainET", "");
+                app.Device.Tap("btnDone");
+                app.Device.DialogButton(Ok);
+                System.Threading.Tasks.Task.Run(() => onPremise.StopAsync()).Wait();
+            }
+        }
+
+        /// <summary>A certificate for 127.0.0.1 that this machine trusts (an on-premise server is reached by https).</summary>
+        private static X509Certificate2 LocalCertificate()
+        {
+            using (var rsa = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                var names = new SubjectAlternativeNameBuilder();
+                names.AddIpAddress(IPAddress.Loopback);
+                request.CertificateExtensions.Add(names.Build());
+                var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+                using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    store.Add(X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert)));
+                }
+                return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+            }
         }
     }
 }

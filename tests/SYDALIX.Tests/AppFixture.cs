@@ -76,7 +76,7 @@ namespace SYDALIX.Tests
 
         public void Dispose()
         {
-            Server.StopAsync().Wait();
+            System.Threading.Tasks.Task.Run(() => Server.StopAsync()).Wait();
         }
     }
 
