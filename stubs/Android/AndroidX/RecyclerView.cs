@@ -30,6 +30,7 @@ namespace AndroidX.RecyclerView.Widget
         public const int ScrollStateSettling = 2;
 
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
+        private readonly HashSet<ViewHolder> removedHolders = new HashSet<ViewHolder>();
         private readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
         private readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
         private readonly List<IOnItemTouchListener> itemTouchListeners = new List<IOnItemTouchListener>();
@@ -499,7 +500,7 @@ namespace AndroidX.RecyclerView.Widget
                 return;
             }
             int count = adapter.ItemCount;
-            if (!full && count == holders.Count)
+            if (!full && count == holders.Count && removedHolders.Count == 0)
             {
                 foreach (int position in changed)
                 {
@@ -533,7 +534,7 @@ namespace AndroidX.RecyclerView.Widget
             {
                 int type = adapter.GetItemViewType(position);
                 ViewHolder holder = null;
-                if (position < old.Count && old[position] != null && old[position].ItemViewType == type)
+                if (position < old.Count && old[position] != null && old[position].ItemViewType == type && !removedHolders.Contains(old[position]))
                 {
                     holder = old[position];
                     old[position] = null;
@@ -554,6 +555,7 @@ namespace AndroidX.RecyclerView.Widget
             }
             holders.Clear();
             holders.AddRange(fresh2);
+            removedHolders.Clear();
             RemoveAllViews();
             for (int position = 0; position < count; position++)
             {
@@ -590,6 +592,8 @@ namespace AndroidX.RecyclerView.Widget
             if (child != null)
             {
                 RemoveViewAt(index);
+                // A removed view is not reused: the next layout creates its holder anew.
+                removedHolders.Add(holders.Find(h => h.ItemView == child));
             }
         }
 

@@ -292,6 +292,7 @@ namespace SYDALIX.Controller.HomeActivity
                     {
                         HideLoading();
                         homeAdapter.SetAuditAndTaskCount(auditCount, taskCount);
+                        companyname.Text = viewModel.GetCompanyLocation();
 
                         try
                         {
