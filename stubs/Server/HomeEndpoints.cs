@@ -60,6 +60,14 @@ namespace SYDALIX.Server
                 return Api.Success(answer, tasks.Count + " open tasks.");
             })));
 
+            // TaskListReponseModel of the task list: the user's open tasks.
+            app.MapGet("/msa/task/recordlist", Api.Handler(context => Api.WithSession(context, store, session =>
+            {
+                var tasks = new JArray(OpenTasks(store.GetTenant(session.CustomerLicenseId), session.UserName));
+                var answer = new JObject { ["TaskList"] = tasks, ["RecordCount"] = tasks.Count };
+                return Api.Success(answer, tasks.Count + " open tasks.");
+            })));
+
             // AuditTaskCountResponse of the unified (supplier) home page.
             app.MapGet("/msa/connect/homepage/count", Api.Handler(context => Api.WithSession(context, store, session =>
             {

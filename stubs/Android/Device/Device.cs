@@ -275,18 +275,24 @@ namespace Android
             Settle();
         }
 
-        public void Item(string listIdName, int index)
+        /// <summary>Taps item n of a list, or the view with the inner id inside that item.</summary>
+        public void Item(string listIdName, int index, string innerIdName = null)
         {
             var list = Find(listIdName);
             var adapterView = list as AdapterView;
-            if (adapterView != null)
+            if (adapterView != null && innerIdName == null)
             {
                 adapterView.TapItem(index);
             }
             else
             {
-                var items = ((ViewGroup)list).Children.Where(c => c.Visibility == ViewStates.Visible).ToList();
-                items[index].Tap();
+                var item = ((ViewGroup)list).Children.Where(c => c.Visibility == ViewStates.Visible).ToList()[index];
+                var target = innerIdName == null ? item : Walk(item).FirstOrDefault(v => IdName(v) == innerIdName);
+                if (target == null)
+                {
+                    throw new InvalidOperationException("No view '" + innerIdName + "' in item " + index + " of '" + listIdName + "'");
+                }
+                target.Tap();
             }
             Settle();
         }
@@ -380,7 +386,8 @@ namespace Android
                     Type(arg, rest);
                     break;
                 case "item":
-                    Item(arg, int.Parse(rest));
+                    var itemArgs = rest.Split(' ');
+                    Item(arg, int.Parse(itemArgs[0]), itemArgs.Length > 1 ? itemArgs[1] : null);
                     break;
                 case "menu":
                     Menu(parts.Length > 2 ? arg + " " + rest : arg);
