@@ -111,7 +111,8 @@ namespace SYDALIX.Tests
         [Fact]
         public void AllowingNotificationsRegistersForPush()
         {
-            // As on a fresh install: notifications neither allowed nor asked about yet on this phone.
+            // As on a fresh install: a new push token, notifications neither allowed nor asked about yet on this phone.
+            Firebase.Iid.FirebaseInstanceId.DeviceToken = "token-" + System.Guid.NewGuid().ToString("N");
             new CommonFunctionality(Android.App.Application.Context).AddBooltoUserDefaults1("notification", false);
             Constants.IsFirstTimeDialogNotification = false;
             app.Device.Type("usernametextbox", "sam");
