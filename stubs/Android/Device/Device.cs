@@ -516,6 +516,10 @@ namespace Android
             {
                 state = "image " + ResourceTable.NameOfAny(image.ImageResource);
             }
+            if (view.Alpha < 1f)
+            {
+                state += " (faded)";
+            }
             if (id == null && state == null)
             {
                 return null;
