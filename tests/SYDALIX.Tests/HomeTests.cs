@@ -84,12 +84,18 @@ namespace SYDALIX.Tests
         {
             app.LogIn();
             Thread.Sleep(1100);
+            Assert.Equal(1f, app.Device.Find<Android.Widget.ImageView>("adImageView").Alpha);
             app.Device.Item("rv_carousal", 0);
             Assert.Equal("UpdatesActivity", app.Device.Current.GetType().Name);
             var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
             Assert.True(app.Device.WaitUntil(() => tenant.UpdateEvents.Any(e => (string)e["UserName"] == "demo")));
+            app.Device.Tap("btn_goto_upd");
+            Assert.True(app.Device.WaitUntil(() => tenant.UpdateEvents.Any(e => (string)e["UserName"] == "demo" && (string)e["Type"] == "Read")), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Read of update")), app.Device.Screen());
+            app.DismissDialogs();
             app.Device.Back();
-            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Find<Android.Widget.ImageView>("adImageView").Alpha < 1), app.Device.Screen());
             app.LogOut();
         }
 

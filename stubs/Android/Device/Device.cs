@@ -200,7 +200,9 @@ namespace Android
             var group = view as ViewGroup;
             if (group != null)
             {
-                foreach (var child in group.Children.ToList())
+                // A pager's page on screen comes before the pages beside it.
+                var page = (group as AndroidX.ViewPager.Widget.ViewPager)?.CurrentPageView;
+                foreach (var child in group.Children.OrderBy(c => c == page ? 0 : 1).ToList())
                 {
                     foreach (var v in Walk(child))
                     {
