@@ -1,4 +1,6 @@
+using System.Linq;
 using AlteRix;
+using Android.Widget;
 using Xunit;
 
 namespace SYDALIX.Tests
@@ -34,6 +36,55 @@ namespace SYDALIX.Tests
             app.Device.Tap("more_logout_lbl");
             app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "Login"));
+        }
+
+        [Fact]
+        public void SettingsSwitchPushAndFingerprintAndKeepTheDefaultLocation()
+        {
+            string token = "token-" + System.Guid.NewGuid().ToString("N");
+            Firebase.Iid.FirebaseInstanceId.DeviceToken = token;
+            app.LogIn();
+            app.Device.Tap("home_toolbarMenu");
+            app.Device.Popup(1);
+            Assert.Equal("Settings", app.Device.Current.GetType().Name);
+            var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
+            var push = app.Device.Find<CheckBox>("settingsNotificationSwitch");
+            Assert.False(push.Checked);
+            app.Device.Tap("settingsNotificationSwitch");
+            Assert.True(app.Device.WaitUntil(() => tenant.PushRegistrations.Any(r => (string)r["PNRegistrationId"] == token)), app.Device.Screen());
+            Assert.True(app.Device.Find<CheckBox>("settingsNotificationSwitch").Checked);
+            app.Device.Tap("settingsNotificationSwitch");
+            Assert.True(app.Device.WaitUntil(() => !tenant.PushRegistrations.Any(r => (string)r["PNRegistrationId"] == token)));
+            Assert.False(app.Device.Find<CheckBox>("settingsNotificationSwitch").Checked);
+
+            app.Device.Tap("settingsFingerprintSwitch");
+            Assert.True(app.Device.Find<CheckBox>("settingsFingerprintSwitch").Checked, app.Device.Screen());
+
+            app.Device.Tap("settingsLocationValue");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Find("settingsLocationList") != null));
+            app.Device.Item("settingsLocationList", 1);
+            Assert.Equal("Leeds plant", app.Device.Find<TextView>("settingsLocationValue").Text);
+            app.Device.Back();
+            Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+            app.Device.Tap("home_toolbarMenu");
+            app.Device.Popup(1);
+            Assert.Equal("Leeds plant", app.Device.Find<TextView>("settingsLocationValue").Text);
+            app.Device.Back();
+            app.LogOut();
+            app.Device.Tap("imgTouchid");
+            app.Device.Fingerprint(true);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"));
+            app.DismissDialogs();
+
+            app.Device.Tap("home_toolbarMenu");
+            app.Device.Popup(1);
+            app.Device.Tap("settingsFingerprintSwitch");
+            Assert.False(app.Device.Find<CheckBox>("settingsFingerprintSwitch").Checked);
+            app.Device.Back();
+            app.LogOut();
+            app.Device.Tap("imgTouchid");
+            app.Device.Fingerprint(true);
+            Assert.False(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity", 3000));
         }
     }
 }

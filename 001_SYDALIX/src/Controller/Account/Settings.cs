@@ -73,13 +73,19 @@ namespace SYDALIX
             var defaultDatasource = new SettingsViewModel().Datasource;
             settingsViewModel = new SettingsViewModel(DeviceHasFingerprint(), SharedAppManager.Instance.CustomerLicenseId, defaultDatasource);
 
-            back.Click += (sender, e) => Finish();
+            back.Click += (sender, e) => OnBackPressed();
             notificationSwitch.Click += (sender, e) => SwitchTapped(notificationSwitch, NotificationIndex);
             fingerprintSwitch.Click += (sender, e) => SwitchTapped(fingerprintSwitch, FingerprintIndex);
             locationValue.Click += LocationValue_Click;
 
             title.Text = DisplayStrings.More.settings.Localised();
             locationLabel.Text = DisplayStrings.Settings.DefaultLocation.Localised();
+        }
+
+        public override void OnBackPressed()
+        {
+            SetResult(Result.Ok);
+            Finish();
         }
 
         protected override void OnResume()
@@ -141,7 +147,40 @@ namespace SYDALIX
                     LoadSettings();
                 });
             });
+            if (index == FingerprintIndex)
+            {
+                new CommonFunctionality(this).AddBooltoUserDefaults1("tgpref", checkBox.Checked);
+            }
+            else
+            {
+                UpdatePushRegistration(checkBox.Checked);
+            }
             LoadSettings();
+        }
+
+        /// <summary>Registers the device's token for push notifications with the server, or unregisters it.</summary>
+        void UpdatePushRegistration(bool register)
+        {
+            var deviceToken = PushNotification.CheckDeviceTokenFromDB(SharedAppManager.Instance.UserName);
+            Action<bool> completion = success => RunOnUiThread(() =>
+            {
+                if (!success)
+                {
+                    settingsViewModel.SwitchTapped(!register, NotificationIndex, null);
+                    CommonFunctionality.alertDialogShow(this, DisplayStrings.Common.Error.Localised(), DisplayStrings.Common.GeneralError.Localised());
+                }
+                LoadSettings();
+            });
+            if (register)
+            {
+                var model = new NotificationModel { PNRegistrationId = deviceToken, UserName = SharedAppManager.Instance.UserName, Platform = "android" };
+                settingsViewModel.CallRegisterNotificationAPI(model, (message, success) => completion(success));
+            }
+            else
+            {
+                var model = new NotificationUnRegisterModel { PNRegistrationId = deviceToken, Platform = "android" };
+                NotificationAPI.CallUnRegisterNotifications(model, (success, response) => completion(success));
+            }
         }
 
         void LocationValue_Click(object sender, EventArgs e)

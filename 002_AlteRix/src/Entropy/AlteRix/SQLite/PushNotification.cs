@@ -64,8 +64,8 @@ namespace AlteRix
             {
                 if (sQLiteHelper.TableExists<PushNotification>("PushNotification"))
                 {
-                    var query = "Update PushNotification set DeviceToken=?  where UserName=?";
-                    var lstpushNotification = sQLiteHelper.QueryDatabase<PushNotification>(query, deviceToken, userName.ValidUserName());
+                    var query = "Update PushNotification set DeviceToken=?, IsNotificationEnabled=?  where UserName=?";
+                    var lstpushNotification = sQLiteHelper.QueryDatabase<PushNotification>(query, deviceToken, notificationStatus, userName.ValidUserName());
                     if (lstpushNotification != null && lstpushNotification.Count > 0)
                     {
                         pushNotification = lstpushNotification[0];

@@ -124,7 +124,7 @@ namespace AlteRix
             var isTouchON = false;
             if (sQLiteHelper.TableExists<TouchId>("Tbl_TouchIdDetails"))
             {
-                List<TouchId> listTouch = sQLiteHelper.QueryDatabase<TouchId>("Select * from Tbl_TouchIdDetails where UserName is not null and CustomerLicenseId is not null");
+                List<TouchId> listTouch = sQLiteHelper.QueryDatabase<TouchId>("Select * from TouchId where UserName is not null and CustomerLicenseId is not null");
                 if (listTouch != null && listTouch.Count > 0)
                 {
                     isTouchON = listTouch[0].IsTouchEnabled;
@@ -192,18 +192,7 @@ namespace AlteRix
         {
             try
             {
-                if (flag)
-                {
-                    PushNotification notification = new PushNotification()
-                    {
-                        IsNotificationEnabled = flag,
-                    };   
-                    notification.InsertIntoDatabase();
-                }
-                else
-                {
-                    TouchId.DeleteUser();
-                }
+                PushNotification.UpdateTokenFromDB(SharedAppManager.Instance.UserName, PushNotification.CheckDeviceTokenFromDB(SharedAppManager.Instance.UserName), flag);
             }
             catch (Exception)
             {
