@@ -86,5 +86,73 @@ namespace SYDALIX.Tests
             app.Device.Fingerprint(true);
             Assert.False(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity", 3000));
         }
+
+        [Fact]
+        public void MyProfileShowsSavesAndRefusesAnEmptyRequiredField()
+        {
+            app.LogIn("sam", "Sam@2026x");
+            app.Device.StartActivity("MyProfileScreen");
+            var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("sam", "151515");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(user.LastName)), app.Device.Screen());
+            string lastName = user.LastName;
+
+            app.Device.Tap("editbutton");
+            TypeInProfileField(2, "");
+            app.Device.Tap("editbutton");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Find("errorMessageMyProfile") != null), app.Device.Screen());
+            Assert.Equal(lastName, user.LastName);
+
+            app.Device.Tap("editbutton");
+            TypeInProfileField(2, "Okafor");
+            app.Device.Tap("editbutton");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.Success.Localised())), app.Device.Screen());
+            Assert.Equal("Okafor", user.LastName);
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("\"Okafor\"")), app.Device.Screen());
+            user.LastName = lastName;
+            app.Device.Back();
+            app.LogOut();
+        }
+
+        [Fact]
+        public void SwitchProfileListsTheProfilesAndSwitches()
+        {
+            app.LogIn();
+            app.Device.StartActivity("SwitchProfile");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Site manager")), app.Device.Screen());
+            var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("demo", "151515");
+            app.Device.Item("listprofile", 1);
+            app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
+            Assert.True(app.Device.WaitUntil(() => user.CurrentProfileId == "12"));
+            Assert.True(app.Device.WaitUntil(() => SharedAppManager.Instance.GetCurrentProfileId() == "12"));
+            app.DismissDialogs();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"), app.Device.Screen());
+            user.CurrentProfileId = "11";
+            app.LogOut();
+        }
+
+        [Fact]
+        public void TimeZoneListNarrowsAndReturnsThePickedZone()
+        {
+            app.Device.Tap("btnRegister");
+            app.Device.Tap("registerTimeZone");
+            Assert.Equal("DisplayZoneAndOffSet", app.Device.Current.GetType().Name);
+            app.Device.Type("txtclid", "Tokyo");
+            Assert.Contains("Asia/Tokyo", app.Device.Screen());
+            Assert.Contains("+09:00:00", app.Device.Screen());
+            Assert.DoesNotContain("+01:00:00", app.Device.Screen());
+            app.Device.Item("timezonelist", 0);
+            Assert.Equal("Register", app.Device.Current.GetType().Name);
+            Assert.Contains("Tokyo", app.Device.Find<TextView>("registerTimeZone").Text);
+        }
+
+        private void TypeInProfileField(int index, string text)
+        {
+            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)app.Device.Find("recycler_view_my_profile")).Children[index];
+            var field = item.FindViewById<EditText>(Resource.Id.txt_myprof);
+            field.RequestFocus();
+            field.Text = text;
+            app.Device.Settle();
+        }
     }
 }
