@@ -80,6 +80,7 @@ namespace SYDALIX.Server
         public JArray Updates { get; set; }
         public JArray Audits { get; set; }
         public JArray Tasks { get; set; }
+        public JArray Checklists { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
         public List<JObject> PasswordResetRequests { get; } = new List<JObject>();

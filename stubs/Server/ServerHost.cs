@@ -74,6 +74,7 @@ namespace SYDALIX.Server
             SessionEndpoints.Map(app, store);
             ReferenceEndpoints.Map(app, store);
             HomeEndpoints.Map(app, store);
+            AuditEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
 

@@ -167,6 +167,7 @@ namespace SYDALIX.Server
                     Updates = ReadFile<JArray>(Path.Combine(customerLicenseId, "updates.json")) ?? new JArray(),
                     Audits = ReadFile<JArray>(Path.Combine(customerLicenseId, "audits.json")) ?? new JArray(),
                     Tasks = ReadFile<JArray>(Path.Combine(customerLicenseId, "tasks.json")) ?? new JArray(),
+                    Checklists = ReadFile<JArray>(Path.Combine(customerLicenseId, "checklists.json")) ?? new JArray(),
                 };
                 tenants[customerLicenseId] = tenant;
             }
