@@ -23,7 +23,7 @@ namespace SYDALIX.Server
             ("DueDate", "Due date", null),
             ("State", "State", "flatList"),
             ("RecordType", "Type", "flatList"),
-            ("OrganisationalScopeLocations", "Location", "flatList"),
+            ("OrganisationalScopeLocations", "Location", "hierarchicalList"),
             ("Title", "Title", "String"),
         };
 

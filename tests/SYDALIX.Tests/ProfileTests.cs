@@ -90,9 +90,9 @@ namespace SYDALIX.Tests
         [Fact]
         public void MyProfileShowsSavesAndRefusesAnEmptyRequiredField()
         {
-            app.LogIn("sam", "Sam@2026x");
+            app.LogIn();
             app.Device.StartActivity("MyProfileScreen");
-            var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("sam", "151515");
+            var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("demo", "151515");
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(user.LastName)), app.Device.Screen());
             string lastName = user.LastName;
 

@@ -169,6 +169,19 @@ namespace Android
             Settle();
         }
 
+        /// <summary>The user speaks to the open speech recogniser: its caller gets the text as the recognised result.</summary>
+        public void Say(string text)
+        {
+            var request = ActivityStack.PendingExternal.LastOrDefault(r => r.Intent.Action == Android.Speech.RecognizerIntent.ActionRecognizeSpeech);
+            if (request == null)
+            {
+                throw new InvalidOperationException("No speech recogniser is listening");
+            }
+            var data = new Intent().PutStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults, new List<string> { text });
+            MainThreadQueue.RunOnMainThread(() => request.Complete(Result.Ok, data));
+            Settle();
+        }
+
         #endregion
 
         #region Finding views
@@ -342,6 +355,18 @@ namespace Android
             Settle();
         }
 
+        /// <summary>Scrolls a list to its end, as the user's swipe does.</summary>
+        public void Scroll(string listIdName)
+        {
+            var list = Find<AndroidX.RecyclerView.Widget.RecyclerView>(listIdName);
+            if (list == null)
+            {
+                throw new InvalidOperationException("No list '" + listIdName + "' on the screen");
+            }
+            MainThreadQueue.RunOnMainThread(() => list.SmoothScrollToPosition((list.GetAdapter()?.ItemCount ?? 1) - 1));
+            Settle();
+        }
+
         public void Back()
         {
             var dialog = Dialog.Showing.LastOrDefault();
@@ -402,6 +427,12 @@ namespace Android
                     break;
                 case "back":
                     Back();
+                    break;
+                case "say":
+                    Say(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "scroll":
+                    Scroll(arg);
                     break;
                 case "wait":
                     Wait(arg == null ? 1000 : long.Parse(arg));

@@ -345,7 +345,7 @@ namespace SYDALIX.Controller.Audit
                 DialogFragment.Dismiss();
             }
             tabViewModel = null;
-            tabViewModel = new FilterTabViewModel(FilterDataType.SingleSelection, FilterOperationType.Or);
+            tabViewModel = new FilterTabViewModel(FilterDataType.AuditTemplates, FilterOperationType.Sorting);
             tabViewModel.DialogTile = DisplayStrings.Common.SelectRecordType.Localised();        
             tabViewModel.ApplyFilterDelegate = new FilterTabViewModel.OnApplyFilter(ApplySelectedFilterList);
             List<FilterOption> source = tabViewModel.DataSource.First().Filters;

@@ -306,7 +306,7 @@ namespace SYDALIX
                 return;
             }
             tabViewModel = null;
-            tabViewModel = new FilterTabViewModel(FilterDataType.BasicFilters, FilterOperationType.MultipleSelection);
+            tabViewModel = new FilterTabViewModel(FilterDataType.AuditTemplates, FilterOperationType.Sorting);
 
             string title = DisplayStrings.Common.Select.Localised() + " " + DisplayStrings.Home.audit.Localised() + " " + DisplayStrings.Common.RawType.Localised();
             tabViewModel.DialogTile = title;

@@ -1401,7 +1401,7 @@ namespace SYDALIX.Controller.Audit
                 {
                     ShowFirstSortOptionPreselected(SharedAppManager.Instance.GetDatabaseTag(Constants.AuditFilterTag));
                 }
-                FilterViewModel filterViewModel1 = LoadBottomSheets(FilterDataType.None, FilterOperationType.Sort, DisplayStrings.Common.Sort.Localised(), auditListViewModel.SelectedSortKeywords);
+                FilterViewModel filterViewModel1 = LoadBottomSheets(FilterDataType.Audit, FilterOperationType.Sort, DisplayStrings.Common.Sort.Localised(), auditListViewModel.SelectedSortKeywords);
                 filterViewModel1.ApplyFilterDelegate = ApplySelectedFilterList;
                 filterViewModel1.DialogTile = DisplayStrings.Common.SortBy.Localised();
                 List<FilterOption> Array1 = filterViewModel1.DataSource.First().Filters;

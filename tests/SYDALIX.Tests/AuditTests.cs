@@ -1,0 +1,137 @@
+using System.Linq;
+using System.Threading;
+using AlteRix;
+using Android.Widget;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class AuditTests
+    {
+        private readonly AppFixture app;
+
+        public AuditTests(AppFixture app)
+        {
+            this.app = app;
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+            app.Device.Item("gridView", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+        }
+
+        private string[] Titles()
+        {
+            return app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_title")).Select(l => l.Split('"')[1]).ToArray();
+        }
+
+        private void OpenList()
+        {
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => Titles().Length > 0), app.Device.Screen());
+        }
+
+        [Fact]
+        public void OverviewShowsTheHeaderCountsAndItsCardsOpenTheirScreens()
+        {
+            Assert.Equal("12", app.Device.Find<TextView>("lblFindingsCount").Text);
+            Assert.Contains("\"Overdue\"", app.Device.Screen());
+            Assert.NotNull(RealmManager.GetObject<HeaderCardResponse>(SharedAppManager.Instance.GetDatabaseTag(Constants.AuditHeaderCardTag)));
+
+            app.Device.Item("rcyRecentlyUpdated", 0);
+            Assert.Contains("\"Site inspection\"", app.Device.Screen());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.Equal("AuditListActivity", app.Device.Current.GetType().Name);
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 2);
+            Assert.Equal("CheckListActivity", app.Device.Current.GetType().Name);
+        }
+
+        [Fact]
+        public void ListPagesOnScrollAndShowsTheCachedListOffline()
+        {
+            OpenList();
+            Assert.Equal(10, Titles().Length);
+            Assert.Contains("Leeds plant internal audit Q4", Titles());
+            Assert.Contains("txt_audit_status TextView \"In progress\"", app.Device.Screen());
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 12), app.Device.Screen());
+            app.Device.Back();
+
+            app.Device.Network = false;
+            try
+            {
+                OpenList();
+                Assert.Contains("Leeds plant internal audit Q4", Titles());
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+
+        [Fact]
+        public void SearchNarrowsIsKeptAsARecentSearchAndTakesSpokenText()
+        {
+            OpenList();
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "leeds");
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 4), app.Device.Screen());
+            Assert.All(Titles(), t => Assert.Contains("Leeds", t));
+            app.Device.Item("recycler", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Back();
+
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "");
+            Assert.Contains("\"leeds\"", app.Device.Screen());
+
+            app.Device.Tap("imgbtnMic");
+            app.Device.Say("Bristol");
+            Assert.Equal("Bristol", app.Device.Find<EditText>("etdtSearchText").Text);
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 3), app.Device.Screen());
+        }
+
+        [Fact]
+        public void FilterAndSortChangeTheRowsAreKeptAndClearRestores()
+        {
+            OpenList();
+            string[] unsorted = Titles();
+            app.Device.Tap("rlLayoutSort");
+            app.Device.Item("FilterSelectionList", 2);
+            app.Device.Tap("apply");
+            Assert.True(app.Device.WaitUntil(() => IsOrdered(Titles())), app.Device.Screen());
+            string[] sorted = Titles();
+            Assert.NotEqual(unsorted, sorted);
+            app.Device.Back();
+            OpenList();
+            Assert.Equal(sorted, Titles());
+
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Item("filter_recyclerView", 3, "threeCheckBox");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 5), app.Device.Screen());
+            Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"Open\"", l));
+            app.Device.Back();
+            OpenList();
+            Assert.Equal(5, Titles().Length);
+
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Tap("closeButton");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 10), app.Device.Screen());
+        }
+
+        private static bool IsOrdered(string[] titles)
+        {
+            var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();
+            return titles.Length > 1 && (ascending.SequenceEqual(titles) || ascending.Reverse().SequenceEqual(titles));
+        }
+    }
+}
