@@ -299,7 +299,7 @@ namespace SYDALIX.Server
         /// <summary>
         /// The display name of a subtype in the licence's mobile menu, else its key.
         /// </summary>
-        private static string SubTypeName(Tenant tenant, string key)
+        internal static string SubTypeName(Tenant tenant, string key)
         {
             JToken subType = tenant.Menu?.SelectTokens("$..SubTypes[*]").FirstOrDefault(s => (string)s["SubTypeKey"] == key);
             return (string)subType?["SubTypeName"] ?? key;
@@ -325,7 +325,7 @@ namespace SYDALIX.Server
             return text != null && text.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
-        private static bool IsClosed(JToken stateOrRow)
+        internal static bool IsClosed(JToken stateOrRow)
         {
             string state = stateOrRow is JObject row ? (string)row["State"] : (string)stateOrRow;
             return ClosedStates.Contains(state, StringComparer.OrdinalIgnoreCase);

@@ -75,6 +75,7 @@ namespace SYDALIX.Server
             ReferenceEndpoints.Map(app, store);
             HomeEndpoints.Map(app, store);
             AuditEndpoints.Map(app, store);
+            AuditFormEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
 

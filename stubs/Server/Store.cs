@@ -168,6 +168,7 @@ namespace SYDALIX.Server
                     Audits = ReadFile<JArray>(Path.Combine(customerLicenseId, "audits.json")) ?? new JArray(),
                     Tasks = ReadFile<JArray>(Path.Combine(customerLicenseId, "tasks.json")) ?? new JArray(),
                     Checklists = ReadFile<JArray>(Path.Combine(customerLicenseId, "checklists.json")) ?? new JArray(),
+                    AuditForms = ReadFile<JObject>(Path.Combine(customerLicenseId, "auditforms.json")) ?? new JObject(),
                 };
                 tenants[customerLicenseId] = tenant;
             }
