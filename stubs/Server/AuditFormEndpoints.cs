@@ -211,6 +211,30 @@ namespace SYDALIX.Server
                 };
                 return Api.Success(answer, "Record " + id + " last updated " + answer.SelectToken("RecordLastUpdated.LastUpdatedDateTime") + ".");
             })));
+
+            // The references (links, files, system records) kept on an audit, or its photos (isMedia=True).
+            app.MapGet("/msa/Common/GetReference", Api.Handler(context => Api.WithSession(context, store, session =>
+            {
+                string id = Api.Query(context, "recordId");
+                JObject record = FindRecord(store.GetTenant(session.CustomerLicenseId).Audits, id);
+                if (record == null)
+                {
+                    return Api.NotFound("There is no record " + id + ".");
+                }
+                bool media = string.Equals(Api.Query(context, "isMedia"), "true", StringComparison.OrdinalIgnoreCase);
+                var references = record[media ? "Photos" : "References"] as JArray ?? new JArray();
+                var answer = new JObject
+                {
+                    ["RecordReferenceModel"] = new JObject
+                    {
+                        ["RecordReferences"] = references,
+                        ["Count"] = references.Count,
+                        ["IsResiprocal"] = false,
+                        ["FileSizeLimitInBytes"] = 10485760,
+                    },
+                };
+                return Api.Success(answer, references.Count + " references of record " + id + ".");
+            })));
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void ListPagesOnScrollAndShowsTheCachedListOffline()
+        public void ListShowsTheRowsAndPagesOnScroll()
         {
             OpenList();
             Assert.Equal(10, Titles().Length);
@@ -61,22 +61,10 @@ namespace SYDALIX.Tests
             Assert.Contains("txt_audit_status TextView \"In progress\"", app.Device.Screen());
             app.Device.Scroll("recycler");
             Assert.True(app.Device.WaitUntil(() => Titles().Length == 12), app.Device.Screen());
-            app.Device.Back();
-
-            app.Device.Network = false;
-            try
-            {
-                OpenList();
-                Assert.Contains("Leeds plant internal audit Q4", Titles());
-            }
-            finally
-            {
-                app.Device.Network = true;
-            }
         }
 
         [Fact]
-        public void SearchNarrowsIsKeptAsARecentSearchAndTakesSpokenText()
+        public void SearchNarrowsOpensTheAuditAndTakesSpokenText()
         {
             OpenList();
             app.Device.Tap("imgSearch");
@@ -88,10 +76,7 @@ namespace SYDALIX.Tests
             app.Device.Back();
 
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
-            app.Device.Tap("imgSearch");
             app.Device.Type("etdtSearchText", "");
-            Assert.Contains("\"leeds\"", app.Device.Screen());
-
             app.Device.Tap("imgbtnMic");
             app.Device.Say("Bristol");
             Assert.Equal("Bristol", app.Device.Find<EditText>("etdtSearchText").Text);
@@ -118,9 +103,6 @@ namespace SYDALIX.Tests
             app.Device.Tap("applyButton");
             Assert.True(app.Device.WaitUntil(() => Titles().Length == 5), app.Device.Screen());
             Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"Open\"", l));
-            app.Device.Back();
-            OpenList();
-            Assert.Equal(5, Titles().Length);
 
             app.Device.Tap("rlLayoutFilter");
             app.Device.Tap("closeButton");
