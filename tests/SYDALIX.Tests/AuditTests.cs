@@ -64,7 +64,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void SearchNarrowsOpensTheAuditAndTakesSpokenText()
+        public void SearchNarrowsIsOfferedAgainAndTakesSpokenText()
         {
             OpenList();
             app.Device.Tap("imgSearch");
@@ -76,6 +76,13 @@ namespace SYDALIX.Tests
             app.Device.Back();
 
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
+            app.Device.Tap("tvCancel");
+            app.Device.Tap("imgSearch");
+            app.Device.Tap("etdtSearchText");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("\"leeds\"")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("RecentSearchesRecycler", 0);
+            Assert.True(app.Device.WaitUntil(() => Titles().Length == 4), app.Device.Screen());
             app.Device.Type("etdtSearchText", "");
             app.Device.Tap("imgbtnMic");
             app.Device.Say("Bristol");

@@ -147,6 +147,19 @@ namespace Android.Views
                 if (visibility != value)
                 {
                     visibility = value;
+                    if (value != ViewStates.Visible)
+                    {
+                        // As on Android, a view that goes away takes the focus of what it holds with it.
+                        var focused = FindWindow()?.CurrentFocus;
+                        for (View v = focused; v != null; v = v.Parent as View)
+                        {
+                            if (v == this)
+                            {
+                                focused.ClearFocus();
+                                break;
+                            }
+                        }
+                    }
                     OnVisibilityChanged(this, value);
                 }
             }

@@ -330,6 +330,7 @@ namespace SYDALIX.Controller.Audit
         {
             if (e.HasFocus)
             {
+                ShowRecentSearch();
             }
         }
 
@@ -1146,7 +1147,7 @@ namespace SYDALIX.Controller.Audit
 
         public void ShowResultForRecentSearchTap(string text)
         {
-            auditListViewModel.FilterSearchResults(SearchText.Text.Trim(), listAdapter.NotifyDataSetChanged);
+            auditListViewModel.FilterSearchResults(text.Trim(), listAdapter.NotifyDataSetChanged);
             RemoveSearchFragment();
         }
 
