@@ -3,7 +3,7 @@ namespace AlteRix
     /// <summary>
     /// Model of an audit being created or edited
     /// </summary>
-    public interface IAuditCreateModel
+    public interface IAuditCreateModel : Form
     {
     }
 }

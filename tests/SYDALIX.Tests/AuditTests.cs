@@ -42,14 +42,33 @@ namespace SYDALIX.Tests
 
             app.Device.Item("rcyRecentlyUpdated", 0);
             Assert.Contains("\"Site inspection\"", app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditCreateActivity"), app.Device.Screen());
+            Assert.Equal("Internal audit", app.Device.Find<TextView>("tv_AuditType").Text);
             app.Device.Back();
+            app.DismissDialogs();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "FindingsHomeActivity"), app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("rcyRecentlyUpdated", 1);
             Assert.Equal("AuditListActivity", app.Device.Current.GetType().Name);
-            app.Device.Back();
+        }
+
+        [Fact]
+        public void ChecklistPickedStartsAnAuditOfTheChosenType()
+        {
             Thread.Sleep(1100);
             app.Device.Item("rcyRecentlyUpdated", 2);
-            Assert.Equal("CheckListActivity", app.Device.Current.GetType().Name);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("CL-7006")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recyclerViewComplist", 2);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("\"Site inspection\"")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditCreateActivity"), app.Device.Screen());
+            Assert.Equal("Site inspection", app.Device.Find<TextView>("tv_AuditType").Text);
+            var chosen = typeof(SYDALIX.Controller.Audit.AuditCreateActivity).GetField("checkList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Assert.Equal("Warehouse safety walk", ((AuditCheckListModel)chosen).Title);
         }
 
         [Fact]
