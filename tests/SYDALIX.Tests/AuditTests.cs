@@ -110,6 +110,46 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void OpenedAuditIsDownloadedItsRowOpensReferencesAndPhotosAndTheCopyIsRemoved()
+        {
+            OpenList();
+            int row = System.Array.IndexOf(Titles(), "Lyon plant environmental audit");
+            app.Device.Item("recycler", row);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
+            string tag = SharedAppManager.Instance.GetDatabaseTag(9107);
+            Assert.NotNull(RealmManager.GetObject<AuditDetailResponse>(tag));
+            app.Device.Back();
+            app.Device.Network = false;
+            try
+            {
+                OpenList();
+                Assert.Equal(new[] { "Lyon plant environmental audit" }, Titles());
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+            app.Device.Back();
+            OpenList();
+            row = System.Array.IndexOf(Titles(), "Lyon plant environmental audit");
+
+            app.Device.Item("recycler", row, "ll_attachments");
+            Assert.Equal("ReferenceListActivity", app.Device.Current.GetType().Name);
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", row, "ll_images");
+            Assert.Equal("GalleryGridLayout", app.Device.Current.GetType().Name);
+            app.Device.Back();
+
+            app.Device.Item("recycler", row, "group_popup");
+            app.Device.Menu(DisplayStrings.Common.Remove.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => RealmManager.GetObject<AuditDetailResponse>(tag) == null), app.Device.Screen());
+        }
+
+        [Fact]
         public void FilterAndSortChangeTheRowsAreKeptAndClearRestores()
         {
             OpenList();

@@ -549,12 +549,18 @@ namespace Android.Views
 
         public void Inflate(int menuRes, IMenu menu)
         {
+            // As on Android, the menu's XML is read as an XML resource, so a <menu> kept under layout/ serves too.
+            string folder = "menu";
             string name = Android.Content.Res.ResourceTable.NameOf("Menu", menuRes);
+            if (name == null && (name = Android.Content.Res.ResourceTable.NameOf("Layout", menuRes)) != null)
+            {
+                folder = "layout";
+            }
             if (name == null)
             {
                 throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + menuRes.ToString("x") + " is not a menu");
             }
-            var doc = Android.Content.Res.ResourceTable.LoadXml("menu", name);
+            var doc = Android.Content.Res.ResourceTable.LoadXml(folder, name);
             if (doc?.Root == null)
             {
                 throw new InflateException("Menu file Resources/menu/" + name + ".xml is not in the app assembly");
