@@ -98,6 +98,14 @@ namespace SYDALIX.Server
         /// </summary>
         public static async Task<JObject> ReadJson(HttpContext context)
         {
+            return await ReadJsonToken(context) as JObject ?? new JObject();
+        }
+
+        /// <summary>
+        /// The JSON posted, object or array (a list of fields), a JSON string that holds JSON read as that JSON; null when none.
+        /// </summary>
+        public static async Task<JToken> ReadJsonToken(HttpContext context)
+        {
             string text;
             using (var reader = new StreamReader(context.Request.Body, Encoding.UTF8))
             {
@@ -108,7 +116,7 @@ namespace SYDALIX.Server
             {
                 token = ParseOrNull((string)token);
             }
-            return token as JObject ?? new JObject();
+            return token;
         }
 
         public static async Task<Dictionary<string, string>> ReadForm(HttpContext context)

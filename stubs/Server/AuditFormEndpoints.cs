@@ -26,163 +26,25 @@ namespace SYDALIX.Server
                 {
                     return Api.NotFound("There is no audit " + id + ".");
                 }
-                JObject form = Form(tenant, (string)audit["SubType"]);
-                if (form == null)
+                JObject model = DetailModel(tenant, audit, session);
+                if (model == null)
                 {
                     return Api.NotFound("There is no form for the audit type " + audit["SubType"] + ".");
                 }
-                JToken status = audit["Status"];
-                JObject state = State(tenant, (string)status?["name"]);
-                bool editable = string.Equals((string)audit["AssignedTo"], session.UserName, StringComparison.OrdinalIgnoreCase)
-                    && !AuditEndpoints.IsClosed(status?["name"]);
-
-                var fields = new JArray
-                {
-                    new JObject
-                    {
-                        ["FieldName"] = "State",
-                        ["FieldLabel"] = "State",
-                        ["FieldType"] = "DataFieldDisplayState",
-                        ["Value"] = new JObject { ["Id"] = status?["id"], ["Name"] = status?["name"], ["StatusCode"] = state?["StatusCode"] },
-                    },
-                };
-                foreach (JObject field in Entries(form, "Fields"))
-                {
-                    var item = new JObject
-                    {
-                        ["FieldName"] = field["Name"],
-                        ["FieldLabel"] = field["DisplayName"],
-                        ["FieldType"] = field["FieldType"],
-                        ["IsMandatory"] = field["Mandatory"] ?? false,
-                        ["IsEditable"] = editable,
-                        ["AllowMultiple"] = field["AllowMultiple"] ?? false,
-                        ["Value"] = DetailValue(field, audit[(string)field["Record"]]),
-                    };
-                    if (field["Options"] != null)
-                    {
-                        item["Options"] = new JArray(Entries(field, "Options").Select(o => new JObject { ["Id"] = o["Id"], ["DisplayValue"] = o["Value"] }));
-                    }
-                    fields.Add(item);
-                }
-
-                var sections = new JArray();
-                foreach (JObject section in Entries(form, "Sections"))
-                {
-                    var questions = new JArray();
-                    foreach (JObject template in Entries(section, "Questions"))
-                    {
-                        var question = (JObject)template.DeepClone();
-                        question["DisplayTitle"] = template["Title"];
-                        question["OrderNumber"] = questions.Count + 1;
-                        question["ElementType"] = "Question";
-                        // The app writes into Answer when a question is answered: always send one.
-                        JToken saved = audit.SelectToken("Answers['" + template["InternalId"] + "']");
-                        question["Answer"] = new JObject
-                        {
-                            ["Value"] = saved?["Value"],
-                            ["NotApplicable"] = saved?["NotApplicable"] ?? false,
-                            ["Remarks"] = saved?["Remarks"],
-                        };
-                        questions.Add(question);
-                    }
-                    sections.Add(new JObject
-                    {
-                        ["InternalId"] = section["InternalId"],
-                        ["Title"] = section["Title"],
-                        ["DisplayTitle"] = section["Title"],
-                        ["OrderNumber"] = sections.Count + 1,
-                        ["ElementType"] = "Section",
-                        ["Elements"] = questions,
-                    });
-                }
-                var protocol = (JObject)form["Protocol"].DeepClone();
-                protocol["Elements"] = sections;
-
-                var model = new JObject
-                {
-                    ["InternalId"] = audit["InternalId"],
-                    ["VersionItemId"] = audit["InternalId"],
-                    ["DataFields"] = fields,
-                    ["Transitions"] = editable ? Entries(state, "Transitions").DeepClone() : new JArray(),
-                    ["Protocol"] = protocol,
-                };
                 return Api.Success(new JObject { ["AuditModel"] = model }, "Audit " + id + ".");
             })));
 
-            // AuditCreateResponse: the empty form of an audit type: its type (TopLayout), its title field (MidLayout), its
-            // other header fields (BodyList.AuditConfiguration), the first state as the initial one and its transitions.
+            // AuditCreateResponse: the empty form of an audit type (see FormEntity).
             app.MapGet("/msa/audit/GetForm/{subTypeKey}", Api.Handler(context => Api.WithSession(context, store, session =>
             {
                 string key = (string)context.Request.RouteValues["subTypeKey"];
                 Tenant tenant = store.GetTenant(session.CustomerLicenseId);
-                JObject form = Form(tenant, key);
-                JObject initial = Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault();
-                if (form == null || initial == null)
+                JObject entity = FormEntity(tenant, key, null, session);
+                if (entity == null)
                 {
                     return Api.NotFound("There is no form for the audit type " + key + ".");
                 }
-                string typeName = AuditEndpoints.SubTypeName(tenant, key);
-                var typeField = new JObject
-                {
-                    ["Name"] = "RecordType",
-                    ["DisplayName"] = "Type",
-                    ["FieldType"] = "DataFieldString",
-                    ["ReadOnly"] = true,
-                    ["Value"] = typeName,
-                    ["PlainValue"] = typeName,
-                    ["Options"] = new JArray(),
-                };
-                var fields = Entries(form, "Fields").OfType<JObject>().Select(f => new JObject
-                {
-                    ["Name"] = f["Name"],
-                    ["DisplayName"] = f["DisplayName"],
-                    ["FieldType"] = f["FieldType"],
-                    ["Mandatory"] = f["Mandatory"] ?? false,
-                    ["ReadOnly"] = false,
-                    ["NodeType"] = f["NodeType"],
-                    ["AllowMultiple"] = f["AllowMultiple"] ?? false,
-                    ["Options"] = f["Options"]?.DeepClone() ?? new JArray(),
-                    ["Value"] = null,
-                }).ToList();
-                var titleFields = fields.Where(f => (string)f["FieldType"] == "DataFieldTitle").ToList();
-
-                var entity = new JObject
-                {
-                    ["Form"] = new JObject
-                    {
-                        ["Header"] = new JArray
-                        {
-                            new JObject { ["Name"] = "TopLayout", ["Fields"] = new JArray { typeField } },
-                            new JObject { ["Name"] = "MidLayout", ["Fields"] = new JArray(titleFields) },
-                        },
-                        ["BodyList"] = new JObject
-                        {
-                            ["AuditConfiguration"] = new JArray
-                            {
-                                new JObject
-                                {
-                                    ["Name"] = "AuditDetails",
-                                    ["DisplayName"] = "Audit details",
-                                    ["Fields"] = new JArray(fields.Except(titleFields)),
-                                },
-                            },
-                        },
-                    },
-                    ["State"] = new JObject
-                    {
-                        ["StateKey"] = initial["Name"],
-                        ["StateId"] = initial["Id"],
-                        ["StateTitle"] = initial["Name"],
-                        ["DisplayName"] = initial["Name"],
-                        ["ProgressPercentage"] = initial["Progress"],
-                        ["SuperStatus"] = initial["SuperStatus"],
-                    },
-                    ["InitialState"] = initial["Name"],
-                    ["Transitions"] = Entries(initial, "Transitions").DeepClone(),
-                    ["RecordEditable"] = true,
-                    ["SubType"] = key,
-                };
-                return Api.Success(new JObject { ["Entity"] = entity }, "Create form of " + typeName + ".");
+                return Api.Success(new JObject { ["Entity"] = entity }, "Create form of " + AuditEndpoints.SubTypeName(tenant, key) + ".");
             })));
 
             // RecordLastUpdatedModel: when an audit or a checklist was last changed (its LastUpdated, taken as UTC) and by whom.
@@ -238,10 +100,191 @@ namespace SYDALIX.Server
         }
 
         /// <summary>
+        /// The audit's AuditDetailModel: its data fields, its state's transitions (for the user it is assigned to) and its
+        /// type's protocol, each question with the answer kept under the record's Answers (by question id); null without a form.
+        /// </summary>
+        internal static JObject DetailModel(Tenant tenant, JObject audit, Session session)
+        {
+            JObject form = Form(tenant, (string)audit["SubType"]);
+            if (form == null)
+            {
+                return null;
+            }
+            JToken status = audit["Status"];
+            JObject state = State(tenant, (string)status?["name"]);
+            bool editable = IsEditable(audit, session);
+
+            var fields = new JArray
+            {
+                new JObject
+                {
+                    ["FieldName"] = "State",
+                    ["FieldLabel"] = "State",
+                    ["FieldType"] = "DataFieldDisplayState",
+                    ["Value"] = new JObject { ["Id"] = status?["id"], ["Name"] = status?["name"], ["StatusCode"] = state?["StatusCode"] },
+                },
+            };
+            foreach (JObject field in Entries(form, "Fields"))
+            {
+                var item = new JObject
+                {
+                    ["FieldName"] = field["Name"],
+                    ["FieldLabel"] = field["DisplayName"],
+                    ["FieldType"] = field["FieldType"],
+                    ["IsMandatory"] = field["Mandatory"] ?? false,
+                    ["IsEditable"] = editable,
+                    ["AllowMultiple"] = field["AllowMultiple"] ?? false,
+                    ["Value"] = DetailValue(field, audit[(string)field["Record"]]),
+                };
+                if (field["Options"] != null)
+                {
+                    item["Options"] = new JArray(Entries(field, "Options").Select(o => new JObject { ["Id"] = o["Id"], ["DisplayValue"] = o["Value"] }));
+                }
+                fields.Add(item);
+            }
+
+            var sections = new JArray();
+            foreach (JObject section in Entries(form, "Sections"))
+            {
+                var questions = new JArray();
+                foreach (JObject template in Entries(section, "Questions"))
+                {
+                    var question = (JObject)template.DeepClone();
+                    question["DisplayTitle"] = template["Title"];
+                    question["OrderNumber"] = questions.Count + 1;
+                    question["ElementType"] = "Question";
+                    // The app writes into Answer when a question is answered: always send one.
+                    JToken saved = audit.SelectToken("Answers['" + template["InternalId"] + "']");
+                    question["Answer"] = new JObject
+                    {
+                        ["Value"] = saved?["Value"],
+                        ["NotApplicable"] = saved?["NotApplicable"] ?? false,
+                        ["Remarks"] = saved?["Remarks"],
+                    };
+                    questions.Add(question);
+                }
+                sections.Add(new JObject
+                {
+                    ["InternalId"] = section["InternalId"],
+                    ["Title"] = section["Title"],
+                    ["DisplayTitle"] = section["Title"],
+                    ["OrderNumber"] = sections.Count + 1,
+                    ["ElementType"] = "Section",
+                    ["Elements"] = questions,
+                });
+            }
+            var protocol = (JObject)form["Protocol"].DeepClone();
+            protocol["Elements"] = sections;
+
+            return new JObject
+            {
+                ["InternalId"] = audit["InternalId"],
+                ["VersionItemId"] = audit["InternalId"],
+                ["DataFields"] = fields,
+                ["Transitions"] = editable ? Entries(state, "Transitions").DeepClone() : new JArray(),
+                ["Protocol"] = protocol,
+            };
+        }
+
+        /// <summary>
+        /// An audit type's form as AuditFormDetailModel reads it: its type (TopLayout), its title field (MidLayout), its other
+        /// header fields (BodyList.AuditConfiguration), the state and its transitions. Without an audit, the empty create
+        /// form in the first state; with one, the form filled in from the record (as audit/create answers). Null without a form.
+        /// </summary>
+        internal static JObject FormEntity(Tenant tenant, string key, JObject audit, Session session)
+        {
+            JObject form = Form(tenant, key);
+            JObject initial = Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault();
+            if (form == null || initial == null)
+            {
+                return null;
+            }
+            JObject state = audit == null ? initial : State(tenant, (string)audit.SelectToken("Status.name")) ?? initial;
+            bool editable = audit == null || IsEditable(audit, session);
+            string typeName = AuditEndpoints.SubTypeName(tenant, key);
+            var typeField = new JObject
+            {
+                ["Name"] = "RecordType",
+                ["DisplayName"] = "Type",
+                ["FieldType"] = "DataFieldString",
+                ["ReadOnly"] = true,
+                ["Value"] = typeName,
+                ["PlainValue"] = typeName,
+                ["Options"] = new JArray(),
+            };
+            var fields = Entries(form, "Fields").OfType<JObject>().Select(f => new JObject
+            {
+                ["Name"] = f["Name"],
+                ["DisplayName"] = f["DisplayName"],
+                ["FieldType"] = f["FieldType"],
+                ["Mandatory"] = f["Mandatory"] ?? false,
+                ["ReadOnly"] = !editable,
+                ["NodeType"] = f["NodeType"],
+                ["AllowMultiple"] = f["AllowMultiple"] ?? false,
+                ["Options"] = f["Options"]?.DeepClone() ?? new JArray(),
+                ["Value"] = audit == null ? null : DetailValue(f, audit[(string)f["Record"]]),
+            }).ToList();
+            var titleFields = fields.Where(f => (string)f["FieldType"] == "DataFieldTitle").ToList();
+
+            var entity = new JObject
+            {
+                ["Form"] = new JObject
+                {
+                    ["Header"] = new JArray
+                    {
+                        new JObject { ["Name"] = "TopLayout", ["Fields"] = new JArray { typeField } },
+                        new JObject { ["Name"] = "MidLayout", ["Fields"] = new JArray(titleFields) },
+                    },
+                    ["BodyList"] = new JObject
+                    {
+                        ["AuditConfiguration"] = new JArray
+                        {
+                            new JObject
+                            {
+                                ["Name"] = "AuditDetails",
+                                ["DisplayName"] = "Audit details",
+                                ["Fields"] = new JArray(fields.Except(titleFields)),
+                            },
+                        },
+                    },
+                },
+                ["State"] = new JObject
+                {
+                    ["StateKey"] = state["Name"],
+                    ["StateId"] = state["Id"],
+                    ["StateTitle"] = state["Name"],
+                    ["DisplayName"] = state["Name"],
+                    ["ProgressPercentage"] = state["Progress"],
+                    ["SuperStatus"] = state["SuperStatus"],
+                },
+                ["InitialState"] = initial["Name"],
+                ["Transitions"] = editable ? Entries(state, "Transitions").DeepClone() : new JArray(),
+                ["RecordEditable"] = editable,
+                ["SubType"] = key,
+            };
+            if (audit != null)
+            {
+                entity["InternalId"] = audit["InternalId"];
+                entity["VersionItemId"] = audit["InternalId"];
+                entity["Title"] = audit["Title"];
+            }
+            return entity;
+        }
+
+        /// <summary>
+        /// Whether the session's user may change the audit: it is assigned to them and not closed.
+        /// </summary>
+        internal static bool IsEditable(JObject audit, Session session)
+        {
+            return string.Equals((string)audit["AssignedTo"], session.UserName, StringComparison.OrdinalIgnoreCase)
+                && !AuditEndpoints.IsClosed(audit.SelectToken("Status.name"));
+        }
+
+        /// <summary>
         /// The value of a detail data field from the record's value, in the shape AuditDatafieldConverter reads: a location
         /// list as [{Id, Value}], a drop-down as the {Id, Value} of its option, anything else as its text.
         /// </summary>
-        private static JToken DetailValue(JObject field, JToken value)
+        internal static JToken DetailValue(JObject field, JToken value)
         {
             if (value == null || value.Type == JTokenType.Null)
             {
@@ -259,22 +302,22 @@ namespace SYDALIX.Server
             }
         }
 
-        private static JObject FindRecord(JArray records, string id)
+        internal static JObject FindRecord(JArray records, string id)
         {
             return records.OfType<JObject>().FirstOrDefault(r => (string)r["InternalId"] == id);
         }
 
-        private static JObject Form(Tenant tenant, string subTypeKey)
+        internal static JObject Form(Tenant tenant, string subTypeKey)
         {
             return subTypeKey == null ? null : tenant.AuditForms.SelectToken("Forms")?[subTypeKey] as JObject;
         }
 
-        private static JObject State(Tenant tenant, string name)
+        internal static JObject State(Tenant tenant, string name)
         {
             return Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault(s => (string)s["Name"] == name);
         }
 
-        private static JArray Entries(JObject body, string name)
+        internal static JArray Entries(JObject body, string name)
         {
             return body?[name] as JArray ?? new JArray();
         }

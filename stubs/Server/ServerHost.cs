@@ -76,6 +76,7 @@ namespace SYDALIX.Server
             HomeEndpoints.Map(app, store);
             AuditEndpoints.Map(app, store);
             AuditFormEndpoints.Map(app, store);
+            AuditWorkEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
 
