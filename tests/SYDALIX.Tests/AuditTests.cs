@@ -150,6 +150,38 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void ConductAnswersAQuestionSavesItAndItComesBackOnReopening()
+        {
+            OpenList();
+            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Questions answered 2 Of 5")), app.Device.Screen());
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            Assert.Equal("AuditQuestionnaireActivity", app.Device.Current.GetType().Name);
+            Thread.Sleep(1100);
+            app.Device.Item("RecyclerView", 1, "threeRadioButton");
+            app.Device.Back();
+            app.Device.Tap("UpdateEntroy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9102);
+            Assert.True(app.Device.WaitUntil(() => (int?)audit.SelectToken("Answers.8211.Value.Id") == 82112), audit["Answers"]?.ToString());
+            app.DismissDialogs();
+
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
+            // The downloaded copy removed, the audit is fetched again from the server.
+            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"), "group_popup");
+            app.Device.Menu(DisplayStrings.Common.Remove.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            Assert.Contains("threeRadioButton RadioButton \"\" [x]", app.Device.Screen());
+        }
+
+        [Fact]
         public void FilterAndSortChangeTheRowsAreKeptAndClearRestores()
         {
             OpenList();

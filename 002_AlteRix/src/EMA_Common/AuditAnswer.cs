@@ -10,6 +10,7 @@ namespace AlteRix
     public class AuditAnswer : RealmObject
     {
         [JsonProperty]
+        [JsonConverter(typeof(AuditDatafieldConverter))]
         public AuditDatafieldValues Value { get; set; }
         [JsonProperty]
         public bool NotApplicable { get; set; }

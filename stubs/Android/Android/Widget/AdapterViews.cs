@@ -33,7 +33,7 @@ namespace Android.Widget
         private IOnItemLongClickListener itemLongClickListener;
         private IOnItemSelectedListener itemSelectedListener;
         private DataSetObserver observer;
-        private bool layoutPosted;
+        protected bool layoutPosted;
 
         protected AdapterView(Context context) : base(context)
         {
@@ -914,6 +914,11 @@ namespace Android.Widget
                 return false;
             }
             var row = rows[position];
+            if (row.View != null && row.View.HasOnClickListeners)
+            {
+                // As on Android, a row view with its own click listener takes the tap.
+                return row.View.Tap();
+            }
             return row.Child < 0 ? TapGroup(row.Group) : TapChild(row.Group, row.Child);
         }
 
@@ -924,6 +929,7 @@ namespace Android.Widget
                 base.LayoutItems();
                 return;
             }
+            layoutPosted = false;
             rows.Clear();
             RemoveAllViews();
             int groups = expandableAdapter.GroupCount;

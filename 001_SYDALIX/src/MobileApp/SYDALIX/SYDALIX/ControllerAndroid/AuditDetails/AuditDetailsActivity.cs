@@ -436,7 +436,7 @@ namespace SYDALIX.Controller.Audit
             AuditItemType itemType = datasourceItem.Type;
             switch (itemType)
             {
-                case AuditItemType.Header:
+                case AuditItemType.Section:
 
                     AuditBaseItem childItem;
                     try
@@ -478,7 +478,7 @@ namespace SYDALIX.Controller.Audit
                 case AuditItemType.AuditHeader:
 
                     break;
-                case AuditItemType.Section:
+                case AuditItemType.Header:
 
                     break;
 
@@ -1009,7 +1009,7 @@ namespace SYDALIX.Controller.Audit
             AuditItemType itemType = datasourceItem.Type;
             switch (itemType)
             {
-                case AuditItemType.Header:
+                case AuditItemType.Section:
 
                     AuditBaseItem childItem = (datasourceItem as AuditSectionItem).SectionDisplayDatasource[childPosition];
                     switch (childItem.Type)
@@ -1046,7 +1046,7 @@ namespace SYDALIX.Controller.Audit
 
                     ViewModel.NavigateToAuditAssociationsPage();
                     break;
-                case AuditItemType.Section:
+                case AuditItemType.Header:
 
                     break;
 
