@@ -42,9 +42,9 @@ namespace Realms
                     if (element != null && property.SetMethod == null && property.PropertyType.IsInterface)
                     {
                         FieldInfo field = t.GetField("<" + property.Name + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                        if (field != null && field.FieldType.IsAssignableFrom(typeof(List<>).MakeGenericType(element)))
+                        if (field != null && field.FieldType.IsAssignableFrom(typeof(RealmList<>).MakeGenericType(element)))
                         {
-                            listFields.Add(new KeyValuePair<FieldInfo, Type>(field, typeof(List<>).MakeGenericType(element)));
+                            listFields.Add(new KeyValuePair<FieldInfo, Type>(field, typeof(RealmList<>).MakeGenericType(element)));
                         }
                     }
                 }

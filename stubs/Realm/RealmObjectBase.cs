@@ -83,7 +83,7 @@ namespace Realms
                     return list;
                 }
 
-                var created = new List<T>();
+                var created = new RealmList<T>();
                 managedValues[propertyName] = created;
                 return created;
             }

@@ -182,6 +182,53 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void SubmitIsOfferedOnceEveryQuestionIsAnsweredAndCompletesTheAudit()
+        {
+            OpenList();
+            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Lyon plant environmental audit"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Tap("SubmitEntropy");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditPreviewActivity"), app.Device.Screen());
+            Assert.False(app.Device.Find<Button>("btn_submit").Enabled);
+            app.Device.Back();
+
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            Thread.Sleep(1100);
+            app.Device.Item("RecyclerView", 0, "threeRadioButton");
+            TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "3");
+            TypeInItem("AuditListRecycler", 2, Resource.Id.Answer, "Register up to date");
+            app.Device.Tap("NextbtnAudit");
+            Thread.Sleep(1100);
+            app.Device.Item("RecyclerView", 0, "threeRadioButton");
+            TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "2");
+            app.Device.Back();
+            app.Device.Tap("SubmitEntropy");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditPreviewActivity"), app.Device.Screen());
+            Assert.True(app.Device.Find<Button>("btn_submit").Enabled, app.Device.Screen());
+            app.Device.Tap("btn_submit");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9107);
+            Assert.True(app.Device.WaitUntil(() => (string)audit.SelectToken("Status.name") == "Completed" || (string)audit["State"] == "Completed"), audit.ToString());
+            Assert.Equal("Register up to date", (string)audit.SelectToken("Answers.8113.Value"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Audit 9107 submitted: Completed.")), app.Device.Screen());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
+            var rows = app.Device.Screen().Split('\n');
+            int title = System.Array.FindIndex(rows, l => l.Contains("\"Lyon plant environmental audit\""));
+            Assert.Contains(rows.Skip(title).TakeWhile(l => !l.TrimStart().StartsWith("[")), l => l.Contains("txt_audit_status TextView \"Completed\""));
+        }
+
+        private void TypeInItem(string list, int index, int id, string text)
+        {
+            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)app.Device.Find(list)).Children[index];
+            var field = item.FindViewById<EditText>(id);
+            field.RequestFocus();
+            field.Text = text;
+            app.Device.Settle();
+        }
+
+        [Fact]
         public void FilterAndSortChangeTheRowsAreKeptAndClearRestores()
         {
             OpenList();

@@ -181,7 +181,7 @@ namespace SYDALIX.Views.Audit
                     Answer.LayoutParameters.Width = -1;
                     Answer.LayoutParameters.Height = -1;
                     break;
-                case QuestionType.MultiText:
+                case QuestionType.Text:
                     Answer.SetSingleLine(false);
                     Answer.SetPadding(10, 10, 10, 10);
                     Answer.Gravity = GravityFlags.Top;
@@ -243,7 +243,7 @@ namespace SYDALIX.Views.Audit
                         Answer.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(_ViewModel.MaxLength) });
                     }
                     break;
-                case QuestionType.Text:
+                case QuestionType.MultiText:
                 case QuestionType.Image:
                 default:
                     break;
@@ -274,7 +274,7 @@ namespace SYDALIX.Views.Audit
             {
                 switch (_ViewModel.Type)
                 {
-                    case QuestionType.MultiText:
+                    case QuestionType.Text:
                         if(Answer.Text.ToString() != _ViewModel.AnswerText)
                         {
                             if (_ViewModel.AnswerText != null || !string.IsNullOrEmpty(Answer.Text.ToString()))
@@ -305,7 +305,7 @@ namespace SYDALIX.Views.Audit
                         }
                         break;
                     case QuestionType.DropDown:
-                    case QuestionType.Text:
+                    case QuestionType.MultiText:
                         break;
                     default:
                         break;
@@ -321,7 +321,7 @@ namespace SYDALIX.Views.Audit
             {
                 switch (_ViewModel.Type)
                 {
-                    case QuestionType.MultiText:
+                    case QuestionType.Text:
                         ItemSelected.Invoke(BottomItem.ItemTextChanged);
                         _ViewModel.SaveText(Answer.Text);
                         break;
@@ -341,7 +341,7 @@ namespace SYDALIX.Views.Audit
                         }
                         break;
                     case QuestionType.DropDown:
-                    case QuestionType.Text:
+                    case QuestionType.MultiText:
                         break;
                     default:
                         break;
