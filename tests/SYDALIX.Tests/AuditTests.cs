@@ -55,6 +55,22 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void CreateRefusesAnAuditWithoutItsRequiredFields()
+        {
+            var audits = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits;
+            int before = audits.Count;
+            app.Device.Item("rcyRecentlyUpdated", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditCreateActivity"), app.Device.Screen());
+            app.Device.Tap("btn_UpdateEntropy");
+            string message = DisplayStrings.Common.PleaseComplete.Localised();
+            Assert.Contains(Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>(), d => d.Message.StartsWith(message) && d.Message.Contains("Title"));
+            Assert.Equal(before, audits.Count);
+            app.DismissDialogs();
+        }
+
+        [Fact]
         public void ChecklistPickedStartsAnAuditOfTheChosenType()
         {
             Thread.Sleep(1100);
