@@ -55,7 +55,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void CreateRefusesAnAuditWithoutItsRequiredFields()
+        public void CreateShowsTheFormAndRefusesAnAuditWithoutItsRequiredFields()
         {
             var audits = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits;
             int before = audits.Count;
@@ -68,6 +68,8 @@ namespace SYDALIX.Tests
             Assert.Contains(Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>(), d => d.Message.StartsWith(message) && d.Message.Contains("Title"));
             Assert.Equal(before, audits.Count);
             app.DismissDialogs();
+            app.Device.Item("listView1", 0);
+            Assert.Contains("headerText TextView \"Location *\"", app.Device.Screen());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for Android (Mono.Android): Android.Views.View, keeping its state, firing its listeners and events; no drawing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -386,7 +387,28 @@ namespace Android.Views
 
         public T FindViewById<T>(int id) where T : View
         {
-            return FindViewById(id) as T;
+            var view = FindViewById(id);
+            if (view == null || view is T)
+            {
+                return view as T;
+            }
+            // A layout that holds the id on two views of different kinds: the one of the kind asked for.
+            return Descendants(this).FirstOrDefault(v => v.Id == id && v is T) as T;
+        }
+
+        private static IEnumerable<View> Descendants(View view)
+        {
+            yield return view;
+            if (view is ViewGroup group)
+            {
+                foreach (var child in group.Children.ToList())
+                {
+                    foreach (var v in Descendants(child))
+                    {
+                        yield return v;
+                    }
+                }
+            }
         }
 
         public T RequireViewById<T>(int id) where T : View
