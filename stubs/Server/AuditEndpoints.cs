@@ -80,7 +80,7 @@ namespace SYDALIX.Server
                     audits = audits.Where(a => card.Counts(a.Row));
                 }
 
-                foreach (JObject filter in Entries(body, "filters").OfType<JObject>())
+                foreach (JObject filter in AuditFormEndpoints.Entries(body, "filters").OfType<JObject>())
                 {
                     string alias = Api.Field(filter, "alias");
                     if (!Fields.Any(f => f.FilterType != null && f.Alias == alias))
@@ -88,11 +88,11 @@ namespace SYDALIX.Server
                         return Api.Invalid("The audit list cannot be filtered by " + alias + ".");
                     }
                     string value = Api.Field(filter, "value");
-                    var values = Entries(filter, "arrValue").Select(v => (string)v).ToList();
+                    var values = AuditFormEndpoints.Entries(filter, "arrValue").Select(v => (string)v).ToList();
                     audits = audits.Where(a => Matches(Candidates(a, alias), value, values));
                 }
 
-                var sort = Entries(body, "columnDefinitions").OfType<JObject>()
+                var sort = AuditFormEndpoints.Entries(body, "columnDefinitions").OfType<JObject>()
                     .FirstOrDefault(c => Is(Api.Field(c, "sorting"), "Asc") || Is(Api.Field(c, "sorting"), "Desc"));
                 if (sort != null)
                 {
@@ -303,11 +303,6 @@ namespace SYDALIX.Server
         {
             JToken subType = tenant.Menu?.SelectTokens("$..SubTypes[*]").FirstOrDefault(s => (string)s["SubTypeKey"] == key);
             return (string)subType?["SubTypeName"] ?? key;
-        }
-
-        private static JArray Entries(JObject body, string name)
-        {
-            return body.GetValue(name, StringComparison.OrdinalIgnoreCase) as JArray ?? new JArray();
         }
 
         private static string Join(JToken list, string field)

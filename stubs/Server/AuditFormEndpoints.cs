@@ -314,12 +314,13 @@ namespace SYDALIX.Server
 
         internal static JObject State(Tenant tenant, string name)
         {
-            return Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault(s => (string)s["Name"] == name);
+            return Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault(s => string.Equals((string)s["Name"], name, StringComparison.OrdinalIgnoreCase));
         }
 
-        internal static JArray Entries(JObject body, string name)
+        /// <summary>The list under a name (any case, as the app posts camelCase), or an empty one.</summary>
+        internal static JArray Entries(JToken body, string name)
         {
-            return body?[name] as JArray ?? new JArray();
+            return (body as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase) as JArray ?? new JArray();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace SYDALIX.Server
                 string key = Api.Query(context, "SubTypeId");
                 Tenant tenant = store.GetTenant(session.CustomerLicenseId);
                 JObject form = AuditFormEndpoints.Form(tenant, key);
-                JObject initial = States(tenant).FirstOrDefault();
+                JObject initial = AuditFormEndpoints.Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault();
                 if (form == null || initial == null)
                 {
                     return Api.Invalid("There is no audit type " + key + ".");
@@ -64,7 +64,7 @@ namespace SYDALIX.Server
                 return Change(context, store, session, null, "moved to {0}", (tenant, form, audit) =>
                 {
                     string destination = Api.Query(context, "state");
-                    JObject current = FindState(tenant, (string)audit.SelectToken("Status.name"));
+                    JObject current = AuditFormEndpoints.State(tenant, (string)audit.SelectToken("Status.name"));
                     JToken transition = (current?["Transitions"] ?? new JArray())
                         .FirstOrDefault(t => string.Equals((string)t["DestinationState"], destination, StringComparison.OrdinalIgnoreCase));
                     if (transition == null)
@@ -73,7 +73,7 @@ namespace SYDALIX.Server
                         return new List<string> { "Audit " + audit["InternalId"] + " cannot go from " + audit.SelectToken("Status.name") + " to "
                             + (destination ?? "no state") + (offered.Count > 0 ? "; it can go to " + string.Join(", ", offered) + "." : ".") };
                     }
-                    return MoveTo(tenant, form, audit, FindState(tenant, (string)transition["DestinationState"]), session);
+                    return MoveTo(tenant, form, audit, AuditFormEndpoints.State(tenant, (string)transition["DestinationState"]), session);
                 });
             })));
 
@@ -96,7 +96,7 @@ namespace SYDALIX.Server
                 JObject model = await Api.ReadJsonToken(context) as JObject;
                 return Change(context, store, session, model, "submitted: {0}", (tenant, form, audit) =>
                 {
-                    JObject completed = States(tenant).FirstOrDefault(s => (int?)s["StatusCode"] == CompletedStatusCode);
+                    JObject completed = AuditFormEndpoints.Entries(tenant.AuditForms, "States").OfType<JObject>().FirstOrDefault(s => (int?)s["StatusCode"] == CompletedStatusCode);
                     return MoveTo(tenant, form, audit, completed, session);
                 });
             })));
@@ -114,14 +114,14 @@ namespace SYDALIX.Server
                     return Api.NotFound("There is no record " + id + ".");
                 }
                 JToken status = audit["Status"];
-                JObject state = FindState(tenant, (string)status?["name"]);
+                JObject state = AuditFormEndpoints.State(tenant, (string)status?["name"]);
                 var fields = new JArray
                 {
                     PreviewField("RecordType", "Type", "DataFieldString", AuditEndpoints.SubTypeName(tenant, (string)audit["SubType"])),
                     PreviewField("State", "State", "DataFieldDisplayState",
                         new JObject { ["Id"] = status?["id"], ["Name"] = status?["name"], ["StatusCode"] = state?["StatusCode"] }),
                 };
-                foreach (JObject field in Entries(form, "Fields"))
+                foreach (JObject field in AuditFormEndpoints.Entries(form, "Fields"))
                 {
                     JToken value = AuditFormEndpoints.DetailValue(field, audit[(string)field["Record"]]);
                     fields.Add(PreviewField((string)field["Name"], (string)field["DisplayName"], (string)field["FieldType"], value, (bool?)field["Mandatory"] == true));
@@ -133,9 +133,9 @@ namespace SYDALIX.Server
                 List<string> missing = MissingMandatory(form, audit);
                 fields.Add(PreviewField("MandatoryUnanswered", "Mandatory questions unanswered", "DataFieldString",
                     missing.Count == 0 ? "None" : string.Join("; ", missing)));
-                foreach (JObject section in Entries(form, "Sections"))
+                foreach (JObject section in AuditFormEndpoints.Entries(form, "Sections"))
                 {
-                    var sectionQuestions = Entries(section, "Questions").OfType<JObject>().ToList();
+                    var sectionQuestions = AuditFormEndpoints.Entries(section, "Questions").OfType<JObject>().ToList();
                     int sectionAnswered = sectionQuestions.Count(q => IsAnswered(Answer(audit, q)));
                     fields.Add(PreviewField("Section" + section["InternalId"], (string)section["Title"], "DataFieldString",
                         sectionAnswered + " of " + sectionQuestions.Count + " answered"));
@@ -148,7 +148,7 @@ namespace SYDALIX.Server
                 var entity = new JObject
                 {
                     ["Fields"] = fields,
-                    ["Transitions"] = AuditFormEndpoints.IsEditable(audit, session) ? Entries(state, "Transitions").DeepClone() : new JArray(),
+                    ["Transitions"] = AuditFormEndpoints.IsEditable(audit, session) ? AuditFormEndpoints.Entries(state, "Transitions").DeepClone() : new JArray(),
                 };
                 return Api.Success(new JObject { ["Entity"] = entity }, "Preview of audit " + id + ".");
             })));
@@ -237,7 +237,7 @@ namespace SYDALIX.Server
         private static List<string> ApplyFields(Tenant tenant, JObject form, JObject audit, Dictionary<string, JToken> posted, bool whole)
         {
             var errors = new List<string>();
-            foreach (JObject field in Entries(form, "Fields"))
+            foreach (JObject field in AuditFormEndpoints.Entries(form, "Fields"))
             {
                 if (!posted.TryGetValue((string)field["Name"], out JToken value) && !whole)
                 {
@@ -289,7 +289,7 @@ namespace SYDALIX.Server
                     value = locations;
                     return null;
                 case "DataFieldPickList":
-                    JToken option = Entries(field, "Options").FirstOrDefault(o => (Id(posted) != null && (int?)o["Id"] == Id(posted))
+                    JToken option = AuditFormEndpoints.Entries(field, "Options").FirstOrDefault(o => (Id(posted) != null && (int?)o["Id"] == Id(posted))
                         || (Id(posted) == null && string.Equals((string)o["Value"], Text(posted), StringComparison.OrdinalIgnoreCase)));
                     if (option == null)
                     {
@@ -398,7 +398,7 @@ namespace SYDALIX.Server
             {
                 return null;
             }
-            var options = Entries(question, "QuestionOptions");
+            var options = AuditFormEndpoints.Entries(question, "QuestionOptions");
             if (options.Count > 0)
             {
                 var chosen = new JArray();
@@ -455,7 +455,7 @@ namespace SYDALIX.Server
 
         private static IEnumerable<JObject> Questions(JObject form)
         {
-            return Entries(form, "Sections").SelectMany(s => s["Questions"] ?? new JArray()).OfType<JObject>();
+            return AuditFormEndpoints.Entries(form, "Sections").SelectMany(s => s["Questions"] ?? new JArray()).OfType<JObject>();
         }
 
         private static JToken Answer(JObject audit, JObject question)
@@ -514,21 +514,6 @@ namespace SYDALIX.Server
                 ["Message"] = string.Join(" ", messages),
                 ["Errors"] = new JArray(messages.Select(m => new JObject { ["Code"] = "ValidationError", ["Message"] = m })),
             }, 400);
-        }
-
-        private static IEnumerable<JObject> States(Tenant tenant)
-        {
-            return Entries(tenant.AuditForms, "States").OfType<JObject>();
-        }
-
-        private static JObject FindState(Tenant tenant, string name)
-        {
-            return States(tenant).FirstOrDefault(s => string.Equals((string)s["Name"], name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        private static JArray Entries(JToken body, string name)
-        {
-            return body?[name] as JArray ?? new JArray();
         }
 
         /// <summary>

@@ -74,6 +74,22 @@ namespace SYDALIX.Tests
             Device.WaitUntil(() => Device.Current?.GetType().Name == "Login");
         }
 
+        /// <summary>The titles of the rows of the record list on screen (audits, tasks), in their order.</summary>
+        public string[] Titles()
+        {
+            return Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_title")).Select(l => l.Split('"')[1]).ToArray();
+        }
+
+        /// <summary>Types into the field with that id inside item n of a list, as a user would.</summary>
+        public void TypeInItem(string list, int index, int id, string text)
+        {
+            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)Device.Find(list)).Children[index];
+            var field = item.FindViewById<Android.Widget.EditText>(id);
+            field.RequestFocus();
+            field.Text = text;
+            Device.Settle();
+        }
+
         public void Dispose()
         {
             System.Threading.Tasks.Task.Run(() => Server.StopAsync()).Wait();

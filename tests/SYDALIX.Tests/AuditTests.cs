@@ -21,16 +21,11 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
         }
 
-        private string[] Titles()
-        {
-            return app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_title")).Select(l => l.Split('"')[1]).ToArray();
-        }
-
         private void OpenList()
         {
             Thread.Sleep(1100);
             app.Device.Item("rcyRecentlyUpdated", 1);
-            Assert.True(app.Device.WaitUntil(() => Titles().Length > 0), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
         }
 
         [Fact]
@@ -93,11 +88,11 @@ namespace SYDALIX.Tests
         public void ListShowsTheRowsAndPagesOnScroll()
         {
             OpenList();
-            Assert.Equal(10, Titles().Length);
-            Assert.Contains("Leeds plant internal audit Q4", Titles());
+            Assert.Equal(10, app.Titles().Length);
+            Assert.Contains("Leeds plant internal audit Q4", app.Titles());
             Assert.Contains("txt_audit_status TextView \"In progress\"", app.Device.Screen());
             app.Device.Scroll("recycler");
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 12), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 12), app.Device.Screen());
         }
 
         [Fact]
@@ -106,8 +101,8 @@ namespace SYDALIX.Tests
             OpenList();
             app.Device.Tap("imgSearch");
             app.Device.Type("etdtSearchText", "leeds");
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 4), app.Device.Screen());
-            Assert.All(Titles(), t => Assert.Contains("Leeds", t));
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 4), app.Device.Screen());
+            Assert.All(app.Titles(), t => Assert.Contains("Leeds", t));
             app.Device.Item("recycler", 0);
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             app.Device.Back();
@@ -119,19 +114,19 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("\"leeds\"")), app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("RecentSearchesRecycler", 0);
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 4), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 4), app.Device.Screen());
             app.Device.Type("etdtSearchText", "");
             app.Device.Tap("imgbtnMic");
             app.Device.Say("Bristol");
             Assert.Equal("Bristol", app.Device.Find<EditText>("etdtSearchText").Text);
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 3), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
         }
 
         [Fact]
         public void OpenedAuditIsDownloadedItsRowOpensReferencesAndPhotosAndTheCopyIsRemoved()
         {
             OpenList();
-            int row = System.Array.IndexOf(Titles(), "Lyon plant environmental audit");
+            int row = System.Array.IndexOf(app.Titles(), "Lyon plant environmental audit");
             app.Device.Item("recycler", row);
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             app.Device.Back();
@@ -143,7 +138,7 @@ namespace SYDALIX.Tests
             try
             {
                 OpenList();
-                Assert.Equal(new[] { "Lyon plant environmental audit" }, Titles());
+                Assert.Equal(new[] { "Lyon plant environmental audit" }, app.Titles());
             }
             finally
             {
@@ -151,7 +146,7 @@ namespace SYDALIX.Tests
             }
             app.Device.Back();
             OpenList();
-            row = System.Array.IndexOf(Titles(), "Lyon plant environmental audit");
+            row = System.Array.IndexOf(app.Titles(), "Lyon plant environmental audit");
 
             app.Device.Item("recycler", row, "ll_attachments");
             Assert.Equal("ReferenceListActivity", app.Device.Current.GetType().Name);
@@ -171,7 +166,7 @@ namespace SYDALIX.Tests
         public void ConductAnswersAQuestionSavesItAndItComesBackOnReopening()
         {
             OpenList();
-            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"));
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Bristol warehouse site inspection"));
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Questions answered 2 Of 5")), app.Device.Screen());
             app.Device.Item("ExpandableListView", 0);
             app.Device.Item("ExpandableListView", 1);
@@ -188,11 +183,11 @@ namespace SYDALIX.Tests
             app.Device.Back();
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditListActivity"), app.Device.Screen());
             // The downloaded copy removed, the audit is fetched again from the server.
-            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"), "group_popup");
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Bristol warehouse site inspection"), "group_popup");
             app.Device.Menu(DisplayStrings.Common.Remove.Localised());
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             Thread.Sleep(1100);
-            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Bristol warehouse site inspection"));
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Bristol warehouse site inspection"));
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             app.Device.Item("ExpandableListView", 0);
             app.Device.Item("ExpandableListView", 1);
@@ -203,7 +198,7 @@ namespace SYDALIX.Tests
         public void SubmitIsOfferedOnceEveryQuestionIsAnsweredAndCompletesTheAudit()
         {
             OpenList();
-            app.Device.Item("recycler", System.Array.IndexOf(Titles(), "Lyon plant environmental audit"));
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Lyon plant environmental audit"));
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             app.Device.Tap("SubmitEntropy");
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditPreviewActivity"), app.Device.Screen());
@@ -214,12 +209,12 @@ namespace SYDALIX.Tests
             app.Device.Item("ExpandableListView", 1);
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 0, "threeRadioButton");
-            TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "3");
-            TypeInItem("AuditListRecycler", 2, Resource.Id.Answer, "Register up to date");
+            app.TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "3");
+            app.TypeInItem("AuditListRecycler", 2, Resource.Id.Answer, "Register up to date");
             app.Device.Tap("NextbtnAudit");
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 0, "threeRadioButton");
-            TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "2");
+            app.TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "2");
             app.Device.Back();
             app.Device.Tap("SubmitEntropy");
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditPreviewActivity"), app.Device.Screen());
@@ -237,40 +232,31 @@ namespace SYDALIX.Tests
             Assert.Contains(rows.Skip(title).TakeWhile(l => !l.TrimStart().StartsWith("[")), l => l.Contains("txt_audit_status TextView \"Completed\""));
         }
 
-        private void TypeInItem(string list, int index, int id, string text)
-        {
-            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)app.Device.Find(list)).Children[index];
-            var field = item.FindViewById<EditText>(id);
-            field.RequestFocus();
-            field.Text = text;
-            app.Device.Settle();
-        }
-
         [Fact]
         public void FilterAndSortChangeTheRowsAreKeptAndClearRestores()
         {
             OpenList();
-            string[] unsorted = Titles();
+            string[] unsorted = app.Titles();
             app.Device.Tap("rlLayoutSort");
             app.Device.Item("FilterSelectionList", 2);
             app.Device.Tap("apply");
-            Assert.True(app.Device.WaitUntil(() => IsOrdered(Titles())), app.Device.Screen());
-            string[] sorted = Titles();
+            Assert.True(app.Device.WaitUntil(() => IsOrdered(app.Titles())), app.Device.Screen());
+            string[] sorted = app.Titles();
             Assert.NotEqual(unsorted, sorted);
             app.Device.Back();
             OpenList();
-            Assert.Equal(sorted, Titles());
+            Assert.Equal(sorted, app.Titles());
 
             app.Device.Tap("rlLayoutFilter");
             app.Device.Item("filter_recyclerView", 3, "threeCheckBox");
             app.Device.Tap("applyButton");
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 5), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 5), app.Device.Screen());
             Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"Open\"", l));
 
             app.Device.Tap("rlLayoutFilter");
             app.Device.Tap("closeButton");
             app.Device.Tap("applyButton");
-            Assert.True(app.Device.WaitUntil(() => Titles().Length == 10), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
         }
 
         private static bool IsOrdered(string[] titles)

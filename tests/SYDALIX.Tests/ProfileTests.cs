@@ -97,13 +97,13 @@ namespace SYDALIX.Tests
             string lastName = user.LastName;
 
             app.Device.Tap("editbutton");
-            TypeInProfileField(2, "");
+            app.TypeInItem("recycler_view_my_profile", 2, Resource.Id.txt_myprof, "");
             app.Device.Tap("editbutton");
             Assert.True(app.Device.WaitUntil(() => app.Device.Find("errorMessageMyProfile") != null), app.Device.Screen());
             Assert.Equal(lastName, user.LastName);
 
             app.Device.Tap("editbutton");
-            TypeInProfileField(2, "Okafor");
+            app.TypeInItem("recycler_view_my_profile", 2, Resource.Id.txt_myprof, "Okafor");
             app.Device.Tap("editbutton");
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.Success.Localised())), app.Device.Screen());
             Assert.Equal("Okafor", user.LastName);
@@ -144,15 +144,6 @@ namespace SYDALIX.Tests
             app.Device.Item("timezonelist", 0);
             Assert.Equal("Register", app.Device.Current.GetType().Name);
             Assert.Contains("Tokyo", app.Device.Find<TextView>("registerTimeZone").Text);
-        }
-
-        private void TypeInProfileField(int index, string text)
-        {
-            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)app.Device.Find("recycler_view_my_profile")).Children[index];
-            var field = item.FindViewById<EditText>(Resource.Id.txt_myprof);
-            field.RequestFocus();
-            field.Text = text;
-            app.Device.Settle();
         }
     }
 }

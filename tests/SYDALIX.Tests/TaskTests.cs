@@ -16,20 +16,15 @@ namespace SYDALIX.Tests
             app.LogIn();
         }
 
-        private string[] Titles()
-        {
-            return app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_title")).Select(l => l.Split('"')[1]).ToArray();
-        }
-
         [Fact]
         public void TaskListShowsTheUsersTasksAsHomeCountsThemAndKeepsThemOffline()
         {
             var badges = app.Device.Screen().Split('\n').Where(l => l.Contains("tvAuditCount")).ToList();
             Thread.Sleep(1100);
             app.Device.Item("gridView", 1);
-            Assert.True(app.Device.WaitUntil(() => Titles().Length > 0), app.Device.Screen());
-            Assert.Equal(new[] { "Review corrective action plan", "Approve inspection report" }, Titles());
-            Assert.Contains(badges, l => l.Contains("\"" + Titles().Length + "\""));
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            Assert.Equal(new[] { "Review corrective action plan", "Approve inspection report" }, app.Titles());
+            Assert.Contains(badges, l => l.Contains("\"" + app.Titles().Length + "\""));
             app.Device.Back();
 
             app.Device.Network = false;
@@ -37,8 +32,8 @@ namespace SYDALIX.Tests
             {
                 Thread.Sleep(1100);
                 app.Device.Item("gridView", 1);
-                Assert.True(app.Device.WaitUntil(() => Titles().Length > 0), app.Device.Screen());
-                Assert.Equal(new[] { "Review corrective action plan", "Approve inspection report" }, Titles());
+                Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+                Assert.Equal(new[] { "Review corrective action plan", "Approve inspection report" }, app.Titles());
             }
             finally
             {
