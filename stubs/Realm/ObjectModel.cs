@@ -52,7 +52,7 @@ namespace Realms
 
             propertiesByName = properties.ToDictionary(p => p.Name);
             ValueProperties = properties
-                .Where(p => p.GetMethod != null && (p.SetMethod != null || ListElementType(p.PropertyType) != null))
+                .Where(p => p.GetMethod != null && (p.SetMethod != null || (ListElementType(p.PropertyType) != null && IsAuto(p))))
                 .ToList();
             StoredProperties = ValueProperties.Where(p => IsStorable(p.PropertyType)).ToList();
             LinkProperties = StoredProperties
@@ -171,6 +171,12 @@ namespace Realms
         }
 
         /// <summary>The model objects this one links to, directly or in its lists.</summary>
+        /// <summary>A get-only list that Realm keeps is an auto-property; one with a body of its own is not stored.</summary>
+        private static bool IsAuto(PropertyInfo property)
+        {
+            return property.DeclaringType.GetField("<" + property.Name + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null;
+        }
+
         public IEnumerable<RealmObjectBase> Links(RealmObjectBase instance)
         {
             foreach (PropertyInfo property in LinkProperties)

@@ -16,6 +16,19 @@ namespace SYDALIX.Server
             app.MapGet("/msa/GetTree", Api.Handler(context => Api.WithSession(context, store, session =>
                 Api.Json(store.GetTenant(session.CustomerLicenseId).Tree))));
 
+            // A picker asks for the groups of the node types it shows ({"nodeTypes": [...]}): the organisation with
+            // just those groups under it.
+            app.MapPost("/msa/GetTree", Api.Handler(context => Api.WithSession(context, store, async session =>
+            {
+                var nodeTypes = ((await Api.ReadJson(context))?["nodeTypes"] as JArray ?? new JArray()).Select(t => (string)t).ToList();
+                var tree = (JArray)store.GetTenant(session.CustomerLicenseId).Tree.DeepClone();
+                foreach (JToken root in tree)
+                {
+                    root["children"] = new JArray(root["children"].Where(group => nodeTypes.Contains((string)group["nodeType"])));
+                }
+                return Api.Json(tree);
+            })));
+
             // LocationsInternalModel: the organisation as head location, the nodes under its "LocationType" group as
             // locations, those under its "ExternalLocationType" group as external locations.
             app.MapGet("/msa/Locations", Api.Handler(context => Api.WithSession(context, store, session =>

@@ -68,6 +68,72 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void CreateFillsTheFormThroughItsPickersAndTheNewAuditIsListed()
+        {
+            // Another user, so that the new audits stay out of demo's lists and counts.
+            app.StartToLogin();
+            app.LogIn("sam", "Sam@2026x");
+            Thread.Sleep(1100);
+            app.Device.Item("gridView", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            var audits = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits;
+
+            FillCreateForm("Leeds plant night shift audit");
+            app.Device.Tap("btn_UpdateEntropy");
+            var created = audits.OfType<Newtonsoft.Json.Linq.JObject>().Last();
+            Assert.Equal("Leeds plant night shift audit", (string)created["Title"]);
+            Assert.Equal("Leeds plant", (string)created.SelectToken("OrganisationScopeLocation[0].name"));
+            Assert.Equal(System.DateTime.Today.ToString("yyyy-MM-dd"), (string)created["DueDate"]);
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "FindingsHomeActivity"), app.Device.Screen());
+            OpenList();
+            Assert.Contains("Leeds plant night shift audit", app.Titles());
+
+            // Offline (the network lost on the form): the code's saved-offline message, and nothing is sent.
+            app.Device.Back();
+            int count = audits.Count;
+            FillCreateForm("Leeds plant offline audit");
+            app.Device.Network = false;
+            try
+            {
+                app.Device.Tap("btn_UpdateEntropy");
+                Assert.Contains(DisplayStrings.Common.OfflineSaved.Localised(), app.Device.Screen());
+                Assert.Equal(count, audits.Count);
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+
+        /// <summary>From the overview: the new audit card, the first type, then the title, due date (date and time
+        /// pickers) and location (the tree picker) as a user fills them.</summary>
+        private void FillCreateForm(string title)
+        {
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditCreateActivity"), app.Device.Screen());
+            app.Device.Type("tv_new_audit", title);
+            app.Device.Item("listView1", 0);
+            app.Device.Item("listView1", 1, "icon");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.Item("listView1", 2, "icon");
+            Assert.Equal("MultiSelectViewPager", app.Device.Current.GetType().Name);
+            for (int level = 0; level < 2; level++)
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("verticalRecycler", 0, "locationArrow");
+            }
+            Thread.Sleep(1100);
+            app.Device.Item("verticalRecycler", 0, "locationCheckBox");
+            app.Device.Tap("done");
+            Assert.Contains("itemText TextView \"Leeds plant\"", app.Device.Screen());
+        }
+
+        [Fact]
         public void ChecklistPickedStartsAnAuditOfTheChosenType()
         {
             Thread.Sleep(1100);

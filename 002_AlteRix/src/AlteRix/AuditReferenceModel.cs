@@ -1005,6 +1005,9 @@ namespace AlteRix
             if (detailResponse == null)
                 detailResponse = RealmManager.GetObject<FindingsDetailResponse>(SharedAppManager.Instance.GetDatabaseTag(recordID))?.Entity;
 
+            if (detailResponse == null)
+                detailResponse = RealmManager.GetObject<AuditDetailFormResponse>(SharedAppManager.Instance.GetDatabaseTag(recordID))?.Entity;
+
             IList<AuditDetailAttachments> mTextReferences = detailResponse?.TextReferences;
             IList<AuditDetailAttachments> mDocumentAttachment = detailResponse?.DocumentAttachment;
             IList<AuditDetailAttachments> mMediaAttachments = detailResponse?.MediaAttachments;
