@@ -183,6 +183,8 @@ namespace SYDALIX.Server
                 ["DataFields"] = fields,
                 ["Transitions"] = editable ? Entries(state, "Transitions").DeepClone() : new JArray(),
                 ["Protocol"] = protocol,
+                ["ActionSubtypes"] = Entries(tenant.AuditForms, "ActionSubtypes").DeepClone(),
+                ["FindingSubtypes"] = Entries(tenant.AuditForms, "FindingSubtypes").DeepClone(),
             };
         }
 

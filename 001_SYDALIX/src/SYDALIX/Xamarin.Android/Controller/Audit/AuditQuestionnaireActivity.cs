@@ -340,22 +340,22 @@ namespace SYDALIX.Controller.Audit
 
             if (actionFindingType == ActionFindingType.Action)
             {
-                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Actions.Localised(), SegementedType.Detail, id, auditDefaultFinding);
+                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Actions.Localised(), SegementedType.Default, id, auditDefaultFinding);
             }
             if (actionFindingType == ActionFindingType.Finding)
             {
-                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Findings.Localised(), SegementedType.Detail, id, auditDefaultFinding);
+                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Findings.Localised(), SegementedType.Default, id, auditDefaultFinding);
             }
         }
         void NumericValueChange(AuditDefaultFinding auditDefaultFinding, int id, ActionFindingType actionFindingType)
         {
             if (actionFindingType == ActionFindingType.Action)
             {
-                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Actions.Localised(), SegementedType.Detail, id, auditDefaultFinding);
+                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Actions.Localised(), SegementedType.Default, id, auditDefaultFinding);
             }
             if (actionFindingType == ActionFindingType.Finding)
             {
-                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Findings.Localised(), SegementedType.Detail, id, auditDefaultFinding);
+                PushToActionFindingsScreen(actionFindingType, DisplayStrings.Audit.Findings.Localised(), SegementedType.Default, id, auditDefaultFinding);
             }
         }
 
@@ -819,12 +819,12 @@ namespace SYDALIX.Controller.Audit
             {
                 if (defaultAction != null)
                 {
-                    PushToActionFindingsScreen(ActionFindingType.Action, DisplayStrings.Audit.Actions.Localised(), SegementedType.Detail, dropDownViewModel.QuestionId, defaultAction);
+                    PushToActionFindingsScreen(ActionFindingType.Action, DisplayStrings.Audit.Actions.Localised(), SegementedType.Default, dropDownViewModel.QuestionId, defaultAction);
                 }
 
                 if (defaultFinding != null)
                 {
-                    PushToActionFindingsScreen(ActionFindingType.Finding, DisplayStrings.Audit.Findings.Localised(), SegementedType.Detail, dropDownViewModel.QuestionId, defaultFinding);
+                    PushToActionFindingsScreen(ActionFindingType.Finding, DisplayStrings.Audit.Findings.Localised(), SegementedType.Default, dropDownViewModel.QuestionId, defaultFinding);
                 }
             });
             ListAdapter.NotifyDataSetChanged();
@@ -903,7 +903,7 @@ namespace SYDALIX.Controller.Audit
                     case ReusableListAdapter.BottomItem.ActionReference:
 
                         var defaultAction = cellViewModel.GetSelectedDefaultAction();
-                        var segmentTypeAction = defaultAction != null ? SegementedType.Detail : SegementedType.List;
+                        var segmentTypeAction = defaultAction != null ? SegementedType.Default : SegementedType.New;
                         var actionViewModel = new ActionFindingsViewModel(ActionFindingType.Action, segmentTypeAction, ViewModel.DetailModel, cellViewModel.QuestionId, defaultAction: defaultAction);
 
                         actionViewModel.SetDrafActionFinding();
@@ -930,7 +930,7 @@ namespace SYDALIX.Controller.Audit
                     case ReusableListAdapter.BottomItem.FindingsReference:
 
                         var defaultFinding = cellViewModel.GetSelectedDefaultFinding();
-                        var segmentTypeFinding = defaultFinding != null ? SegementedType.Detail : SegementedType.List;
+                        var segmentTypeFinding = defaultFinding != null ? SegementedType.Default : SegementedType.New;
                         var findingViewModel = new ActionFindingsViewModel(ActionFindingType.Finding, segmentTypeFinding, ViewModel.DetailModel, cellViewModel.QuestionId, defaultAction: defaultFinding);
 
                         findingViewModel.SetDrafActionFinding();
