@@ -237,6 +237,9 @@ namespace SYDALIX.Tests
             app.Device.Item("ExpandableListView", 0);
             app.Device.Item("ExpandableListView", 1);
             Assert.Equal("AuditQuestionnaireActivity", app.Device.Current.GetType().Name);
+            app.Device.Item("AuditListRecycler", 0, "InfoButton");
+            Assert.Contains("\"Walkways are marked, at least 1 m wide and free of pallets and cables.\"", app.Device.Screen());
+            app.Device.Back();
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 1, "threeRadioButton");
             app.Device.Back();
