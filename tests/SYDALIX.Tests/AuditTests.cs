@@ -242,11 +242,13 @@ namespace SYDALIX.Tests
             app.Device.Back();
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 1, "threeRadioButton");
+            app.TypeInItem("AuditListRecycler", 0, Resource.Id.Answer2, "Pallets in aisle 3");
             app.Device.Back();
             app.Device.Tap("UpdateEntroy");
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9102);
             Assert.True(app.Device.WaitUntil(() => (int?)audit.SelectToken("Answers.8211.Value.Id") == 82112), audit["Answers"]?.ToString());
+            Assert.Equal("Pallets in aisle 3", (string)audit.SelectToken("Answers.8211.Remarks"));
             app.DismissDialogs();
 
             app.Device.Back();
