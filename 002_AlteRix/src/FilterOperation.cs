@@ -22,7 +22,6 @@ namespace AlteRix
         UnifiedCategoryFilter,
         Generic,
         Action,
-        ActionForm,
         ActionListRelatedToFinding,
         ActionRecordType,
         AlphaNumerical,
@@ -31,7 +30,6 @@ namespace AlteRix
         BasicFilters,
         ChangeStatus,
         Filter,
-        FindingForm,
         FindingRecordTypes,
         MULTI,
         None,
@@ -47,7 +45,9 @@ namespace AlteRix
         SortNORLANIAFindings,
         Status,
         Text,
-        UpdatesList
+        UpdatesList,
+        ActionForm = ActionRecordType,
+        FindingForm = FindingRecordTypes
     }
     //Identify whether the Screen is Sorting or Filter
     public enum FilterOperationType
@@ -66,14 +66,14 @@ namespace AlteRix
         List,
         Merge,
         MultipleSelection,
-        NewEntry,
         Or,
         SORT = Sort,
         Single,
         SingleSelect,
         Sorting = Sort,
         StatusFilter,
-        String
+        String,
+        NewEntry = Sort
     }
 
     //This is used for same module ...For Eg : one is used for AuditList another is used for AuditQuestionList.

@@ -5,10 +5,10 @@ namespace AlteRix
         ActionOverview,
         NORLANIAFindingsOverview,
         FindingsOverview,
-        Actions,
         AuditOverview,
         Audits,
-        Findings,
-        NORLANIAFindings
+        Actions = ActionOverview,
+        Findings = FindingsOverview,
+        NORLANIAFindings = NORLANIAFindingsOverview
     }
 }

@@ -82,6 +82,10 @@ namespace SYDALIX.Server
         public JArray Tasks { get; set; }
         public JArray Checklists { get; set; }
         public JObject AuditForms { get; set; }
+        public JArray Actions { get; set; }
+        public JArray Findings { get; set; }
+        public JArray NorlaniaFindings { get; set; }
+        public JObject ActionForms { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
         public List<JObject> PasswordResetRequests { get; } = new List<JObject>();

@@ -169,6 +169,10 @@ namespace SYDALIX.Server
                     Tasks = ReadFile<JArray>(Path.Combine(customerLicenseId, "tasks.json")) ?? new JArray(),
                     Checklists = ReadFile<JArray>(Path.Combine(customerLicenseId, "checklists.json")) ?? new JArray(),
                     AuditForms = ReadFile<JObject>(Path.Combine(customerLicenseId, "auditforms.json")) ?? new JObject(),
+                    Actions = ReadFile<JArray>(Path.Combine(customerLicenseId, "actions.json")) ?? new JArray(),
+                    Findings = ReadFile<JArray>(Path.Combine(customerLicenseId, "findings.json")) ?? new JArray(),
+                    NorlaniaFindings = ReadFile<JArray>(Path.Combine(customerLicenseId, "norlaniafindings.json")) ?? new JArray(),
+                    ActionForms = ReadFile<JObject>(Path.Combine(customerLicenseId, "actionforms.json")) ?? new JObject(),
                 };
                 tenants[customerLicenseId] = tenant;
             }

@@ -74,7 +74,7 @@ namespace SYDALIX.Tests
             Assert.Equal("FindingsHomeActivity", Opened(() => app.Device.Item("gridView", 0)));
             Assert.Equal("TaskActivity", Opened(() => app.Device.Item("gridView", 1)));
             Assert.Equal("ActionsOverview", Opened(() => app.Device.Item("gridView", 2)));
-            Assert.Equal("ActionsOverview", Opened(() => app.Device.Item("gridView", 3)));
+            Assert.Equal("HomeActivity", Opened(() => app.Device.Item("gridView", 3)));
             Assert.Equal("not implemented", Opened(() => app.Device.Item("gridView", 5)));
             app.LogOut();
         }

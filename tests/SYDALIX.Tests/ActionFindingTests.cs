@@ -1,0 +1,73 @@
+using System.Linq;
+using System.Threading;
+using AlteRix;
+using Android.Widget;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class ActionFindingTests
+    {
+        private readonly AppFixture app;
+        private readonly ITestOutputHelper output;
+
+        public ActionFindingTests(AppFixture app, ITestOutputHelper output)
+        {
+            this.app = app;
+            this.output = output;
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+        }
+
+        /// <summary>Opens an overview from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
+        private void OpenOverview(int tile, int choice = -1)
+        {
+            app.Device.Item("gridView", tile);
+            if (choice >= 0)
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("FilterSelectionList", choice);
+            }
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            Thread.Sleep(1100);
+        }
+
+        private string[] Counts()
+        {
+            return app.Device.Screen().Split('\n').Where(l => l.Contains("lblFindingsCount")).Select(l => l.Split('"')[1]).ToArray();
+        }
+
+        [Fact]
+        public void OverviewsShowTheHeaderCountsAndTheirCardsOpenTheirScreens()
+        {
+            OpenOverview(2);
+            Assert.Equal(new[] { "12", "10", "3", "2" }, Counts());
+            Assert.Contains("lblFindingTitle TextView \"Overdue\"", app.Device.Screen());
+            Assert.Contains("icon ImageView image iconCreateAudit", app.Device.Screen());
+            app.Device.Item("headerList", 0);
+            Assert.Contains("genericText TextView \"Corrective action\"", app.Device.Screen());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("findingsList", 2);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            app.Device.Back();
+            app.Device.Back();
+
+            Thread.Sleep(1100);
+            OpenOverview(3, 0);
+            Assert.Equal(new[] { "6", "5", "2", "1" }, Counts());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            OpenOverview(3, 1);
+            Assert.Equal(new[] { "3", "2", "1" }, Counts());
+            Assert.Contains("(faded) (disabled)", app.Device.Screen());
+        }
+    }
+}
