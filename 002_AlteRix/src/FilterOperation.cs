@@ -35,19 +35,19 @@ namespace AlteRix
         None,
         Question,
         SORTING,
-        SelectActionFindings,
-        SelectAudits,
         SettingsSchemas,
         SingleButton,
         SingleSelection,
-        Sort,
-        SortFindings,
-        SortNORLANIAFindings,
         Status,
         Text,
         UpdatesList,
         ActionForm = ActionRecordType,
-        FindingForm = FindingRecordTypes
+        FindingForm = FindingRecordTypes,
+        Sort = Actions,
+        SortFindings = Findings,
+        SortNORLANIAFindings = NORLANIAFindings,
+        SelectActionFindings = ActionRecordType,
+        SelectAudits = FindingRecordTypes
     }
     //Identify whether the Screen is Sorting or Filter
     public enum FilterOperationType
@@ -71,9 +71,9 @@ namespace AlteRix
         Single,
         SingleSelect,
         Sorting = Sort,
-        StatusFilter,
         String,
-        NewEntry = Sort
+        NewEntry = Sort,
+        StatusFilter = Sort
     }
 
     //This is used for same module ...For Eg : one is used for AuditList another is used for AuditQuestionList.

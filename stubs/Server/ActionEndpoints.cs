@@ -32,7 +32,7 @@ namespace SYDALIX.Server
             ("DueDate", "Due date", null),
             ("State", "State", "flatList"),
             ("RecordType", "Type", "flatList"),
-            ("OrganisationalScopeLocations", "Location", "flatList"),
+            ("OrganisationalScopeLocations", "Location", "hierarchicalList"),
             ("Title", "Title", "String"),
         };
 
@@ -79,7 +79,9 @@ namespace SYDALIX.Server
             },
             Fields = new (string, string, string)[]
             {
-                ("TargetDate", "Target date", null),
+                ("CapDueDate", "CAP due date", null),
+                ("FindingNumber", "Finding number", null),
+                ("OrganisationalScopeLocations", "Location", "hierarchicalList"),
                 ("CapStatus", "CAP status", "flatList"),
                 ("Standard", "Standard", "flatList"),
                 ("Title", "Title", "String"),
@@ -144,9 +146,9 @@ namespace SYDALIX.Server
                     }
                     string value = Api.Field(filter, "value");
                     var values = AuditFormEndpoints.Entries(filter, "arrValue").Select(v => (string)v).ToList();
-                    rows = rows.Where(r => values.Count > 0
-                        ? values.Any(v => Is((string)r[alias], v))
-                        : string.IsNullOrEmpty(value) || Holds((string)r[alias], value));
+                    // A location is matched by its name or its id.
+                    rows = rows.Where(r => new[] { (string)r[alias], alias == "OrganisationalScopeLocations" ? (string)r["LocationId"] : null }
+                        .Any(c => values.Count > 0 ? values.Any(v => Is(c, v)) : string.IsNullOrEmpty(value) || Holds(c, value)));
                 }
 
                 var sort = AuditFormEndpoints.Entries(body, "columnDefinitions").OfType<JObject>()
@@ -187,7 +189,7 @@ namespace SYDALIX.Server
                         {
                             ["type"] = field.FilterType,
                             ["operations"] = new JArray { new JObject { ["operation"] = "Contains", ["displayName"] = "Contains" } },
-                            ["flatListOptions"] = new JArray(rows.Select(r => (string)r[field.Alias]).Where(v => !string.IsNullOrEmpty(v))
+                            ["flatListOptions"] = field.FilterType != "flatList" ? new JArray() : new JArray(rows.Select(r => (string)r[field.Alias]).Where(v => !string.IsNullOrEmpty(v))
                                 .Distinct().OrderBy(v => v, StringComparer.OrdinalIgnoreCase)
                                 .Select(v => new JObject { ["key"] = v, ["value"] = v, ["selected"] = false })),
                             ["appliedFilter"] = new JArray(),
@@ -230,6 +232,7 @@ namespace SYDALIX.Server
                 ["IsOverDue"] = (bool?)record["IsOverdue"] == true && !IsClosed(record) ? "Yes" : "No",
                 ["Owner"] = owner == null ? (string)record["AssignedTo"] : owner.FirstName + " " + owner.LastName,
                 ["OrganisationalScopeLocations"] = record.SelectToken("Location.name"),
+                ["LocationId"] = (string)record.SelectToken("Location.id"),
                 ["RecordType"] = AuditEndpoints.SubTypeName(tenant, (string)record["SubType"]),
                 ["SubType"] = record["SubType"],
                 ["Type"] = record["SubType"],

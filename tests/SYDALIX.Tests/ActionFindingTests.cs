@@ -69,5 +69,54 @@ namespace SYDALIX.Tests
             Assert.Equal(new[] { "3", "2", "1" }, Counts());
             Assert.Contains("(faded) (disabled)", app.Device.Screen());
         }
+
+        private void OpenActionList()
+        {
+            OpenOverview(2);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+        }
+
+        [Fact]
+        public void ListPagesSearchesSortsAndFiltersAndKeepsThem()
+        {
+            OpenActionList();
+            Assert.Equal(10, app.Titles().Length);
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 12), app.Device.Screen());
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "forklift");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 1), app.Device.Screen());
+            app.Device.Tap("tvCancel");
+
+            app.Device.Tap("rlLayoutSort");
+            app.Device.Item("FilterSelectionList", 2);
+            app.Device.Tap("apply");
+            Assert.True(app.Device.WaitUntil(() => IsOrdered(app.Titles())), app.Device.Screen());
+            string[] sorted = app.Titles();
+            app.Device.Back();
+            app.Device.Back();
+            Thread.Sleep(1100);
+            OpenActionList();
+            Assert.Equal(sorted, app.Titles());
+
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Item("filter_recyclerView", 1, "threeCheckBox");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"In progress\"", l));
+            var saved = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionFilterTag));
+            Assert.Equal("State", saved.Filter.Single().alias);
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Tap("closeButton");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
+        }
+
+        private static bool IsOrdered(string[] titles)
+        {
+            var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();
+            return titles.Length > 1 && (ascending.SequenceEqual(titles) || ascending.Reverse().SequenceEqual(titles));
+        }
     }
 }
