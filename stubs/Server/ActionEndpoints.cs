@@ -231,15 +231,15 @@ namespace SYDALIX.Server
                 ["State"] = record["State"],
                 ["IsOverDue"] = (bool?)record["IsOverdue"] == true && !IsClosed(record) ? "Yes" : "No",
                 ["Owner"] = owner == null ? (string)record["AssignedTo"] : owner.FirstName + " " + owner.LastName,
-                ["OrganisationalScopeLocations"] = record.SelectToken("Location.name"),
-                ["LocationId"] = (string)record.SelectToken("Location.id"),
+                ["OrganisationalScopeLocations"] = record.SelectToken("OrganisationScopeLocation[0].name"),
+                ["LocationId"] = (string)record.SelectToken("OrganisationScopeLocation[0].id"),
                 ["RecordType"] = AuditEndpoints.SubTypeName(tenant, (string)record["SubType"]),
                 ["SubType"] = record["SubType"],
                 ["Type"] = record["SubType"],
                 ["ParentEntityId"] = (string)record["ParentId"],
                 ["ParentTitle"] = parent?["Title"],
                 ["Actions"] = tenant.Actions.OfType<JObject>().Count(a => (string)a["ParentId"] == (string)record["InternalId"] && record["SubType"]?.ToString().StartsWith("Finding") == true).ToString(),
-                ["MediaReferences"] = ((record["Attachments"] as JArray)?.Count ?? 0).ToString(),
+                ["MediaReferences"] = ((record["Photos"] as JArray)?.Count ?? 0).ToString(),
             };
             foreach (string name in new[] { "InternalGUID", "FindingNumber", "Standard", "Certificate", "FindingRaised", "TargetDate", "CapStatus", "CapDueDate" })
             {

@@ -52,7 +52,7 @@ namespace SYDALIX.Server
             {
                 string id = Api.Query(context, "id");
                 Tenant tenant = store.GetTenant(session.CustomerLicenseId);
-                JObject record = FindRecord(tenant.Audits, id) ?? FindRecord(tenant.Checklists, id);
+                JObject record = FindRecord(tenant.Audits, id) ?? FindRecord(tenant.Checklists, id) ?? FindRecord(tenant.Actions, id) ?? FindRecord(tenant.Findings, id);
                 if (record == null)
                 {
                     return Api.NotFound("There is no record " + id + ".");
@@ -78,7 +78,8 @@ namespace SYDALIX.Server
             app.MapGet("/msa/Common/GetReference", Api.Handler(context => Api.WithSession(context, store, session =>
             {
                 string id = Api.Query(context, "recordId");
-                JObject record = FindRecord(store.GetTenant(session.CustomerLicenseId).Audits, id);
+                Tenant tenant = store.GetTenant(session.CustomerLicenseId);
+                JObject record = FindRecord(tenant.Audits, id) ?? FindRecord(tenant.Actions, id) ?? FindRecord(tenant.Findings, id);
                 if (record == null)
                 {
                     return Api.NotFound("There is no record " + id + ".");

@@ -80,6 +80,7 @@ namespace SYDALIX.Server
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
             ActionEndpoints.Map(app, store);
+            ActionFormEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>
             {

@@ -43,8 +43,10 @@ namespace SYDALIX.Tests
         [Fact]
         public void OverviewsShowTheHeaderCountsAndTheirCardsOpenTheirScreens()
         {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            string all = actions.Count.ToString(), open = actions.Count(a => (string)a["State"] != "Closed").ToString();
             OpenOverview(2);
-            Assert.Equal(new[] { "12", "10", "3", "2" }, Counts());
+            Assert.Equal(new[] { all, open, "3", "2" }, Counts());
             Assert.Contains("lblFindingTitle TextView \"Overdue\"", app.Device.Screen());
             Assert.Contains("icon ImageView image iconCreateAudit", app.Device.Screen());
             app.Device.Item("headerList", 0);
@@ -80,10 +82,11 @@ namespace SYDALIX.Tests
         [Fact]
         public void ListPagesSearchesSortsAndFiltersAndKeepsThem()
         {
+            int all = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.Count;
             OpenActionList();
             Assert.Equal(10, app.Titles().Length);
             app.Device.Scroll("recycler");
-            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 12), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == all), app.Device.Screen());
             app.Device.Tap("imgSearch");
             app.Device.Type("etdtSearchText", "forklift");
             Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 1), app.Device.Screen());
@@ -111,6 +114,37 @@ namespace SYDALIX.Tests
             app.Device.Tap("closeButton");
             app.Device.Tap("applyButton");
             Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
+        }
+
+        [Fact]
+        public void CreateRefusesAnActionWithoutItsTitleThenSavesItAndTheListShowsIt()
+        {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            int before = actions.Count;
+            OpenOverview(2);
+            app.Device.Item("headerList", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            Assert.Equal("Corrective action", app.Device.Find<TextView>("tv_AuditType").Text);
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.Contains(Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>(), d => d.Message.StartsWith(DisplayStrings.Common.PleaseComplete.Localised()) && d.Message.Contains("Title"));
+            Assert.Equal(before, actions.Count);
+            app.DismissDialogs();
+
+            app.Device.Type("tv_new_audit", "Fix the loose handrail");
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.True(app.Device.WaitUntil(() => actions.Count == before + 1), app.Device.Screen());
+            var created = (Newtonsoft.Json.Linq.JObject)actions.Last;
+            Assert.Equal("Fix the loose handrail", (string)created["Title"]);
+            app.DismissDialogs();
+            app.Device.Back();
+            app.DismissDialogs();
+            Thread.Sleep(1100);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Fix the loose handrail")), app.Device.Screen());
         }
 
         private static bool IsOrdered(string[] titles)

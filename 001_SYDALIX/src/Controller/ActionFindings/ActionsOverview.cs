@@ -481,7 +481,7 @@ namespace SYDALIX.Controller.ActionFindings
         {
             var intent = new Intent(this, typeof(ActionFindingsCreateActivity));
             
-            AuditCreateViewModel viewModel = new ActionFindingsCreateViewModel(ViewModel.OverViewLayoutType != OverviewTypes.ActionOverview ? (form) : form, ViewModel.OverViewType, ViewModel.OverViewLayoutType == OverviewTypes.ActionOverview ? FormTypes.Action : FormTypes.Findings);
+            AuditCreateViewModel viewModel = new ActionFindingsCreateViewModel(ViewModel.OverViewLayoutType != OverviewTypes.ActionOverview ? (form) : form, ViewModel.OverViewType, ViewModel.OverViewLayoutType == OverviewTypes.ActionOverview ? FormTypes.ActionsCreate : FormTypes.FindingsCreate);
             viewModel.RecordSubTypeKey = templateId;
             AuditCreateActivity.ViewModel = null;
             AuditCreateActivity.ViewModel = viewModel;

@@ -63,5 +63,5 @@ namespace AlteRix {
     }
 
     ///These are the different models we currently have
-    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, Action, ActionNotCreated, ActionQuery, Actions, ActionsCreate, ActionsUpdate, Add, Audit, Bsis, Disclaimer, Edit, Finding, Findings, FindingsCreate, FindingsUpdate, Incident, NORLANIAFinding, NORLANIAFindings, NORLANIAFindingsUpdate, Observation, Request, Update, View }
+    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, ActionNotCreated, ActionQuery, ActionsUpdate, Add, Audit, Disclaimer, Edit, FindingsUpdate, Incident, NORLANIAFinding, NORLANIAFindings, NORLANIAFindingsUpdate, Observation, Request, Update, View, Action = DetailActions, Actions = DetailActions, ActionsCreate = CreateActions, Bsis = DetailNORLANIAFindings, Finding = DetailFindings, Findings = DetailFindings, FindingsCreate = CreateFindings }
 }
