@@ -116,8 +116,11 @@ namespace SYDALIX.Server
                     return Api.Invalid(string.Join(" ", errors));
                 }
                 copy["LastUpdated"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
-                record.Replace(copy);
-                return Api.Success(new JObject { ["Entity"] = Entity(store, tenant, what, copy, session) }, what + " " + id + " saved.");
+                foreach (JProperty property in copy.Properties())
+                {
+                    record[property.Name] = property.Value.DeepClone();
+                }
+                return Api.Success(new JObject { ["Entity"] = Entity(store, tenant, what, record, session) }, what + " " + id + " saved.");
             })));
 
             // The record moved to the state given, when its state offers that transition.

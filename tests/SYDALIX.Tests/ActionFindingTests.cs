@@ -147,6 +147,45 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Fix the loose handrail")), app.Device.Screen());
         }
 
+        [Fact]
+        public void OpenedActionShowsItsDetailIsKeptOfflineAndItsEditIsSaved()
+        {
+            OpenActionList();
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Calibrate gas detectors")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Calibrate gas detectors"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            Assert.Equal("Calibrate gas detectors", app.Device.Find<EditText>("tv_new_audit").Text);
+            Assert.Contains("Progress status: Open", app.Device.Screen());
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5107);
+            app.Device.Type("tv_new_audit", "Calibrate gas detectors in bay 2");
+            app.Device.Tap("btn_UpdateEntropy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => (string)action["Title"] == "Calibrate gas detectors in bay 2"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.SavedSuccessfully.Localised())), app.Device.Screen());
+            app.DismissDialogs();
+            app.Device.Back();
+            app.DismissDialogs();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionsListActivity"), app.Device.Screen());
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Calibrate gas detectors in bay 2")), app.Device.Screen());
+            app.Device.Back();
+
+            app.Device.Network = false;
+            try
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("headerList", 1);
+                Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+                Assert.Contains("Calibrate gas detectors in bay 2", app.Titles());
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+
         private static bool IsOrdered(string[] titles)
         {
             var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();

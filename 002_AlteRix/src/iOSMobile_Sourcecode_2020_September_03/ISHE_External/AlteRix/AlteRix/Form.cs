@@ -63,5 +63,5 @@ namespace AlteRix {
     }
 
     ///These are the different models we currently have
-    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, ActionNotCreated, ActionQuery, ActionsUpdate, Add, Audit, Disclaimer, Edit, FindingsUpdate, Incident, NORLANIAFinding, NORLANIAFindings, NORLANIAFindingsUpdate, Observation, Request, Update, View, Action = DetailActions, Actions = DetailActions, ActionsCreate = CreateActions, Bsis = DetailNORLANIAFindings, Finding = DetailFindings, Findings = DetailFindings, FindingsCreate = CreateFindings }
+    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, ActionNotCreated, ActionQuery, Add, Audit, Disclaimer, Edit, Incident, NORLANIAFinding, NORLANIAFindings, Observation, Request, Update, View, Action = DetailActions, Actions = DetailActions, ActionsCreate = CreateActions, Bsis = DetailNORLANIAFindings, Finding = DetailFindings, Findings = DetailFindings, FindingsCreate = CreateFindings, ActionsUpdate = DetailActions, FindingsUpdate = DetailFindings, NORLANIAFindingsUpdate = DetailNORLANIAFindings }
 }
