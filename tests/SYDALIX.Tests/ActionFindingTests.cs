@@ -3,7 +3,6 @@ using System.Threading;
 using AlteRix;
 using Android.Widget;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace SYDALIX.Tests
 {
@@ -11,12 +10,10 @@ namespace SYDALIX.Tests
     public class ActionFindingTests
     {
         private readonly AppFixture app;
-        private readonly ITestOutputHelper output;
 
-        public ActionFindingTests(AppFixture app, ITestOutputHelper output)
+        public ActionFindingTests(AppFixture app)
         {
             this.app = app;
-            this.output = output;
             app.StartToLogin();
             app.LogIn();
             Thread.Sleep(1100);
