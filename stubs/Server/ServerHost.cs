@@ -79,6 +79,8 @@ namespace SYDALIX.Server
             AuditWorkEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
+            ActionEndpoints.Map(app, store);
+            ActionFormEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>
             {

@@ -1,0 +1,192 @@
+using System.Linq;
+using System.Threading;
+using AlteRix;
+using Android.Widget;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class ActionFindingTests
+    {
+        private readonly AppFixture app;
+
+        public ActionFindingTests(AppFixture app)
+        {
+            this.app = app;
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+        }
+
+        /// <summary>Opens an overview from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
+        private void OpenOverview(int tile, int choice = -1)
+        {
+            app.Device.Item("gridView", tile);
+            if (choice >= 0)
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("FilterSelectionList", choice);
+            }
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            Thread.Sleep(1100);
+        }
+
+        private string[] Counts()
+        {
+            return app.Device.Screen().Split('\n').Where(l => l.Contains("lblFindingsCount")).Select(l => l.Split('"')[1]).ToArray();
+        }
+
+        [Fact]
+        public void OverviewsShowTheHeaderCountsAndTheirCardsOpenTheirScreens()
+        {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            string all = actions.Count.ToString(), open = actions.Count(a => (string)a["State"] != "Closed").ToString();
+            OpenOverview(2);
+            Assert.Equal(new[] { all, open, "3", "2" }, Counts());
+            Assert.Contains("lblFindingTitle TextView \"Overdue\"", app.Device.Screen());
+            Assert.Contains("icon ImageView image iconCreateAudit", app.Device.Screen());
+            app.Device.Item("headerList", 0);
+            Assert.Contains("genericText TextView \"Corrective action\"", app.Device.Screen());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            app.Device.Item("findingsList", 2);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            app.Device.Back();
+            app.Device.Back();
+
+            Thread.Sleep(1100);
+            OpenOverview(3, 0);
+            Assert.Equal(new[] { "6", "5", "2", "1" }, Counts());
+            app.Device.Back();
+            Thread.Sleep(1100);
+            OpenOverview(3, 1);
+            Assert.Equal(new[] { "3", "2", "1" }, Counts());
+            Assert.Contains("(faded) (disabled)", app.Device.Screen());
+        }
+
+        private void OpenActionList()
+        {
+            OpenOverview(2);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+        }
+
+        [Fact]
+        public void ListPagesSearchesSortsAndFiltersAndKeepsThem()
+        {
+            int all = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.Count;
+            OpenActionList();
+            Assert.Equal(10, app.Titles().Length);
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == all), app.Device.Screen());
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "forklift");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 1), app.Device.Screen());
+            app.Device.Tap("tvCancel");
+
+            app.Device.Tap("rlLayoutSort");
+            app.Device.Item("FilterSelectionList", 2);
+            app.Device.Tap("apply");
+            Assert.True(app.Device.WaitUntil(() => IsOrdered(app.Titles())), app.Device.Screen());
+            string[] sorted = app.Titles();
+            app.Device.Back();
+            app.Device.Back();
+            Thread.Sleep(1100);
+            OpenActionList();
+            Assert.Equal(sorted, app.Titles());
+
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Item("filter_recyclerView", 1, "threeCheckBox");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"In progress\"", l));
+            var saved = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionFilterTag));
+            Assert.Equal("State", saved.Filter.Single().alias);
+            app.Device.Tap("rlLayoutFilter");
+            app.Device.Tap("closeButton");
+            app.Device.Tap("applyButton");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 10), app.Device.Screen());
+        }
+
+        [Fact]
+        public void CreateRefusesAnActionWithoutItsTitleThenSavesItAndTheListShowsIt()
+        {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            int before = actions.Count;
+            OpenOverview(2);
+            app.Device.Item("headerList", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            Assert.Equal("Corrective action", app.Device.Find<TextView>("tv_AuditType").Text);
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.Contains(Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>(), d => d.Message.StartsWith(DisplayStrings.Common.PleaseComplete.Localised()) && d.Message.Contains("Title"));
+            Assert.Equal(before, actions.Count);
+            app.DismissDialogs();
+
+            app.Device.Type("tv_new_audit", "Fix the loose handrail");
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.True(app.Device.WaitUntil(() => actions.Count == before + 1), app.Device.Screen());
+            var created = (Newtonsoft.Json.Linq.JObject)actions.Last;
+            Assert.Equal("Fix the loose handrail", (string)created["Title"]);
+            app.DismissDialogs();
+            app.Device.Back();
+            app.DismissDialogs();
+            Thread.Sleep(1100);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Fix the loose handrail")), app.Device.Screen());
+        }
+
+        [Fact]
+        public void OpenedActionShowsItsDetailIsKeptOfflineAndItsEditIsSaved()
+        {
+            OpenActionList();
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Calibrate gas detectors")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Calibrate gas detectors"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            Assert.Equal("Calibrate gas detectors", app.Device.Find<EditText>("tv_new_audit").Text);
+            Assert.Contains("Progress status: Open", app.Device.Screen());
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5107);
+            app.Device.Type("tv_new_audit", "Calibrate gas detectors in bay 2");
+            app.Device.Tap("btn_UpdateEntropy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => (string)action["Title"] == "Calibrate gas detectors in bay 2"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.SavedSuccessfully.Localised())), app.Device.Screen());
+            app.DismissDialogs();
+            app.Device.Back();
+            app.DismissDialogs();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionsListActivity"), app.Device.Screen());
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Calibrate gas detectors in bay 2")), app.Device.Screen());
+            app.Device.Back();
+
+            app.Device.Network = false;
+            try
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("headerList", 1);
+                Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+                Assert.Contains("Calibrate gas detectors in bay 2", app.Titles());
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+
+        private static bool IsOrdered(string[] titles)
+        {
+            var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();
+            return titles.Length > 1 && (ascending.SequenceEqual(titles) || ascending.Reverse().SequenceEqual(titles));
+        }
+    }
+}
