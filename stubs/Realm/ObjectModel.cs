@@ -26,7 +26,7 @@ namespace Realms
             {
                 foreach (PropertyInfo property in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (property.GetIndexParameters().Length > 0 || !seen.Add(property.Name) || CallsItself(property.GetMethod))
+                    if (property.GetIndexParameters().Length > 0 || !seen.Add(property.Name))
                     {
                         continue;
                     }
@@ -73,33 +73,6 @@ namespace Realms
 
         /// <summary>Stored properties that hold other model objects.</summary>
         public List<PropertyInfo> LinkProperties { get; }
-
-        /// <summary>
-        /// Whether a getter calls itself (a computed property written over its own name): Realm's weaver keeps only
-        /// auto-properties and the woven accessors, so such a property is no part of the model and is never read.
-        /// </summary>
-        private static bool CallsItself(MethodInfo getter)
-        {
-            byte[] il = getter?.GetMethodBody()?.GetILAsByteArray();
-            for (int i = 0; il != null && i + 4 < il.Length; i++)
-            {
-                if (il[i] != 0x28 && il[i] != 0x6F)
-                {
-                    continue;
-                }
-                try
-                {
-                    if (getter.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)) == getter)
-                    {
-                        return true;
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            }
-            return false;
-        }
 
         public static ObjectModel For(Type type)
         {

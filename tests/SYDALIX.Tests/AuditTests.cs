@@ -240,6 +240,13 @@ namespace SYDALIX.Tests
             app.Device.Item("AuditListRecycler", 0, "InfoButton");
             Assert.Contains("\"Walkways are marked, at least 1 m wide and free of pallets and cables.\"", app.Device.Screen());
             app.Device.Back();
+            // The question's actions button opens the action form of the audit's action type, the audit as its parent.
+            app.Device.Item("AuditListRecycler", 0, "ActionsLayout");
+            Assert.Equal("ActionsDetailsEdit", app.Device.Current.GetType().Name);
+            Assert.Contains("tvQuestion TextView \"Due date\"", app.Device.Screen());
+            Assert.Equal(9102, SYDALIX.Controller.ActionFindings.ActionsDetailsEdit.ViewModel.DrafActionFinding.ParentId);
+            app.Device.Back();
+            app.DismissDialogs();
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 1, "threeRadioButton");
             app.TypeInItem("AuditListRecycler", 0, Resource.Id.Answer2, "Pallets in aisle 3");
