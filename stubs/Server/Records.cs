@@ -84,6 +84,7 @@ namespace SYDALIX.Server
         public JObject AuditForms { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
+        public List<JObject> Incidents { get; } = new List<JObject>();
         public List<JObject> PasswordResetRequests { get; } = new List<JObject>();
     }
 }

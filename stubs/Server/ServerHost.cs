@@ -78,6 +78,7 @@ namespace SYDALIX.Server
             AuditFormEndpoints.Map(app, store);
             AuditWorkEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
+            IncidentEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>

@@ -414,7 +414,7 @@ namespace AlteRix
             #endregion
             #region SubmitIncident
 
-            { DisplayStrings.SubmitIncident.IncidentUploadConfirmation, "Incident upload confirmation" },
+            { DisplayStrings.SubmitIncident.IncidentUploadConfirmation, "Do you want to submit this incident?" },
             { DisplayStrings.SubmitIncident.UnableToUpload, "Unable to upload" },
 
             #endregion

@@ -299,6 +299,7 @@ namespace AlteRix
                 case ScreenType.CreateAction:
                 case ScreenType.EditFinding:
                 case ScreenType.CreateFinding:
+                case ScreenType.CaptureIncident:
                     {
                         if (ActionFindingInternalID == 0)
                         {

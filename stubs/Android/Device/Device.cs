@@ -182,6 +182,50 @@ namespace Android
             Settle();
         }
 
+        /// <summary>
+        /// The user takes or picks a picture: answers the app's pending camera, gallery or document-picker request as
+        /// Android does. The camera writes the file to the output URI the app asked for; a gallery or document picker
+        /// hands back a content URI whose stream is the file.
+        /// </summary>
+        public void Picture(string file)
+        {
+            var request = ActivityStack.PendingExternal.LastOrDefault(r => PictureIntent(r.Intent) != null);
+            if (request == null)
+            {
+                throw new InvalidOperationException("No camera, gallery or document picker is open");
+            }
+            var intent = PictureIntent(request.Intent);
+            Intent data = null;
+            if (intent.Action == Android.Provider.MediaStore.ActionImageCapture)
+            {
+                var output = (Android.Net.Uri)intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput);
+                File.Copy(file, ContentResolver.FilePathOf(output), true);
+            }
+            else
+            {
+                data = new Intent();
+                data.Data = Android.Net.Uri.Parse("content://media/external/images/media/" + (++pictureCount));
+                ContentResolver.RegisterContentFile(data.Data, Path.GetFullPath(file));
+            }
+            MainThreadQueue.RunOnMainThread(() => request.Complete(Result.Ok, data));
+            Settle();
+        }
+
+        private int pictureCount;
+
+        /// <summary>The camera, gallery or document-picker intent of a request, or of the chooser that offers it; else null.</summary>
+        private static Intent PictureIntent(Intent intent)
+        {
+            var offered = new List<Intent> { intent };
+            if (intent.Action == Intent.ActionChooser)
+            {
+                offered.AddRange((intent.GetParcelableArrayExtra(Intent.ExtraInitialIntents) ?? new Android.OS.IParcelable[0]).OfType<Intent>());
+                offered.Add(intent.GetParcelableExtra(Intent.ExtraIntent) as Intent);
+            }
+            var pickers = new[] { Android.Provider.MediaStore.ActionImageCapture, Intent.ActionGetContent, Intent.ActionPick, Intent.ActionOpenDocument };
+            return offered.FirstOrDefault(i => i != null && pickers.Contains(i.Action));
+        }
+
         #endregion
 
         #region Finding views
@@ -427,6 +471,9 @@ namespace Android
                     break;
                 case "back":
                     Back();
+                    break;
+                case "picture":
+                    Picture(parts.Length > 2 ? arg + " " + rest : arg);
                     break;
                 case "say":
                     Say(parts.Length > 2 ? arg + " " + rest : arg);
