@@ -95,10 +95,70 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void Explore()
+        public void SubmitAsksBeforeSendingAnIncidentWithoutDescriptionOrPeople()
         {
-            app.Device.StartActivity("LocationsActivity");
-            File.WriteAllText("/tmp/w14/l1.txt", app.Device.Screen());
+            int before = Tenant.Incidents.Count;
+            Thread.Sleep(1100);
+            app.Device.Item("rv_tap", 0, "imgTap");
+            app.Device.Tap("btnSubmit");
+            Assert.Null(Message);
+            Assert.False(app.Device.Find("btnSubmit").Enabled);
+            app.Device.Back();
+
+            OpenAndFillTheRequiredFields();
+            app.Device.Tap("btnSubmit");
+            Assert.Equal("You have not entered: Description, People involved. Do you want to proceed?", Message);
+            app.Device.DialogButton(DisplayStrings.Common.Cancel.Localised());
+            Assert.Equal("CaptureIncidentActivity", app.Device.Current.GetType().Name);
+            Assert.Equal(before, Tenant.Incidents.Count);
+        }
+
+        [Fact]
+        public void OfflineIncidentIsKeptWithItsPhotoUntilOnline()
+        {
+            int before = Tenant.Incidents.Count;
+            app.Device.Network = false;
+            try
+            {
+                OpenAndFillTheRequiredFields();
+                app.Device.Type("ActuleDescrebeTheIssue", "Forklift reversed without warning");
+                TakePhoto(Photo);
+                app.Device.Tap("btnSubmit");
+                app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
+                Assert.True(app.Device.WaitUntil(() => Message == "Your incident is kept on this phone and will be submitted when you are online."), app.Device.Screen());
+                app.Device.DialogButton("OK");
+                Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+            var kept = new SubmitIncident().GetIncidents().Last(i => i.IncidentData.Contains("Forklift reversed without warning"));
+            Assert.Equal("demo", kept.UserName);
+            Assert.Equal(File.ReadAllBytes(Photo), new IncidentFile().QueryData(kept.ID).Single().Stream);
+            Assert.Equal(before, Tenant.Incidents.Count);
+        }
+
+        [Fact]
+        public void LocationsScreenReturnsTheChosenLocation()
+        {
+            var screen = app.Device.StartActivity("LocationsActivity");
+            Assert.Equal(new[] { "United Kingdom", "France" }, Names("locationRecyclerView"));
+            app.Device.Item("LocationRecyclerView", 0);
+            Assert.Equal(new[] { "Leeds plant", "Bristol warehouse" }, Names("locationRecyclerView"));
+            Thread.Sleep(1100);
+            app.Device.Item("locationRecyclerView", 1, "locationCheckBox");
+            app.Device.Tap("done");
+            Assert.Equal(Android.App.Result.Ok, screen.ResultCode);
+            var chosen = JObject.Parse(screen.ResultData.GetStringExtra("LocationDetail"));
+            Assert.Equal(1112, (int)chosen["Id"]);
+            Assert.Equal("Bristol warehouse", (string)chosen["Name"]);
+        }
+
+        private string[] Names(string list)
+        {
+            return ((Android.Views.ViewGroup)app.Device.Find(list)).Children
+                .Select(c => c.FindViewById<Android.Widget.TextView>(Resource.Id.locationName).Text).ToArray();
         }
     }
 }

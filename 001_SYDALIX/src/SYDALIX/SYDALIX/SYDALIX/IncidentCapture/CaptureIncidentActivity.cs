@@ -803,6 +803,7 @@ namespace SYDALIX.Controller.Incident
             }
             else
             {
+                submitIncidenceMediaViewModel.MediaItems = submitIncident.mediaAttachments.Select(media => new ImageData(media.FileName, media.MediaData, System.IO.Path.GetExtension(media.FileName), IntPtr.Zero, media.MediaData.Length, media.Url)).ToList();
                 submitIncidenceMediaViewModel.SaveIncident(submitIncident.InsertIncident(), HasUploadedIncident);
             }
         }

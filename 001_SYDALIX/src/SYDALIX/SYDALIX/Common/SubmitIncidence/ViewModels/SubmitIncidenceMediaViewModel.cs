@@ -154,7 +154,7 @@ namespace SYDALIX
             if (incidentId > 0)
             {
                 // save to db
-                if (mediaSource.items != null && mediaSource.items.Any())
+                if (MediaItems != null && MediaItems.Any())
                 {
                     this.FetchMediaDataSync((List<ImageData> dataArray) =>
                     {
