@@ -123,12 +123,20 @@ namespace Firebase.Iid
     }
 
     /// <summary>
-    /// The service that Firebase calls when the token changes.
+    /// The service that Firebase calls when the token changes: started with the instance-id event that carries the new
+    /// token ("token"), it keeps the token and calls OnTokenRefresh on a worker thread, as Firebase does.
     /// </summary>
     public class FirebaseInstanceIdService : Android.App.Service
     {
         public virtual void OnTokenRefresh()
         {
+        }
+
+        public override Android.App.StartCommandResult OnStartCommand(Intent intent, Android.App.StartCommandFlags flags, int startId)
+        {
+            FirebaseInstanceId.DeviceToken = intent?.GetStringExtra("token") ?? FirebaseInstanceId.DeviceToken;
+            System.Threading.Tasks.Task.Run(OnTokenRefresh);
+            return Android.App.StartCommandResult.NotSticky;
         }
 
         public override Android.OS.IBinder OnBind(Intent intent)

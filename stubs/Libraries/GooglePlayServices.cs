@@ -196,11 +196,22 @@ namespace Android.Gms.Gcm
     }
 
     /// <summary>
-    /// A service that runs the tasks GcmNetworkManager schedules (the Device may call OnRunTask).
+    /// A service that runs the tasks GcmNetworkManager schedules. Play services start it with ServiceActionExecuteTask,
+    /// the task's tag and a "callback" ResultReceiver; OnRunTask runs on a worker thread and its result goes to the callback.
     /// </summary>
     public abstract class GcmTaskService : Android.App.Service
     {
+        public const string ServiceActionExecuteTask = "com.google.android.gms.gcm.ACTION_TASK_READY";
+
         public abstract int OnRunTask(TaskParams taskParams);
+
+        public override Android.App.StartCommandResult OnStartCommand(Intent intent, Android.App.StartCommandFlags flags, int startId)
+        {
+            var callback = intent?.GetParcelableExtra("callback") as ResultReceiver;
+            string tag = intent?.GetStringExtra("tag");
+            System.Threading.Tasks.Task.Run(() => callback?.Send(OnRunTask(new TaskParams(tag)), null));
+            return Android.App.StartCommandResult.NotSticky;
+        }
 
         public virtual void OnInitializeTasks()
         {

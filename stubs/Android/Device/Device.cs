@@ -228,6 +228,63 @@ namespace Android
 
         #endregion
 
+        #region Android's services
+
+        /// <summary>A push message reaches the phone: Android broadcasts it to the app (its package name as the action) with its title and body.</summary>
+        public void Notify(string title, string body)
+        {
+            Context.SendBroadcastFrom(null, new Intent(PackageManager.PackageNameValue).PutExtra("title", title).PutExtra("body", body));
+            Settle();
+        }
+
+        /// <summary>Play services hand the app a new push token: Firebase's instance-id event goes to the app's service for it.</summary>
+        public void RefreshToken(string token)
+        {
+            StartService(new Intent("com.google.firebase.INSTANCE_ID_EVENT").PutExtra("token", token));
+        }
+
+        /// <summary>Play services run the app's scheduled task with that tag, as when it falls due; the result the task gives.</summary>
+        public int RunTask(string tag)
+        {
+            var result = new TaskResult();
+            StartService(new Intent("com.google.android.gms.gcm.ACTION_TASK_READY").PutExtra("tag", tag).PutExtra("callback", result));
+            if (!WaitUntil(() => result.Code != null, StepTimeoutMillis))
+            {
+                throw new InvalidOperationException("The task '" + tag + "' gave no result");
+            }
+            return result.Code.Value;
+        }
+
+        /// <summary>Android starts the app's [Service] whose [IntentFilter] takes the intent's action.</summary>
+        private void StartService(Intent intent)
+        {
+            var type = App.GetTypes().FirstOrDefault(t => typeof(Service).IsAssignableFrom(t) && t.GetCustomAttribute<ServiceAttribute>() != null
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)));
+            if (type == null)
+            {
+                throw new InvalidOperationException("No service of the app takes " + intent.Action);
+            }
+            intent.SetClass(Application.Context, type);
+            Application.Context.StartService(intent);
+            Settle();
+        }
+
+        private sealed class TaskResult : ResultReceiver
+        {
+            public TaskResult() : base(null)
+            {
+            }
+
+            public int? Code { get; private set; }
+
+            protected override void OnReceiveResult(int resultCode, Bundle resultData)
+            {
+                Code = resultCode;
+            }
+        }
+
+        #endregion
+
         #region Finding views
 
         private IEnumerable<View> Roots()
@@ -474,6 +531,16 @@ namespace Android
                     break;
                 case "picture":
                     Picture(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "notify":
+                    var message = (parts.Length > 2 ? arg + " " + rest : arg).Split('|');
+                    Notify(message[0].Trim(), message.Length > 1 ? message[1].Trim() : "");
+                    break;
+                case "token":
+                    RefreshToken(arg);
+                    break;
+                case "task":
+                    Console.WriteLine("task " + arg + ": " + RunTask(arg));
                     break;
                 case "say":
                     Say(parts.Length > 2 ? arg + " " + rest : arg);

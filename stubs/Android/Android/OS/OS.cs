@@ -547,4 +547,29 @@ namespace Android.OS
     public class OperationCanceledException : Java.Lang.RuntimeException
     {
     }
+
+    /// <summary>Hands a result code back to whoever made it; with a handler the result is posted to the main queue.</summary>
+    public class ResultReceiver : Java.Lang.Object, IParcelable
+    {
+        private readonly Handler handler;
+
+        public ResultReceiver(Handler handler)
+        {
+            this.handler = handler;
+        }
+
+        public void Send(int resultCode, Bundle resultData)
+        {
+            if (handler == null)
+            {
+                OnReceiveResult(resultCode, resultData);
+                return;
+            }
+            MainThreadQueue.Post(() => OnReceiveResult(resultCode, resultData));
+        }
+
+        protected virtual void OnReceiveResult(int resultCode, Bundle resultData)
+        {
+        }
+    }
 }

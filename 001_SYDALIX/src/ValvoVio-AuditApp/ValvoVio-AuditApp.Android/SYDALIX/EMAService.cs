@@ -7,6 +7,8 @@ using Realms;
 
 namespace SYDALIX
 {
+    [Service(Exported = true, Permission = "com.google.android.gms.permission.BIND_NETWORK_TASK_SERVICE")]
+    [IntentFilter(new[] { GcmTaskService.ServiceActionExecuteTask })]
     public class EMAService : GcmTaskService
     {
         // Called when Google Play Service calls the OneOffTask

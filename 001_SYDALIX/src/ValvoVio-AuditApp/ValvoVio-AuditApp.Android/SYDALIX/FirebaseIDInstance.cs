@@ -1,4 +1,5 @@
 using Android.App;
+using AlteRix;
 using Firebase.Iid;
 
 namespace SYDALIX
@@ -19,6 +20,17 @@ namespace SYDALIX
         }
         void SendTokenToServer(string refreshedToken)
         {
+            string userName = SharedAppManager.Instance.UserName;
+            if (SharedAppManager.Instance.IsValidAccessToken(userName, SharedAppManager.Instance.CustomerLicenseId) && PushNotification.IsPushNotificationEnabledInDB(userName))
+            {
+                NotificationAPI.CallRegisterNotificationAPI(new NotificationModel { PNRegistrationId = refreshedToken, UserName = userName, Platform = "android" }, (success, response) =>
+                {
+                    if (success)
+                    {
+                        PushNotification.UpdateTokenFromDB(userName, refreshedToken, true);
+                    }
+                });
+            }
         }
     }
 }
