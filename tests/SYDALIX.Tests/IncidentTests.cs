@@ -33,13 +33,14 @@ namespace SYDALIX.Tests
             get { return Android.App.Dialog.Showing.OfType<Android.App.AlertDialog>().LastOrDefault()?.Message; }
         }
 
-        /// <summary>From Home, the capture tile; Near miss at Leeds plant (picked in the tree), today at 00:00.</summary>
+        /// <summary>From Home, the capture tile; Near miss at Leeds plant (the default location cleared, picked in the tree), today at 00:00.</summary>
         private void OpenAndFillTheRequiredFields()
         {
             Thread.Sleep(1100);
             app.Device.Item("rv_tap", 0, "imgTap");
             app.Device.Tap("txtEvent");
             app.Device.Item("EventRecyclerView", 1);
+            app.Device.Type("txtLocation", "");
             app.Device.Tap("LocationIcon");
             foreach (string inner in new[] { "locationArrow", "locationArrow", "locationCheckBox" })
             {
