@@ -88,6 +88,7 @@ namespace SYDALIX.Server
         public JObject ActionForms { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
+        public List<JObject> Incidents { get; } = new List<JObject>();
         public List<JObject> PasswordResetRequests { get; } = new List<JObject>();
     }
 }

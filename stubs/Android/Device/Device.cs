@@ -182,6 +182,107 @@ namespace Android
             Settle();
         }
 
+        /// <summary>
+        /// The user takes or picks a picture: answers the app's pending camera, gallery or document-picker request as
+        /// Android does. The camera writes the file to the output URI the app asked for; a gallery or document picker
+        /// hands back a content URI whose stream is the file.
+        /// </summary>
+        public void Picture(string file)
+        {
+            var request = ActivityStack.PendingExternal.LastOrDefault(r => PictureIntent(r.Intent) != null);
+            if (request == null)
+            {
+                throw new InvalidOperationException("No camera, gallery or document picker is open");
+            }
+            var intent = PictureIntent(request.Intent);
+            Intent data = null;
+            if (intent.Action == Android.Provider.MediaStore.ActionImageCapture)
+            {
+                var output = (Android.Net.Uri)intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput);
+                File.Copy(file, ContentResolver.FilePathOf(output), true);
+            }
+            else
+            {
+                data = new Intent();
+                data.Data = Android.Net.Uri.Parse("content://media/external/images/media/" + (++pictureCount));
+                ContentResolver.RegisterContentFile(data.Data, Path.GetFullPath(file));
+            }
+            MainThreadQueue.RunOnMainThread(() => request.Complete(Result.Ok, data));
+            Settle();
+        }
+
+        private int pictureCount;
+
+        /// <summary>The camera, gallery or document-picker intent of a request, or of the chooser that offers it; else null.</summary>
+        private static Intent PictureIntent(Intent intent)
+        {
+            var offered = new List<Intent> { intent };
+            if (intent.Action == Intent.ActionChooser)
+            {
+                offered.AddRange((intent.GetParcelableArrayExtra(Intent.ExtraInitialIntents) ?? new Android.OS.IParcelable[0]).OfType<Intent>());
+                offered.Add(intent.GetParcelableExtra(Intent.ExtraIntent) as Intent);
+            }
+            var pickers = new[] { Android.Provider.MediaStore.ActionImageCapture, Intent.ActionGetContent, Intent.ActionPick, Intent.ActionOpenDocument };
+            return offered.FirstOrDefault(i => i != null && pickers.Contains(i.Action));
+        }
+
+        #endregion
+
+        #region Android's services
+
+        /// <summary>A push message reaches the phone: Android broadcasts it to the app (its package name as the action) with its title and body.</summary>
+        public void Notify(string title, string body)
+        {
+            Context.SendBroadcastFrom(null, new Intent(PackageManager.PackageNameValue).PutExtra("title", title).PutExtra("body", body));
+            Settle();
+        }
+
+        /// <summary>Play services hand the app a new push token: Firebase's instance-id event goes to the app's service for it.</summary>
+        public void RefreshToken(string token)
+        {
+            StartService(new Intent("com.google.firebase.INSTANCE_ID_EVENT").PutExtra("token", token));
+        }
+
+        /// <summary>Play services run the app's scheduled task with that tag, as when it falls due; the result the task gives.</summary>
+        public int RunTask(string tag)
+        {
+            var result = new TaskResult();
+            StartService(new Intent("com.google.android.gms.gcm.ACTION_TASK_READY").PutExtra("tag", tag).PutExtra("callback", result));
+            if (!WaitUntil(() => result.Code != null, StepTimeoutMillis))
+            {
+                throw new InvalidOperationException("The task '" + tag + "' gave no result");
+            }
+            return result.Code.Value;
+        }
+
+        /// <summary>Android starts the app's [Service] whose [IntentFilter] takes the intent's action.</summary>
+        private void StartService(Intent intent)
+        {
+            var type = App.GetTypes().FirstOrDefault(t => typeof(Service).IsAssignableFrom(t) && t.GetCustomAttribute<ServiceAttribute>() != null
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)));
+            if (type == null)
+            {
+                throw new InvalidOperationException("No service of the app takes " + intent.Action);
+            }
+            intent.SetClass(Application.Context, type);
+            Application.Context.StartService(intent);
+            Settle();
+        }
+
+        private sealed class TaskResult : ResultReceiver
+        {
+            public TaskResult() : base(null)
+            {
+            }
+
+            public int? Code { get; private set; }
+
+            protected override void OnReceiveResult(int resultCode, Bundle resultData)
+            {
+                Code = resultCode;
+            }
+        }
+
         #endregion
 
         #region Finding views
@@ -427,6 +528,19 @@ namespace Android
                     break;
                 case "back":
                     Back();
+                    break;
+                case "picture":
+                    Picture(parts.Length > 2 ? arg + " " + rest : arg);
+                    break;
+                case "notify":
+                    var message = (parts.Length > 2 ? arg + " " + rest : arg).Split('|');
+                    Notify(message[0].Trim(), message.Length > 1 ? message[1].Trim() : "");
+                    break;
+                case "token":
+                    RefreshToken(arg);
+                    break;
+                case "task":
+                    Console.WriteLine("task " + arg + ": " + RunTask(arg));
                     break;
                 case "say":
                     Say(parts.Length > 2 ? arg + " " + rest : arg);
