@@ -55,7 +55,7 @@ namespace SYDALIX.Server
                 JObject record = FindRecord(tenant.Audits, id) ?? FindRecord(tenant.Checklists, id);
                 if (record == null)
                 {
-                    return Api.NotFound("There is no record " + id + ".");
+                    return UnifiedAuditEndpoints.LastUpdated(tenant, id);
                 }
                 string stamp = (string)(record["LastUpdated"] ?? record["StartDate"]);
                 if (!DateTime.TryParse(stamp, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime updated))

@@ -82,6 +82,7 @@ namespace SYDALIX.Server
         public JArray Tasks { get; set; }
         public JArray Checklists { get; set; }
         public JObject AuditForms { get; set; }
+        public JObject UnifiedAudits { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
         public List<JObject> PasswordResetRequests { get; } = new List<JObject>();

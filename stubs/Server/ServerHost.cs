@@ -79,6 +79,7 @@ namespace SYDALIX.Server
             AuditWorkEndpoints.Map(app, store);
             NotificationEndpoints.Map(app, store);
             ProfileEndpoints.Map(app, store);
+            UnifiedAuditEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>
             {

@@ -169,6 +169,7 @@ namespace SYDALIX.Server
                     Tasks = ReadFile<JArray>(Path.Combine(customerLicenseId, "tasks.json")) ?? new JArray(),
                     Checklists = ReadFile<JArray>(Path.Combine(customerLicenseId, "checklists.json")) ?? new JArray(),
                     AuditForms = ReadFile<JObject>(Path.Combine(customerLicenseId, "auditforms.json")) ?? new JObject(),
+                    UnifiedAudits = ReadFile<JObject>(Path.Combine(customerLicenseId, "unifiedaudits.json")) ?? new JObject { ["Audits"] = new JArray() },
                 };
                 tenants[customerLicenseId] = tenant;
             }

@@ -20,6 +20,11 @@ namespace AlteRix
         public IList<UnifiedAuditFilterListModel> Sort { get; }
 
         /// <summary>
+        /// Header card chosen
+        /// </summary>
+        public string Card { get; set; }
+
+        /// <summary>
         /// Applies a filter on a field of the list and keeps it
         /// </summary>
         public void SaveUnifiedAppliedFilter(string alias, string value, string value2, List<string> arrValue)
@@ -39,6 +44,50 @@ namespace AlteRix
                 }
                 Filter.Add(field);
             });
+        }
+
+        /// <summary>
+        /// Filters applied, as the list API takes them
+        /// </summary>
+        public List<FilterPostData> GetFilterField()
+        {
+            var filters = new List<FilterPostData>();
+            foreach (var item in Filter)
+            {
+                var appliedFilter = item.Filter?.appliedFilter.FirstOrDefault();
+                if (appliedFilter == null || (string.IsNullOrEmpty(appliedFilter.value) && string.IsNullOrEmpty(appliedFilter.value2) && appliedFilter.arrValue.Count == 0))
+                {
+                    continue;
+                }
+                filters.Add(new FilterPostData()
+                {
+                    alias = item.Alias,
+                    sorting = item.Sorting,
+                    operation = appliedFilter.operation,
+                    Value = appliedFilter.value,
+                    Value2 = appliedFilter.value2,
+                    ArrValue = appliedFilter.arrValue.Count > 0 ? appliedFilter.arrValue.ToList() : null
+                });
+            }
+            return filters;
+        }
+
+        /// <summary>
+        /// Sorts the list by a field in an order (Asc or Desc) and keeps it
+        /// </summary>
+        public void SaveUnifiedAudit(string alias, string orderType)
+        {
+            var filterList = RealmManager.GetObject<UnifiedAuditFilterResponse>(Tag);
+            var field = filterList?.SortField(alias, orderType)?.FirstOrDefault(x => x.Alias == alias);
+            RealmManager.Update(() => UpdateSortField(field ?? new UnifiedAuditFilterListModel() { Alias = alias, Sorting = orderType }));
+        }
+
+        /// <summary>
+        /// Field the list is sorted by, as the list API takes it (column definitions)
+        /// </summary>
+        public List<SortPostData> GetUnifiedAudSortField()
+        {
+            return Sort.Select(x => new SortPostData() { Alias = x.Alias, Sorting = x.Sorting }).ToList();
         }
 
         /// <summary>

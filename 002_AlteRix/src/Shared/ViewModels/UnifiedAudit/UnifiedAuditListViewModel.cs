@@ -369,7 +369,7 @@ namespace AlteRix
                 var headers = new Dictionary<string, string> { { "Authorization", SharedAppManager.Instance.AccessToken }, { "CustomerLicenseId", SharedAppManager.Instance.CustomerLicenseId },{ "Platform", "Mobile" } };
                 var postData = new Dictionary<string, object>();
 
-                SavedFilter auditFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                UnifiedAuditSavedFilter auditFilterSavedData = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                 if (!string.IsNullOrEmpty(auditFilterSavedData.Card))
                 {
                     postData.Add("HeaderCard", auditFilterSavedData.Card);
@@ -533,6 +533,7 @@ namespace AlteRix
 
             List<Task> allTasks = new List<Task>();
             allTasks.Add(Task.Run(async () => { await GetAuditFilterApi(); }));
+            allTasks.Add(Task.Run(() => GetAuditDependencyApi()));
             await Task.WhenAll(allTasks);
 
         }
@@ -1019,7 +1020,7 @@ namespace AlteRix
                                 AuditListPages.Clear();
                                 AuditListPages.Add(1);
                             }
-                            var auditFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                            var auditFilterSavedData = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
 
 
                             //searching
@@ -1248,7 +1249,7 @@ namespace AlteRix
         {
             try
             {
-                var auditFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                var auditFilterSavedData = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                 if (!string.IsNullOrEmpty(auditFilterSavedData.Card) || auditFilterSavedData.Sort.Count>0 || auditFilterSavedData.Filter.Count>0 || IsFromCards || IsSearchEnabled)
                 {
                     return true;
@@ -1441,13 +1442,13 @@ namespace AlteRix
             switch (RecordListType)
             {
                 case "UnifiedAudit":
-                    var auditFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                    var auditFilterSavedData = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                     if (auditFilterSavedData == null)
                     return;
                     auditFilterSavedData.SaveUnifiedAppliedFilter("Title", "", null, null);
                     RealmManager.Update(() =>
                     {
-                        auditFilterSavedData.Filter.Remove(auditFilterSavedData.Filter.First(x => x.alias == "Title"));
+                        auditFilterSavedData.Filter.Remove(auditFilterSavedData.Filter.First(x => x.Alias == "Title"));
                     });
                     break;
             }
@@ -1588,7 +1589,7 @@ namespace AlteRix
                     break;
                 case FilterOperationType.Sort:
                     SelectedSortKeywords = selectedKeywords;
-                    SavedFilter auditFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                    UnifiedAuditSavedFilter auditFilterSavedData = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                     auditFilterSavedData.SaveUnifiedAudit(SelectedSortKeywords[0].StatusString, SelectedSortKeywords[0].OrderType);
                     ApplyFilter();
                     break;

@@ -494,6 +494,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
         {
             onScrollListener.previousTotal = 0;
             SearchText.Text = "";
+            unifiedAuditListViewModel.ShowOriginalResultsOnCancelSearch(() => adapter?.NotifyDataSetChanged());
             OnHideKeyBoard();
             SearchBarView.Visibility = ViewStates.Gone;
             HeaderBar.Visibility = ViewStates.Visible;
@@ -1074,7 +1075,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
         private void SortButton_Click(object sender, EventArgs e)
         {
             DialogFragment = null;
-            filterViewModel = LoadBottomSheets(FilterDataType.Filter, FilterOperationType.Single,
+            filterViewModel = LoadBottomSheets(FilterDataType.UnifiedAudit, FilterOperationType.Sort,
                 DisplayStrings.Common.Sort.Localised(), unifiedAuditListViewModel.SelectedSortKeywords);
             filterViewModel.ApplyFilterDelegate = 
                 new FilterViewModel.OnApplyFilter(ApplySelectedFilterList);

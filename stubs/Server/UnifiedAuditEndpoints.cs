@@ -1,0 +1,258 @@
+// Stand-in for the MSA server: unified (supplier) audits: their list page (search, filters, sort), list metadata, the
+// reference data of the supplier module, an audit with its sections, last update, save, submit, uploads and payment.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json.Linq;
+
+namespace SYDALIX.Server
+{
+    public static class UnifiedAuditEndpoints
+    {
+        private static readonly string[] ListFields = { "Id", "Title", "Field1", "Field2", "Field3", "Field4", "DueDate", "State", "SuperStatus", "IsOverDue", "IsCertificationRejected", "LastUpdatedDate" };
+
+        public static void Map(WebApplication app, Store store)
+        {
+            app.MapGet("/msa/connect/audit/Page", Api.Handler(context => Api.WithSession(context, store, session =>
+                Page(context, store, session, new JObject()))));
+            app.MapPost("/msa/connect/audit/Page", Api.Handler(context => Api.WithSession(context, store, async session =>
+                Page(context, store, session, await Api.ReadJson(context)))));
+
+            app.MapGet("/msa/connect/Audit/Metadata", Api.Handler(context => Api.WithSession(context, store, session =>
+                Api.Success(new JObject { ["MetaDataList"] = new JObject { ["Fields"] = Data(store, session)["Metadata"].DeepClone() } }, "Unified audit list fields."))));
+
+            foreach (var (path, name, key) in new[] { ("ManagementSystem", "ManagementSystems", "ManagementSystems"), ("Currency", "Currencies", "Currencies"), ("causes", "JSON", "Causes") })
+            {
+                app.MapGet("/msa/connect/" + path, Api.Handler(context => Api.WithSession(context, store, session =>
+                    Api.Success(new JObject { [name] = Data(store, session)[key].DeepClone() }, path + "."))));
+            }
+            app.MapGet("/msa/connect/DepartmentProcess", Api.Handler(context => Api.WithSession(context, store, session =>
+                Api.Success(new JObject { ["Departments"] = Data(store, session)["Departments"].DeepClone(), ["Process"] = Data(store, session)["Processes"].DeepClone() }, "Departments and processes."))));
+
+            app.MapGet("/msa/connect/audit/{id:int}", Api.Handler(context => Api.WithSession(context, store, session =>
+            {
+                JObject audit = Find(store, session, (string)context.Request.RouteValues["id"]);
+                return audit == null ? Api.NotFound("There is no supplier audit " + context.Request.RouteValues["id"] + ".")
+                    : Api.Success(new JObject { ["AuditModel"] = audit["AuditModel"].DeepClone() }, "Supplier audit " + audit["Id"] + ".");
+            })));
+
+            app.MapGet("/msa/connect/Common/LastUpdated", Api.Handler(context => Api.WithSession(context, store, session =>
+                LastUpdated(store.GetTenant(session.CustomerLicenseId), Api.Query(context, "id")))));
+
+            app.MapPost("/msa/connect/audit/save", Api.Handler(context => Api.WithSession(context, store, async session =>
+                Keep(store, session, Api.Query(context, "id"), await Api.ReadJson(context), false))));
+            app.MapPost("/msa/connect/audit/submit", Api.Handler(context => Api.WithSession(context, store, async session =>
+                Keep(store, session, Api.Query(context, "id"), await Api.ReadJson(context), true))));
+
+            app.MapPost("/msa/connect/upload/Attachment", Api.Handler(context => Api.WithSession(context, store, async session =>
+                await Upload(context, store, session, "Attachments"))));
+            app.MapPost("/msa/connect/upload/Certification", Api.Handler(context => Api.WithSession(context, store, async session =>
+                await Upload(context, store, session, "Certifications"))));
+        }
+
+        /// <summary>
+        /// RecordLastUpdatedModel of a supplier audit (its AuditLastUpdated), or null when the id is none of them.
+        /// </summary>
+        internal static IResult LastUpdated(Tenant tenant, string id)
+        {
+            JObject audit = tenant.UnifiedAudits["Audits"].OfType<JObject>().FirstOrDefault(a => (string)a["Id"] == id);
+            return audit == null ? Api.NotFound("There is no record " + id + ".")
+                : Api.Success(new JObject { ["AuditLastUpdated"] = audit["LastUpdatedDate"] }, "Supplier audit " + id + " last updated.");
+        }
+
+        private static JObject Data(Store store, Session session)
+        {
+            return store.GetTenant(session.CustomerLicenseId).UnifiedAudits;
+        }
+
+        /// <summary>
+        /// A supplier audit; its AuditModel, until first saved, is its header over the licence's section template.
+        /// </summary>
+        private static JObject Find(Store store, Session session, string id)
+        {
+            JObject data = Data(store, session);
+            JObject audit = data["Audits"].OfType<JObject>().FirstOrDefault(a => (string)a["Id"] == id);
+            if (audit != null && audit["AuditModel"] == null)
+            {
+                audit["AuditModel"] = new JObject
+                {
+                    ["Id"] = audit["Id"],
+                    ["Title"] = audit["Title"],
+                    ["RecordEditable"] = true,
+                    ["LastUpdatedDateTime"] = audit["LastUpdatedDate"],
+                    ["State"] = new JObject { ["StateTitle"] = audit["State"], ["DisplayName"] = audit["State"], ["SuperStatus"] = audit["SuperStatus"] },
+                    ["Sections"] = data["Sections"].DeepClone(),
+                };
+            }
+            return audit;
+        }
+
+        /// <summary>
+        /// A page of list rows: the searchTerm in the title, each posted filter (value in the field, or one of arrValue),
+        /// sorted by the first column definition (Asc/Desc), paged by PageNumber and PageSize.
+        /// </summary>
+        private static IResult Page(HttpContext context, Store store, Session session, JObject body)
+        {
+            if (!int.TryParse(Api.Query(context, "PageNumber"), out int page) || page < 1
+                || !int.TryParse(Api.Query(context, "PageSize"), out int size) || size < 1)
+            {
+                return Api.Invalid("PageNumber and PageSize must be whole numbers from 1.");
+            }
+            IEnumerable<JObject> rows = Data(store, session)["Audits"].OfType<JObject>().Select(Row);
+            string search = Api.Field(body, "searchTerm");
+            if (!string.IsNullOrEmpty(search))
+            {
+                rows = rows.Where(r => ((string)r["Title"]).IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+            foreach (JObject filter in AuditFormEndpoints.Entries(body, "Filters").OfType<JObject>())
+            {
+                string alias = Api.Field(filter, "alias");
+                string value = Api.Field(filter, "value");
+                var values = AuditFormEndpoints.Entries(filter, "arrValue").Select(v => (string)v).ToList();
+                if (!string.IsNullOrEmpty(value))
+                {
+                    rows = rows.Where(r => ((string)r[alias] ?? "").IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0);
+                }
+                if (values.Count > 0)
+                {
+                    rows = rows.Where(r => values.Contains((string)r[alias], StringComparer.OrdinalIgnoreCase));
+                }
+            }
+            JObject sort = AuditFormEndpoints.Entries(body, "ColumnDefinitions").OfType<JObject>().FirstOrDefault();
+            string sortAlias = sort == null ? null : Api.Field(sort, "alias");
+            if (sortAlias != null)
+            {
+                rows = string.Equals(Api.Field(sort, "sorting"), "Desc", StringComparison.OrdinalIgnoreCase)
+                    ? rows.OrderByDescending(r => (string)r[sortAlias], StringComparer.OrdinalIgnoreCase)
+                    : rows.OrderBy(r => (string)r[sortAlias], StringComparer.OrdinalIgnoreCase);
+            }
+            var all = rows.ToList();
+            int pageCount = Math.Max(1, (all.Count + size - 1) / size);
+            var pageRows = all.Skip((page - 1) * size).Take(size).ToList();
+            var list = new JObject
+            {
+                ["rows"] = new JArray(pageRows),
+                ["rowCount"] = all.Count,
+                ["pageSize"] = size,
+                ["pageCount"] = pageCount,
+                ["currentPage"] = page,
+                ["startRow"] = pageRows.Count == 0 ? 0 : (page - 1) * size + 1,
+                ["endRow"] = pageRows.Count == 0 ? 0 : (page - 1) * size + pageRows.Count,
+            };
+            return Api.Success(new JObject { ["AuditList"] = list }, "Page " + page + " of " + pageCount + ": " + pageRows.Count + " of " + all.Count + " supplier audits.");
+        }
+
+        private static JObject Row(JObject audit)
+        {
+            var row = new JObject();
+            foreach (string field in ListFields.Where(f => audit[f] != null))
+            {
+                row[field] = audit[field].DeepClone();
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// Keeps the posted AuditModel as the audit's and stamps its last update; a submit checks that each mandatory
+        /// field and question is answered, then moves the audit to Submitted, or answers with its payment when one is due.
+        /// </summary>
+        private static IResult Keep(Store store, Session session, string id, JObject model, bool submit)
+        {
+            JObject audit = Find(store, session, id);
+            if (audit == null)
+            {
+                return Api.NotFound("There is no supplier audit " + id + ".");
+            }
+            if (model["Sections"] == null)
+            {
+                return Api.Invalid("The audit has no sections.");
+            }
+            if (submit)
+            {
+                var missing = Unanswered(model).ToList();
+                if (missing.Count > 0)
+                {
+                    return Api.Invalid("Please answer: " + string.Join(", ", missing) + ".");
+                }
+            }
+            string stamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            model["LastUpdatedDateTime"] = stamp;
+            model.Remove("MobileUpdatedDateTime");
+            audit["AuditModel"] = model;
+            audit["LastUpdatedDate"] = stamp;
+            var answer = new JObject { ["AuditLastUpdated"] = stamp, ["LastUpdatedDateTime"] = stamp };
+            if (!submit)
+            {
+                return Api.Success(answer, "The audit is saved.");
+            }
+            JToken payment = audit["Payment"];
+            if (payment != null && (string)payment["Status"] != "Paid")
+            {
+                answer["Payment"] = payment.DeepClone();
+                return Api.Success(answer, "The audit fee is due.");
+            }
+            audit["State"] = "Submitted";
+            audit["SuperStatus"] = "Decision";
+            return Api.Success(answer, "The audit is submitted.");
+        }
+
+        private static IEnumerable<string> Unanswered(JObject model)
+        {
+            foreach (JToken section in model["Sections"])
+            {
+                foreach (JToken field in section["DataFields"] ?? new JArray())
+                {
+                    if ((bool?)field["IsMandatory"] == true && IsEmpty(field["Value"]))
+                    {
+                        yield return (string)field["FieldLabel"];
+                    }
+                }
+                foreach (JToken question in (section["Sections"] ?? new JArray()).SelectMany(c => c["Elements"] ?? new JArray()))
+                {
+                    if ((bool?)question["IsMandatory"] == true && !(question["Value"] ?? new JArray()).Any() && string.IsNullOrEmpty((string)question["Comments"]))
+                    {
+                        yield return (string)question["DisplayTitle"];
+                    }
+                }
+            }
+        }
+
+        private static bool IsEmpty(JToken value)
+        {
+            return value == null || value.Type == JTokenType.Null
+                || (string.IsNullOrEmpty((string)value["ValueStr"]) && (int?)value["ValueInt"] is null or 0);
+        }
+
+        /// <summary>
+        /// Keeps an uploaded file (multipart "File") against the audit and answers with its attachment details.
+        /// </summary>
+        private static async System.Threading.Tasks.Task<IResult> Upload(HttpContext context, Store store, Session session, string kind)
+        {
+            if (!context.Request.HasFormContentType)
+            {
+                return Api.Invalid("A file is expected.");
+            }
+            var form = await context.Request.ReadFormAsync();
+            IFormFile file = form.Files.FirstOrDefault();
+            JObject audit = Find(store, session, form["Audit_Id"].ToString());
+            if (file == null || file.Length == 0 || audit == null)
+            {
+                return Api.Invalid("A file of a known audit is expected.");
+            }
+            var kept = audit[kind] as JArray ?? (JArray)(audit[kind] = new JArray());
+            var details = new JObject
+            {
+                ["DocumentAttachmentID"] = 60000 + kept.Count + 1,
+                ["FileName"] = file.FileName,
+                ["Description"] = file.FileName,
+                ["AttachmentURI"] = "connect/upload/" + kind + "/" + (60000 + kept.Count + 1),
+                ["Size"] = file.Length,
+            };
+            kept.Add(details);
+            return Api.Success(new JObject { ["AttachmentDetails"] = details, ["CertificateId"] = details["DocumentAttachmentID"] }, file.FileName + " is kept.");
+        }
+    }
+}
