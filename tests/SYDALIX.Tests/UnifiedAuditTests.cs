@@ -55,5 +55,20 @@ namespace SYDALIX.Tests
             app.Device.Back();
             Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "HomeActivity"), app.Device.Screen());
         }
+
+        [Fact]
+        public void ConductSaveAndSubmit()
+        {
+            OpenList();
+            Thread.Sleep(1100);
+            app.Device.Item("recycler_view", 1, "sublayout");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "AuditLandingActivity"), app.Device.Screen());
+            app.Device.Settle();
+            output.WriteLine(app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("audit_section", 1);
+            app.Device.Settle();
+            output.WriteLine(app.Device.Screen());
+        }
     }
 }

@@ -1286,7 +1286,7 @@ namespace AlteRix
         /// <param name="completion"></param>
         public void GetAuditDetail(string auditId, ProgressChangedHandler handler, Action<bool, List<string>> completion)
         {
-            UnifiedAuditNetworkModel.GetAuditDetail(auditId, handler, (bool isSuccess, List<string> errorlist, UnifiedAuditConductResponse message) =>
+            UnifiedAuditNetworkModel.GetAuditDetail(auditId, handler, (bool isSuccess, List<string> errorlist, UnifiedAuditCreateResponse message) =>
             {
                 if (isSuccess)
                 {

@@ -13,9 +13,9 @@ namespace AlteRix
         {
         }
 
-        public static async void GetAuditDetail(string auditId, ProgressChangedHandler handler, Action<Boolean, List<string>, UnifiedAuditConductResponse> completion)
+        public static async void GetAuditDetail(string auditId, ProgressChangedHandler handler, Action<Boolean, List<string>, UnifiedAuditCreateResponse> completion)
         {
-            UnifiedAuditConductResponse tempResp = null;
+            UnifiedAuditCreateResponse tempResp = null;
             var isInDraftOrScheduledState = true;
 
             if (!CrossConnectivity.Current.IsConnected)
@@ -61,7 +61,7 @@ namespace AlteRix
             completion?.Invoke(responseDetailModel != null, null, responseDetailModel);
         }
 
-        private static UnifiedAuditConductResponse CallAuditDetailApi(string auditId, ProgressChangedHandler handler, bool isInDraftDtate)
+        private static UnifiedAuditCreateResponse CallAuditDetailApi(string auditId, ProgressChangedHandler handler, bool isInDraftDtate)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace AlteRix
                 };
                 var url = SharedAppManager.Instance.GetMSABaseURL() + string.Format(AppAPI.AuditCreateUrl, paramAppendedUrl, SharedAppManager.Instance.UserName);
 
-                var response = RequestHelper.GetResponse<UnifiedAuditConductResponse>(new RequestParams()
+                var response = RequestHelper.GetResponse<UnifiedAuditCreateResponse>(new RequestParams()
                 {
                     Url = url,
                     AdditionalHeaders = headers,
