@@ -67,7 +67,13 @@ namespace SYDALIX.Tests
             output.WriteLine(app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("audit_section", 1);
-            app.Device.Settle();
+            app.Device.Wait(1500);
+            app.TypeInItem("audit_landing_rev", 0, Resource.Id.txtFreeText, "Ana Lopez");
+            app.Device.Tap("nextRL");
+            app.Device.Wait(1500);
+            app.TypeInItem("recyclerView", 0, Resource.Id.numeric_edit_text, "120");
+            app.Device.Tap("nextRL");
+            app.Device.Wait(1500);
             output.WriteLine(app.Device.Screen());
         }
     }

@@ -646,7 +646,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
             noDataFound = FindViewById<TextView>(Resource.Id.no_data_found);
             noDataFound.Text = DisplayStrings.Common.NoData.Localised();
 
-            filterViewModel = LoadBottomSheets(FilterDataType.Text, FilterOperationType.EqualTo, DisplayStrings.Common.Filter.Localised(), SortOptionList);
+            filterViewModel = LoadBottomSheets(FilterDataType.UnifiedCategoryFilter, FilterOperationType.Sort, DisplayStrings.Common.Filter.Localised(), SortOptionList);
         }
 
         private void SearchText_TextChanged(object sender, TextChangedEventArgs e)

@@ -176,7 +176,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
 
         void LoadFilters()
         {
-            FilterViewModel = new FilterViewModel(FilterDataType.Question, FilterOperationType.Filter, new List<FilterOption>(), null);
+            FilterViewModel = new FilterViewModel(FilterDataType.UnifiedQuestionFilter, FilterOperationType.Sort, new List<FilterOption>(), null);
             FilterViewModel.DialogTile = StringExtensionClass.Localised(DisplayStrings.Common.Filter);
 
             FilterViewModel.ApplyFilterDelegate = ApplySelectedFilterList;
