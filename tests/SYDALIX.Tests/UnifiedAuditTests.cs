@@ -75,6 +75,13 @@ namespace SYDALIX.Tests
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             output.WriteLine(app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("list", 0);
+            output.WriteLine(app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("list", 1);
+            app.Device.Wait(1500);
+            output.WriteLine(app.Device.Screen());
         }
     }
 }
