@@ -82,6 +82,21 @@ namespace SYDALIX.Tests
             app.Device.Item("list", 1);
             app.Device.Wait(1500);
             output.WriteLine(app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("single_response_recycler", 0, "threeRadioButton");
+            app.Device.Wait(1500);
+            app.Device.Back();
+            app.Device.Wait(1500);
+            output.WriteLine(app.Device.Screen());
+            app.Device.Back();
+            app.Device.Wait(1500);
+            output.WriteLine(app.Device.Screen());
+            app.Device.Tap("updateSCM");
+            app.Device.Wait(1500);
+            output.WriteLine(app.Device.Screen());
+            app.Device.DialogButton("Yes");
+            app.Device.Wait(1500);
+            output.WriteLine(app.Device.Screen());
         }
     }
 }
