@@ -201,29 +201,25 @@ namespace SYDALIX.Server
 
         private static IEnumerable<string> Unanswered(JObject model)
         {
-            foreach (JToken section in model["Sections"])
+            foreach (JObject field in model.Descendants().OfType<JObject>().Where(f => (bool?)f["IsMandatory"] == true))
             {
-                foreach (JToken field in section["DataFields"] ?? new JArray())
+                bool answered = field["QuestionType"] != null
+                    ? (field["Value"] as JArray ?? new JArray()).Count > 0 || !string.IsNullOrEmpty((string)field["Comments"])
+                    : !IsEmpty(field["Value"]);
+                if (!answered)
                 {
-                    if ((bool?)field["IsMandatory"] == true && IsEmpty(field["Value"]))
-                    {
-                        yield return (string)field["FieldLabel"];
-                    }
-                }
-                foreach (JToken question in (section["Sections"] ?? new JArray()).SelectMany(c => c["Elements"] ?? new JArray()))
-                {
-                    if ((bool?)question["IsMandatory"] == true && !(question["Value"] ?? new JArray()).Any() && string.IsNullOrEmpty((string)question["Comments"]))
-                    {
-                        yield return (string)question["DisplayTitle"];
-                    }
+                    yield return (string)(field["FieldLabel"] ?? field["DisplayTitle"]);
                 }
             }
         }
 
+        /// <summary>
+        /// Whether a field's value holds nothing: null, an empty text, or an object none of whose values is set.
+        /// </summary>
         private static bool IsEmpty(JToken value)
         {
-            return value == null || value.Type == JTokenType.Null
-                || (string.IsNullOrEmpty((string)value["ValueStr"]) && (int?)value["ValueInt"] is null or 0);
+            return value == null || !(value is JContainer container ? container.Descendants() : new[] { value }).OfType<JValue>().Any(v => v.Type != JTokenType.Null
+                && !string.IsNullOrEmpty(v.ToString()) && v.ToString() != "0" && v.Type != JTokenType.Boolean);
         }
 
         /// <summary>

@@ -15,7 +15,6 @@ namespace SYDALIX.Tests
         {
             this.app = app;
             this.output = output;
-            SYDALIX.Server.ServerHost.LogRequests = true;
             app.StartToLogin();
             app.LogIn();
         }
@@ -56,47 +55,107 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "HomeActivity"), app.Device.Screen());
         }
 
-        [Fact]
-        public void ConductSaveAndSubmit()
+        /// <summary>Taps the row of the list with that title and waits for the audit's landing.</summary>
+        private void OpenAudit(string title)
         {
-            OpenList();
             Thread.Sleep(1100);
-            app.Device.Item("recycler_view", 1, "sublayout");
+            app.Device.Item("recycler_view", System.Array.IndexOf(Rows(), title), "sublayout");
             Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "AuditLandingActivity"), app.Device.Screen());
             app.Device.Settle();
-            output.WriteLine(app.Device.Screen());
+        }
+
+        /// <summary>Opens section n of the landing in the master screen.</summary>
+        private void OpenSection(int index)
+        {
             Thread.Sleep(1100);
-            app.Device.Item("audit_section", 1);
+            app.Device.Item("audit_section", index);
             app.Device.Wait(1500);
+        }
+
+        private bool SubmitEnabled()
+        {
+            return app.Device.Find<Android.Widget.Button>("submitButton").Enabled;
+        }
+
+        [Fact]
+        public void ConductThroughTheSectionsSaveSubmitAndReopen()
+        {
+            OpenList();
+            OpenAudit("Northwind Foods supplier audit");
+            Assert.Equal(new[] { "Audit details", "Location information", "Business profile", "Questions", "Summary" },
+                app.Device.Screen().Split('\n').Where(l => l.Contains("auditTitle TextView")).Select(l => l.Split('"')[1]).ToArray());
+
+            OpenSection(1);
             app.TypeInItem("audit_landing_rev", 0, Resource.Id.txtFreeText, "Ana Lopez");
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             app.TypeInItem("recyclerView", 0, Resource.Id.numeric_edit_text, "120");
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
+            Assert.Equal("Questions 0/1", app.Device.Find<Android.Widget.TextView>("auditTitle").Text);
             Thread.Sleep(1100);
             app.Device.Item("list", 0);
-            output.WriteLine(app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("list", 1);
             app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
+            Assert.Equal("Hygiene", app.Device.Find<Android.Widget.TextView>("categoryTitle").Text);
             Thread.Sleep(1100);
             app.Device.Item("single_response_recycler", 0, "threeRadioButton");
+            app.Device.Back();
             app.Device.Wait(1500);
             app.Device.Back();
             app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
+
+            // The summary's mandatory conclusion is still empty: the audit cannot be submitted yet.
+            Assert.Contains("questionCountTv TextView \"1/1\"", app.Device.Screen());
+            Assert.False(SubmitEnabled());
+            OpenSection(4);
+            Thread.Sleep(1100);
+            app.Device.Item("expandableList", 0);
+            app.TypeInItem("expandableList", 1, Resource.Id.summaryValue, "Supplier meets the hygiene requirements.");
             app.Device.Back();
             app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
+            Assert.True(SubmitEnabled());
+
             app.Device.Tap("updateSCM");
-            app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
             app.Device.DialogButton("Yes");
             app.Device.Wait(1500);
-            output.WriteLine(app.Device.Screen());
+            Assert.Contains("The audit is saved.", app.Device.Screen());
+            app.Device.DialogButton("OK");
+            app.Device.Tap("submitButton");
+            app.Device.DialogButton("Yes");
+            app.Device.Wait(1500);
+            app.Device.DialogButton("OK");
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 4), app.Device.Screen());
+            var row = app.Device.Screen().Split('\n').SkipWhile(l => !l.Contains("\"Northwind Foods supplier audit\"")).First(l => l.Contains("progress_tv"));
+            Assert.Contains("\"Submitted\"", row);
+
+            // Reopened, the server's copy has changed since: taken from the server, it shows what was saved.
+            Thread.Sleep(1100);
+            app.Device.Item("recycler_view", System.Array.IndexOf(Rows(), "Northwind Foods supplier audit"), "sublayout");
+            app.Device.Tap("saveAudit");
+            app.Device.DialogButton("Yes");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "AuditLandingActivity"), app.Device.Screen());
+            app.Device.Settle();
+            OpenSection(1);
+            Assert.Contains("txtFreeText EditText \"Ana Lopez\"", app.Device.Screen());
+            app.Device.Back();
+            app.Device.Wait(1500);
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 4), app.Device.Screen());
+
+            // Offline the list shows the audits kept on the phone.
+            app.Device.Network = false;
+            try
+            {
+                app.Device.StartActivity("AuditListingActivity");
+                Assert.True(app.Device.WaitUntil(() => Rows().Length > 0), app.Device.Screen());
+                Assert.Equal(new[] { "Northwind Foods supplier audit" }, Rows());
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
         }
     }
 }

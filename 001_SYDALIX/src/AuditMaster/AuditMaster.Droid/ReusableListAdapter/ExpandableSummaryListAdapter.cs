@@ -114,7 +114,9 @@ namespace SYDALIX.ReusableListAdapter
             var delete = view.FindViewById<ImageButton>(Resource.Id.summaryDelete);
 
             title.Text = string.IsNullOrEmpty(field.FieldLabel) ? field.DisplayTitle : field.FieldLabel;
-            comment.Text = field.Comments;
+            // A text field's answer is its value (as the summary widget keeps it), any other field's its comment.
+            bool isText = field.FieldType == "Free Text" || field.FieldType == "DataFieldString";
+            comment.Text = isText ? field.Value?.ValueStr : field.Comments;
             comment.Enabled = field.IsEditable && !field.ReadOnly;
             attach.Visibility = field.ShowAttachments && !field.ReadOnly ? ViewStates.Visible : ViewStates.Gone;
             attach.Text = attachment == null ? DisplayStrings.Attachments.Attach.Localised() : DisplayStrings.UnifiedAudit.Change.Localised();
@@ -123,11 +125,32 @@ namespace SYDALIX.ReusableListAdapter
             delete.Visibility = attachment != null && !field.ReadOnly ? ViewStates.Visible : ViewStates.Gone;
             mic.Visibility = comment.Enabled ? ViewStates.Visible : ViewStates.Gone;
 
+            // Kept as typed (as the summary widget keeps it); the list is told when the field loses focus.
+            bool changed = false;
+            comment.TextChanged += (sender, e) =>
+            {
+                if (comment.Text == (isText ? field.Value?.ValueStr : field.Comments))
+                {
+                    return;
+                }
+                changed = true;
+                RealmManager.Update(() =>
+                {
+                    if (!isText)
+                    {
+                        field.Comments = comment.Text;
+                        return;
+                    }
+                    field.Value = field.Value ?? new AuditDatafieldValues(comment.Text);
+                    field.Value.ValueStr = comment.Text;
+                    field.IsAnswered = comment.Text.Trim().Length > 0 || !field.IsMandatory;
+                });
+            };
             comment.FocusChange += (sender, e) =>
             {
-                if (!e.HasFocus && comment.Text != field.Comments)
+                if (!e.HasFocus && changed)
                 {
-                    RealmManager.Update(() => field.Comments = comment.Text);
+                    changed = false;
                     _textChanged?.Invoke(groupPosition, childPosition);
                 }
             };
