@@ -239,16 +239,18 @@ namespace SYDALIX.Server
                 return Api.Invalid("A file of a known audit is expected.");
             }
             var kept = audit[kind] as JArray ?? (JArray)(audit[kind] = new JArray());
+            int attachmentId = 60000 + kept.Count + 1;
             var details = new JObject
             {
-                ["DocumentAttachmentID"] = 60000 + kept.Count + 1,
+                ["ID"] = attachmentId,
                 ["FileName"] = file.FileName,
-                ["Description"] = file.FileName,
-                ["AttachmentURI"] = "connect/upload/" + kind + "/" + (60000 + kept.Count + 1),
-                ["Size"] = file.Length,
+                ["Title"] = file.FileName,
+                ["Url"] = "connect/upload/" + kind + "/" + attachmentId,
+                ["Size"] = file.Length + " bytes",
+                ["Entity_Id"] = form["Entity_Id"].ToString(),
             };
             kept.Add(details);
-            return Api.Success(new JObject { ["AttachmentDetails"] = details, ["CertificateId"] = details["DocumentAttachmentID"] }, file.FileName + " is kept.");
+            return Api.Success(new JObject { ["AttachmentDetails"] = details, ["CertificateId"] = attachmentId }, file.FileName + " is kept.");
         }
     }
 }

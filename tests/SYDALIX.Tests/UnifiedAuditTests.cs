@@ -157,5 +157,24 @@ namespace SYDALIX.Tests
                 app.Device.Network = true;
             }
         }
+
+        [Fact]
+        public void SummaryAttachmentIsUploadedFromTheFilesAndShown()
+        {
+            string file = System.IO.Path.Combine(app.DataFolder, "hygiene-report.pdf");
+            System.IO.File.WriteAllText(file, "%PDF-1.4 hygiene report");
+            OpenList();
+            OpenAudit("Contoso Packaging certification audit");
+            OpenSection(4);
+            Thread.Sleep(1100);
+            app.Device.Item("expandableList", 0);
+            app.Device.Item("expandableList", 1, "summaryAttach");
+            app.Device.Tap("button_fileManager");
+            app.Device.PickFile(file);
+            app.Device.Wait(1500);
+            Assert.Contains("summaryAttachmentName TextView \"hygiene-report.pdf\"", app.Device.Screen());
+            var kept = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Id == '7102')].Attachments");
+            Assert.Equal("hygiene-report.pdf", (string)kept[0]["FileName"]);
+        }
     }
 }

@@ -182,6 +182,20 @@ namespace Android
             Settle();
         }
 
+        /// <summary>The user picks a file in the open file chooser or gallery: its caller gets the file's URI as the result.</summary>
+        public void PickFile(string path)
+        {
+            var request = ActivityStack.PendingExternal.LastOrDefault(r => r.Intent.Action == Intent.ActionChooser
+                || r.Intent.Action == Intent.ActionGetContent || r.Intent.Action == Intent.ActionPick);
+            if (request == null)
+            {
+                throw new InvalidOperationException("No file chooser or gallery is open");
+            }
+            var data = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(path))));
+            MainThreadQueue.RunOnMainThread(() => request.Complete(Result.Ok, data));
+            Settle();
+        }
+
         #endregion
 
         #region Finding views
