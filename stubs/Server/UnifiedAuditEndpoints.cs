@@ -69,7 +69,7 @@ namespace SYDALIX.Server
         }
 
         /// <summary>
-        /// A supplier audit; its AuditModel, until first saved, is its header over the licence's section template.
+        /// A supplier audit; its AuditModel, until first saved, is its header over its own sections or the licence's template.
         /// </summary>
         private static JObject Find(Store store, Session session, string id)
         {
@@ -84,7 +84,7 @@ namespace SYDALIX.Server
                     ["RecordEditable"] = true,
                     ["LastUpdatedDateTime"] = audit["LastUpdatedDate"],
                     ["State"] = new JObject { ["StateTitle"] = audit["State"], ["DisplayName"] = audit["State"], ["SuperStatus"] = audit["SuperStatus"] },
-                    ["Sections"] = data["Sections"].DeepClone(),
+                    ["Sections"] = (audit["Sections"] ?? data["Sections"]).DeepClone(),
                 };
             }
             return audit;

@@ -176,5 +176,29 @@ namespace SYDALIX.Tests
             var kept = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Id == '7102')].Attachments");
             Assert.Equal("hygiene-report.pdf", (string)kept[0]["FileName"]);
         }
+
+        [Fact]
+        public void SubmitWithAFeeDueOpensThePaymentWhichAnswersUnpaid()
+        {
+            OpenList();
+            OpenAudit("Fabrikam Metals annual audit");
+            Assert.True(SubmitEnabled());
+            app.Device.Tap("submitButton");
+            app.Device.DialogButton("Yes");
+            app.Device.Wait(1500);
+            Assert.Equal("AuditMasterActivity", app.Device.Current.GetType().Name);
+            Assert.Contains("totalamount TextView \"250.00 GBP\"", app.Device.Screen());
+
+            app.Device.Tap("paypalpaybtn");
+            app.Device.Wait(1500);
+            Assert.Contains("-- dialog: Cancel", app.Device.Screen());
+            Assert.DoesNotContain("submitBtn", app.Device.Screen());
+            app.Device.DialogButton("OK");
+
+            Com.Braintreepayments.Api.Dropin.DropInActivity.PayNext();
+            app.Device.Tap("paypalcreditpaybtn");
+            app.Device.Wait(1500);
+            Assert.DoesNotContain("-- dialog: Cancel", app.Device.Screen());
+        }
     }
 }

@@ -28,7 +28,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
         UnifiedAuditCreateResponse unifiedAuditCreateResponse;
         UniFiedAuditCreateViewModel uniFiedAuditCreateViewModel;
         UnifiedAuditSections auditDetailResponse;
-        CShowProgress CShowProgress;
+        CShowProgress CShowProgress = CShowProgress.getInstance();
 
         public static PaymentFragment newInstance(string id, Payment payment, int position)
         {
@@ -166,7 +166,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
 
         private void startPaymentActivity(bool isCredit)
         {
-
+            StartActivityForResult(new Com.Braintreepayments.Api.Dropin.DropInRequest().ClientToken(Arguments.GetString("clientToken")).GetIntent(Context), REQUEST_CODE);
         }
 
         public override void OnActivityResult(int requestCode, int resultCode, Intent data)
