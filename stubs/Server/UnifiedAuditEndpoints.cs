@@ -250,7 +250,26 @@ namespace SYDALIX.Server
                 ["Entity_Id"] = form["Entity_Id"].ToString(),
             };
             kept.Add(details);
-            return Api.Success(new JObject { ["AttachmentDetails"] = details, ["CertificateId"] = attachmentId }, file.FileName + " is kept.");
+            if (kind == "Attachments")
+            {
+                return Api.Success(new JObject { ["AttachmentDetails"] = details }, file.FileName + " is kept.");
+            }
+            // CertificateOptions: the certificate chosen from the audit's certification form, its number and file.
+            string certificationId = form["Certification_Id"].ToString();
+            JToken certificate = audit.Descendants().OfType<JObject>().FirstOrDefault(o => (string)o["CertificateId"] == certificationId);
+            var certificateDetails = new JObject
+            {
+                ["Id"] = attachmentId,
+                ["CertificateId"] = int.TryParse(certificationId, out int certificateId) ? certificateId : 0,
+                ["CertificateName"] = certificate?["CertificateName"],
+                ["CertificateNumber"] = form["CertificationNumber"].ToString(),
+                ["CertificateFileName"] = file.FileName,
+                ["Status"] = "Valid",
+                ["Size"] = details["Size"],
+                ["Url"] = details["Url"],
+            };
+            details["Certificate"] = certificateDetails;
+            return Api.Success(new JObject { ["CertificateDetails"] = certificateDetails }, file.FileName + " is kept.");
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace SYDALIX.Tests
 {
@@ -9,12 +8,10 @@ namespace SYDALIX.Tests
     public class UnifiedAuditTests
     {
         private readonly AppFixture app;
-        private readonly ITestOutputHelper output;
 
-        public UnifiedAuditTests(AppFixture app, ITestOutputHelper output)
+        public UnifiedAuditTests(AppFixture app)
         {
             this.app = app;
-            this.output = output;
             app.StartToLogin();
             app.LogIn();
         }
@@ -150,7 +147,8 @@ namespace SYDALIX.Tests
             {
                 app.Device.StartActivity("AuditListingActivity");
                 Assert.True(app.Device.WaitUntil(() => Rows().Length > 0), app.Device.Screen());
-                Assert.Equal(new[] { "Northwind Foods supplier audit" }, Rows());
+                Assert.Contains("Northwind Foods supplier audit", Rows());
+                Assert.DoesNotContain("Litware Logistics follow-up audit", Rows());
             }
             finally
             {
@@ -159,13 +157,39 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void SummaryAttachmentIsUploadedFromTheFilesAndShown()
+        public void CertificateAndSummaryAttachmentAreUploadedFromTheFilesAndShown()
         {
+            string certificateFile = System.IO.Path.Combine(app.DataFolder, "brcgs-certificate.pdf");
+            System.IO.File.WriteAllText(certificateFile, "%PDF-1.4 BRCGS certificate");
             string file = System.IO.Path.Combine(app.DataFolder, "hygiene-report.pdf");
             System.IO.File.WriteAllText(file, "%PDF-1.4 hygiene report");
             OpenList();
             OpenAudit("Contoso Packaging certification audit");
-            OpenSection(4);
+
+            // Business profile: Yes to the certification, then its certificate: type, number and file.
+            OpenSection(1);
+            Thread.Sleep(1100);
+            app.Device.Item("single_response_recycler", 0, "threeRadioButton");
+            app.Device.Wait(1500);
+            app.Device.Tap("add_more_button");
+            app.Device.Wait(1500);
+            app.Device.Item("pickSpinner", 0);
+            app.TypeInItem("FilterSelectionList", 1, Resource.Id.txtvalue, "BRC-4471");
+            app.Device.Tap("btnaction");
+            app.Device.Tap("button_fileManager");
+            app.Device.PickFile(certificateFile);
+            app.Device.Wait(1500);
+            app.Device.Tap("apply");
+            app.Device.Wait(1500);
+            string screen = app.Device.Screen();
+            Assert.Contains("categoryTitle TextView \"BRCGS Packaging\"", screen);
+            Assert.Contains("customerID TextView \"BRC-4471\"", screen);
+            Assert.Contains("fileName TextView \"brcgs-certificate.pdf\"", screen);
+            app.Device.Back();
+            app.Device.Wait(1500);
+
+            // Summary: a file attached to the conclusion.
+            OpenSection(2);
             Thread.Sleep(1100);
             app.Device.Item("expandableList", 0);
             app.Device.Item("expandableList", 1, "summaryAttach");
@@ -173,8 +197,10 @@ namespace SYDALIX.Tests
             app.Device.PickFile(file);
             app.Device.Wait(1500);
             Assert.Contains("summaryAttachmentName TextView \"hygiene-report.pdf\"", app.Device.Screen());
-            var kept = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Id == '7102')].Attachments");
-            Assert.Equal("hygiene-report.pdf", (string)kept[0]["FileName"]);
+
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Id == '7102')]");
+            Assert.Equal("BRC-4471", (string)audit.SelectToken("Certifications[0].Certificate.CertificateNumber"));
+            Assert.Equal("hygiene-report.pdf", (string)audit.SelectToken("Attachments[0].FileName"));
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace AlteRix
         CertifcateView = Edit,
         DeleteCertifcateView = Delete,
         None = 3,
-        ShowQuestion = 4,
+        ShowQuestion = Add,
         DownloadAttachment = 5
     }
     public enum AuditCheckListStatus
