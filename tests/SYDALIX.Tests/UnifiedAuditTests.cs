@@ -94,6 +94,9 @@ namespace SYDALIX.Tests
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             app.TypeInItem("recyclerView", 0, Resource.Id.numeric_edit_text, "120");
+            app.Device.Item("recyclerView", 1, "date_icon");
+            app.Device.DialogButton("OK");
+            Assert.Contains("date_edit_text EditText \"" + System.DateTime.Today.ToString("yyyy/MM/dd") + "\"", app.Device.Screen());
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             Assert.Equal("Questions 0/1", app.Device.Find<Android.Widget.TextView>("auditTitle").Text);
