@@ -86,6 +86,7 @@ namespace SYDALIX.Server
         public JArray Findings { get; set; }
         public JArray NorlaniaFindings { get; set; }
         public JObject ActionForms { get; set; }
+        public JObject UnifiedAudits { get; set; }
         public List<JObject> UpdateEvents { get; } = new List<JObject>();
         public List<JObject> PushRegistrations { get; } = new List<JObject>();
         public List<JObject> Incidents { get; } = new List<JObject>();

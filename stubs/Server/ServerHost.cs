@@ -82,6 +82,7 @@ namespace SYDALIX.Server
             ProfileEndpoints.Map(app, store);
             ActionEndpoints.Map(app, store);
             ActionFormEndpoints.Map(app, store);
+            UnifiedAuditEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>
             {

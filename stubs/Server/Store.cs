@@ -173,6 +173,7 @@ namespace SYDALIX.Server
                     Findings = ReadFile<JArray>(Path.Combine(customerLicenseId, "findings.json")) ?? new JArray(),
                     NorlaniaFindings = ReadFile<JArray>(Path.Combine(customerLicenseId, "norlaniafindings.json")) ?? new JArray(),
                     ActionForms = ReadFile<JObject>(Path.Combine(customerLicenseId, "actionforms.json")) ?? new JObject(),
+                    UnifiedAudits = ReadFile<JObject>(Path.Combine(customerLicenseId, "unifiedaudits.json")) ?? new JObject { ["Audits"] = new JArray() },
                 };
                 tenants[customerLicenseId] = tenant;
             }
