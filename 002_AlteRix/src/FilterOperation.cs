@@ -31,7 +31,6 @@ namespace AlteRix
         ChangeStatus,
         Filter,
         FindingRecordTypes,
-        MULTI,
         None,
         Question,
         SORTING,

@@ -133,7 +133,7 @@ namespace SYDALIX.Controller.TaskList
         void SortButton_Click(object sender, EventArgs e)
         {
             DialogFragment = null;
-            var sortOptions = LoadBottomSheets(FilterDataType.MULTI, FilterOperationType.SORT, DisplayStrings.Common.Sort.Localised(), ViewModel.SelectedSortKeywords);
+            var sortOptions = LoadBottomSheets(FilterDataType.Tasks, FilterOperationType.SORT, DisplayStrings.Common.Sort.Localised(), ViewModel.SelectedSortKeywords);
             filterViewModel.ApplyFilterDelegate = ApplySelectedFilterList;
             var Options = sortOptions.DataSource.First().Filters;
             if (ViewModel.SelectedSortKeywords.Count == 0)
@@ -165,7 +165,7 @@ namespace SYDALIX.Controller.TaskList
         void Filter_Click(object sender, EventArgs e)
         {
             filterDialogFragment = null;
-            var filterOptions = LoadBottomSheets(FilterDataType.MULTI, FilterOperationType.FILTER, DisplayStrings.Common.Filter.Localised(), ViewModel.SelectedFilterKeywords);
+            var filterOptions = LoadBottomSheets(FilterDataType.Tasks, FilterOperationType.FILTER, DisplayStrings.Common.Filter.Localised(), ViewModel.SelectedFilterKeywords);
             filterViewModel.ApplyFilterDelegate = ApplySelectedFilterList;
             filterDialogFragment = new BottomSheetFilter<FiltersSectionList, FilterItemViewHolder>(filterOptions.DataSource, SYDALIX.Resource.Layout.FilterLayout, DisplayStrings.Common.FilterBy.Localised(), DisplayStrings.Common.Done.Localised(), DisplayStrings.Common.ClearAll.Localised(),filterViewModel);
             filterDialogFragment.isClearAll = true;
@@ -233,7 +233,7 @@ namespace SYDALIX.Controller.TaskList
             this.ViewModel.GetTaskListFromApi((errorList, errorModel) =>
             {
                 this.HideLoading();
-                TaskListDetails = ViewModel.responseModel.TaskList.ToList<TaskListDetailsModel>();
+                TaskListDetails = ViewModel.FilteredListArray.ToList<TaskListDetailsModel>();
                 if (TaskListDetails.Count == 0)
                 {
                     ListRecycler.Visibility = ViewStates.Gone;
@@ -345,7 +345,7 @@ namespace SYDALIX.Controller.TaskList
             {
                 TaskAdapter.removeAll();
                 var filteredItems = ViewModel.FilteredListArray;
-                TaskAdapter._list = filteredItems;
+                TaskAdapter._list = filteredItems.ToList();
                 if (filteredItems.Count == 0)
                 {
                     ListRecycler.Visibility = ViewStates.Gone;
