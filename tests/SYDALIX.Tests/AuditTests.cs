@@ -68,7 +68,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void CreateFillsTheFormThroughItsPickersAndTheNewAuditIsListed()
+        public void CreateFillsTheFormThroughItsPickersAndTheNewAuditIsListedOrKeptOffline()
         {
             // Another user, so that the new audits stay out of demo's lists and counts.
             app.StartToLogin();
@@ -89,7 +89,7 @@ namespace SYDALIX.Tests
             OpenList();
             Assert.Contains("Leeds plant night shift audit", app.Titles());
 
-            // Offline (the network lost on the form): the code's saved-offline message, and nothing is sent.
+            // Offline (the network lost on the form): kept in Realm with an internal id of its own, and nothing is sent.
             app.Device.Back();
             int count = audits.Count;
             FillCreateForm("Leeds plant offline audit");
@@ -98,6 +98,9 @@ namespace SYDALIX.Tests
             {
                 app.Device.Tap("btn_UpdateEntropy");
                 Assert.Contains(DisplayStrings.Common.OfflineSaved.Localised(), app.Device.Screen());
+                var kept = RealmManager.GetList<AuditCreateResponse>().Select(r => r.Entity).First(e => e.Title == "Leeds plant offline audit");
+                Assert.NotEqual(0, kept.OfflineInternalId);
+                Assert.True(kept.IsOfflineSaved);
                 Assert.Equal(count, audits.Count);
             }
             finally

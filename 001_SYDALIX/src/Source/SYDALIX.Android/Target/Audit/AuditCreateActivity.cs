@@ -706,7 +706,12 @@ null, false, null, null);
 
         public virtual void SaveCreateFormOffline()
         {
-
+            RealmManager.Update(() =>
+            {
+                ViewModel.DetailResponse.IsOfflineSaved = true;
+                ViewModel.DetailResponse.OfflineInternalId = Utilities.GenerateOfflineInternalId();
+            });
+            RealmManager.Add(new AuditCreateResponse { Entity = ViewModel.DetailResponse as AuditCreateModel, Tag = SharedAppManager.Instance.GetDatabaseTag(ViewModel.DetailResponse.OfflineInternalId), Username = SharedAppManager.Instance.UserName });
         }
         void ApplyUpdateToWebFilter()
         {
