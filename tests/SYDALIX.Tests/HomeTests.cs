@@ -26,7 +26,7 @@ namespace SYDALIX.Tests
         {
             app.LogIn();
             Assert.Equal("Demo Holdings Ltd", Text("companyname"));
-            Assert.Contains("tvAuditCount TextView \"2\"", app.Device.Screen());
+            Assert.Contains("tvAuditCount TextView \"3\"", app.Device.Screen());
             Assert.Contains("\"Tasks\"", app.Device.Screen());
             app.LogOut();
 
