@@ -1,0 +1,124 @@
+using System.Linq;
+using System.Threading;
+using AlteRix;
+using Android.Widget;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class DownloadTests
+    {
+        private readonly AppFixture app;
+
+        public DownloadTests(AppFixture app)
+        {
+            this.app = app;
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+        }
+
+        /// <summary>Opens (and so downloads) the audit with that title from the audit list, and goes back to Home.</summary>
+        private void DownloadAudit(string title)
+        {
+            app.Device.Item("gridView", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Back();
+            app.Device.Back();
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"), app.Device.Screen());
+            Thread.Sleep(1100);
+        }
+
+        private void OpenDownloads()
+        {
+            app.Device.Item("rv_tap", 1, "imgTap");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "DownloadsActivity"), app.Device.Screen());
+            app.Device.Settle();
+        }
+
+        [Fact]
+        public void DownloadsScreenListsOpensAndDeletesTheDownloads()
+        {
+            DownloadAudit("Leeds plant calibration audit");
+            OpenDownloads();
+            var titles = app.Device.Screen().Split('\n').Where(l => l.Contains("texvw_title")).ToList();
+            int row = titles.FindIndex(l => l.Contains("\"Leeds plant calibration audit\""));
+            Assert.True(row >= 0, app.Device.Screen());
+            app.Device.Item("RecyclerViewCheckList", row);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "DownloadsActivity"), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("RecyclerViewCheckList", row, "audit_ico");
+            app.Device.Menu(DisplayStrings.Common.Remove.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => RealmManager.GetObject<AuditDetailResponse>(SharedAppManager.Instance.GetDatabaseTag(9110)) == null), app.Device.Screen());
+            Assert.DoesNotContain("\"Leeds plant calibration audit\"", app.Device.Screen());
+        }
+
+        /// <summary>Opens a record list from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
+        private void OpenRecordList(int tile, int choice = -1)
+        {
+            app.Device.Item("gridView", tile);
+            if (choice >= 0)
+            {
+                Thread.Sleep(1100);
+                app.Device.Item("FilterSelectionList", choice);
+            }
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+        }
+
+        /// <summary>Taps the download button of the row with that title and goes back to Home.</summary>
+        private void DownloadRow(string title, System.Func<bool> downloaded)
+        {
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title), "imgButtonAuditList");
+            Assert.True(app.Device.WaitUntil(downloaded), app.Device.Screen());
+            app.Device.Back();
+            app.Device.Back();
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "HomeActivity"), app.Device.Screen());
+            Thread.Sleep(1100);
+        }
+
+        [Fact]
+        public void DownloadButtonsOfTheListsKeepTheRecordsForOfflineUse()
+        {
+            OpenRecordList(2);
+            DownloadRow("Replace damaged guard on press 4", () => RealmManager.GetObject<ActionsListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionsDownloadedList))?.rows.Any(r => r.Id == "5101") == true);
+            OpenRecordList(3, 0);
+            DownloadRow("Unguarded press on line 4", () => RealmManager.GetObject<FindingsListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.FindingsDownloadedList))?.rows.Any(r => r.Id == "6101") == true);
+            app.Device.Network = false;
+            try
+            {
+                OpenDownloads();
+                var titles = app.Device.Screen().Split('\n').Where(l => l.Contains("texvw_title")).Select(l => l.Split('"')[1]).ToList();
+                Assert.Contains("Replace damaged guard on press 4", titles);
+                Assert.Contains("Unguarded press on line 4", titles);
+                app.Device.Item("RecyclerViewCheckList", titles.IndexOf("Replace damaged guard on press 4"));
+                Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+                Assert.Equal("Replace damaged guard on press 4", app.Device.Find<EditText>("tv_new_audit").Text);
+                app.Device.Back();
+                app.DismissDialogs();
+                Thread.Sleep(1100);
+                app.Device.Item("RecyclerViewCheckList", titles.IndexOf("Unguarded press on line 4"));
+                Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+                Assert.Equal("Unguarded press on line 4", app.Device.Find<EditText>("tv_new_audit").Text);
+                app.Device.Back();
+                app.DismissDialogs();
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+        }
+    }
+}
