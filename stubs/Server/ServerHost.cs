@@ -73,6 +73,7 @@ namespace SYDALIX.Server
             AccountEndpoints.Map(app, store);
             SessionEndpoints.Map(app, store);
             ReferenceEndpoints.Map(app, store);
+            ReferenceRecordEndpoints.Map(app, store);
             HomeEndpoints.Map(app, store);
             AuditEndpoints.Map(app, store);
             AuditFormEndpoints.Map(app, store);

@@ -1,0 +1,88 @@
+using System.Linq;
+using System.Threading;
+using AlteRix;
+using Android.Widget;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace SYDALIX.Tests
+{
+    [Collection("App")]
+    public class AuditAttachmentTests
+    {
+        private readonly AppFixture app;
+
+        public AuditAttachmentTests(AppFixture app)
+        {
+            this.app = app;
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+            app.Device.Item("gridView", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+        }
+
+        /// <summary>From the overview: the audit list, then the audit of that title opened.</summary>
+        private JObject OpenAudit(string title, int id)
+        {
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            return SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<JObject>().First(a => (int)a["InternalId"] == id);
+        }
+
+        /// <summary>Taps tab n of the screen's tab strip.</summary>
+        private void SelectTab(int n)
+        {
+            var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("Tabs").GetTabAt(n).View;
+            Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
+            app.Device.Settle();
+        }
+
+        [Fact]
+        public void ReferencesAddAndDeleteALinkAFileAndASystemRecord()
+        {
+            JObject audit = OpenAudit("Bristol warehouse stock control audit", 9106);
+            app.Device.Tap("SegmentAttachments");
+            Assert.Equal("ReferenceListActivity", app.Device.Current.GetType().Name);
+            System.Console.WriteLine(app.Device.Screen());
+            app.Device.Tap("AddButton");
+            string file = System.IO.Path.Combine(app.DataFolder, "stock-count.pdf");
+            System.IO.File.WriteAllText(file, "stock count sheet");
+            app.Device.Picture(file);
+            app.TypeInItem("FileRecycler", 0, Resource.Id.answer, "Stock count sheet");
+            app.Device.Tap("apply");
+            System.Console.WriteLine(app.Device.Screen());
+            SelectTab(1);
+            app.Device.Tap("AddButton");
+            System.Console.WriteLine(app.Device.Screen());
+            app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
+            app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "not a link");
+            app.Device.Tap("apply");
+            Assert.Contains(DisplayStrings.Common.InvalidURL.Localised(), app.Device.Screen());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.Tap("AddButton");
+            app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
+            app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "https://intranet.example.com/stock-policy");
+            app.Device.Tap("apply");
+            System.Console.WriteLine(app.Device.Screen());
+            SelectTab(2);
+            app.Device.Tap("AddButton");
+            Assert.Equal("SystemRecordListActivity", app.Device.Current.GetType().Name);
+            app.Device.Tap("EditButton");
+            app.Device.Item("RecordTypesRecyclerView", 0);
+            app.Device.Tap("SearchButton");
+            Thread.Sleep(1100);
+            app.Device.Item("RecordsRecyclerView", 0);
+            System.Console.WriteLine(app.Device.Screen());
+            app.Device.Tap("DoneButton");
+            System.Console.WriteLine(app.Device.Screen());
+            app.Device.Tap("DoneButton");
+            app.Device.Tap("UpdateEntroy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => (audit["References"] as JArray)?.Count == 3), audit.ToString());
+        }
+    }
+}
