@@ -177,7 +177,7 @@ namespace SYDALIX.Server
             var protocol = (JObject)form["Protocol"].DeepClone();
             protocol["Elements"] = sections;
 
-            return new JObject
+            var model = new JObject
             {
                 ["InternalId"] = audit["InternalId"],
                 ["VersionItemId"] = audit["InternalId"],
@@ -187,6 +187,8 @@ namespace SYDALIX.Server
                 ["ActionSubtypes"] = Entries(tenant.AuditForms, "ActionSubtypes").DeepClone(),
                 ["FindingSubtypes"] = Entries(tenant.AuditForms, "FindingSubtypes").DeepClone(),
             };
+            ReferenceRecordEndpoints.AddReferences(model, audit);
+            return model;
         }
 
         /// <summary>

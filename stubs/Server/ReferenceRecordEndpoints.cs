@@ -91,16 +91,37 @@ namespace SYDALIX.Server
                 })));
             })));
 
-            // The content of a kept file or photo.
-            app.MapGet("/msa/Common/File/{id:int}", Api.Handler(context => Api.WithSession(context, store, session =>
+            // The content of a kept file or photo, by its URL (the app downloads it without its token, as from file storage).
+            app.MapGet("/msa/Common/File/{licence}/{id:int}", Api.Handler(context =>
             {
                 string id = (string)context.Request.RouteValues["id"];
-                Tenant tenant = store.GetTenant(session.CustomerLicenseId);
+                Tenant tenant = store.GetTenant((string)context.Request.RouteValues["licence"]);
                 JObject file = tenant.Audits.Concat(tenant.Actions).Concat(tenant.Findings).SelectMany(r => Kept(r, "References").Concat(Kept(r, "Photos")))
                     .FirstOrDefault(f => (string)f["Id"] == id && f["Data"] != null);
-                return file == null ? Api.NotFound("There is no file " + id + ".")
-                    : Results.Bytes(Convert.FromBase64String((string)file["Data"]), (string)file["FileType"] ?? "application/octet-stream", (string)file["FileName"]);
-            })));
+                return Task.FromResult(file == null ? Api.NotFound("There is no file " + id + ".")
+                    : Results.Bytes(Convert.FromBase64String((string)file["Data"]), (string)file["FileType"] ?? "application/octet-stream", (string)file["FileName"]));
+            }));
+        }
+
+        /// <summary>
+        /// The record's references and photos on its detail model, as AuditDetailModel reads them: DocumentAttachment,
+        /// TextReferences, SystemReferences and MediaAttachment.
+        /// </summary>
+        internal static void AddReferences(JObject model, JObject record)
+        {
+            Func<JObject, JObject> attachment = r => new JObject
+            {
+                ["ID"] = r["Id"], ["Title"] = r["Title"], ["FileName"] = r["FileName"], ["Url"] = r["Url"], ["ThumbnailUrl"] = r["ThumbnailURL"],
+                ["Type"] = r["Type"], ["FileType"] = r["FileType"], ["FileSize"] = r["FileSize"], ["QuestionId"] = r["QuestionId"] ?? 0,
+            };
+            var references = Kept(record, "References");
+            model["DocumentAttachment"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "File").Select(attachment));
+            model["TextReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "URL").Select(attachment));
+            model["MediaAttachment"] = new JArray(Kept(record, "Photos").Select(attachment));
+            model["SystemReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "System Record").Select(r => new JObject
+            {
+                ["InternalId"] = r["RecordId"], ["Title"] = r["Title"], ["State"] = r["Status"], ["RecordType"] = r["Type"],
+            }));
         }
 
         /// <summary>Runs the handler with the session's tenant and the audit, action or finding whose id the query (or route) names.</summary>
@@ -137,7 +158,7 @@ namespace SYDALIX.Server
                     ["QuestionId"] = int.TryParse(questionId, out int question) ? question : 0,
                     ["Data"] = Convert.ToBase64String(data.ToArray()),
                 });
-                file["Url"] = context.Request.Scheme + "://" + context.Request.Host + "/msa/Common/File/" + file["Id"];
+                file["Url"] = context.Request.Scheme + "://" + context.Request.Host + "/msa/Common/File/" + tenant.CustomerLicenseId + "/" + file["Id"];
                 file["ThumbnailURL"] = file["Url"];
                 return Api.Success(new JObject { ["Id"] = file["Id"] }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
             }

@@ -47,17 +47,13 @@ namespace SYDALIX.Tests
             JObject audit = OpenAudit("Bristol warehouse stock control audit", 9106);
             app.Device.Tap("SegmentAttachments");
             Assert.Equal("ReferenceListActivity", app.Device.Current.GetType().Name);
-            System.Console.WriteLine(app.Device.Screen());
             app.Device.Tap("AddButton");
             string file = System.IO.Path.Combine(app.DataFolder, "stock-count.pdf");
             System.IO.File.WriteAllText(file, "stock count sheet");
             app.Device.Picture(file);
-            app.TypeInItem("FileRecycler", 0, Resource.Id.answer, "Stock count sheet");
             app.Device.Tap("apply");
-            System.Console.WriteLine(app.Device.Screen());
             SelectTab(1);
             app.Device.Tap("AddButton");
-            System.Console.WriteLine(app.Device.Screen());
             app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
             app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "not a link");
             app.Device.Tap("apply");
@@ -67,7 +63,6 @@ namespace SYDALIX.Tests
             app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
             app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "https://intranet.example.com/stock-policy");
             app.Device.Tap("apply");
-            System.Console.WriteLine(app.Device.Screen());
             SelectTab(2);
             app.Device.Tap("AddButton");
             Assert.Equal("SystemRecordListActivity", app.Device.Current.GetType().Name);
@@ -76,13 +71,35 @@ namespace SYDALIX.Tests
             app.Device.Tap("SearchButton");
             Thread.Sleep(1100);
             app.Device.Item("RecordsRecyclerView", 0);
-            System.Console.WriteLine(app.Device.Screen());
             app.Device.Tap("DoneButton");
-            System.Console.WriteLine(app.Device.Screen());
+            Assert.Contains("recordtitle TextView \"Replace damaged guard on press 4\"", app.Device.Screen());
             app.Device.Tap("DoneButton");
             app.Device.Tap("UpdateEntroy");
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             Assert.True(app.Device.WaitUntil(() => (audit["References"] as JArray)?.Count == 3), audit.ToString());
+            var kept = audit["References"].ToDictionary(r => (string)r["ReferenceType"], r => (string)r["Title"]);
+            Assert.Equal("stock-count", kept["File"]);
+            Assert.Equal("Stock policy", kept["URL"]);
+            Assert.Equal("Replace damaged guard on press 4", kept["System Record"]);
+            app.DismissDialogs();
+
+            // The file opens in the phone's viewer; each kind deleted is removed from the server on the next save.
+            app.Device.Tap("SegmentAttachments");
+            Thread.Sleep(1100);
+            app.Device.Item("recyclerView", 0);
+            Assert.True(app.Device.WaitUntil(() => Android.App.ActivityStack.PendingExternal.Any(r => r.Intent.Action == Android.Content.Intent.ActionView)), app.Device.Screen());
+            for (int tab = 0; tab < 3; tab++)
+            {
+                SelectTab(tab);
+                Thread.Sleep(1100);
+                app.Device.Item("recyclerView", 0, tab == 2 ? "trailing_view" : "btnMore");
+                app.Device.Menu(DisplayStrings.Common.Remove.Localised());
+                app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            }
+            app.Device.Tap("DoneButton");
+            app.Device.Tap("UpdateEntroy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => !audit["References"].Any()), audit.ToString());
         }
     }
 }
