@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 
 namespace SYDALIX.Server
@@ -139,19 +141,18 @@ namespace SYDALIX.Server
         /// <summary>Keeps the first file of the multipart form under the record's list, titled as given (else by its name).</summary>
         private static async Task<IResult> SaveFile(HttpContext context, Tenant tenant, JObject record, string list, string title, string questionId)
         {
-            var files = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files : null;
-            if (files == null || files.Count == 0)
+            var sent = await FirstFile(context);
+            if (sent == null)
             {
                 return Api.Invalid("No file was sent.");
             }
-            using (var data = new MemoryStream())
+            using (var data = new MemoryStream(sent.Value.Data))
             {
-                await files[0].CopyToAsync(data);
                 var file = Add(tenant, record, list, new JObject
                 {
-                    ["Title"] = string.IsNullOrWhiteSpace(title) ? files[0].FileName : title,
-                    ["FileName"] = files[0].FileName,
-                    ["FileType"] = files[0].ContentType,
+                    ["Title"] = string.IsNullOrWhiteSpace(title) ? sent.Value.Name : title,
+                    ["FileName"] = sent.Value.Name,
+                    ["FileType"] = sent.Value.Type,
                     ["FileSize"] = data.Length.ToString(),
                     ["ReferenceType"] = "File",
                     ["Type"] = "File",
@@ -162,6 +163,28 @@ namespace SYDALIX.Server
                 file["ThumbnailURL"] = file["Url"];
                 return Api.Success(new JObject { ["Id"] = file["Id"] }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
             }
+        }
+
+        /// <summary>The first part of the multipart body that has a file name, whether sent as form-data or inline (as the app's photo upload does).</summary>
+        private static async Task<(string Name, string Type, byte[] Data)?> FirstFile(HttpContext context)
+        {
+            if (!MediaTypeHeaderValue.TryParse(context.Request.ContentType, out var contentType) || !contentType.MediaType.Value.StartsWith("multipart/"))
+            {
+                return null;
+            }
+            var reader = new MultipartReader(HeaderUtilities.RemoveQuotes(contentType.Boundary).Value, context.Request.Body);
+            for (var section = await reader.ReadNextSectionAsync(); section != null; section = await reader.ReadNextSectionAsync())
+            {
+                if (ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var disposition) && !string.IsNullOrEmpty(disposition.FileName.Value))
+                {
+                    using (var data = new MemoryStream())
+                    {
+                        await section.Body.CopyToAsync(data);
+                        return (HeaderUtilities.RemoveQuotes(disposition.FileName).Value, section.ContentType, data.ToArray());
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>Adds the entry to the record's list with the next id of the licence's references and photos.</summary>

@@ -26,6 +26,8 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            app.Device.Scroll("recycler");
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
             app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
@@ -119,6 +121,45 @@ namespace SYDALIX.Tests
             {
                 app.Device.Network = true;
             }
+        }
+
+        /// <summary>Opens the downloaded audit with that title from the Downloads screen and its first question group.</summary>
+        private void OpenDownloadedQuestions(string title)
+        {
+            OpenDownloads();
+            var titles = app.Device.Screen().Split('\n').Where(l => l.Contains("texvw_title")).Select(l => l.Split('"')[1]).ToList();
+            app.Device.Item("RecyclerViewCheckList", titles.IndexOf(title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            Assert.Equal("AuditQuestionnaireActivity", app.Device.Current.GetType().Name);
+        }
+
+        [Fact]
+        public void PhotoTakenOfflineIsSentInTheBackgroundWhenTheNetworkReturns()
+        {
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9113);
+            DownloadAudit("Leeds plant document control audit");
+            app.Device.Network = false;
+            try
+            {
+                OpenDownloadedQuestions("Leeds plant document control audit");
+                Thread.Sleep(1100);
+                app.Device.Item("AuditListRecycler", 0, "MediaLayout");
+                app.Device.Tap("Open camera");
+                app.Device.Picture(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png"));
+                app.Device.Tap("cameraEditSave");
+                app.Device.Tap("AddImage");
+                Assert.Contains("Media TextView \"1\"", app.Device.Screen());
+                Assert.Equal(1, MediaUploadManager.GetSavedObjectCount(MediaParentType.Audit, 9113, 0));
+                Assert.Null(audit["Photos"]);
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+            Assert.True(app.Device.WaitUntil(() => (audit["Photos"] as Newtonsoft.Json.Linq.JArray)?.Count == 1), audit.ToString());
+            Assert.True(app.Device.WaitUntil(() => MediaUploadManager.GetSavedObjectCount(MediaParentType.Audit, 9113, 0) == 0));
         }
     }
 }

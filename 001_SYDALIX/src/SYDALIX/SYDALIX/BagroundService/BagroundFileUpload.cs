@@ -6,9 +6,10 @@ using AlteRix;
 namespace SYDALIX.BagroundService.AuditListing
 {
     /// <summary>
-    /// Uploads, in the background, the attachments that were added to downloaded unified audits while the
-    /// device was offline. GetObject is called when the network comes back: it starts one pass over the
-    /// audits of the current profile unless a pass is running.
+    /// Uploads, in the background, what was saved while the device was offline: the actions, findings and
+    /// photos of downloaded audits, the incidents kept on the phone, and the attachments added to downloaded
+    /// unified audits. GetObject is called when the network comes back: it starts one pass unless a pass is
+    /// running. What fails to upload stays saved for the next pass.
     /// </summary>
     public class BagroundFileUpload
     {
@@ -55,6 +56,14 @@ namespace SYDALIX.BagroundService.AuditListing
             {
                 try
                 {
+                    var audits = RealmManager.GetObject<AuditListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.AuditsDownloadedList));
+                    var downloadedAuditIds = audits?.rows?.Select(row => row.Id).Where(id => !string.IsNullOrEmpty(id)).Select(int.Parse).ToList();
+                    foreach (var auditId in downloadedAuditIds ?? new System.Collections.Generic.List<int>())
+                    {
+                        await LocalDataManager.UploadSavedReferenceDataAsync(auditId, actionFindingError => { });
+                    }
+                    new BagroundSubmitIncidentViewModel().BagroundSubmitIncidentWithFiles();
+
                     var downloaded = RealmManager.GetObject<UnifiedAuditListDownloaded>(SharedAppManager.Instance.GetProfileIdTag(SharedAppManager.Instance.GetCurrentProfileId()));
                     var auditIds = downloaded?.rows?.Select(row => row.Id).Where(id => !string.IsNullOrEmpty(id)).ToList();
                     if (auditIds == null)
