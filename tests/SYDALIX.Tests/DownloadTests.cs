@@ -161,5 +161,37 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => (audit["Photos"] as Newtonsoft.Json.Linq.JArray)?.Count == 1), audit.ToString());
             Assert.True(app.Device.WaitUntil(() => MediaUploadManager.GetSavedObjectCount(MediaParentType.Audit, 9113, 0) == 0));
         }
+
+        [Fact]
+        public void AnswerGivenOfflineIsSentWhenTheUserSyncsFromDownloads()
+        {
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9108);
+            DownloadAudit("Acme Packaging supplier audit");
+            app.Device.Network = false;
+            try
+            {
+                OpenDownloadedQuestions("Acme Packaging supplier audit");
+                Thread.Sleep(1100);
+                app.Device.Item("RecyclerView", 0, "threeRadioButton");
+                app.Device.Back();
+                Assert.Contains("Questions answered 1 Of 5", app.Device.Screen());
+                app.Device.Back();
+                app.DismissDialogs();
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+            Thread.Sleep(1100);
+            var titles = app.Device.Screen().Split('\n').Where(l => l.Contains("texvw_title")).Select(l => l.Split('"')[1]).ToList();
+            app.Device.Item("RecyclerViewCheckList", titles.IndexOf("Acme Packaging supplier audit"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.OfflineSync.LocalChooseOption.Localised())), app.Device.Screen());
+            Assert.Null(audit["Answers"]);
+            app.Device.Item("FilterSelectionList", 0);
+            app.Device.Tap("apply");
+            Assert.True(app.Device.WaitUntil(() => (audit["Answers"] as Newtonsoft.Json.Linq.JObject)?.Count == 1, 10000), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            Assert.Equal(81111, (int)audit.SelectToken("Answers.8111.Value.Id"));
+        }
     }
 }
