@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 
 namespace SYDALIX.Server
@@ -109,15 +111,10 @@ namespace SYDALIX.Server
         /// </summary>
         internal static void AddReferences(JObject model, JObject record)
         {
-            Func<JObject, JObject> attachment = r => new JObject
-            {
-                ["ID"] = r["Id"], ["Title"] = r["Title"], ["FileName"] = r["FileName"], ["Url"] = r["Url"], ["ThumbnailUrl"] = r["ThumbnailURL"],
-                ["Type"] = r["Type"], ["FileType"] = r["FileType"], ["FileSize"] = r["FileSize"], ["QuestionId"] = r["QuestionId"] ?? 0,
-            };
             var references = Kept(record, "References");
-            model["DocumentAttachment"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "File").Select(attachment));
-            model["TextReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "URL").Select(attachment));
-            model["MediaAttachment"] = new JArray(Kept(record, "Photos").Select(attachment));
+            model["DocumentAttachment"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "File").Select(Attachment));
+            model["TextReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "URL").Select(Attachment));
+            model["MediaAttachment"] = new JArray(Kept(record, "Photos").Select(Attachment));
             model["SystemReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "System Record").Select(r => new JObject
             {
                 ["InternalId"] = r["RecordId"], ["Title"] = r["Title"], ["State"] = r["Status"], ["RecordType"] = r["Type"],
@@ -136,22 +133,34 @@ namespace SYDALIX.Server
             });
         }
 
-        /// <summary>Keeps the first file of the multipart form under the record's list, titled as given (else by its name).</summary>
+        /// <summary>
+        /// Keeps the first file of the multipart body under the record's list, titled as given, else by the part's name (the
+        /// app sends photos as "inline" parts named by their title), else by its file name.
+        /// </summary>
         private static async Task<IResult> SaveFile(HttpContext context, Tenant tenant, JObject record, string list, string title, string questionId)
         {
-            var files = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files : null;
-            if (files == null || files.Count == 0)
+            var type = MediaTypeHeaderValue.TryParse(context.Request.ContentType, out var parsed) ? HeaderUtilities.RemoveQuotes(parsed.Boundary).Value : null;
+            var reader = type == null ? null : new MultipartReader(type, context.Request.Body);
+            MultipartSection section = reader == null ? null : await reader.ReadNextSectionAsync();
+            while (section != null && (!ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var part) || string.IsNullOrEmpty(HeaderUtilities.RemoveQuotes(part.FileName).Value)))
+            {
+                section = await reader.ReadNextSectionAsync();
+            }
+            if (section == null)
             {
                 return Api.Invalid("No file was sent.");
             }
+            var disposition = ContentDispositionHeaderValue.Parse(section.ContentDisposition);
+            string fileName = Path.GetFileName(HeaderUtilities.RemoveQuotes(disposition.FileName).Value);
+            string name = HeaderUtilities.RemoveQuotes(disposition.Name).Value?.Trim('"');
             using (var data = new MemoryStream())
             {
-                await files[0].CopyToAsync(data);
+                await section.Body.CopyToAsync(data);
                 var file = Add(tenant, record, list, new JObject
                 {
-                    ["Title"] = string.IsNullOrWhiteSpace(title) ? files[0].FileName : title,
-                    ["FileName"] = files[0].FileName,
-                    ["FileType"] = files[0].ContentType,
+                    ["Title"] = !string.IsNullOrWhiteSpace(title) ? title : list == "Photos" && !string.IsNullOrWhiteSpace(name) ? name : fileName,
+                    ["FileName"] = fileName,
+                    ["FileType"] = section.ContentType,
                     ["FileSize"] = data.Length.ToString(),
                     ["ReferenceType"] = "File",
                     ["Type"] = "File",
@@ -160,8 +169,18 @@ namespace SYDALIX.Server
                 });
                 file["Url"] = context.Request.Scheme + "://" + context.Request.Host + "/msa/Common/File/" + tenant.CustomerLicenseId + "/" + file["Id"];
                 file["ThumbnailURL"] = file["Url"];
-                return Api.Success(new JObject { ["Id"] = file["Id"] }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
+                return Api.Success(new JObject { ["ReferenceAttachmentModel"] = Attachment(file) }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
             }
+        }
+
+        /// <summary>A kept file as the app's AuditDetailAttachments.</summary>
+        private static JObject Attachment(JObject r)
+        {
+            return new JObject
+            {
+                ["ID"] = r["Id"], ["Title"] = r["Title"], ["FileName"] = r["FileName"], ["Url"] = r["Url"], ["ThumbnailUrl"] = r["ThumbnailURL"],
+                ["Type"] = r["Type"], ["FileType"] = r["FileType"], ["FileSize"] = r["FileSize"], ["QuestionId"] = r["QuestionId"] ?? 0,
+            };
         }
 
         /// <summary>Adds the entry to the record's list with the next id of the licence's references and photos.</summary>

@@ -101,5 +101,38 @@ namespace SYDALIX.Tests
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             Assert.True(app.Device.WaitUntil(() => !audit["References"].Any()), audit.ToString());
         }
+
+        [Fact]
+        public void PhotoTakenThroughTheEditorIsUploadedWithTheAuditAndWithAQuestion()
+        {
+            string photo = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png");
+            JObject audit = OpenAudit("Acme Packaging supplier audit", 9108);
+            app.Device.Tap("SegmentMedia");
+            Assert.Equal("GalleryGridLayout", app.Device.Current.GetType().Name);
+            app.Device.Tap("doneButton");
+            app.Device.Tap(DisplayStrings.Gallery.OpenCamera.Localised());
+            app.Device.Picture(photo);
+            Assert.Equal("CameraEdit", app.Device.Current.GetType().Name);
+            app.Device.Tap("cameraEditSave");
+            app.Device.Type("ImageDescription", "Pallet racking bay 4");
+            app.Device.Tap("AddImage");
+            Assert.True(app.Device.WaitUntil(() => (audit["Photos"] as JArray)?.Count == 1), app.Device.Screen());
+            Assert.Equal("Pallet racking bay 4", (string)audit["Photos"][0]["Title"]);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            Assert.Equal("1", app.Device.Find<TextView>("MediaCount").Text);
+
+            // A question's photo, taken from the questionnaire, is uploaded with its question.
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            app.Device.Item("AuditListRecycler", 0, "MediaLayout");
+            app.Device.Tap(DisplayStrings.Gallery.OpenCamera.Localised());
+            app.Device.Picture(photo);
+            app.Device.Tap("cameraEditSave");
+            app.Device.Type("ImageDescription", "Binder on line 2");
+            app.Device.Tap("AddImage");
+            Assert.True(app.Device.WaitUntil(() => (audit["Photos"] as JArray)?.Count == 2), app.Device.Screen());
+            Assert.Equal(8111, (int)audit["Photos"][1]["QuestionId"]);
+            Assert.Equal("Binder on line 2", (string)audit["Photos"][1]["Title"]);
+        }
     }
 }
