@@ -22,11 +22,14 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
         }
 
-        /// <summary>From the overview: the audit list, then the audit of that title opened.</summary>
+        /// <summary>From the overview: the audit list, searched for the title, then that audit opened.</summary>
         private JObject OpenAudit(string title, int id)
         {
             Thread.Sleep(1100);
             app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", title);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
             app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
