@@ -111,15 +111,10 @@ namespace SYDALIX.Server
         /// </summary>
         internal static void AddReferences(JObject model, JObject record)
         {
-            Func<JObject, JObject> attachment = r => new JObject
-            {
-                ["ID"] = r["Id"], ["Title"] = r["Title"], ["FileName"] = r["FileName"], ["Url"] = r["Url"], ["ThumbnailUrl"] = r["ThumbnailURL"],
-                ["Type"] = r["Type"], ["FileType"] = r["FileType"], ["FileSize"] = r["FileSize"], ["QuestionId"] = r["QuestionId"] ?? 0,
-            };
             var references = Kept(record, "References");
-            model["DocumentAttachment"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "File").Select(attachment));
-            model["TextReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "URL").Select(attachment));
-            model["MediaAttachment"] = new JArray(Kept(record, "Photos").Select(attachment));
+            model["DocumentAttachment"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "File").Select(Attachment));
+            model["TextReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "URL").Select(Attachment));
+            model["MediaAttachment"] = new JArray(Kept(record, "Photos").Select(Attachment));
             model["SystemReferences"] = new JArray(references.Where(r => (string)r["ReferenceType"] == "System Record").Select(r => new JObject
             {
                 ["InternalId"] = r["RecordId"], ["Title"] = r["Title"], ["State"] = r["Status"], ["RecordType"] = r["Type"],
@@ -138,21 +133,34 @@ namespace SYDALIX.Server
             });
         }
 
-        /// <summary>Keeps the first file of the multipart form under the record's list, titled as given (else by its name).</summary>
+        /// <summary>
+        /// Keeps the first file of the multipart body under the record's list, titled as given, else by the part's name (the
+        /// app sends photos as "inline" parts named by their title), else by its file name.
+        /// </summary>
         private static async Task<IResult> SaveFile(HttpContext context, Tenant tenant, JObject record, string list, string title, string questionId)
         {
-            var sent = await FirstFile(context);
-            if (sent == null)
+            var type = MediaTypeHeaderValue.TryParse(context.Request.ContentType, out var parsed) ? HeaderUtilities.RemoveQuotes(parsed.Boundary).Value : null;
+            var reader = type == null ? null : new MultipartReader(type, context.Request.Body);
+            MultipartSection section = reader == null ? null : await reader.ReadNextSectionAsync();
+            while (section != null && (!ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var part) || string.IsNullOrEmpty(HeaderUtilities.RemoveQuotes(part.FileName).Value)))
+            {
+                section = await reader.ReadNextSectionAsync();
+            }
+            if (section == null)
             {
                 return Api.Invalid("No file was sent.");
             }
-            using (var data = new MemoryStream(sent.Value.Data))
+            var disposition = ContentDispositionHeaderValue.Parse(section.ContentDisposition);
+            string fileName = Path.GetFileName(HeaderUtilities.RemoveQuotes(disposition.FileName).Value);
+            string name = HeaderUtilities.RemoveQuotes(disposition.Name).Value?.Trim('"');
+            using (var data = new MemoryStream())
             {
+                await section.Body.CopyToAsync(data);
                 var file = Add(tenant, record, list, new JObject
                 {
-                    ["Title"] = string.IsNullOrWhiteSpace(title) ? sent.Value.Name : title,
-                    ["FileName"] = sent.Value.Name,
-                    ["FileType"] = sent.Value.Type,
+                    ["Title"] = !string.IsNullOrWhiteSpace(title) ? title : list == "Photos" && !string.IsNullOrWhiteSpace(name) ? name : fileName,
+                    ["FileName"] = fileName,
+                    ["FileType"] = section.ContentType,
                     ["FileSize"] = data.Length.ToString(),
                     ["ReferenceType"] = "File",
                     ["Type"] = "File",
@@ -161,30 +169,18 @@ namespace SYDALIX.Server
                 });
                 file["Url"] = context.Request.Scheme + "://" + context.Request.Host + "/msa/Common/File/" + tenant.CustomerLicenseId + "/" + file["Id"];
                 file["ThumbnailURL"] = file["Url"];
-                return Api.Success(new JObject { ["Id"] = file["Id"] }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
+                return Api.Success(new JObject { ["ReferenceAttachmentModel"] = Attachment(file) }, "File " + file["Id"] + " kept with record " + record["InternalId"] + ".");
             }
         }
 
-        /// <summary>The first part of the multipart body that has a file name, whether sent as form-data or inline (as the app's photo upload does).</summary>
-        private static async Task<(string Name, string Type, byte[] Data)?> FirstFile(HttpContext context)
+        /// <summary>A kept file as the app's AuditDetailAttachments.</summary>
+        private static JObject Attachment(JObject r)
         {
-            if (!MediaTypeHeaderValue.TryParse(context.Request.ContentType, out var contentType) || !contentType.MediaType.Value.StartsWith("multipart/"))
+            return new JObject
             {
-                return null;
-            }
-            var reader = new MultipartReader(HeaderUtilities.RemoveQuotes(contentType.Boundary).Value, context.Request.Body);
-            for (var section = await reader.ReadNextSectionAsync(); section != null; section = await reader.ReadNextSectionAsync())
-            {
-                if (ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var disposition) && !string.IsNullOrEmpty(disposition.FileName.Value))
-                {
-                    using (var data = new MemoryStream())
-                    {
-                        await section.Body.CopyToAsync(data);
-                        return (HeaderUtilities.RemoveQuotes(disposition.FileName).Value, section.ContentType, data.ToArray());
-                    }
-                }
-            }
-            return null;
+                ["ID"] = r["Id"], ["Title"] = r["Title"], ["FileName"] = r["FileName"], ["Url"] = r["Url"], ["ThumbnailUrl"] = r["ThumbnailURL"],
+                ["Type"] = r["Type"], ["FileType"] = r["FileType"], ["FileSize"] = r["FileSize"], ["QuestionId"] = r["QuestionId"] ?? 0,
+            };
         }
 
         /// <summary>Adds the entry to the record's list with the next id of the licence's references and photos.</summary>
