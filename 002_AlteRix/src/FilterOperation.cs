@@ -69,7 +69,7 @@ namespace AlteRix
         Or,
         SORT = Sort,
         Single,
-        SingleSelect,
+        SingleSelect = Sort,
         Sorting = Sort,
         String,
         NewEntry = Sort,

@@ -103,7 +103,8 @@ namespace SYDALIX.Tests
             app.Device.Tap("rlLayoutFilter");
             app.Device.Item("filter_recyclerView", 1, "threeCheckBox");
             app.Device.Tap("applyButton");
-            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            int inProgress = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.Count(a => (string)a["State"] == "In progress");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == inProgress), app.Device.Screen());
             Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"In progress\"", l));
             var saved = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionFilterTag));
             Assert.Equal("State", saved.Filter.Single().alias);
@@ -181,6 +182,30 @@ namespace SYDALIX.Tests
             {
                 app.Device.Network = true;
             }
+        }
+
+        /// <summary>From Home, opens the action of the given title from the action list.</summary>
+        private void OpenAction(string title)
+        {
+            OpenActionList();
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+        }
+
+        [Fact]
+        public void ChangeStatusMovesAnActionToTheChosenState()
+        {
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5111);
+            OpenAction("Check first aid boxes");
+            app.Device.Tap("btn_ChangeStatus");
+            app.Device.Item("FilterSelectionList", 0);
+            app.Device.Tap("apply");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => (string)action["State"] == "In progress"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Progress status: In progress")), app.Device.Screen());
         }
 
         private static bool IsOrdered(string[] titles)
