@@ -60,8 +60,9 @@ namespace SYDALIX.Tests
             app.Device.Back();
 
             Thread.Sleep(1100);
+            var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
             OpenOverview(3, 0);
-            Assert.Equal(new[] { "6", "5", "2", "1" }, Counts());
+            Assert.Equal(new[] { findings.Count.ToString(), findings.Count(a => (string)a["State"] != "Closed").ToString(), "2", "1" }, Counts());
             app.Device.Back();
             Thread.Sleep(1100);
             OpenOverview(3, 1);
@@ -206,6 +207,40 @@ namespace SYDALIX.Tests
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             Assert.True(app.Device.WaitUntil(() => (string)action["State"] == "In progress"), action.ToString());
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Progress status: In progress")), app.Device.Screen());
+        }
+
+        [Fact]
+        public void CreateFindingTakesItsDueDateLocationAndCauseFromThePickers()
+        {
+            var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
+            int before = findings.Count;
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            app.Device.Type("tv_new_audit", "Blocked fire exit in stores");
+            app.Device.Item("listView1", 0);
+            app.Device.Item("listView1", 2, "icon");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            foreach (int field in new[] { 3, 4 })
+            {
+                app.Device.Item("listView1", field, "icon");
+                Assert.Equal("MultiSelectViewPager", app.Device.Current.GetType().Name);
+                Thread.Sleep(1100);
+                app.Device.Item("verticalRecycler", 0, "locationArrow");
+                Thread.Sleep(1100);
+                app.Device.Item("verticalRecycler", field == 3 ? 0 : 1, "locationCheckBox");
+                app.Device.Tap("done");
+            }
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.True(app.Device.WaitUntil(() => findings.Count == before + 1), app.Device.Screen());
+            var created = (Newtonsoft.Json.Linq.JObject)findings.Last;
+            Assert.Equal("Blocked fire exit in stores", (string)created["Title"]);
+            Assert.StartsWith(System.DateTime.Today.ToString("yyyy-MM-dd"), (string)created["DueDate"]);
+            Assert.Equal("United Kingdom", (string)created.SelectToken("OrganisationScopeLocation[0].name"));
+            Assert.Equal("Procedure not followed", (string)created.SelectToken("Causes[0].name"));
         }
 
         private static bool IsOrdered(string[] titles)
