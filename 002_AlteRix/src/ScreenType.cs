@@ -11,7 +11,7 @@ namespace AlteRix
         ActionDefaultGallery,
         FindingDefaultGallery,
         CreateAudit,
-        Action,
+        Action = EditAction,
         ActionDetailScreen,
         ActionFinding,
         ActionFindingCategoryDetail,

@@ -39,6 +39,8 @@ namespace SYDALIX.Server
                 }));
                 return Api.Success(new JObject { ["SubTypes"] = subTypes }, subTypes.Count + " action subtypes.");
             })));
+
+            ActionLinkEndpoints.Map(app, store);
         }
 
         private static void MapKind(WebApplication app, Store store, ActionEndpoints.Kind kind)
@@ -179,6 +181,7 @@ namespace SYDALIX.Server
                     ["Body"] = new JArray
                     {
                         new JObject { ["Name"] = what + "Details", ["DisplayName"] = what + " details", ["Fields"] = new JArray(fields.Except(title)) },
+                        GridSection("Photos", editable),
                     },
                 },
                 ["State"] = new JObject
@@ -205,14 +208,22 @@ namespace SYDALIX.Server
                 {
                     new JObject { ["Identifier"] = "Save", ["DisplayName"] = "Save", ["Url"] = what.ToLowerInvariant() + "/Save/" + record["InternalId"] },
                 };
-                if (what == "Finding")
-                {
-                    entity["AssociatedActions"] = new JArray(tenant.Actions.OfType<JObject>()
-                        .Where(a => (string)a["ParentId"] == (string)record["InternalId"])
-                        .Select(a => new JObject { ["Id"] = a["InternalId"], ["Title"] = a["Title"], ["Type"] = "Action", ["State"] = a["State"] }));
-                }
+            }
+            if (what == "Finding")
+            {
+                // The finding's actions: the app lists them from action/RecordActionsPopup.
+                ((JArray)entity["Form"]["Body"]).Add(GridSection("Actions", editable));
             }
             return entity;
+        }
+
+        /// <summary>
+        /// A section the app shows as a grid of its own (Photos, Actions), with an add button while the record is editable.
+        /// </summary>
+        private static JObject GridSection(string name, bool editable)
+        {
+            var field = new JObject { ["Name"] = name, ["DisplayName"] = name, ["FieldType"] = "DataFieldGrid", ["IsGridEditable"] = editable };
+            return new JObject { ["Name"] = name, ["DisplayName"] = name, ["Fields"] = new JArray { field } };
         }
 
         /// <summary>

@@ -243,6 +243,45 @@ namespace SYDALIX.Tests
             Assert.Equal("Procedure not followed", (string)created.SelectToken("Causes[0].name"));
         }
 
+        private static readonly string PhotoFile = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png");
+
+        /// <summary>Adds a photo from the gallery in the open record's Photos section (group 1) and keeps it.</summary>
+        private void AddPhoto()
+        {
+            app.Device.Item("listView1", 1);
+            app.Device.Item("listView1", 2, "btnSubmit");
+            app.Device.Tap(DisplayStrings.Gallery.ChooseFromGallery.Localised());
+            app.Device.Picture(PhotoFile);
+            app.Device.Tap("AddImage");
+        }
+
+        [Fact]
+        public void AFindingListsItsActionsAndAttachmentsAreUploadedToTheirRecord()
+        {
+            var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
+            var finding = tenant.Findings.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 6103);
+            var action = tenant.Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5103);
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Chemical register out of date")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Chemical register out of date"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            app.Device.Item("listView1", 2);
+            Assert.Contains("recordtitle TextView \"Update chemical register\"", app.Device.Screen());
+            AddPhoto();
+            Assert.True(app.Device.WaitUntil(() => finding["Photos"] != null), app.Device.Screen());
+            Assert.Equal(System.IO.File.ReadAllBytes(PhotoFile), System.Convert.FromBase64String((string)finding["Photos"][0]["Data"]));
+
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+            OpenAction("Update chemical register");
+            AddPhoto();
+            Assert.True(app.Device.WaitUntil(() => action["Photos"] != null), app.Device.Screen());
+            app.StartToLogin();
+        }
+
         private static bool IsOrdered(string[] titles)
         {
             var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();

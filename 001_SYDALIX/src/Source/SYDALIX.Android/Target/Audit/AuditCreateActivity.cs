@@ -148,7 +148,7 @@ namespace SYDALIX.Controller.Audit
             }
             else if (ViewModel.FormType == FormTypes.Findings)
             {
-                return ScreenType.Action;
+                return ScreenType.EditFinding;
             }
             else
                 if (ViewModel.FormType == FormTypes.Actions)
