@@ -12,7 +12,6 @@ namespace AlteRix
         ActionFindings,
         Add,
         COMMON,
-        CreateActivity,
         Custom,
         DecisionTree,
         Initial,
@@ -21,6 +20,7 @@ namespace AlteRix
         ShortForm,
         Single,
         View,
-        ViewActivity
+        ViewActivity = Edit,
+        CreateActivity = View
     }
 }

@@ -59,7 +59,7 @@ namespace SYDALIX.Server
                     {
                         return Api.NotFound("There is no " + what.ToLowerInvariant() + " " + key + ".");
                     }
-                    return Api.Success(new JObject { ["Entity"] = Entity(store, tenant, what, record, session) }, what + " " + key + ".");
+                    return Answer(context, store, tenant, what, record, session, what + " " + key + ".");
                 }
                 if (!SubTypes(tenant, "Mobile:All" + what + "s").Any(s => (string)s["SubTypeKey"] == key))
                 {
@@ -70,7 +70,8 @@ namespace SYDALIX.Server
             })));
 
             // The new record of a subtype from the posted fields ([{Name, Value}]); refused while a mandatory one is empty.
-            app.MapPost("/msa/" + kind.Route + "/create", Api.Handler(context => Api.WithSession(context, store, async session =>
+            // An action raised from a finding (Action/CreateFromParent) is created the same way, with the finding as its parent.
+            Delegate create = Api.Handler(context => Api.WithSession(context, store, async session =>
             {
                 string subType = Api.Query(context, "subtype");
                 Tenant tenant = store.GetTenant(session.CustomerLicenseId);
@@ -98,8 +99,13 @@ namespace SYDALIX.Server
                     return Api.Invalid(string.Join(" ", errors));
                 }
                 kind.Records(tenant).Add(record);
-                return Api.Success(new JObject { ["Entity"] = Entity(store, tenant, what, record, session) }, what + " " + record["InternalId"] + " created.");
-            })));
+                return Answer(context, store, tenant, what, record, session, what + " " + record["InternalId"] + " created.");
+            }));
+            app.MapPost("/msa/" + kind.Route + "/create", create);
+            if (kind == ActionEndpoints.Actions)
+            {
+                app.MapPost("/msa/Action/CreateFromParent", create);
+            }
 
             // The record with the posted fields changed; refused, and nothing kept, while a mandatory one is emptied.
             app.MapMethods("/msa/" + kind.Route + "/Save/{id:int}", new[] { "PUT", "POST" }, Api.Handler(context => Api.WithSession(context, store, async session =>
@@ -122,7 +128,7 @@ namespace SYDALIX.Server
                 {
                     record[property.Name] = property.Value.DeepClone();
                 }
-                return Api.Success(new JObject { ["Entity"] = Entity(store, tenant, what, record, session) }, what + " " + id + " saved.");
+                return Answer(context, store, tenant, what, record, session, what + " " + id + " saved.");
             })));
 
             // The record moved to the state given, when its state offers that transition.
@@ -148,6 +154,29 @@ namespace SYDALIX.Server
         }
 
         #region Forms
+
+        /// <summary>
+        /// The record as its detail ({Entity}) or, when the query asks for the short form, as its short form
+        /// (ActionShortFormModel: the fields in one list, its state and transitions, Properties with its id and parent).
+        /// </summary>
+        private static IResult Answer(HttpContext context, Store store, Tenant tenant, string what, JObject record, Session session, string message)
+        {
+            JObject entity = Entity(store, tenant, what, record, session);
+            if (!ActionEndpoints.Is(Api.Query(context, "shortForm"), "true"))
+            {
+                return Api.Success(new JObject { ["Entity"] = entity }, message);
+            }
+            var shortForm = new JObject
+            {
+                ["Fields"] = new JArray(entity.SelectTokens("Form.Header[1].Fields[*]").Concat(entity.SelectTokens("Form.Body[0].Fields[*]"))),
+                ["Transitions"] = entity["Transitions"],
+                ["State"] = entity["State"],
+                ["VersionItemId"] = record["InternalId"],
+                ["Properties"] = new JObject { ["InternalId"] = record["InternalId"], ["parentId"] = record["ParentId"] ?? 0 },
+                ["MediaAttachments"] = entity["MediaAttachments"],
+            };
+            return Api.Success(new JObject { ["Entity"] = shortForm }, message);
+        }
 
         /// <summary>
         /// A record's detail (ActionsDetailModel, FindingsDetailModel; for a record without an id, the create form): its type

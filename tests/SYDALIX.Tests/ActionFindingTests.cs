@@ -282,6 +282,33 @@ namespace SYDALIX.Tests
             app.StartToLogin();
         }
 
+        /// <summary>From Home, opens the finding of the given title from the findings list.</summary>
+        private void OpenFinding(string title)
+        {
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+        }
+
+        [Fact]
+        public void AFindingsActionOpensInItsShortFormAndItsEditIsSaved()
+        {
+            OpenFinding("Unguarded press on line 4");
+            app.Device.Item("listView1", 2);
+            Thread.Sleep(1100);
+            app.Device.Item("recyclerViewAudit1", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
+            app.Device.Item("listRecycler", 0, "tableViewCell_answer");
+            app.Device.Type("tableViewCell_answer", "Replace the damaged guard on press 4");
+            app.Device.Tap("addButton");
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5101);
+            Assert.True(app.Device.WaitUntil(() => (string)action["Title"] == "Replace the damaged guard on press 4"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+        }
+
         private static bool IsOrdered(string[] titles)
         {
             var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();
