@@ -68,7 +68,7 @@ namespace AlteRix
         Or,
         SORT = Sort,
         Single,
-        SingleSelect,
+        SingleSelect = Sort,
         Sorting = Sort,
         String,
         NewEntry = Sort,

@@ -60,8 +60,9 @@ namespace SYDALIX.Tests
             app.Device.Back();
 
             Thread.Sleep(1100);
+            var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
             OpenOverview(3, 0);
-            Assert.Equal(new[] { "6", "5", "2", "1" }, Counts());
+            Assert.Equal(new[] { findings.Count.ToString(), findings.Count(a => (string)a["State"] != "Closed").ToString(), "2", "1" }, Counts());
             app.Device.Back();
             Thread.Sleep(1100);
             OpenOverview(3, 1);
@@ -103,7 +104,8 @@ namespace SYDALIX.Tests
             app.Device.Tap("rlLayoutFilter");
             app.Device.Item("filter_recyclerView", 1, "threeCheckBox");
             app.Device.Tap("applyButton");
-            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 3), app.Device.Screen());
+            int inProgress = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.Count(a => (string)a["State"] == "In progress");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == inProgress), app.Device.Screen());
             Assert.All(app.Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_status")), l => Assert.Contains("\"In progress\"", l));
             var saved = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionFilterTag));
             Assert.Equal("State", saved.Filter.Single().alias);
@@ -181,6 +183,130 @@ namespace SYDALIX.Tests
             {
                 app.Device.Network = true;
             }
+        }
+
+        /// <summary>From Home, opens the action of the given title from the action list.</summary>
+        private void OpenAction(string title)
+        {
+            OpenActionList();
+            app.Device.Scroll("recycler");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+        }
+
+        [Fact]
+        public void ChangeStatusMovesAnActionToTheChosenState()
+        {
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5111);
+            OpenAction("Check first aid boxes");
+            app.Device.Tap("btn_ChangeStatus");
+            app.Device.Item("FilterSelectionList", 0);
+            app.Device.Tap("apply");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => (string)action["State"] == "In progress"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Progress status: In progress")), app.Device.Screen());
+        }
+
+        [Fact]
+        public void CreateFindingTakesItsDueDateLocationAndCauseFromThePickers()
+        {
+            var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
+            int before = findings.Count;
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 0);
+            Thread.Sleep(1100);
+            app.Device.Item("FilterSelectionList", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            app.Device.Type("tv_new_audit", "Blocked fire exit in stores");
+            app.Device.Item("listView1", 0);
+            app.Device.Item("listView1", 2, "icon");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            foreach (int field in new[] { 3, 4 })
+            {
+                app.Device.Item("listView1", field, "icon");
+                Assert.Equal("MultiSelectViewPager", app.Device.Current.GetType().Name);
+                Thread.Sleep(1100);
+                app.Device.Item("verticalRecycler", 0, "locationArrow");
+                Thread.Sleep(1100);
+                app.Device.Item("verticalRecycler", field == 3 ? 0 : 1, "locationCheckBox");
+                app.Device.Tap("done");
+            }
+            app.Device.Tap("btn_UpdateEntropy");
+            Assert.True(app.Device.WaitUntil(() => findings.Count == before + 1), app.Device.Screen());
+            var created = (Newtonsoft.Json.Linq.JObject)findings.Last;
+            Assert.Equal("Blocked fire exit in stores", (string)created["Title"]);
+            Assert.StartsWith(System.DateTime.Today.ToString("yyyy-MM-dd"), (string)created["DueDate"]);
+            Assert.Equal("United Kingdom", (string)created.SelectToken("OrganisationScopeLocation[0].name"));
+            Assert.Equal("Procedure not followed", (string)created.SelectToken("Causes[0].name"));
+        }
+
+        private static readonly string PhotoFile = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png");
+
+        /// <summary>Adds a photo from the gallery in the open record's Photos section (group 1) and keeps it.</summary>
+        private void AddPhoto()
+        {
+            app.Device.Item("listView1", 1);
+            app.Device.Item("listView1", 2, "btnSubmit");
+            app.Device.Tap(DisplayStrings.Gallery.ChooseFromGallery.Localised());
+            app.Device.Picture(PhotoFile);
+            app.Device.Tap("AddImage");
+        }
+
+        [Fact]
+        public void AFindingListsItsActionsAndAttachmentsAreUploadedToTheirRecord()
+        {
+            var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
+            var finding = tenant.Findings.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 6103);
+            var action = tenant.Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5103);
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Chemical register out of date")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Chemical register out of date"));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            app.Device.Item("listView1", 2);
+            Assert.Contains("recordtitle TextView \"Update chemical register\"", app.Device.Screen());
+            AddPhoto();
+            Assert.True(app.Device.WaitUntil(() => finding["Photos"] != null), app.Device.Screen());
+            Assert.Equal(System.IO.File.ReadAllBytes(PhotoFile), System.Convert.FromBase64String((string)finding["Photos"][0]["Data"]));
+
+            app.StartToLogin();
+            app.LogIn();
+            Thread.Sleep(1100);
+            OpenAction("Update chemical register");
+            AddPhoto();
+            Assert.True(app.Device.WaitUntil(() => action["Photos"] != null), app.Device.Screen());
+            app.StartToLogin();
+        }
+
+        /// <summary>From Home, opens the finding of the given title from the findings list.</summary>
+        private void OpenFinding(string title)
+        {
+            OpenOverview(3, 0);
+            app.Device.Item("headerList", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), title));
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+        }
+
+        [Fact]
+        public void AFindingsActionOpensInItsShortFormAndItsEditIsSaved()
+        {
+            OpenFinding("Unguarded press on line 4");
+            app.Device.Item("listView1", 2);
+            Thread.Sleep(1100);
+            app.Device.Item("recyclerViewAudit1", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
+            app.Device.Item("listRecycler", 0, "tableViewCell_answer");
+            app.Device.Type("tableViewCell_answer", "Replace the damaged guard on press 4");
+            app.Device.Tap("addButton");
+            var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5101);
+            Assert.True(app.Device.WaitUntil(() => (string)action["Title"] == "Replace the damaged guard on press 4"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
         }
 
         private static bool IsOrdered(string[] titles)
