@@ -107,7 +107,7 @@ namespace SYDALIX.Server
                         : audits.OrderByDescending(key, StringComparer.OrdinalIgnoreCase);
                 }
 
-                return PageOf(context, audits.Select(a => (JToken)a.Row).ToList(), "audits");
+                return ActionEndpoints.PageOf(context, audits.Select(a => (JToken)a.Row).ToList(), "audits");
             })));
 
             // FilterListResponse: the fields of the audit list, each filter's options drawn from the user's audits.
@@ -161,7 +161,7 @@ namespace SYDALIX.Server
                         ["ProtocolDescription"] = c["ProtocolDescription"],
                     })
                     .ToList();
-                return PageOf(context, rows, "checklists");
+                return ActionEndpoints.PageOf(context, rows, "checklists");
             })));
 
             // AuditCheckListDetailResponse: one checklist and the audit type (subtype of the mobile menu) it creates.
@@ -268,32 +268,6 @@ namespace SYDALIX.Server
             }
             return new JArray(options.Where(o => !string.IsNullOrEmpty(o.Key)).Distinct().OrderBy(o => o.Value, StringComparer.OrdinalIgnoreCase)
                 .Select(o => new JObject { ["key"] = o.Key, ["value"] = o.Value, ["selected"] = false }));
-        }
-
-        /// <summary>
-        /// One page of rows (PageNumber, PageSize of the query) in the shape of the app's paged list responses.
-        /// </summary>
-        private static IResult PageOf(HttpContext context, List<JToken> rows, string what)
-        {
-            if (!int.TryParse(Api.Query(context, "PageNumber"), out int page) || page < 1
-                || !int.TryParse(Api.Query(context, "PageSize"), out int size) || size < 1)
-            {
-                return Api.Invalid("PageNumber and PageSize must be whole numbers from 1.");
-            }
-            int pageCount = Math.Max(1, (rows.Count + size - 1) / size);
-            var pageRows = rows.Skip((page - 1) * size).Take(size).ToList();
-            var answer = new JObject
-            {
-                ["rows"] = new JArray(pageRows),
-                ["RecordCount"] = rows.Count,
-                ["rowCount"] = rows.Count,
-                ["pageSize"] = size,
-                ["pageCount"] = pageCount,
-                ["currentPage"] = page,
-                ["startRow"] = pageRows.Count == 0 ? 0 : (page - 1) * size + 1,
-                ["endRow"] = pageRows.Count == 0 ? 0 : (page - 1) * size + pageRows.Count,
-            };
-            return Api.Success(answer, "Page " + page + " of " + pageCount + ": " + pageRows.Count + " of " + rows.Count + " " + what + ".");
         }
 
         /// <summary>
