@@ -21,19 +21,6 @@ namespace SYDALIX.Tests
             Thread.Sleep(1100);
         }
 
-        /// <summary>Opens an overview from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
-        private void OpenOverview(int tile, int choice = -1)
-        {
-            app.Device.Item("gridView", tile);
-            if (choice >= 0)
-            {
-                Thread.Sleep(1100);
-                app.Device.Item("FilterSelectionList", choice);
-            }
-            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
-            Thread.Sleep(1100);
-        }
-
         private string[] Counts()
         {
             return app.Device.Screen().Split('\n').Where(l => l.Contains("lblFindingsCount")).Select(l => l.Split('"')[1]).ToArray();
@@ -44,7 +31,7 @@ namespace SYDALIX.Tests
         {
             var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
             string all = actions.Count.ToString(), open = actions.Count(a => (string)a["State"] != "Closed").ToString();
-            OpenOverview(2);
+            app.OpenOverview(2);
             Assert.Equal(new[] { all, open, "3", "2" }, Counts());
             Assert.Contains("lblFindingTitle TextView \"Overdue\"", app.Device.Screen());
             Assert.Contains("icon ImageView image iconCreateAudit", app.Device.Screen());
@@ -63,18 +50,18 @@ namespace SYDALIX.Tests
 
             Thread.Sleep(1100);
             var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
-            OpenOverview(3, 0);
+            app.OpenOverview(3, 0);
             Assert.Equal(new[] { findings.Count.ToString(), findings.Count(a => (string)a["State"] != "Closed").ToString(), "2", "1" }, Counts());
             app.Device.Back();
             Thread.Sleep(1100);
-            OpenOverview(3, 1);
+            app.OpenOverview(3, 1);
             Assert.Equal(new[] { "3", "2", "1" }, Counts());
             Assert.Contains("(faded) (disabled)", app.Device.Screen());
         }
 
         private void OpenActionList()
         {
-            OpenOverview(2);
+            app.OpenOverview(2);
             app.Device.Item("headerList", 1);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
         }
@@ -122,7 +109,7 @@ namespace SYDALIX.Tests
         {
             var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
             int before = actions.Count;
-            OpenOverview(2);
+            app.OpenOverview(2);
             app.Device.Item("headerList", 0);
             Thread.Sleep(1100);
             app.Device.Item("FilterSelectionList", 0);
@@ -216,7 +203,7 @@ namespace SYDALIX.Tests
         {
             var findings = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Findings;
             int before = findings.Count;
-            OpenOverview(3, 0);
+            app.OpenOverview(3, 0);
             app.Device.Item("headerList", 0);
             Thread.Sleep(1100);
             app.Device.Item("FilterSelectionList", 0);
@@ -263,7 +250,7 @@ namespace SYDALIX.Tests
             var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
             var finding = tenant.Findings.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 6103);
             var action = tenant.Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5103);
-            OpenOverview(3, 0);
+            app.OpenOverview(3, 0);
             app.Device.Item("headerList", 1);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Chemical register out of date")), app.Device.Screen());
             Thread.Sleep(1100);
@@ -287,7 +274,7 @@ namespace SYDALIX.Tests
         /// <summary>From Home, opens the finding of the given title from the findings list.</summary>
         private void OpenFinding(string title)
         {
-            OpenOverview(3, 0);
+            app.OpenOverview(3, 0);
             app.Device.Item("headerList", 1);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains(title)), app.Device.Screen());
             Thread.Sleep(1100);

@@ -74,6 +74,19 @@ namespace SYDALIX.Tests
             Device.WaitUntil(() => Device.Current?.GetType().Name == "Login");
         }
 
+        /// <summary>Opens an actions/findings overview from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
+        public void OpenOverview(int tile, int choice = -1)
+        {
+            Device.Item("gridView", tile);
+            if (choice >= 0)
+            {
+                System.Threading.Thread.Sleep(1100);
+                Device.Item("FilterSelectionList", choice);
+            }
+            Assert.True(Device.WaitUntil(() => Device.Screen().Contains("lblFindingsCount")), Device.Screen());
+            System.Threading.Thread.Sleep(1100);
+        }
+
         /// <summary>The titles of the rows of the record list on screen (audits, tasks), in their order.</summary>
         public string[] Titles()
         {

@@ -68,14 +68,7 @@ namespace SYDALIX.Tests
         /// <summary>Opens a record list from Home: 2 Actions, 3 the Findings tile's first (0) or second (1) choice.</summary>
         private void OpenRecordList(int tile, int choice = -1)
         {
-            app.Device.Item("gridView", tile);
-            if (choice >= 0)
-            {
-                Thread.Sleep(1100);
-                app.Device.Item("FilterSelectionList", choice);
-            }
-            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
-            Thread.Sleep(1100);
+            app.OpenOverview(tile, choice);
             app.Device.Item("headerList", 1);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
         }
