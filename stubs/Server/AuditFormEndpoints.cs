@@ -298,6 +298,8 @@ namespace SYDALIX.Server
             switch ((string)field["FieldType"])
             {
                 case "DataFieldOrganisationUnit":
+                case "DataFieldCategory":
+                case "DataFieldManagementSystemCategory":
                     return new JArray(value.Select(l => new JObject { ["Id"] = l["id"], ["Value"] = l["name"] }));
                 case "DataFieldPickList":
                     JToken option = Entries(field, "Options").FirstOrDefault(o => (string)o["Value"] == (string)value);

@@ -258,7 +258,8 @@ namespace SYDALIX.Server
 
         /// <summary>
         /// The record's value of a header field from the value posted in AuditDatafieldConverter's shapes (a text, a date
-        /// "yyyy-MM-dd HH:mm:ss", a location list [{Id, Value}], a pick-list choice {Id, Value}); else an error message.
+        /// "yyyy-MM-dd HH:mm:ss", a location, category or management system list [{Id, Value}], a pick-list choice {Id, Value});
+        /// else an error message.
         /// </summary>
         private static string RecordValue(Tenant tenant, JObject field, JToken posted, out JToken value)
         {
@@ -287,6 +288,24 @@ namespace SYDALIX.Server
                         return label + " takes one location.";
                     }
                     value = locations;
+                    return null;
+                case "DataFieldCategory":
+                case "DataFieldManagementSystemCategory":
+                    // Categories from the licence's category tree; management systems from the field's options.
+                    var known = (string)field["FieldType"] == "DataFieldCategory"
+                        ? tenant.Categories.Descendants().OfType<JObject>().Where(c => c["Id"] != null).Select(c => (Id: (int?)c["Id"], Name: (string)c["Name"]))
+                        : AuditFormEndpoints.Entries(field, "Options").Select(o => (Id: (int?)o["Id"], Name: (string)o["Value"]));
+                    var chosen = new JArray();
+                    foreach (JToken item in posted is JArray items ? items : new JArray { posted })
+                    {
+                        var match = known.FirstOrDefault(k => k.Id == Id(item));
+                        if (match.Name == null)
+                        {
+                            return label + ": there is no choice " + (Text(item) ?? Id(item)?.ToString()) + ".";
+                        }
+                        chosen.Add(new JObject { ["id"] = match.Id, ["name"] = match.Name });
+                    }
+                    value = chosen;
                     return null;
                 case "DataFieldPickList":
                     JToken option = AuditFormEndpoints.Entries(field, "Options").FirstOrDefault(o => (Id(posted) != null && (int?)o["Id"] == Id(posted))

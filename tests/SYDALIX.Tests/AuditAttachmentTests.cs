@@ -106,6 +106,51 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void AssociationPickersChangeTheSiteCategoriesAndManagementSystemsSavedWithTheAudit()
+        {
+            JObject audit = OpenAudit("Leeds plant fire safety inspection", 9105);
+            app.Device.Tap("AuditDetails");
+            Assert.Equal("AuditAssociationPageActivity", app.Device.Current.GetType().Name);
+            var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("tabLayout").GetTabAt(1).View;
+            Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
+            app.Device.Settle();
+
+            // The site from the location tree, Leeds plant swapped for Bristol warehouse.
+            app.Device.Item("AssociationRecycler", 2);
+            Assert.Equal("MultiSelectViewPager", app.Device.Current.GetType().Name);
+            app.Device.Item("verticalRecycler", 0, "locationCheckBox");
+            app.Device.Item("verticalRecycler", 1, "locationCheckBox");
+            app.Device.Tap("done");
+            Thread.Sleep(1100);
+
+            // Categories from the category tree: one at the top, one under Quality.
+            app.Device.Item("AssociationRecycler", 3);
+            app.Device.Item("verticalRecycler", 2, "locationCheckBox");
+            app.Device.Item("verticalRecycler", 1, "locationArrow");
+            Thread.Sleep(1100);
+            app.Device.Item("verticalRecycler", 1, "locationCheckBox");
+            app.Device.Tap("done");
+            Thread.Sleep(1100);
+
+            // A management system added to the one the audit has.
+            app.Device.Item("AssociationRecycler", 4);
+            Assert.Equal("ManagementSystemViewActivity", app.Device.Current.GetType().Name);
+            app.Device.Item("lvCommonRecycleListView", 0, "checkBox");
+            app.Device.Tap("addButton");
+            Assert.Contains("itemText TextView \" Calibration\"", app.Device.Screen());
+
+            app.Device.Tap("backButton");
+            app.Device.Tap("UpdateEntroy");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => audit["Categories"] != null), app.Device.Screen());
+            Assert.Equal("Bristol warehouse", (string)audit.SelectToken("OrganisationScopeLocation[0].name"));
+            Assert.Equal(new[] { "Environment", "Calibration" }, audit["Categories"].Select(c => (string)c["name"]));
+            Assert.Equal(new[] { "ISO 9001", "ISO 45001" }, audit["ManagementSystems"].Select(c => (string)c["name"]));
+            Assert.Equal("High", (string)audit["Priority"]);
+            app.DismissDialogs();
+        }
+
+        [Fact]
         public void PhotoTakenThroughTheEditorIsUploadedWithTheAuditAndWithAQuestion()
         {
             string photo = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png");

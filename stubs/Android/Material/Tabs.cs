@@ -1,6 +1,6 @@
 // Stand-in for the Material Components binding: Google.Android.Material.Tabs.TabLayout. Each tab is a TabView (a LinearLayout
 // holding a TextView with the tab's text) inside the layout, so the Device shows and taps it; a tap selects the tab and fires
-// the tab listeners. SetupWithViewPager makes a tab per page and keeps tab and page in step.
+// the tab listeners. SetupWithViewPager makes a tab per page (again when the pager's adapter is set) and keeps tab and page in step.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -248,6 +248,11 @@ namespace Google.Android.Material.Tabs
                 pageListener = new PageListener(this);
             }
             viewPager.AddOnPageChangeListener(pageListener);
+            viewPager.RemoveOnAdapterChangeListener(pageListener);
+            if (autoRefresh)
+            {
+                viewPager.AddOnAdapterChangeListener(pageListener);
+            }
             PopulateFromPager();
         }
 
@@ -293,13 +298,18 @@ namespace Google.Android.Material.Tabs
             }
         }
 
-        private sealed class PageListener : Java.Lang.Object, ViewPager.IOnPageChangeListener
+        private sealed class PageListener : Java.Lang.Object, ViewPager.IOnPageChangeListener, ViewPager.IOnAdapterChangeListener
         {
             private readonly TabLayout owner;
 
             public PageListener(TabLayout owner)
             {
                 this.owner = owner;
+            }
+
+            public void OnAdapterChanged(ViewPager viewPager, PagerAdapter oldAdapter, PagerAdapter newAdapter)
+            {
+                owner.PopulateFromPager();
             }
 
             public void OnPageScrollStateChanged(int state)

@@ -209,7 +209,7 @@ namespace SYDALIX.Views.Audit
             if (index != -1)
             {
                 var auditsResponse = (from x in RealmManager.GetList<AuditDetailResponse>() where x.Username == SharedAppManager.Instance.UserName select x).ToList().Where(item => item.Tag.Equals(Tags)).ToList().First();
-                var dataField = auditsResponse.AuditModel.DataFields[index];
+                var dataField = ViewModel.GetDataField(index);
                 var newOptions = new List<DataFieldListItem>();
                 foreach (var item in listContents)
                 {
