@@ -151,7 +151,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void PhotoTakenThroughTheEditorIsUploadedWithTheAuditAndWithAQuestion()
+        public void PhotoTakenThroughTheEditorIsUploadedShownInTheGridAndDeletedFromAQuestion()
         {
             string photo = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "151515", "images", "7001.png");
             JObject audit = OpenAudit("Acme Packaging supplier audit", 9108);
@@ -169,6 +169,15 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             Assert.Equal("1", app.Device.Find<TextView>("MediaCount").Text);
 
+            // The grid shows the audit's photo; tapping it opens the carousel.
+            app.Device.Tap("SegmentMedia");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Find<GridView>("imagesGridview")?.ChildCount == 1), app.Device.Screen());
+            app.Device.Item("imagesGridview", 0);
+            Assert.Equal("ImageCarousalActivity", app.Device.Current.GetType().Name);
+            Assert.Equal("1 Of 1", app.Device.Find<TextView>("NavigationTitle").Text);
+            app.Device.Back();
+            app.Device.Back();
+
             // A question's photo, taken from the questionnaire, is uploaded with its question.
             app.Device.Item("ExpandableListView", 0);
             app.Device.Item("ExpandableListView", 1);
@@ -181,6 +190,12 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => (audit["Photos"] as JArray)?.Count == 2), app.Device.Screen());
             Assert.Equal(8111, (int)audit["Photos"][1]["QuestionId"]);
             Assert.Equal("Binder on line 2", (string)audit["Photos"][1]["Title"]);
+
+            // Deleting the question's photo removes it from the server; the audit's own stays.
+            app.Device.Item("recyclerview", 0, "deleteImage");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => audit["Photos"].Count() == 1), app.Device.Screen());
+            Assert.Equal("Pallet racking bay 4", (string)audit["Photos"][0]["Title"]);
         }
     }
 }

@@ -257,6 +257,8 @@ namespace SYDALIX {
 					break;
 
                 case ScreenType.ActionFindingDetail:
+                case ScreenType.Attachment:
+                case ScreenType.AuditScreen:
                 case ScreenType.Setting:
                     GetLocalMediaAsync(completion);
 					break;

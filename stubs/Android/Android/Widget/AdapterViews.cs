@@ -162,13 +162,18 @@ namespace Android.Widget
             return handled;
         }
 
-        /// <summary>Taps item n as a user would (stand-in helper): lays out, then fires the item click.</summary>
+        /// <summary>Taps item n as a user would (stand-in helper): lays out, then fires the item click, or the item
+        /// view's own click when it has one (it takes the touch).</summary>
         public virtual bool TapItem(int position)
         {
             LayoutItems();
             if (RawAdapter == null || position < 0 || position >= RawAdapter.Count)
             {
                 return false;
+            }
+            if (GetChildAt(position) is View item && item.HasOnClickListeners)
+            {
+                return item.Tap();
             }
             return PerformItemClick(GetChildAt(position), position, RawAdapter.GetItemId(position));
         }
