@@ -1,5 +1,6 @@
 // Stand-in for the MSA server's action and finding forms: the empty create form of a subtype, a record's detail (its
-// fields, state, transitions and attachments), create, save and state change, the cause tree and the action subtypes.
+// fields, state, transitions and attachments), create (also from an audit question), save and state change, the cause
+// tree and the action subtypes.
 // Built from the licence's actions.json, findings.json and actionforms.json (states, fields per kind, causes).
 using System;
 using System.Collections.Generic;
@@ -79,15 +80,7 @@ namespace SYDALIX.Server
                 {
                     return Api.Invalid("There is no " + what.ToLowerInvariant() + " type " + subType + ".");
                 }
-                var record = new JObject
-                {
-                    ["InternalId"] = NextId(tenant),
-                    ["SubType"] = subType,
-                    ["State"] = (string)States(tenant).First()["Name"],
-                    ["AssignedTo"] = session.UserName,
-                    ["IsOverdue"] = false,
-                    ["LastUpdated"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
-                };
+                JObject record = NewRecord(tenant, subType, session);
                 string parentId = Api.Query(context, "ParentRecordId");
                 if (!string.IsNullOrEmpty(parentId) && parentId != "0")
                 {
@@ -106,6 +99,31 @@ namespace SYDALIX.Server
             {
                 app.MapPost("/msa/Action/CreateFromParent", create);
             }
+
+            // A record raised from an audit question (the app's AuditDetailActionFinding, kept while offline): created in the
+            // subtype of its name with the audit as its parent and the question kept; answered as ActionModel or FindingModel.
+            app.MapPost("/msa/" + kind.Route + "/mobileshortform/create", Api.Handler(context => Api.WithSession(context, store, async session =>
+            {
+                Tenant tenant = store.GetTenant(session.CustomerLicenseId);
+                JObject model = await Api.ReadJsonToken(context) as JObject ?? new JObject();
+                string subTypeName = Api.Field(model, "SubTypeName");
+                JToken subType = SubTypes(tenant, "Mobile:All" + what + "s").FirstOrDefault(s => (string)s["SubTypeName"] == subTypeName);
+                if (subType == null)
+                {
+                    return Api.Invalid("There is no " + what.ToLowerInvariant() + " type " + subTypeName + ".");
+                }
+                JObject record = NewRecord(tenant, (string)subType["SubTypeKey"], session);
+                record["ParentId"] = model["ParentId"];
+                record["QuestionId"] = model["QuestionId"];
+                List<string> errors = Apply(tenant, what, record, model, true);
+                if (errors.Count > 0)
+                {
+                    return Api.Invalid(string.Join(" ", errors));
+                }
+                kind.Records(tenant).Add(record);
+                model["InternalId"] = record["InternalId"];
+                return Api.Success(new JObject { [what + "Model"] = model }, what + " " + record["InternalId"] + " created from question " + model["QuestionId"] + ".");
+            })));
 
             // The record with the posted fields changed; refused, and nothing kept, while a mandatory one is emptied.
             app.MapMethods("/msa/" + kind.Route + "/Save/{id:int}", new[] { "PUT", "POST" }, Api.Handler(context => Api.WithSession(context, store, async session =>
@@ -393,6 +411,22 @@ namespace SYDALIX.Server
         internal static IEnumerable<JToken> SubTypes(Tenant tenant, string elementKey)
         {
             return tenant.Menu?.SelectTokens("$..Elements[?(@.ElementKey == '" + elementKey + "')].SubTypes[*]") ?? Enumerable.Empty<JToken>();
+        }
+
+        /// <summary>
+        /// A new record of the subtype, in the first state, assigned to the user.
+        /// </summary>
+        private static JObject NewRecord(Tenant tenant, string subType, Session session)
+        {
+            return new JObject
+            {
+                ["InternalId"] = NextId(tenant),
+                ["SubType"] = subType,
+                ["State"] = (string)States(tenant).First()["Name"],
+                ["AssignedTo"] = session.UserName,
+                ["IsOverdue"] = false,
+                ["LastUpdated"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
+            };
         }
 
         /// <summary>

@@ -186,6 +186,45 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
+        public void ActionRaisedOfflineFromAnAuditQuestionIsSentWhenTheNetworkReturns()
+        {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            app.Device.Item("gridView", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("lblFindingsCount")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("rcyRecentlyUpdated", 1);
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length > 0), app.Device.Screen());
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "UK sites forklift safety inspection");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == 1), app.Device.Screen());
+            app.Device.Item("recycler", 0);
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
+            app.Device.Item("ExpandableListView", 0);
+            app.Device.Item("ExpandableListView", 1);
+            app.Device.Network = false;
+            try
+            {
+                app.Device.Item("AuditListRecycler", 0, "ActionsLayout");
+                app.TypeInItem("rvContent", 0, Resource.Id.etAnswer, "Replace worn forklift tyres");
+                app.Device.Item("rvContent", 1, "btnIcon");
+                app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+                app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+                app.Device.Tap("more_btn_textview");
+                Assert.Equal("AuditQuestionnaireActivity", app.Device.Current.GetType().Name);
+                Assert.Contains("Actions TextView \"1\"", app.Device.Screen());
+                Assert.DoesNotContain(actions, a => (string)a["ParentId"] == "9109");
+            }
+            finally
+            {
+                app.Device.Network = true;
+            }
+            Assert.True(app.Device.WaitUntil(() => actions.Any(a => (string)a["ParentId"] == "9109")), app.Device.Screen());
+            var sent = actions.Single(a => (string)a["ParentId"] == "9109");
+            Assert.Equal("Replace worn forklift tyres", (string)sent["Title"]);
+            Assert.Equal(8211, (int)sent["QuestionId"]);
+        }
+
+        [Fact]
         public void ChangeStatusMovesAnActionToTheChosenState()
         {
             var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5111);

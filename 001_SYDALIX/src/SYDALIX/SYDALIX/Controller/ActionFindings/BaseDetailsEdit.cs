@@ -120,7 +120,7 @@ namespace SYDALIX.Controller.ActionFindings
             VersionItemId = Intent.GetIntExtra("VersionItemId", 0);
             contentType = Intent.GetIntExtra("ContentType", 0) == 0 ? ActionFindingType.Actions : ActionFindingType.Findings;
             childContentType = Intent.GetIntExtra("ContentType", 0) == 0 ? ActionFindingType.Actions : ActionFindingType.Findings;
-            opType = Intent.GetIntExtra("OpType", 0) == 0 ? ActionFindingsOpType.Editable : ActionFindingsOpType.Non_Editable;
+            opType = Intent.GetIntExtra("OpType", 0) == 0 ? ActionFindingsOpType.Non_Editable : ActionFindingsOpType.Editable;
             Heading.Text = title;
 
             Add = (ImageButton)HeaderBar.FindViewById(Resource.Id.more_btn);
