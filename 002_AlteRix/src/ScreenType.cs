@@ -35,11 +35,11 @@ namespace AlteRix
         Plotmap_Attachments,
         PostCommunity,
         ProjectCreationScreen,
-        SHORT_FORM,
         ScreenTypeActionFinding,
         ScreenTypeFinding,
         Setting,
         ShortformPreview,
-        TaskEditScreen
+        TaskEditScreen,
+        SHORT_FORM = CreateAction
     }
 }

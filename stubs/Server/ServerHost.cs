@@ -84,6 +84,7 @@ namespace SYDALIX.Server
             ActionEndpoints.Map(app, store);
             ActionFormEndpoints.Map(app, store);
             UnifiedAuditEndpoints.Map(app, store);
+            CapEndpoints.Map(app, store);
 
             app.MapFallback((HttpContext context) =>
             {
