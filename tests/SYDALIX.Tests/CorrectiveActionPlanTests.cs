@@ -36,6 +36,10 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
             app.TypeInItem("listRecycler", 1, Resource.Id.tableViewCell_answer, "Calibration due dates kept on paper");
             app.TypeInItem("listRecycler", 2, Resource.Id.tableViewCell_answer, "Missing certificates requested");
+            app.Device.Tap("addButton");
+            Assert.Contains("Corrective action", app.Device.Screen().Split("-- dialog")[1]);
+            app.DismissDialogs();
+            Assert.Null(finding["Caps"].FirstOrDefault());
             app.TypeInItem("listRecycler", 3, Resource.Id.tableViewCell_answer, "Calibration register moved to the CMMS");
             app.Device.Item("listRecycler", 4, "choosefiles");
             app.Device.Tap(DisplayStrings.Gallery.ChooseFromGallery.Localised());
