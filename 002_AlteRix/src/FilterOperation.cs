@@ -21,7 +21,6 @@ namespace AlteRix
         UnifiedQuestionFilter,
         UnifiedCategoryFilter,
         Generic,
-        Action,
         ActionListRelatedToFinding,
         ActionRecordType,
         AlphaNumerical,
@@ -46,7 +45,8 @@ namespace AlteRix
         SortFindings = Findings,
         SortNORLANIAFindings = NORLANIAFindings,
         SelectActionFindings = ActionRecordType,
-        SelectAudits = FindingRecordTypes
+        SelectAudits = FindingRecordTypes,
+        Action = ActionListRelatedToFinding
     }
     //Identify whether the Screen is Sorting or Filter
     public enum FilterOperationType
@@ -67,7 +67,7 @@ namespace AlteRix
         MultipleSelection,
         Or,
         SORT = Sort,
-        Single,
+        Single = Sort,
         SingleSelect = Sort,
         Sorting = Sort,
         String,

@@ -98,6 +98,19 @@ namespace SYDALIX.Server
             if (kind == ActionEndpoints.Actions)
             {
                 app.MapPost("/msa/Action/CreateFromParent", create);
+
+                // The empty short form of an action of the subtype raised from its parent.
+                app.MapGet("/msa/Action/CreateFromParent/{subtype}", Api.Handler(context => Api.WithSession(context, store, session =>
+                {
+                    string subType = (string)context.Request.RouteValues["subtype"];
+                    Tenant tenant = store.GetTenant(session.CustomerLicenseId);
+                    if (!SubTypes(tenant, "Mobile:AllActions").Any(s => (string)s["SubTypeKey"] == subType))
+                    {
+                        return Api.NotFound("There is no action type " + subType + ".");
+                    }
+                    var record = new JObject { ["SubType"] = subType, ["ParentId"] = Api.Query(context, "ParentRecordId") };
+                    return Answer(context, store, tenant, what, record, session, "Create form of " + AuditEndpoints.SubTypeName(tenant, subType) + ".");
+                })));
             }
 
             // A record raised from an audit question (the app's AuditDetailActionFinding, kept while offline): created in the
@@ -189,8 +202,8 @@ namespace SYDALIX.Server
                 ["Fields"] = new JArray(entity.SelectTokens("Form.Header[1].Fields[*]").Concat(entity.SelectTokens("Form.Body[0].Fields[*]"))),
                 ["Transitions"] = entity["Transitions"],
                 ["State"] = entity["State"],
-                ["VersionItemId"] = record["InternalId"],
-                ["Properties"] = new JObject { ["InternalId"] = record["InternalId"], ["parentId"] = record["ParentId"] ?? 0 },
+                ["VersionItemId"] = record["InternalId"] ?? 0,
+                ["Properties"] = new JObject { ["InternalId"] = record["InternalId"] ?? 0, ["parentId"] = record["ParentId"] ?? 0 },
                 ["MediaAttachments"] = entity["MediaAttachments"],
             };
             return Api.Success(new JObject { ["Entity"] = shortForm }, message);
@@ -258,8 +271,16 @@ namespace SYDALIX.Server
             }
             if (what == "Finding")
             {
-                // The finding's actions: the app lists them from action/RecordActionsPopup.
+                // The finding's actions: the app lists them from action/RecordActionsPopup; the actions it may raise
+                // (ActionsGridItems of its configuration), one per action subtype, open the short form of Action/CreateFromParent.
                 ((JArray)entity["Form"]["Body"]).Add(GridSection("Actions", editable));
+                var raise = SubTypes(tenant, "Mobile:AllActions").Select(s => new JObject
+                {
+                    ["DisplayName"] = s["SubTypeName"],
+                    ["Identifier"] = s["SubTypeKey"],
+                    ["Url"] = "{MSA}/Action/CreateFromParent/" + s["SubTypeKey"] + "?parentId=" + record["InternalId"],
+                });
+                entity["Configuration"] = new JObject { ["Items"] = new JArray { new JObject { ["Classification"] = "All", ["ActionsGridItems"] = new JArray(raise) } } };
             }
             return entity;
         }

@@ -337,6 +337,35 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
         }
 
+        [Fact]
+        public void AFindingRaisesAnActionFromItsShortFormAndTakesAnActionOff()
+        {
+            var actions = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions;
+            var marking = actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5109);
+            OpenFinding("Walkway markings worn");
+            app.Device.Item("listView1", 2);
+            app.Device.Item("listView1", 3, "btnSubmit");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
+            app.Device.Item("listRecycler", 0, "tableViewCell_answer");
+            app.Device.Type("tableViewCell_answer", "Repaint walkway lines in stores");
+            app.Device.Item("listRecycler", 2, "tableViewCell_img");
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            app.Device.Tap("addButton");
+            Assert.True(app.Device.WaitUntil(() => actions.Any(a => (string)a["Title"] == "Repaint walkway lines in stores")), app.Device.Screen());
+            Assert.Equal(6104, (int)actions.Single(a => (string)a["Title"] == "Repaint walkway lines in stores")["ParentId"]);
+            app.DismissDialogs();
+
+            // Taken off the finding, the action stays but no longer has it as parent.
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("recordtitle TextView \"Repaint walkway lines in stores\"")), app.Device.Screen());
+            Thread.Sleep(1100);
+            app.Device.Item("recyclerViewAudit1", 0, "trailing_view");
+            app.Device.Menu(DisplayStrings.Common.Remove.Localised());
+            app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
+            Assert.True(app.Device.WaitUntil(() => marking["ParentId"] == null), marking.ToString());
+            Assert.Contains(marking, actions);
+        }
+
         private static bool IsOrdered(string[] titles)
         {
             var ascending = titles.OrderBy(t => t, System.StringComparer.OrdinalIgnoreCase).ToArray();

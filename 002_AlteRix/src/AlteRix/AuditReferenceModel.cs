@@ -1042,6 +1042,7 @@ namespace AlteRix
 
                 removeReferences.AddRange(removeSystemReferences);
                 removeReferences.AddRange(removeDetailAttachments);
+                removeReferences.AddRange(mAssociatedActions?.Where(action => action.IsRemoved) ?? Enumerable.Empty<AuditSystemReferences>());
                 foreach (var removeAttachments in removeReferences)
                 {
                     if (removeAttachments is AuditDetailAttachments)
