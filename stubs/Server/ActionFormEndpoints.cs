@@ -1,6 +1,7 @@
 // Stand-in for the MSA server's action and finding forms: the empty create form of a subtype, a record's detail (its
-// fields, state, transitions and attachments), create, save and state change, the cause tree and the action subtypes.
-// Built from the licence's actions.json, findings.json and actionforms.json (states, fields per kind, causes).
+// fields, state, transitions and attachments; a NORLANIA finding's too), create, save and state change, the cause tree and
+// the action subtypes.
+// Built from the licence's actions.json, findings.json, norlaniafindings.json and actionforms.json (states, fields per kind, causes).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,6 +39,35 @@ namespace SYDALIX.Server
                     ["Fields"] = new JArray(Fields(tenant, "Action").Select(f => Field(tenant, f, null, true))),
                 }));
                 return Api.Success(new JObject { ["SubTypes"] = subTypes }, subTypes.Count + " action subtypes.");
+            })));
+
+            // NORLANIAFindingsDetailResponse: a NORLANIA finding's detail ({Entity}) by its InternalGUID, read only: the
+            // finding (MidLayout's Finding field, the title the app reads), its other fields and its state.
+            app.MapGet("/msa/bsifindings/{guid}", Api.Handler(context => Api.WithSession(context, store, session =>
+            {
+                string guid = (string)context.Request.RouteValues["guid"];
+                Tenant tenant = store.GetTenant(session.CustomerLicenseId);
+                JObject record = tenant.NorlaniaFindings.OfType<JObject>().FirstOrDefault(r => (string)r["InternalGUID"] == guid);
+                if (record == null)
+                {
+                    return Api.NotFound("There is no NORLANIA finding " + guid + ".");
+                }
+                var fields = Fields(tenant, "NORLANIAFinding").Select(f => Field(tenant, f, record, false)).ToList();
+                var title = fields.Where(f => (string)f["FieldType"] == "DataFieldTitle").ToList();
+                var entity = new JObject
+                {
+                    ["Form"] = new JObject
+                    {
+                        ["Header"] = new JArray { new JObject { ["Name"] = "MidLayout", ["Fields"] = new JArray(title) } },
+                        ["Body"] = new JArray { new JObject { ["Name"] = "FindingDetails", ["DisplayName"] = "Finding details", ["Fields"] = new JArray(fields.Except(title)) } },
+                    },
+                    ["State"] = new JObject { ["StateKey"] = record["State"], ["StateTitle"] = record["State"], ["DisplayName"] = record["State"] },
+                    ["InternalId"] = record["InternalId"],
+                    ["InternalGUID"] = guid,
+                    ["VersionItemId"] = record["InternalId"],
+                    ["RecordEditable"] = false,
+                };
+                return Api.Success(new JObject { ["Entity"] = entity }, "NORLANIA finding " + record["FindingNumber"] + ".");
             })));
 
             ActionLinkEndpoints.Map(app, store);

@@ -91,6 +91,10 @@ namespace SYDALIX.Tests
             DownloadRow("Replace damaged guard on press 4", () => RealmManager.GetObject<ActionsListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.ActionsDownloadedList))?.rows.Any(r => r.Id == "5101") == true);
             OpenRecordList(3, 0);
             DownloadRow("Unguarded press on line 4", () => RealmManager.GetObject<FindingsListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.FindingsDownloadedList))?.rows.Any(r => r.Id == "6101") == true);
+            OpenRecordList(3, 1);
+            string guid = "5c1e7a52-0f3b-4d7e-9a41-7101aa000001";
+            DownloadRow("Calibration records incomplete", () => RealmManager.GetObject<NORLANIAFindingsDetailResponse>(SharedAppManager.Instance.GetDatabaseTag(guid)) != null
+                && RealmManager.GetObject<NORLANIAFindingsListDownloaded>(SharedAppManager.Instance.GetDatabaseTag(Constants.NORLANIAFindingsDownloadedList))?.rows.Any(r => r.InternalGUID == guid) == true);
             app.Device.Network = false;
             try
             {
@@ -109,6 +113,13 @@ namespace SYDALIX.Tests
                 Assert.Equal("Unguarded press on line 4", app.Device.Find<EditText>("tv_new_audit").Text);
                 app.Device.Back();
                 app.DismissDialogs();
+                Thread.Sleep(1100);
+                app.Device.Item("RecyclerViewCheckList", titles.IndexOf("Calibration records incomplete"));
+                app.Device.Item("FilterSelectionList", 1);
+                app.Device.Tap("apply");
+                Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+                Assert.Equal("Calibration records incomplete", app.Device.Find<EditText>("tv_new_audit").Text);
+                app.Device.Back();
             }
             finally
             {

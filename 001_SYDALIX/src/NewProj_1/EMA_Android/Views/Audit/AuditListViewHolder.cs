@@ -117,7 +117,7 @@ namespace SYDALIX.Views.Audit
             
             AuditIcon.Visibility = ViewStates.Gone;
             ViewModel.SetDownloadInProgressStatus(true);
-            if (ViewModel.InternalID != 0)
+            if (!ViewModel.IsNORLANIAFindings)
             {
                 DownloadAudit(ViewModel.InternalID, (totalFileSize, totalBytesDownloaded, progressPercentage) =>
                 {

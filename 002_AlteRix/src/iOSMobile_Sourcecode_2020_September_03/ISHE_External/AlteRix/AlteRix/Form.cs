@@ -63,5 +63,5 @@ namespace AlteRix {
     }
 
     ///These are the different models we currently have
-    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, ActionNotCreated, ActionQuery, Add, Audit, Disclaimer, Edit, Incident, NORLANIAFinding, NORLANIAFindings, Observation, Request, Update, View, Action = DetailActions, Actions = DetailActions, ActionsCreate = CreateActions, Bsis = DetailNORLANIAFindings, Finding = DetailFindings, Findings = DetailFindings, FindingsCreate = CreateFindings, ActionsUpdate = DetailActions, FindingsUpdate = DetailFindings, NORLANIAFindingsUpdate = DetailNORLANIAFindings }
+    public enum FormTypes { CreateAudit, DetailAudit, CreateFindings, DetailFindings, CreateActions, DetailActions, DetailNORLANIAFindings, ActionNotCreated, ActionQuery, Add, Audit, Disclaimer, Edit, Incident, NORLANIAFindings, Observation, Request, Update, View, Action = DetailActions, Actions = DetailActions, ActionsCreate = CreateActions, Bsis = DetailNORLANIAFindings, Finding = DetailFindings, Findings = DetailFindings, FindingsCreate = CreateFindings, ActionsUpdate = DetailActions, FindingsUpdate = DetailFindings, NORLANIAFindingsUpdate = DetailNORLANIAFindings, NORLANIAFinding = DetailNORLANIAFindings }
 }
