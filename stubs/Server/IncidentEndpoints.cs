@@ -1,11 +1,13 @@
 // Stand-in for the MSA server: incident capture. SubmitIncident keeps a reported incident (its event type one of the
 // licence's event types, a location and the date and time it occurred) and answers its id; submitincident/{id}/file
-// keeps each file posted for it.
+// keeps each file posted for it (form-data or inline parts).
 using System;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 
 namespace SYDALIX.Server
@@ -61,25 +63,37 @@ namespace SYDALIX.Server
                 {
                     return Api.NotFound("There is no incident " + id + ".");
                 }
-                var files = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files : null;
-                if (files == null || files.Count == 0)
+                // Each part with a file name, form-data or "inline" (as the background upload posts it; the form reader passes those over).
+                MediaTypeHeaderValue.TryParse(context.Request.ContentType, out MediaTypeHeaderValue type);
+                string boundary = HeaderUtilities.RemoveQuotes(type?.Boundary ?? default).Value;
+                var reader = string.IsNullOrEmpty(boundary) ? null : new MultipartReader(boundary, context.Request.Body);
+                int count = 0;
+                MultipartSection section;
+                while (reader != null && (section = await reader.ReadNextSectionAsync()) != null)
+                {
+                    ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out ContentDispositionHeaderValue disposition);
+                    string fileName = HeaderUtilities.RemoveQuotes(disposition?.FileName ?? default).Value;
+                    if (string.IsNullOrEmpty(fileName))
+                    {
+                        continue;
+                    }
+                    using (var data = new MemoryStream())
+                    {
+                        await section.Body.CopyToAsync(data);
+                        ((JArray)incident["Files"]).Add(new JObject
+                        {
+                            ["FileName"] = fileName,
+                            ["ContentType"] = section.ContentType,
+                            ["Data"] = Convert.ToBase64String(data.ToArray()),
+                        });
+                        count++;
+                    }
+                }
+                if (count == 0)
                 {
                     return Api.Invalid("No file was sent.");
                 }
-                foreach (IFormFile file in files)
-                {
-                    using (var data = new MemoryStream())
-                    {
-                        await file.CopyToAsync(data);
-                        ((JArray)incident["Files"]).Add(new JObject
-                        {
-                            ["FileName"] = file.FileName,
-                            ["ContentType"] = file.ContentType,
-                            ["Data"] = Convert.ToBase64String(data.ToArray()),
-                        });
-                    }
-                }
-                return Api.Success(new JObject(), files.Count + " file(s) kept with incident " + id + ".");
+                return Api.Success(new JObject(), count + " file(s) kept with incident " + id + ".");
             })));
         }
     }

@@ -115,29 +115,44 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void OfflineIncidentIsKeptWithItsPhotoUntilOnline()
+        public void OfflineIncidentIsKeptWithItsPhotoUntilItsUploadSucceeds()
         {
-            int before = Tenant.Incidents.Count;
+            const string description = "Pallet stack leaning over aisle 3";
+            var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("demo", "151515");
+            SubmitIncident kept;
             app.Device.Network = false;
             try
             {
                 OpenAndFillTheRequiredFields();
-                app.Device.Type("ActuleDescrebeTheIssue", "Forklift reversed without warning");
+                app.Device.Type("ActuleDescrebeTheIssue", description);
                 TakePhoto(Photo);
                 app.Device.Tap("btnSubmit");
                 app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
                 Assert.True(app.Device.WaitUntil(() => Message == "Your incident is kept on this phone and will be submitted when you are online."), app.Device.Screen());
                 app.Device.DialogButton("OK");
                 Assert.Equal("HomeActivity", app.Device.Current.GetType().Name);
+                kept = new SubmitIncident().GetIncidents().Last(i => i.IncidentData.Contains(description));
+                Assert.Equal("demo", kept.UserName);
+                Assert.Equal(File.ReadAllBytes(Photo), new IncidentFile().QueryData(kept.ID).Single().Stream);
+
+                // Back online while the server refuses the kept password (changed elsewhere): nothing is sent, all stays kept.
+                user.Password = "Changed@456";
+                app.Device.Network = true;
+                Thread.Sleep(3000);
+                Assert.DoesNotContain(Tenant.Incidents, i => (string)i["Description"] == description);
+                Assert.Single(new SubmitIncident().GetIncidents(), i => i.ID == kept.ID);
+                Assert.Single(new IncidentFile().QueryData(kept.ID));
+                app.Device.Network = false;
             }
             finally
             {
+                user.Password = "Demo@123";
                 app.Device.Network = true;
             }
-            var kept = new SubmitIncident().GetIncidents().Last(i => i.IncidentData.Contains("Forklift reversed without warning"));
-            Assert.Equal("demo", kept.UserName);
-            Assert.Equal(File.ReadAllBytes(Photo), new IncidentFile().QueryData(kept.ID).Single().Stream);
-            Assert.Equal(before, Tenant.Incidents.Count);
+            Assert.True(app.Device.WaitUntil(() => Tenant.Incidents.Any(i => (string)i["Description"] == description && ((JArray)i["Files"]).Count == 1)));
+            JObject sent = Tenant.Incidents.Single(i => (string)i["Description"] == description);
+            Assert.Equal(File.ReadAllBytes(Photo), Convert.FromBase64String((string)sent["Files"][0]["Data"]));
+            Assert.True(app.Device.WaitUntil(() => new SubmitIncident().GetIncident(kept.ID).ID == 0 && new IncidentFile().QueryData(kept.ID).Count == 0));
         }
 
         [Fact]

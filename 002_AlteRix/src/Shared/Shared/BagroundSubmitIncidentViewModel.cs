@@ -30,7 +30,7 @@ namespace AlteRix
                 {
                     grant_type = "password",
                     username = incidents[0].UserName,
-                    password = null,
+                    password = EMA.CryptLib.Crypto.Decrypt(accessTokenViewModel.GetUserPassword(incidents[0].UserName, incidents[0].CustomerLicenseId)),
                     customerLicenseId = incidents[0].CustomerLicenseId
                 };
 
@@ -44,8 +44,8 @@ namespace AlteRix
 
                         if (incidentResponse?.IncidentDetails != null)
                         {
-                            submitIncident.UpdateIncident(incidents[i].ID, incidentId); //To keep track which record we have updated in db. 
                             incidentId = incidentResponse?.IncidentDetails.Id ?? 0;
+                            submitIncident.UpdateIncident(incidents[i].ID, incidentId); //To keep track which record we have updated in db. 
                             var incidentFileData = incidentFile.QueryData(incidents[i].ID);
                             if (incidentFileData != null && incidentFileData.Count > 0)
                             {
