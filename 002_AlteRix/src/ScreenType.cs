@@ -11,7 +11,6 @@ namespace AlteRix
         ActionDefaultGallery,
         FindingDefaultGallery,
         CreateAudit,
-        Action = EditAction,
         ActionDetailScreen,
         ActionFinding,
         ActionFindingCategoryDetail,
@@ -40,6 +39,7 @@ namespace AlteRix
         Setting,
         ShortformPreview,
         TaskEditScreen,
-        SHORT_FORM = CreateAction
+        SHORT_FORM = CreateAction,
+        Action = EditAction
     }
 }
