@@ -167,7 +167,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void AnswerGivenOfflineIsSentWhenTheUserSyncsFromDownloads()
+        public void AnswerAndLinkGivenOfflineAreSentWhenTheUserSyncsFromDownloads()
         {
             var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 9108);
             DownloadAudit("Acme Packaging supplier audit");
@@ -179,6 +179,16 @@ namespace SYDALIX.Tests
                 app.Device.Item("RecyclerView", 0, "threeRadioButton");
                 app.Device.Back();
                 Assert.Contains("Questions answered 1 Of 5", app.Device.Screen());
+                // A link added offline is kept with the downloaded audit.
+                app.Device.Tap("SegmentAttachments");
+                var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("Tabs").GetTabAt(1).View;
+                Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
+                app.Device.Settle();
+                app.Device.Tap("AddButton");
+                app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Supplier approval procedure");
+                app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "https://intranet.example.com/supplier-approval");
+                app.Device.Tap("apply");
+                app.Device.Tap("DoneButton");
                 app.Device.Back();
                 app.DismissDialogs();
             }
@@ -196,6 +206,7 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => (audit["Answers"] as Newtonsoft.Json.Linq.JObject)?.Count == 1, 10000), app.Device.Screen());
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditDetailsActivity"), app.Device.Screen());
             Assert.Equal(81111, (int)audit.SelectToken("Answers.8111.Value.Id"));
+            Assert.True(app.Device.WaitUntil(() => audit["References"]?.Any(r => (string)r["Title"] == "Supplier approval procedure") == true), audit.ToString());
         }
     }
 }
