@@ -322,7 +322,7 @@ namespace SYDALIX.Tests
         }
 
         [Fact]
-        public void AFindingsActionOpensInItsShortFormAndItsEditIsSaved()
+        public void AFindingsActionOpensInItsShortFormAndItsEditIsSavedWithAPhoto()
         {
             OpenFinding("Unguarded press on line 4");
             app.Device.Item("listView1", 2);
@@ -331,9 +331,16 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
             app.Device.Item("listRecycler", 0, "tableViewCell_answer");
             app.Device.Type("tableViewCell_answer", "Replace the damaged guard on press 4");
+            app.Device.Tap("MediaLayout");
+            app.Device.Tap(DisplayStrings.Gallery.ChooseFromGallery.Localised());
+            app.Device.Picture(PhotoFile);
+            app.Device.Type("ImageDescription", "Guard fitted");
+            app.Device.Tap("AddImage");
+            Assert.Equal("1", app.Device.Find<TextView>("Media").Text);
             app.Device.Tap("addButton");
             var action = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5101);
             Assert.True(app.Device.WaitUntil(() => (string)action["Title"] == "Replace the damaged guard on press 4"), action.ToString());
+            Assert.True(app.Device.WaitUntil(() => action["References"]?.Any(r => (string)r["Title"] == "Guard fitted") == true), action.ToString());
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
         }
 

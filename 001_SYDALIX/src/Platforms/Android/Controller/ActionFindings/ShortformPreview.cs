@@ -896,7 +896,7 @@ namespace SYDALIX.Controller.ActionFindings
         void CreateFile(AuditDetailAttachments auditDetailAttachments)
         {
             var fName = auditDetailAttachments.FileName;
-            string extDir = Application.Context.GetExternalFilesDir(null).ToString();
+            string extDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
              fName ??= "";
             var recordId = !string.IsNullOrEmpty(ViewModel.RecordId) ? ViewModel.RecordId ?? "" : Constants.RecordTempAttachmentsDir;
             if (ViewModel.segementedType == SegementedType.CreateActivity)
