@@ -187,7 +187,7 @@ namespace SYDALIX.Server
         private static JObject Add(Tenant tenant, JObject record, string list, JObject entry)
         {
             entry["Id"] = tenant.Audits.Concat(tenant.Actions).Concat(tenant.Findings).SelectMany(r => Kept(r, "References").Concat(Kept(r, "Photos")))
-                .Select(r => (int)r["Id"]).DefaultIfEmpty(700).Max() + 1;
+                .Select(r => (int?)r["Id"] ?? 0).DefaultIfEmpty(700).Max() + 1;
             if (!(record[list] is JArray entries))
             {
                 record[list] = entries = new JArray();
