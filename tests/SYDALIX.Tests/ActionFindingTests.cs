@@ -289,12 +289,7 @@ namespace SYDALIX.Tests
             var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");
             var finding = tenant.Findings.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 6103);
             var action = tenant.Actions.OfType<Newtonsoft.Json.Linq.JObject>().First(a => (int)a["InternalId"] == 5103);
-            app.OpenOverview(3, 0);
-            app.Device.Item("headerList", 1);
-            Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Chemical register out of date")), app.Device.Screen());
-            Thread.Sleep(1100);
-            app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Chemical register out of date"));
-            Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
+            OpenFinding("Chemical register out of date");
             app.Device.Item("listView1", 2);
             Assert.Contains("recordtitle TextView \"Update chemical register\"", app.Device.Screen());
             AddPhoto();
