@@ -5,6 +5,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
@@ -95,6 +97,22 @@ namespace SYDALIX.Server
 
             app.StartAsync().GetAwaiter().GetResult();
             return app;
+        }
+
+        /// <summary>
+        /// A self-signed certificate for 127.0.0.1 (an on-premise server is reached by https).
+        /// </summary>
+        public static X509Certificate2 LocalCertificate()
+        {
+            using (var rsa = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                var names = new SubjectAlternativeNameBuilder();
+                names.AddIpAddress(IPAddress.Loopback);
+                request.CertificateExtensions.Add(names.Build());
+                var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+                return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+            }
         }
 
         /// <summary>

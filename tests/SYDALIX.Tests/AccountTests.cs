@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using AlteRix;
 using Xunit;
@@ -183,23 +181,16 @@ namespace SYDALIX.Tests
             }
         }
 
-        /// <summary>A certificate for 127.0.0.1 that this machine trusts (an on-premise server is reached by https).</summary>
+        /// <summary>The server stand-in's certificate for 127.0.0.1, which this machine trusts (an on-premise server is reached by https).</summary>
         private static X509Certificate2 LocalCertificate()
         {
-            using (var rsa = RSA.Create(2048))
+            var certificate = SYDALIX.Server.ServerHost.LocalCertificate();
+            using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
-                var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                var names = new SubjectAlternativeNameBuilder();
-                names.AddIpAddress(IPAddress.Loopback);
-                request.CertificateExtensions.Add(names.Build());
-                var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
-                using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-                {
-                    store.Open(OpenFlags.ReadWrite);
-                    store.Add(X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert)));
-                }
-                return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+                store.Open(OpenFlags.ReadWrite);
+                store.Add(X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert)));
             }
+            return certificate;
         }
     }
 }

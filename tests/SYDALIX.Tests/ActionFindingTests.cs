@@ -205,7 +205,7 @@ namespace SYDALIX.Tests
             try
             {
                 app.Device.Item("AuditListRecycler", 0, "ActionsLayout");
-                app.TypeInItem("rvContent", 0, Resource.Id.etAnswer, "Replace worn forklift tyres");
+                app.Device.Type("rvContent", 0, "etAnswer", "Replace worn forklift tyres");
                 app.Device.Item("rvContent", 1, "btnIcon");
                 app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
                 app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());

@@ -93,16 +93,6 @@ namespace SYDALIX.Tests
             return Device.Screen().Split('\n').Where(l => l.Contains("txt_audit_title")).Select(l => l.Split('"')[1]).ToArray();
         }
 
-        /// <summary>Types into the field with that id inside item n of a list, as a user would.</summary>
-        public void TypeInItem(string list, int index, int id, string text)
-        {
-            var item = (Android.Views.ViewGroup)((Android.Views.ViewGroup)Device.Find(list)).Children[index];
-            var field = item.FindViewById<Android.Widget.EditText>(id);
-            field.RequestFocus();
-            field.Text = text;
-            Device.Settle();
-        }
-
         public void Dispose()
         {
             System.Threading.Tasks.Task.Run(() => Server.StopAsync()).Wait();

@@ -36,14 +36,6 @@ namespace SYDALIX.Tests
             return SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").Audits.OfType<JObject>().First(a => (int)a["InternalId"] == id);
         }
 
-        /// <summary>Taps tab n of the screen's tab strip.</summary>
-        private void SelectTab(int n)
-        {
-            var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("Tabs").GetTabAt(n).View;
-            Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
-            app.Device.Settle();
-        }
-
         [Fact]
         public void ReferencesAddAndDeleteALinkAFileAndASystemRecord()
         {
@@ -54,19 +46,20 @@ namespace SYDALIX.Tests
             string file = System.IO.Path.Combine(app.DataFolder, "stock-count.pdf");
             System.IO.File.WriteAllText(file, "stock count sheet");
             app.Device.Picture(file);
+            app.Device.Type("FilterSelectionList", 0, "answer", "Stock count sheet 2027");
             app.Device.Tap("apply");
-            SelectTab(1);
+            app.Device.Tap("Add url");
             app.Device.Tap("AddButton");
-            app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
-            app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "not a link");
+            app.Device.Type("FilterSelectionList", 0, "answer", "Stock policy");
+            app.Device.Type("FilterSelectionList", 1, "answer", "not a link");
             app.Device.Tap("apply");
             Assert.Contains(DisplayStrings.Common.InvalidURL.Localised(), app.Device.Screen());
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             app.Device.Tap("AddButton");
-            app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Stock policy");
-            app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "https://intranet.example.com/stock-policy");
+            app.Device.Type("FilterSelectionList", 0, "answer", "Stock policy");
+            app.Device.Type("FilterSelectionList", 1, "answer", "https://intranet.example.com/stock-policy");
             app.Device.Tap("apply");
-            SelectTab(2);
+            app.Device.Tap("System record");
             app.Device.Tap("AddButton");
             Assert.Equal("SystemRecordListActivity", app.Device.Current.GetType().Name);
             app.Device.Tap("EditButton");
@@ -81,7 +74,7 @@ namespace SYDALIX.Tests
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             Assert.True(app.Device.WaitUntil(() => (audit["References"] as JArray)?.Count == 3), audit.ToString());
             var kept = audit["References"].ToDictionary(r => (string)r["ReferenceType"], r => (string)r["Title"]);
-            Assert.Equal("stock-count", kept["File"]);
+            Assert.Equal("Stock count sheet 2027", kept["File"]);
             Assert.Equal("Stock policy", kept["URL"]);
             Assert.Equal("Replace damaged guard on press 4", kept["System Record"]);
             app.DismissDialogs();
@@ -91,11 +84,11 @@ namespace SYDALIX.Tests
             Thread.Sleep(1100);
             app.Device.Item("recyclerView", 0);
             Assert.True(app.Device.WaitUntil(() => Android.App.ActivityStack.PendingExternal.Any(r => r.Intent.Action == Android.Content.Intent.ActionView)), app.Device.Screen());
-            for (int tab = 0; tab < 3; tab++)
+            foreach (string tab in new[] { "Upload file", "Add url", "System record" })
             {
-                SelectTab(tab);
+                app.Device.Tap(tab);
                 Thread.Sleep(1100);
-                app.Device.Item("recyclerView", 0, tab == 2 ? "trailing_view" : "btnMore");
+                app.Device.Item("recyclerView", 0, tab == "System record" ? "trailing_view" : "btnMore");
                 app.Device.Menu(DisplayStrings.Common.Remove.Localised());
                 app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
             }
@@ -111,9 +104,7 @@ namespace SYDALIX.Tests
             JObject audit = OpenAudit("Leeds plant fire safety inspection", 9105);
             app.Device.Tap("AuditDetails");
             Assert.Equal("AuditAssociationPageActivity", app.Device.Current.GetType().Name);
-            var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("tabLayout").GetTabAt(1).View;
-            Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
-            app.Device.Settle();
+            app.Device.Tap("Details");
 
             // The site from the location tree, Leeds plant swapped for Bristol warehouse.
             app.Device.Item("AssociationRecycler", 2);

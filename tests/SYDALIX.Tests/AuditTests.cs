@@ -254,7 +254,7 @@ namespace SYDALIX.Tests
             app.DismissDialogs();
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 1, "threeRadioButton");
-            app.TypeInItem("AuditListRecycler", 0, Resource.Id.Answer2, "Pallets in aisle 3");
+            app.Device.Type("AuditListRecycler", 0, "Answer2", "Pallets in aisle 3");
             app.Device.Back();
             app.Device.Tap("UpdateEntroy");
             app.Device.DialogButton(DisplayStrings.Common.Ok.Localised());
@@ -292,12 +292,12 @@ namespace SYDALIX.Tests
             app.Device.Item("ExpandableListView", 1);
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 0, "threeRadioButton");
-            app.TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "3");
-            app.TypeInItem("AuditListRecycler", 2, Resource.Id.Answer, "Register up to date");
+            app.Device.Type("AuditListRecycler", 1, "Answer", "3");
+            app.Device.Type("AuditListRecycler", 2, "Answer", "Register up to date");
             app.Device.Tap("NextbtnAudit");
             Thread.Sleep(1100);
             app.Device.Item("RecyclerView", 0, "threeRadioButton");
-            app.TypeInItem("AuditListRecycler", 1, Resource.Id.Answer, "2");
+            app.Device.Type("AuditListRecycler", 1, "Answer", "2");
             app.Device.Back();
             app.Device.Tap("SubmitEntropy");
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "AuditPreviewActivity"), app.Device.Screen());

@@ -34,13 +34,13 @@ namespace SYDALIX.Tests
             app.Device.Item("listView1", 1);
             app.Device.Item("listView1", 2, "btnSubmit");
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ShortformPreview"), app.Device.Screen());
-            app.TypeInItem("listRecycler", 1, Resource.Id.tableViewCell_answer, "Calibration due dates kept on paper");
-            app.TypeInItem("listRecycler", 2, Resource.Id.tableViewCell_answer, "Missing certificates requested");
+            app.Device.Type("listRecycler", 1, "tableViewCell_answer", "Calibration due dates kept on paper");
+            app.Device.Type("listRecycler", 2, "tableViewCell_answer", "Missing certificates requested");
             app.Device.Tap("addButton");
             Assert.Contains("Corrective action", app.Device.Screen().Split("-- dialog")[1]);
             app.DismissDialogs();
             Assert.Null(finding["Caps"].FirstOrDefault());
-            app.TypeInItem("listRecycler", 3, Resource.Id.tableViewCell_answer, "Calibration register moved to the CMMS");
+            app.Device.Type("listRecycler", 3, "tableViewCell_answer", "Calibration register moved to the CMMS");
             app.Device.Item("listRecycler", 4, "choosefiles");
             app.Device.Tap(DisplayStrings.Gallery.ChooseFromGallery.Localised());
             app.Device.Picture(PhotoFile);

@@ -181,12 +181,10 @@ namespace SYDALIX.Tests
                 Assert.Contains("Questions answered 1 Of 5", app.Device.Screen());
                 // A link added offline is kept with the downloaded audit.
                 app.Device.Tap("SegmentAttachments");
-                var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("Tabs").GetTabAt(1).View;
-                Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
-                app.Device.Settle();
+                app.Device.Tap("Add url");
                 app.Device.Tap("AddButton");
-                app.TypeInItem("FilterSelectionList", 0, Resource.Id.answer, "Supplier approval procedure");
-                app.TypeInItem("FilterSelectionList", 1, Resource.Id.answer, "https://intranet.example.com/supplier-approval");
+                app.Device.Type("FilterSelectionList", 0, "answer", "Supplier approval procedure");
+                app.Device.Type("FilterSelectionList", 1, "answer", "https://intranet.example.com/supplier-approval");
                 app.Device.Tap("apply");
                 app.Device.Tap("DoneButton");
                 app.Device.Back();

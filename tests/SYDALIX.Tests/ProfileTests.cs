@@ -97,13 +97,13 @@ namespace SYDALIX.Tests
             string lastName = user.LastName;
 
             app.Device.Tap("editbutton");
-            app.TypeInItem("recycler_view_my_profile", 2, Resource.Id.txt_myprof, "");
+            app.Device.Type("recycler_view_my_profile", 2, "txt_myprof", "");
             app.Device.Tap("editbutton");
             Assert.True(app.Device.WaitUntil(() => app.Device.Find("errorMessageMyProfile") != null), app.Device.Screen());
             Assert.Equal(lastName, user.LastName);
 
             app.Device.Tap("editbutton");
-            app.TypeInItem("recycler_view_my_profile", 2, Resource.Id.txt_myprof, "Okafor");
+            app.Device.Type("recycler_view_my_profile", 2, "txt_myprof", "Okafor");
             app.Device.Tap("editbutton");
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(DisplayStrings.Common.Success.Localised())), app.Device.Screen());
             Assert.Equal("Okafor", user.LastName);

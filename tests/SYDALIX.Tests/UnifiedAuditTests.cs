@@ -83,17 +83,17 @@ namespace SYDALIX.Tests
                 app.Device.Screen().Split('\n').Where(l => l.Contains("auditTitle TextView")).Select(l => l.Split('"')[1]).ToArray());
 
             OpenSection(1);
-            app.TypeInItem("audit_landing_rev", 0, Resource.Id.txtFreeText, "Ana Lopez");
+            app.Device.Type("audit_landing_rev", 0, "txtFreeText", "Ana Lopez");
             // The state/province picker refuses Done with nothing picked; a state typed in is kept.
             app.Device.Item("audit_landing_rev", 1, "txtPickTextDD");
             Assert.Contains("ManuFacture_recycle", app.Device.Screen());
             app.Device.Tap("cust_doneTV");
             Assert.Contains("Please select state/province", app.Device.Screen());
             app.Device.Tap("cust_btnCancel");
-            app.TypeInItem("audit_landing_rev", 1, Resource.Id.txtPickText, "South Yorkshire");
+            app.Device.Type("audit_landing_rev", 1, "txtPickText", "South Yorkshire");
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
-            app.TypeInItem("recyclerView", 0, Resource.Id.numeric_edit_text, "120");
+            app.Device.Type("recyclerView", 0, "numeric_edit_text", "120");
             app.Device.Item("recyclerView", 1, "date_icon");
             app.Device.DialogButton("OK");
             Assert.Contains("date_edit_text EditText \"" + System.DateTime.Today.ToString("yyyy/MM/dd") + "\"", app.Device.Screen());
@@ -119,7 +119,7 @@ namespace SYDALIX.Tests
             OpenSection(4);
             Thread.Sleep(1100);
             app.Device.Item("expandableList", 0);
-            app.TypeInItem("expandableList", 1, Resource.Id.summaryValue, "Supplier meets the hygiene requirements.");
+            app.Device.Type("expandableList", 1, "summaryValue", "Supplier meets the hygiene requirements.");
             app.Device.Back();
             app.Device.Wait(1500);
             Assert.True(SubmitEnabled());
@@ -185,7 +185,7 @@ namespace SYDALIX.Tests
             app.Device.Tap("add_more_button");
             app.Device.Wait(1500);
             app.Device.Item("pickSpinner", 0);
-            app.TypeInItem("FilterSelectionList", 1, Resource.Id.txtvalue, "BRC-4471");
+            app.Device.Type("FilterSelectionList", 1, "txtvalue", "BRC-4471");
             app.Device.Tap("btnaction");
             app.Device.Tap("button_fileManager");
             app.Device.Picture(certificateFile);

@@ -465,7 +465,8 @@ namespace AndroidX.RecyclerView.Widget
 
         private void DoLayout()
         {
-            if (layingOut)
+            // A dismissed dialog's list is not laid out again: its window is gone.
+            if (layingOut || (RootView as Window.DecorViewGroup)?.Window.Removed == true)
             {
                 return;
             }

@@ -199,7 +199,17 @@ namespace Android
             if (intent.Action == Android.Provider.MediaStore.ActionImageCapture)
             {
                 var output = (Android.Net.Uri)intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput);
-                File.Copy(file, ContentResolver.FilePathOf(output), true);
+                if (output == null)
+                {
+                    // No output named: the camera answers with the picture as the result's thumbnail ("data").
+                    var extras = new Bundle();
+                    extras.PutValue("data", Android.Graphics.BitmapFactory.DecodeFile(file));
+                    data = new Intent().PutExtras(extras);
+                }
+                else
+                {
+                    File.Copy(file, ContentResolver.FilePathOf(output), true);
+                }
             }
             else
             {
@@ -375,13 +385,39 @@ namespace Android
             {
                 throw new InvalidOperationException("No view '" + idName + "' on the screen");
             }
-            MainThreadQueue.RunOnMainThread(() => view.Tap());
+            MainThreadQueue.RunOnMainThread(() => Taker(view).Tap());
             Settle();
+        }
+
+        /// <summary>
+        /// The view a touch on this one reaches, as Android dispatches it: the view itself when it takes touches, else its
+        /// nearest parent that does, inside the same list item (a list takes the touches of its items).
+        /// </summary>
+        private static View Taker(View view)
+        {
+            for (var v = view; v != null && !(v is AdapterView) && !(v is AndroidX.RecyclerView.Widget.RecyclerView); v = v.Parent as View)
+            {
+                if (v.TakesTouch)
+                {
+                    return v;
+                }
+            }
+            return view;
         }
 
         public void Type(string idName, string text)
         {
-            var view = Find<TextView>(idName);
+            TypeInto(Find<TextView>(idName), idName, text);
+        }
+
+        /// <summary>Types into the field with the inner id inside item n of a list.</summary>
+        public void Type(string listIdName, int index, string innerIdName, string text)
+        {
+            TypeInto(Walk(ItemView(listIdName, index)).OfType<TextView>().FirstOrDefault(v => IdName(v) == innerIdName), innerIdName, text);
+        }
+
+        private void TypeInto(TextView view, string idName, string text)
+        {
             if (view == null)
             {
                 throw new InvalidOperationException("No text field '" + idName + "' on the screen");
@@ -402,15 +438,26 @@ namespace Android
             }
             else
             {
-                var item = ((ViewGroup)list).Children.Where(c => c.Visibility == ViewStates.Visible).ToList()[index];
+                var item = ItemView(listIdName, index);
                 var target = innerIdName == null ? item : Walk(item).FirstOrDefault(v => IdName(v) == innerIdName);
                 if (target == null)
                 {
                     throw new InvalidOperationException("No view '" + innerIdName + "' in item " + index + " of '" + listIdName + "'");
                 }
-                target.Tap();
+                Taker(target).Tap();
             }
             Settle();
+        }
+
+        /// <summary>The shown item n of a list.</summary>
+        private View ItemView(string listIdName, int index)
+        {
+            var list = Find(listIdName) as ViewGroup;
+            if (list == null)
+            {
+                throw new InvalidOperationException("No list '" + listIdName + "' on the screen");
+            }
+            return list.Children.Where(c => c.Visibility == ViewStates.Visible).ToList()[index];
         }
 
         public void DialogButton(string text)
@@ -511,7 +558,16 @@ namespace Android
                     Tap(parts.Length > 2 ? arg + " " + rest : arg);
                     break;
                 case "type":
-                    Type(arg, rest);
+                    var typeArgs = rest.Split(new[] { ' ' }, 3);
+                    int typeIndex;
+                    if (typeArgs.Length > 1 && int.TryParse(typeArgs[0], out typeIndex) && (Find(arg) is AdapterView || Find(arg) is AndroidX.RecyclerView.Widget.RecyclerView))
+                    {
+                        Type(arg, typeIndex, typeArgs[1], typeArgs.Length > 2 ? typeArgs[2] : "");
+                    }
+                    else
+                    {
+                        Type(arg, rest);
+                    }
                     break;
                 case "item":
                     var itemArgs = rest.Split(' ');

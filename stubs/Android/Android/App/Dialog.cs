@@ -256,6 +256,7 @@ namespace Android.App
             }
             EnsureCreated();
             IsShowing = true;
+            Window.Removed = false;
             lock (ShowingList)
             {
                 ShowingList.Add(this);
@@ -288,6 +289,7 @@ namespace Android.App
         internal void DismissSilently()
         {
             IsShowing = false;
+            Window.Removed = true;
             lock (ShowingList)
             {
                 ShowingList.Remove(this);

@@ -198,6 +198,12 @@ namespace Android.Views
 
         public virtual bool LongClickable { get; set; }
 
+        /// <summary>Whether a touch stops at this view: it is clickable or has a touch listener (stand-in helper).</summary>
+        internal bool TakesTouch
+        {
+            get { return Clickable || touchListener != null; }
+        }
+
         public virtual bool Focusable
         {
             get { return focusable; }

@@ -55,6 +55,9 @@ namespace Android.Views
 
         public View CurrentFocus { get; internal set; }
 
+        /// <summary>Whether the window was taken off the screen (a dismissed dialog's); stand-in helper.</summary>
+        internal bool Removed { get; set; }
+
         public WindowManagerLayoutParams Attributes { get; set; }
 
         public SoftInput SoftInputMode { get; private set; }
