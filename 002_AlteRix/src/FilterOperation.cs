@@ -28,7 +28,6 @@ namespace AlteRix
         Audits,
         BasicFilters,
         ChangeStatus,
-        Filter,
         FindingRecordTypes,
         None,
         Question,
@@ -46,7 +45,8 @@ namespace AlteRix
         SortNORLANIAFindings = NORLANIAFindings,
         SelectActionFindings = ActionRecordType,
         SelectAudits = FindingRecordTypes,
-        Action = ActionListRelatedToFinding
+        Action = ActionListRelatedToFinding,
+        Filter = UnifiedAudit
     }
     //Identify whether the Screen is Sorting or Filter
     public enum FilterOperationType
@@ -54,7 +54,6 @@ namespace AlteRix
         Filter,
         Sort,
         AND,
-        And,
         AndOr,
         Any,
         CONTAINS,
@@ -66,6 +65,7 @@ namespace AlteRix
         Or,
         String,
         FILTER = Filter,
+        And = Filter,
         Filtering = Filter,
         SORT = Sort,
         Single = Sort,

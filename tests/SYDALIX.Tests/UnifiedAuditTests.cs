@@ -48,6 +48,21 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => Rows().First().StartsWith("Contoso")), app.Device.Screen());
             Assert.Equal(new[] { "Contoso Packaging certification audit", "Fabrikam Metals annual audit", "Litware Logistics follow-up audit", "Northwind Foods supplier audit" }, Rows());
 
+            // Filter by: the server's filterable fields are the sheet's tabs; an audit type narrows the list, Clear all restores it.
+            app.Device.Tap("FilterLayout");
+            var tab = app.Device.Find<Google.Android.Material.Tabs.TabLayout>("tabs").GetTabAt(1).View;
+            Android.OS.MainThreadQueue.RunOnMainThread(() => tab.Tap());
+            app.Device.Settle();
+            Thread.Sleep(1100);
+            app.Device.Tap("Quality");
+            app.Device.Tap("btnApply");
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 2), app.Device.Screen());
+            Assert.Equal(new[] { "Contoso Packaging certification audit", "Fabrikam Metals annual audit" }, Rows());
+            app.Device.Tap("FilterLayout");
+            app.Device.Tap("btnCancel");
+            app.Device.Tap("btnApply");
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 4), app.Device.Screen());
+
             app.Device.Back();
             Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "HomeActivity"), app.Device.Screen());
         }

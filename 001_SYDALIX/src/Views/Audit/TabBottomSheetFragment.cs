@@ -81,6 +81,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             FilterStringLayout = contentView.FindViewById<LinearLayout>(Resource.Id.filterStringLayout);
             FilterFlatListLayout = contentView.FindViewById<LinearLayout>(Resource.Id.filterFlatListLayout);
             FilterRecycler = contentView.FindViewById<RecyclerView>(Resource.Id.filter_Flatrecycler);
+            tabLayout = contentView.FindViewById<TabLayout>(Resource.Id.tabs);
+            searchEditText = contentView.FindViewById<EditText>(Resource.Id.searchEditText);
+            SetTabs(_Filters);
+            tabLayout.AddOnTabSelectedListener(this);
             Apply.Click += Apply_Click;
             CloseButton.Click += CloseButton_Click;
             SaveFilters = RealmManager.GetObject<UnifiedAuditSavedFilter>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));

@@ -707,6 +707,19 @@ namespace AlteRix
                     }
                     DataSource.Add(sortDisplayPossibility);
                     break;
+                case FilterOperationType.Filter:
+                    var filterResponseModel = RealmManager.GetObject<UnifiedAuditFilterResponse>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
+                    var filterDisplayPossibility = new FiltersSectionList();
+                    filterDisplayPossibility.Filters = new List<FilterOption>();
+                    foreach (var metaData in filterResponseModel.MetaDataList.Fields)
+                    {
+                        if (metaData.Filter != null)
+                        {
+                            filterDisplayPossibility.Filters.Add(new FilterOption(metaData.DisplayName, -1, metaData.Alias, metaData.Filter));
+                        }
+                    }
+                    DataSource.Add(filterDisplayPossibility);
+                    break;
                 default:
                     break;
             }
