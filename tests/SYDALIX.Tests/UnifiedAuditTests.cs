@@ -99,13 +99,13 @@ namespace SYDALIX.Tests
 
             OpenSection(1);
             app.TypeInItem("audit_landing_rev", 0, Resource.Id.txtFreeText, "Ana Lopez");
-            // The state/province picker refuses Done with nothing picked; a state typed in is kept.
+            // The state/province picker refuses Done with nothing picked; a state picked from its list is kept.
             app.Device.Item("audit_landing_rev", 1, "txtPickTextDD");
             Assert.Contains("ManuFacture_recycle", app.Device.Screen());
             app.Device.Tap("cust_doneTV");
             Assert.Contains("Please select state/province", app.Device.Screen());
-            app.Device.Tap("cust_btnCancel");
-            app.TypeInItem("audit_landing_rev", 1, Resource.Id.txtPickText, "South Yorkshire");
+            Thread.Sleep(1100);
+            app.Device.Item("ManuFacture_recycle", 1, "textFilterName");
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             app.TypeInItem("recyclerView", 0, Resource.Id.numeric_edit_text, "120");
@@ -161,7 +161,7 @@ namespace SYDALIX.Tests
             app.Device.Settle();
             OpenSection(1);
             Assert.Contains("txtFreeText EditText \"Ana Lopez\"", app.Device.Screen());
-            Assert.Contains("txtPickText AutoCompleteTextView \"South Yorkshire\"", app.Device.Screen());
+            Assert.Contains("txtPickText AutoCompleteTextView \"City of Bristol\"", app.Device.Screen());
             app.Device.Back();
             app.Device.Wait(1500);
             app.Device.Back();

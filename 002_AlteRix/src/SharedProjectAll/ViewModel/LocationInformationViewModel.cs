@@ -35,7 +35,7 @@ namespace AlteRix
                 DataFieldDict dataFieldDict = new DataFieldDict
                 {
                     Id = dataField.Options[selectedIndexPath].Id,
-                    DisplayName = dataField.Options[selectedIndexPath].DisplayValue
+                    DisplayValue = dataField.Options[selectedIndexPath].DisplayValue
                 };
                 var fieldValues = new AuditDatafieldValues(dataFieldDict);
                 RealmManager.Update(() => dataField.Value = fieldValues);

@@ -376,7 +376,7 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
                 //These null checks and auditFields null checks are only to check for right data field value text changed.
                 if (auditDatafield.FieldType == "Pick Text")
                 {
-                    locationInformationViewModel.UpdatePickListValues(AdapterPosition, e.Position);
+                    locationInformationViewModel.UpdatePickListValues(e.Position, AdapterPosition);
                 }
 
 
@@ -388,6 +388,7 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
         {
             SItem = newlist[arg2.Position].DisplayValue;
             edittext.Text = SItem;
+            locationInformationViewModel.UpdatePickListValues(arg2.Position, AdapterPosition);
             SItem = "";
             builder.Cancel();
         }
