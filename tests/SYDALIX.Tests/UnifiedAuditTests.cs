@@ -240,6 +240,7 @@ namespace SYDALIX.Tests
             app.Device.Wait(1500);
             Assert.Equal("AuditMasterActivity", app.Device.Current.GetType().Name);
             Assert.Contains("totalamount TextView \"250.00 GBP\"", app.Device.Screen());
+            Assert.DoesNotContain("trsactionISccesTV", app.Device.Screen());
 
             app.Device.Tap("paypalpaybtn");
             app.Device.Wait(1500);
