@@ -48,6 +48,19 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => Rows().First().StartsWith("Contoso")), app.Device.Screen());
             Assert.Equal(new[] { "Contoso Packaging certification audit", "Fabrikam Metals annual audit", "Litware Logistics follow-up audit", "Northwind Foods supplier audit" }, Rows());
 
+            // Filter by: the server's filterable fields are the sheet's tabs; an audit type narrows the list, Clear all restores it.
+            app.Device.Tap("FilterLayout");
+            app.Device.Tap("Audit type");
+            Thread.Sleep(1100);
+            app.Device.Tap("Quality");
+            app.Device.Tap("btnApply");
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 2), app.Device.Screen());
+            Assert.Equal(new[] { "Contoso Packaging certification audit", "Fabrikam Metals annual audit" }, Rows());
+            app.Device.Tap("FilterLayout");
+            app.Device.Tap("btnCancel");
+            app.Device.Tap("btnApply");
+            Assert.True(app.Device.WaitUntil(() => Rows().Length == 4), app.Device.Screen());
+
             app.Device.Back();
             Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "HomeActivity"), app.Device.Screen());
         }
@@ -84,13 +97,13 @@ namespace SYDALIX.Tests
 
             OpenSection(1);
             app.Device.Type("audit_landing_rev", 0, "txtFreeText", "Ana Lopez");
-            // The state/province picker refuses Done with nothing picked; a state typed in is kept.
+            // The state/province picker refuses Done with nothing picked; a state picked from its list is kept.
             app.Device.Item("audit_landing_rev", 1, "txtPickTextDD");
             Assert.Contains("ManuFacture_recycle", app.Device.Screen());
             app.Device.Tap("cust_doneTV");
             Assert.Contains("Please select state/province", app.Device.Screen());
-            app.Device.Tap("cust_btnCancel");
-            app.Device.Type("audit_landing_rev", 1, "txtPickText", "South Yorkshire");
+            Thread.Sleep(1100);
+            app.Device.Item("ManuFacture_recycle", 1, "textFilterName");
             app.Device.Tap("nextRL");
             app.Device.Wait(1500);
             app.Device.Type("recyclerView", 0, "numeric_edit_text", "120");
@@ -146,7 +159,7 @@ namespace SYDALIX.Tests
             app.Device.Settle();
             OpenSection(1);
             Assert.Contains("txtFreeText EditText \"Ana Lopez\"", app.Device.Screen());
-            Assert.Contains("txtPickText AutoCompleteTextView \"South Yorkshire\"", app.Device.Screen());
+            Assert.Contains("txtPickText AutoCompleteTextView \"City of Bristol\"", app.Device.Screen());
             app.Device.Back();
             app.Device.Wait(1500);
             app.Device.Back();
@@ -225,6 +238,7 @@ namespace SYDALIX.Tests
             app.Device.Wait(1500);
             Assert.Equal("AuditMasterActivity", app.Device.Current.GetType().Name);
             Assert.Contains("totalamount TextView \"250.00 GBP\"", app.Device.Screen());
+            Assert.DoesNotContain("trsactionISccesTV", app.Device.Screen());
 
             app.Device.Tap("paypalpaybtn");
             app.Device.Wait(1500);
