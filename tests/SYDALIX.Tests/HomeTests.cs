@@ -85,6 +85,7 @@ namespace SYDALIX.Tests
             app.LogIn();
             Thread.Sleep(1100);
             Assert.Equal(1f, app.Device.Find<Android.Widget.ImageView>("adImageView").Alpha);
+            Assert.Equal("New site inspection checklist", Text("adCarousalTextView"));
             app.Device.Item("rv_carousal", 0);
             Assert.Equal("UpdatesActivity", app.Device.Current.GetType().Name);
             var tenant = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515");

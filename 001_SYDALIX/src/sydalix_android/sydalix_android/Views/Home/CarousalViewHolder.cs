@@ -40,6 +40,7 @@ namespace SYDALIX.Views.Home
             carousalAdapter = new ListAdapter<UpdatesModel, CarousalImageViewHolder>(updates ?? new List<UpdatesModel>(), (update, holder) =>
             {
                 holder.SetImage(update);
+                holder.SetText(update.ImageText);
                 holder.SetOpesity(update.IsRead);
             }, Resource.Layout.design_home_carousal_item, SelectedUpdate);
             carousalRecyclerView.SetAdapter(carousalAdapter);
