@@ -99,7 +99,7 @@ namespace SYDALIX.Tests
             app.Device.Tap("editbutton");
             app.TypeInItem("recycler_view_my_profile", 2, Resource.Id.txt_myprof, "");
             app.Device.Tap("editbutton");
-            Assert.True(app.Device.WaitUntil(() => app.Device.Find("errorMessageMyProfile") != null), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => !string.IsNullOrEmpty(app.Device.Find<TextView>("errorMessageMyProfile")?.Text)), app.Device.Screen());
             Assert.Equal(lastName, user.LastName);
 
             app.Device.Tap("editbutton");
