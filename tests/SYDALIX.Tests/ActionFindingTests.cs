@@ -14,8 +14,6 @@ namespace SYDALIX.Tests
         public ActionFindingTests(AppFixture app)
         {
             this.app = app;
-            // The list takes every page as loaded while Realm holds a cached last page (left by a test that paged to it).
-            AlteRix.RealmManager.DeleteAllObjects<AlteRix.ActionsListResponse>();
             app.StartToLogin();
             app.LogIn();
             Thread.Sleep(1100);

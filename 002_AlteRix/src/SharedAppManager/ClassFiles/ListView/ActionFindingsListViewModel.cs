@@ -691,7 +691,7 @@ namespace AlteRix
             if (NextPage == 1)
             {
                 AuditListPages.Clear();
-                RealmManager.DeleteAllObjects<AuditPageListResponse>();
+                RealmManager.DeleteAllObjects<FindingsListResponse>();
 
                 return LoadFindingsFirstPage();
             }
@@ -706,7 +706,7 @@ namespace AlteRix
             if (NextPage == 1)
             {
                 AuditListPages.Clear();
-                RealmManager.DeleteAllObjects<AuditPageListResponse>();
+                RealmManager.DeleteAllObjects<ActionsListResponse>();
 
                 return LoadActionsFirstPage();
             }
