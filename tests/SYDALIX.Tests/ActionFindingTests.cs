@@ -220,6 +220,13 @@ namespace SYDALIX.Tests
             var sent = actions.Single(a => (string)a["ParentId"] == "9109");
             Assert.Equal("Replace worn forklift tyres", (string)sent["Title"]);
             Assert.Equal(8211, (int)sent["QuestionId"]);
+
+            // The question's "View all actions" lists it and a row opens its detail.
+            Thread.Sleep(1100);
+            app.Device.Item("AuditListRecycler", 0, "ActionsLayout");
+            app.Device.Tap("viewActionFindings");
+            app.Device.Item("listRecycler", 0);
+            Assert.Contains("etAnswer EditText \"Replace worn forklift tyres\"", app.Device.Screen());
         }
 
         [Fact]
