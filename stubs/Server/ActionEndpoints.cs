@@ -85,6 +85,7 @@ namespace SYDALIX.Server
                 ("CapStatus", "CAP status", "flatList"),
                 ("Standard", "Standard", "flatList"),
                 ("Title", "Title", "String"),
+                ("InternalGUID", "Finding id", "String"),
             },
         };
 

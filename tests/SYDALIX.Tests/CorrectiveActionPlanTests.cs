@@ -28,6 +28,12 @@ namespace SYDALIX.Tests
             app.OpenOverview(3, 1);
             app.Device.Item("headerList", 1);
             Assert.True(app.Device.WaitUntil(() => app.Titles().Contains("Calibration records incomplete")), app.Device.Screen());
+            int all = app.Titles().Length;
+            app.Device.Tap("imgSearch");
+            app.Device.Type("etdtSearchText", "7102aa");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().SequenceEqual(new[] { "Waste segregation not evidenced" })), app.Device.Screen());
+            app.Device.Tap("tvCancel");
+            Assert.True(app.Device.WaitUntil(() => app.Titles().Length == all), app.Device.Screen());
             Thread.Sleep(1100);
             app.Device.Item("recycler", System.Array.IndexOf(app.Titles(), "Calibration records incomplete"));
             Assert.True(app.Device.WaitUntil(() => app.Device.Current.GetType().Name == "ActionFindingsCreateActivity"), app.Device.Screen());
