@@ -54,6 +54,7 @@ namespace SYDALIX.Tests
             app.Device.Tap("btnLogin");
             string refusal = "Mobile:EntropyVersionComapatibility:Fail".Localised();
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains(refusal)));
+            Assert.DoesNotContain("Mobile:EntropyVersionComapatibility", app.Device.Screen());
             app.Device.DialogButton("OK");
             Assert.Equal("Login", app.Device.Current.GetType().Name);
         }

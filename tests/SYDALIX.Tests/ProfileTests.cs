@@ -122,6 +122,7 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Site manager")), app.Device.Screen());
             var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("demo", "151515");
             app.Device.Item("listprofile", 1);
+            Assert.Contains("Do you want to switch to the profile Site manager?", app.Device.Screen());
             app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
             Assert.True(app.Device.WaitUntil(() => user.CurrentProfileId == "12"));
             Assert.True(app.Device.WaitUntil(() => SharedAppManager.Instance.GetCurrentProfileId() == "12"));

@@ -311,6 +311,8 @@ namespace AlteRix
             { DisplayStrings.Login.SCMTitle, "Scm title" },
             { DisplayStrings.Login.UnlockUsingTouchId, "Unlock using touch id" },
             { DisplayStrings.Login.Username, "Username" },
+            { "Mobile:EntropyVersionComapatibility:Fail", "This version of the app cannot work with your organisation's server. Please contact your administrator." },
+            { "Mobile:MobileAPIResponse:InvalidServiceUserCredentials", "The username, password or customer licence ID is incorrect." },
 
             #endregion
             #region Logout
