@@ -67,6 +67,7 @@ namespace SYDALIX.Tests
         public void ReportedIncidentReachesTheServerWithItsPhotos()
         {
             OpenAndFillTheRequiredFields();
+            app.Device.Location(53.8008, -1.5491);
             app.Device.Type("PeopleInvolvedText", "Jane Roe");
             app.Device.Tap("btnAddPeople");
             app.Device.Tap("btnReportMic");
@@ -90,6 +91,8 @@ namespace SYDALIX.Tests
             Assert.Equal("Leeds plant", (string)incident["Locations"][0]["name"]);
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00", (string)incident["OccurrenceDateTime"]);
             Assert.Equal("Slipped on the wet floor", (string)incident["Description"]);
+            Assert.Equal(53.8008, (double)incident["GeoData"]["latitude"]);
+            Assert.Equal(-1.5491, (double)incident["GeoData"]["longitude"]);
             Assert.Equal(new[] { "Jane Roe" }, incident["PeopleInvolved"].Values<string>());
             var files = incident["Files"].Select(f => Convert.FromBase64String((string)f["Data"])).ToList();
             Assert.Equal(new[] { File.ReadAllBytes(Photo), File.ReadAllBytes(OtherPhoto) }, files);

@@ -169,6 +169,13 @@ namespace Android
             Settle();
         }
 
+        /// <summary>The phone's position (latitude, longitude): the location listeners get it.</summary>
+        public void Location(double latitude, double longitude)
+        {
+            Android.Locations.LocationManager.SetLocation(latitude, longitude);
+            Settle();
+        }
+
         /// <summary>The user speaks to the open speech recogniser: its caller gets the text as the recognised result.</summary>
         public void Say(string text)
         {
@@ -556,6 +563,9 @@ namespace Android
                     break;
                 case "fingerprint":
                     Fingerprint(arg == "ok");
+                    break;
+                case "location":
+                    Location(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case "network":
                     Network = arg == "on";

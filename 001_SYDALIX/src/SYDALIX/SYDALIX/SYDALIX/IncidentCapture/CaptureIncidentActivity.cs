@@ -94,6 +94,8 @@ namespace SYDALIX.Controller.Incident
             ShowLoading();
             SetContentView(Resource.Layout.CaptureIncidentLayout);
             Initialize();
+            locationManager = (LocationManager)GetSystemService(LocationService);
+            locationManager.RequestLocationUpdates(LocationManager.GpsProvider, 0, 0, this);
             AddDefaultStrings();
             isRecording = false;
             LoadEventData();
