@@ -99,7 +99,7 @@ namespace SYDALIX.Tests
             app.Device.Tap("editbutton");
             app.Device.Type("recycler_view_my_profile", 2, "txt_myprof", "");
             app.Device.Tap("editbutton");
-            Assert.True(app.Device.WaitUntil(() => app.Device.Find("errorMessageMyProfile") != null), app.Device.Screen());
+            Assert.True(app.Device.WaitUntil(() => !string.IsNullOrEmpty(app.Device.Find<TextView>("errorMessageMyProfile")?.Text)), app.Device.Screen());
             Assert.Equal(lastName, user.LastName);
 
             app.Device.Tap("editbutton");
@@ -122,6 +122,7 @@ namespace SYDALIX.Tests
             Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("Site manager")), app.Device.Screen());
             var user = SYDALIX.Server.ServerHost.GetStore(app.Server).FindUser("demo", "151515");
             app.Device.Item("listprofile", 1);
+            Assert.Contains("Do you want to switch to the profile Site manager?", app.Device.Screen());
             app.Device.DialogButton(DisplayStrings.Common.Yes.Localised());
             Assert.True(app.Device.WaitUntil(() => user.CurrentProfileId == "12"));
             Assert.True(app.Device.WaitUntil(() => SharedAppManager.Instance.GetCurrentProfileId() == "12"));
