@@ -37,7 +37,9 @@ namespace SYDALIX.Tests
             app.Device.Type("SearchText", "contoso");
             app.Device.Wait(1500);
             Assert.True(app.Device.WaitUntil(() => Rows().Length == 1), app.Device.Screen());
-            Assert.Equal("Contoso Packaging certification audit", Rows()[0]);
+            Thread.Sleep(1100);
+            app.Device.Settle();
+            Assert.Equal(new[] { "Contoso Packaging certification audit" }, Rows());
             app.Device.Tap("Cancelbtn");
             app.Device.Wait(1500);
             Assert.True(app.Device.WaitUntil(() => Rows().Length == 4), app.Device.Screen());

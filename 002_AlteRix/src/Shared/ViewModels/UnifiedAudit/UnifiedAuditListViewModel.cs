@@ -100,6 +100,7 @@ namespace AlteRix
         public virtual void SearchTimer()
         {
             AuditListPages.Clear();
+            NextPage = 1;
             switch (RecordListType)
             {
                 case "UnifiedAudit":
@@ -109,8 +110,6 @@ namespace AlteRix
                     RequestLoadMore(true, true);
                     break;
             }
-            
-            RequestLoadMore(true, true);
         }
 
         public virtual bool GetALLpagesLoadedOrNot()
