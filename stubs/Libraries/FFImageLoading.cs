@@ -60,14 +60,6 @@ namespace FFImageLoading.Work
 
         public Func<CancellationToken, Task<Stream>> Stream { get; private set; }
 
-        public IList<ITransformation> Transformations
-        {
-            get
-            {
-                return transformations;
-            }
-        }
-
         public string LoadingPlaceholderPath { get; private set; }
 
         public string ErrorPlaceholderPath { get; private set; }
@@ -96,29 +88,7 @@ namespace FFImageLoading.Work
             return this;
         }
 
-        public TaskParameter LoadingPlaceholder(string path, ImageSource source = ImageSource.Filepath)
-        {
-            LoadingPlaceholderPath = path;
-            return this;
-        }
-
-        public TaskParameter ErrorPlaceholder(string path, ImageSource source = ImageSource.Filepath)
-        {
-            ErrorPlaceholderPath = path;
-            return this;
-        }
-
-        public TaskParameter DownSample(int width = 0, int height = 0, bool? allowUpscale = null)
-        {
-            return this;
-        }
-
         public TaskParameter Retry(int retryCount = 0, int millisecondDelay = 0)
-        {
-            return this;
-        }
-
-        public TaskParameter FadeAnimation(bool enabled, bool? enabledOnCachedImages = null, int? duration = null)
         {
             return this;
         }
@@ -201,16 +171,6 @@ namespace FFImageLoading
         public TaskParameter LoadFile(string filepath)
         {
             return new TaskParameter(ImageSource.Filepath, filepath, null);
-        }
-
-        public TaskParameter LoadFileFromApplicationBundle(string filepath)
-        {
-            return new TaskParameter(ImageSource.ApplicationBundle, filepath, null);
-        }
-
-        public TaskParameter LoadCompiledResource(string resourceName)
-        {
-            return new TaskParameter(ImageSource.CompiledResource, resourceName, null);
         }
 
         public TaskParameter LoadStream(Func<CancellationToken, Task<Stream>> stream)

@@ -41,14 +41,6 @@ namespace Fabric
 
         public Context Context { get; private set; }
 
-        public IList<Kit> Kits
-        {
-            get
-            {
-                return kits.AsReadOnly();
-            }
-        }
-
         public static bool IsInitialized
         {
             get
@@ -89,28 +81,12 @@ namespace Crashlytics
     {
         private static readonly List<string> logged = new List<string>();
 
-        public static IList<string> Logged
-        {
-            get
-            {
-                lock (logged)
-                {
-                    return logged.ToArray();
-                }
-            }
-        }
-
         public static void Log(string message)
         {
             lock (logged)
             {
                 logged.Add(message);
             }
-        }
-
-        public static void LogException(Java.Lang.Throwable exception)
-        {
-            Log(exception == null ? "(null)" : exception.ToString());
         }
     }
 }

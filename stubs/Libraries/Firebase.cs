@@ -188,40 +188,21 @@ namespace Firebase.Analytics
             }
         }
 
-        public void SetAnalyticsCollectionEnabled(bool enabled)
-        {
-        }
-
-        public void SetUserId(string id)
-        {
-        }
-
-        public void SetUserProperty(string name, string value)
-        {
-        }
-
         public static class Event
         {
-            public const string AppOpen = "app_open";
             public const string Login = "login";
             public const string ScreenView = "screen_view";
             public const string Search = "search";
             public const string SelectContent = "select_content";
             public const string SelectItem = "select_item";
-            public const string Share = "share";
-            public const string SignUp = "sign_up";
-            public const string ViewItem = "view_item";
         }
 
         public static class Param
         {
             public const string ContentType = "content_type";
             public const string ItemId = "item_id";
-            public const string ItemName = "item_name";
             public const string Method = "method";
-            public const string ScreenClass = "screen_class";
             public const string ScreenName = "screen_name";
-            public const string SearchTerm = "search_term";
             public const string Value = "value";
         }
     }

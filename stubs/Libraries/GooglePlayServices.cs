@@ -15,7 +15,6 @@ namespace Android.Gms.Common
         public const int ServiceMissing = 1;
         public const int ServiceVersionUpdateRequired = 2;
         public const int ServiceDisabled = 3;
-        public const int ServiceInvalid = 9;
     }
 
     /// <summary>
@@ -170,7 +169,6 @@ namespace Android.Gms.Gcm
     public class GcmNetworkManager : Java.Lang.Object
     {
         public const int ResultSuccess = 0;
-        public const int ResultReschedule = 1;
         public const int ResultFailure = 2;
     }
 
@@ -211,10 +209,6 @@ namespace Android.Gms.Gcm
             string tag = intent?.GetStringExtra("tag");
             System.Threading.Tasks.Task.Run(() => callback?.Send(OnRunTask(new TaskParams(tag)), null));
             return Android.App.StartCommandResult.NotSticky;
-        }
-
-        public virtual void OnInitializeTasks()
-        {
         }
 
         public override IBinder OnBind(Intent intent)

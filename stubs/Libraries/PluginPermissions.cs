@@ -104,26 +104,4 @@ namespace Plugin.Permissions
         {
         }
     }
-
-    /// <summary>
-    /// Cross-platform entry point of the plug-in.
-    /// </summary>
-    public static class CrossPermissions
-    {
-        public static bool IsSupported
-        {
-            get
-            {
-                return true;
-            }
-        }
-
-        public static IPermissions Current
-        {
-            get
-            {
-                return PermissionsImplementation.Current;
-            }
-        }
-    }
 }

@@ -19,20 +19,6 @@ namespace Syncfusion.Licensing
     {
         private static readonly List<string> registered = new List<string>();
 
-        /// <summary>
-        /// The strings passed to RegisterLicense, in order.
-        /// </summary>
-        public static IList<string> RegisteredLicenses
-        {
-            get
-            {
-                lock (registered)
-                {
-                    return registered.ToArray();
-                }
-            }
-        }
-
         public static void RegisterLicense(string licenseKey)
         {
             lock (registered)
@@ -95,8 +81,6 @@ namespace Syncfusion.SfImageEditor.Android
 
         public Bitmap Bitmap { get; set; }
 
-        public bool IsImageEdited { get; private set; }
-
         public event EventHandler<ImageSavingEventArgs> ImageSaving;
 
         public event EventHandler<ImageSavedEventArgs> ImageSaved;
@@ -128,14 +112,6 @@ namespace Syncfusion.SfImageEditor.Android
             string path = System.IO.Path.Combine(folder, "ImageEditor_" + DateTime.Now.Ticks + (fileType ?? ".png"));
             File.WriteAllBytes(path, data.ToArray());
             ImageSaved?.Invoke(this, new ImageSavedEventArgs(path));
-        }
-
-        /// <summary>
-        /// Marks the picture as loaded (the Device may call it after setting Bitmap).
-        /// </summary>
-        public void RaiseImageLoaded()
-        {
-            ImageLoaded?.Invoke(this, EventArgs.Empty);
         }
     }
 }

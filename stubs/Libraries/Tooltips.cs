@@ -13,11 +13,6 @@ namespace Com.Tomergoldst.Tooltips
     /// </summary>
     public class ToolTip : Java.Lang.Object
     {
-        public const int PositionAbove = 0;
-        public const int PositionBelow = 1;
-        public const int PositionLeftTo = 3;
-        public const int PositionRightTo = 4;
-
         internal ToolTip(Builder builder)
         {
             Context = builder.Context;
@@ -66,32 +61,12 @@ namespace Com.Tomergoldst.Tooltips
 
             internal int Position { get; private set; }
 
-            public Builder SetAlign(int align)
-            {
-                return this;
-            }
-
             public Builder SetBackgroundColor(int color)
             {
                 return this;
             }
 
             public Builder SetTextColor(int color)
-            {
-                return this;
-            }
-
-            public Builder WithArrow(bool value)
-            {
-                return this;
-            }
-
-            public Builder SetOffsetX(int offset)
-            {
-                return this;
-            }
-
-            public Builder SetOffsetY(int offset)
             {
                 return this;
             }
@@ -146,17 +121,6 @@ namespace Com.Tomergoldst.Tooltips
             return tipView != null && shown.ContainsKey(tipView);
         }
 
-        public bool FindAndDismiss(View anchorView)
-        {
-            if (anchorView == null || !shown.ContainsKey(anchorView))
-            {
-                return false;
-            }
-            shown.Remove(anchorView);
-            listener?.OnTipDismissed(anchorView, anchorView.Id, false);
-            return true;
-        }
-
         public bool Dismiss(View tipView, bool byUser)
         {
             if (tipView == null || !shown.ContainsKey(tipView))
@@ -166,11 +130,6 @@ namespace Com.Tomergoldst.Tooltips
             shown.Remove(tipView);
             listener?.OnTipDismissed(tipView, tipView.Id, byUser);
             return true;
-        }
-
-        public void ClearTooltips()
-        {
-            shown.Clear();
         }
 
         /// <summary>

@@ -100,18 +100,6 @@ namespace SYDALIX.Server
             sessions.Remove(session.AccessToken);
         }
 
-        /// <summary>
-        /// Makes a session expire now (for tests of the app's token-expiry handling).
-        /// </summary>
-        public void ExpireSessions(string userName, string customerLicenseId)
-        {
-            foreach (var session in sessions.Values.Where(s => string.Equals(s.UserName, userName, StringComparison.OrdinalIgnoreCase)
-                && s.CustomerLicenseId == customerLicenseId).ToList())
-            {
-                session.ExpiresUtc = DateTime.UtcNow.AddSeconds(-1);
-            }
-        }
-
         private static string NewToken()
         {
             return Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)).TrimEnd('=').Replace('+', '-').Replace('/', '_');

@@ -328,7 +328,6 @@ namespace AndroidX.AppCompat.Widget
 
         private static readonly List<ListPopupWindow> showing = new List<ListPopupWindow>();
         private IListAdapter adapter;
-        private AdapterView.IOnItemClickListener itemClickListener;
 
         public ListPopupWindow(Context context)
         {
@@ -359,13 +358,7 @@ namespace AndroidX.AppCompat.Widget
 
         public int Height { get; set; } = WrapContent;
 
-        public bool Modal { get; set; }
-
         public bool IsShowing { get; private set; }
-
-        public int HorizontalOffset { get; set; }
-
-        public int VerticalOffset { get; set; }
 
         public IListAdapter Adapter
         {
@@ -387,11 +380,6 @@ namespace AndroidX.AppCompat.Widget
         public void SetAdapter(IListAdapter adapter)
         {
             this.adapter = adapter;
-        }
-
-        public void SetOnItemClickListener(AdapterView.IOnItemClickListener listener)
-        {
-            itemClickListener = listener;
         }
 
         public void Show()
@@ -441,7 +429,6 @@ namespace AndroidX.AppCompat.Widget
             }
             var view = position < ItemViews.Count ? ItemViews[position] : null;
             long id = adapter.GetItemId(position);
-            itemClickListener?.OnItemClick(null, view, position, id);
             ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, view, position, id));
             return true;
         }
@@ -476,8 +463,6 @@ namespace AndroidX.AppCompat.Widget
         public string TextOn { get; set; }
 
         public string TextOff { get; set; }
-
-        public bool ShowText { get; set; }
     }
 }
 

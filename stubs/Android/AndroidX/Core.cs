@@ -133,14 +133,6 @@ namespace AndroidX.Core.Text
     {
         public const int FromHtmlModeLegacy = 0;
         public const int FromHtmlModeCompact = 63;
-        public const int FromHtmlSeparatorLineBreakParagraph = 1;
-        public const int FromHtmlSeparatorLineBreakHeading = 2;
-        public const int FromHtmlSeparatorLineBreakListItem = 4;
-        public const int FromHtmlSeparatorLineBreakList = 8;
-        public const int FromHtmlSeparatorLineBreakDiv = 16;
-        public const int FromHtmlSeparatorLineBreakBlockquote = 32;
-        public const int ToHtmlParagraphLinesConsecutive = 0;
-        public const int ToHtmlParagraphLinesIndividual = 1;
 
         private static readonly Regex BlockEnd = new Regex(@"</\s*(p|div|h[1-6]|li|ul|ol|blockquote|tr)\s*>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly Regex Break = new Regex(@"<\s*br\s*/?\s*>", RegexOptions.IgnoreCase | RegexOptions.Compiled);

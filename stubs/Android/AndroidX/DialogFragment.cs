@@ -17,11 +17,6 @@ namespace AndroidX.Fragment.App
     [Register("androidx/fragment/app/DialogFragment", DoNotGenerateAcw = true)]
     public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
-        public const int StyleNormal = 0;
-        public const int StyleNoTitle = 1;
-        public const int StyleNoFrame = 2;
-        public const int StyleNoInput = 3;
-
         private static readonly List<DialogFragment> showing = new List<DialogFragment>();
         private Dialog dialog;
         private bool cancelable = true;
@@ -50,17 +45,6 @@ namespace AndroidX.Fragment.App
                 {
                     return showing.ToArray();
                 }
-            }
-        }
-
-        /// <summary>
-        /// The dialog fragment that shows this dialog, or null.
-        /// </summary>
-        public static DialogFragment FromDialog(Dialog dialog)
-        {
-            lock (showing)
-            {
-                return showing.Find(f => f.dialog == dialog);
             }
         }
 
@@ -104,15 +88,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public Dialog RequireDialog()
-        {
-            if (dialog == null)
-            {
-                throw new Java.Lang.IllegalStateException("DialogFragment " + this + " does not have a Dialog.");
-            }
-            return dialog;
-        }
-
         public virtual void Show(FragmentManager manager, string tag)
         {
             dismissed = false;
@@ -124,12 +99,6 @@ namespace AndroidX.Fragment.App
             dismissed = false;
             transaction.Add(this, tag);
             return transaction.Commit();
-        }
-
-        public virtual void ShowNow(FragmentManager manager, string tag)
-        {
-            dismissed = false;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
         }
 
         public virtual void Dismiss()
@@ -293,11 +262,6 @@ namespace AndroidX.AppCompat.App
         protected AppCompatDialog(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-        }
-
-        public bool SupportRequestWindowFeature(int featureId)
-        {
-            return true;
         }
     }
 

@@ -229,18 +229,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public FragmentManager ParentFragmentManager
-        {
-            get
-            {
-                if (manager == null)
-                {
-                    throw new Java.Lang.IllegalStateException("Fragment " + this + " not associated with a fragment manager.");
-                }
-                return manager;
-            }
-        }
-
         public bool IsAdded
         {
             get
@@ -251,37 +239,13 @@ namespace AndroidX.Fragment.App
 
         public bool IsRemoving { get; internal set; }
 
-        public bool IsDetached
-        {
-            get
-            {
-                return detached;
-            }
-        }
-
         public bool IsHidden { get; internal set; }
-
-        public bool IsResumed
-        {
-            get
-            {
-                return state >= FragmentStates.StateResumed;
-            }
-        }
 
         public bool IsVisible
         {
             get
             {
                 return IsAdded && !IsHidden && view != null && view.Visibility == ViewStates.Visible;
-            }
-        }
-
-        public bool IsInLayout
-        {
-            get
-            {
-                return false;
             }
         }
 
@@ -292,8 +256,6 @@ namespace AndroidX.Fragment.App
                 return false;
             }
         }
-
-        public bool RetainInstance { get; set; }
 
         public bool HasOptionsMenu { get; private set; }
 
@@ -339,24 +301,6 @@ namespace AndroidX.Fragment.App
             return context;
         }
 
-        public View RequireView()
-        {
-            if (view == null)
-            {
-                throw new Java.Lang.IllegalStateException("Fragment " + this + " did not return a View from onCreateView() or this was called before onCreateView().");
-            }
-            return view;
-        }
-
-        public Bundle RequireArguments()
-        {
-            if (arguments == null)
-            {
-                throw new Java.Lang.IllegalStateException("Fragment " + this + " does not have any arguments.");
-            }
-            return arguments;
-        }
-
         public string GetString(int resId)
         {
             return RequireContext().GetString(resId);
@@ -365,11 +309,6 @@ namespace AndroidX.Fragment.App
         public string GetString(int resId, params Java.Lang.Object[] formatArgs)
         {
             return RequireContext().GetString(resId, formatArgs);
-        }
-
-        public void SetHasOptionsMenu(bool hasMenu)
-        {
-            HasOptionsMenu = hasMenu;
         }
 
         public void SetMenuVisibility(bool menuVisible)
@@ -948,11 +887,6 @@ namespace AndroidX.Fragment.App
     /// </summary>
     public class FragmentTransaction : Java.Lang.Object
     {
-        public const int TransitNone = 0;
-        public const int TransitFragmentOpen = 4097;
-        public const int TransitFragmentClose = 8194;
-        public const int TransitFragmentFade = 4099;
-
         private enum Op
         {
             Add,
@@ -1056,12 +990,6 @@ namespace AndroidX.Fragment.App
             return this;
         }
 
-        public FragmentTransaction DisallowAddToBackStack()
-        {
-            addToBackStack = false;
-            return this;
-        }
-
         public FragmentTransaction SetTransition(int transit)
         {
             return this;
@@ -1073,16 +1001,6 @@ namespace AndroidX.Fragment.App
         }
 
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetPrimaryNavigationFragment(Fragment fragment)
         {
             return this;
         }

@@ -24,7 +24,6 @@ namespace AndroidX.RecyclerView.Widget
         public const int Vertical = 1;
         public const int NoPosition = -1;
         public const long NoId = -1;
-        public const int InvalidType = -1;
         public const int ScrollStateIdle = 0;
         public const int ScrollStateDragging = 1;
         public const int ScrollStateSettling = 2;
@@ -75,14 +74,6 @@ namespace AndroidX.RecyclerView.Widget
             }
         }
 
-        public bool HasPendingAdapterUpdates
-        {
-            get
-            {
-                return fullLayoutNeeded || changedPositions.Count > 0;
-            }
-        }
-
         // Stand-in helpers for the Device and the tests.
 
         /// <summary>
@@ -113,14 +104,6 @@ namespace AndroidX.RecyclerView.Widget
         public View GetItemView(int position)
         {
             return position >= 0 && position < holders.Count ? holders[position].ItemView : null;
-        }
-
-        /// <summary>
-        /// Runs a pending layout now (normally it runs from the main-thread queue).
-        /// </summary>
-        public void LayoutNow()
-        {
-            DoLayout();
         }
 
         // Adapter and layout manager.
@@ -159,11 +142,6 @@ namespace AndroidX.RecyclerView.Widget
             return adapter;
         }
 
-        public void SwapAdapter(Adapter adapter, bool removeAndRecycleExistingViews)
-        {
-            SetAdapter(adapter);
-        }
-
         public void SetLayoutManager(LayoutManager layout)
         {
             if (layoutManager == layout)
@@ -195,11 +173,6 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        public void SetItemAnimator(ItemAnimator animator)
-        {
-            itemAnimator = animator;
-        }
-
         public ItemAnimator GetItemAnimator()
         {
             return itemAnimator;
@@ -224,19 +197,9 @@ namespace AndroidX.RecyclerView.Widget
             }
         }
 
-        public ItemDecoration GetItemDecorationAt(int index)
-        {
-            return decorations[index];
-        }
-
         public void RemoveItemDecoration(ItemDecoration decor)
         {
             decorations.Remove(decor);
-        }
-
-        public void RemoveItemDecorationAt(int index)
-        {
-            decorations.RemoveAt(index);
         }
 
         public void AddOnScrollListener(OnScrollListener listener)
@@ -244,24 +207,9 @@ namespace AndroidX.RecyclerView.Widget
             scrollListeners.Add(listener);
         }
 
-        public void RemoveOnScrollListener(OnScrollListener listener)
-        {
-            scrollListeners.Remove(listener);
-        }
-
-        public void ClearOnScrollListeners()
-        {
-            scrollListeners.Clear();
-        }
-
         public void AddOnItemTouchListener(IOnItemTouchListener listener)
         {
             itemTouchListeners.Add(listener);
-        }
-
-        public void RemoveOnItemTouchListener(IOnItemTouchListener listener)
-        {
-            itemTouchListeners.Remove(listener);
         }
 
         // Scrolling. Every item is laid out; the scroll position is the first visible item.
@@ -370,11 +318,6 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        public void StopScroll()
-        {
-            DispatchScrollState(ScrollStateIdle);
-        }
-
         // Finding holders.
 
         public ViewHolder FindViewHolderForAdapterPosition(int position)
@@ -382,25 +325,9 @@ namespace AndroidX.RecyclerView.Widget
             return position >= 0 && position < holders.Count ? holders[position] : null;
         }
 
-        public ViewHolder FindViewHolderForLayoutPosition(int position)
-        {
-            return FindViewHolderForAdapterPosition(position);
-        }
-
-        public ViewHolder FindViewHolderForItemId(long id)
-        {
-            return holders.FirstOrDefault(h => h.ItemId == id && id != NoId);
-        }
-
         public ViewHolder GetChildViewHolder(View child)
         {
             return holders.FirstOrDefault(h => h.ItemView == child);
-        }
-
-        public ViewHolder FindContainingViewHolder(View view)
-        {
-            var child = FindContainingItemView(view);
-            return child == null ? null : GetChildViewHolder(child);
         }
 
         public View FindContainingItemView(View view)
@@ -421,11 +348,6 @@ namespace AndroidX.RecyclerView.Widget
         {
             var holder = GetChildViewHolder(child);
             return holder == null ? NoPosition : holder.AdapterPosition;
-        }
-
-        public int GetChildLayoutPosition(View child)
-        {
-            return GetChildAdapterPosition(child);
         }
 
         // Layout.
@@ -598,14 +520,6 @@ namespace AndroidX.RecyclerView.Widget
             }
         }
 
-        internal IList<IOnItemTouchListener> ItemTouchListeners
-        {
-            get
-            {
-                return itemTouchListeners;
-            }
-        }
-
         // Nested types.
 
         /// <summary>
@@ -629,19 +543,6 @@ namespace AndroidX.RecyclerView.Widget
             public abstract int ItemCount { get; }
 
             public bool HasStableIds { get; private set; }
-
-            public bool HasObservers
-            {
-                get
-                {
-                    return recyclerViews.Count > 0 || observers.Count > 0;
-                }
-            }
-
-            public void SetHasStableIds(bool hasStableIds)
-            {
-                HasStableIds = hasStableIds;
-            }
 
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 
@@ -710,16 +611,6 @@ namespace AndroidX.RecyclerView.Widget
                     holder.ItemId = GetItemId(position);
                 }
                 OnBindViewHolder(holder, position, new List<Java.Lang.Object>());
-            }
-
-            public void RegisterAdapterDataObserver(AdapterDataObserver observer)
-            {
-                observers.Add(observer);
-            }
-
-            public void UnregisterAdapterDataObserver(AdapterDataObserver observer)
-            {
-                observers.Remove(observer);
             }
 
             internal void Attach(RecyclerView recyclerView)
@@ -810,18 +701,6 @@ namespace AndroidX.RecyclerView.Widget
                     observer.OnItemRangeRemoved(positionStart, itemCount);
                 }
             }
-
-            public void NotifyItemMoved(int fromPosition, int toPosition)
-            {
-                foreach (var recyclerView in recyclerViews.ToArray())
-                {
-                    recyclerView.RequestItemsLayout(true);
-                }
-                foreach (var observer in observers.ToArray())
-                {
-                    observer.OnChanged();
-                }
-            }
         }
 
         /// <summary>
@@ -853,7 +732,6 @@ namespace AndroidX.RecyclerView.Widget
         public abstract class ViewHolder : Java.Lang.Object
         {
             private int position = NoPosition;
-            private bool recyclable = true;
 
             protected ViewHolder(View itemView)
             {
@@ -879,30 +757,6 @@ namespace AndroidX.RecyclerView.Widget
                 }
             }
 
-            public int BindingAdapterPosition
-            {
-                get
-                {
-                    return AdapterPosition;
-                }
-            }
-
-            public int AbsoluteAdapterPosition
-            {
-                get
-                {
-                    return AdapterPosition;
-                }
-            }
-
-            public int LayoutPosition
-            {
-                get
-                {
-                    return AdapterPosition;
-                }
-            }
-
             [Obsolete]
             public int Position
             {
@@ -912,30 +766,9 @@ namespace AndroidX.RecyclerView.Widget
                 }
             }
 
-            public int OldPosition
-            {
-                get
-                {
-                    return NoPosition;
-                }
-            }
-
             public long ItemId { get; internal set; } = NoId;
 
             public int ItemViewType { get; internal set; }
-
-            public bool IsRecyclable
-            {
-                get
-                {
-                    return recyclable;
-                }
-            }
-
-            public void SetIsRecyclable(bool recyclable)
-            {
-                this.recyclable = recyclable;
-            }
 
             /// <summary>
             /// The RecyclerView this holder is bound in (stand-in helper), or null.
@@ -1057,11 +890,6 @@ namespace AndroidX.RecyclerView.Widget
                 (recyclerView ?? RecyclerView)?.ScrollToItem(position, true);
             }
 
-            public virtual bool SupportsPredictiveItemAnimations()
-            {
-                return false;
-            }
-
             public abstract LayoutParams GenerateDefaultLayoutParams();
         }
 
@@ -1071,14 +899,6 @@ namespace AndroidX.RecyclerView.Widget
         public class State : Java.Lang.Object
         {
             public int ItemCount { get; internal set; }
-
-            public bool IsPreLayout
-            {
-                get
-                {
-                    return false;
-                }
-            }
         }
 
         /// <summary>
@@ -1129,10 +949,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state)
             {
             }
-
-            public virtual void OnDrawOver(Android.Graphics.Canvas c, RecyclerView parent, State state)
-            {
-            }
         }
 
         /// <summary>
@@ -1140,25 +956,7 @@ namespace AndroidX.RecyclerView.Widget
         /// </summary>
         public abstract class ItemAnimator : Java.Lang.Object
         {
-            public long AddDuration { get; set; } = 120;
-
             public long ChangeDuration { get; set; } = 250;
-
-            public long MoveDuration { get; set; } = 250;
-
-            public long RemoveDuration { get; set; } = 120;
-
-            public virtual bool IsRunning
-            {
-                get
-                {
-                    return false;
-                }
-            }
-
-            public virtual void EndAnimations()
-            {
-            }
         }
 
         /// <summary>
@@ -1204,7 +1002,6 @@ namespace AndroidX.RecyclerView.Widget
     /// </summary>
     public class SimpleItemAnimator : RecyclerView.ItemAnimator
     {
-        public bool SupportsChangeAnimations { get; set; } = true;
     }
 
     public class DefaultItemAnimator : SimpleItemAnimator
@@ -1219,7 +1016,6 @@ namespace AndroidX.RecyclerView.Widget
     {
         public const int Horizontal = 0;
         public const int Vertical = 1;
-        public const int InvalidOffset = int.MinValue;
 
         public LinearLayoutManager(Context context)
             : this(context, Vertical, false)
@@ -1246,8 +1042,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public bool ReverseLayout { get; set; }
 
-        public bool StackFromEnd { get; set; }
-
         public override RecyclerView.LayoutParams GenerateDefaultLayoutParams()
         {
             return new RecyclerView.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
@@ -1271,16 +1065,6 @@ namespace AndroidX.RecyclerView.Widget
         public int FindFirstCompletelyVisibleItemPosition()
         {
             return FindFirstVisibleItemPosition();
-        }
-
-        public int FindLastVisibleItemPosition()
-        {
-            return ItemCount - 1;
-        }
-
-        public int FindLastCompletelyVisibleItemPosition()
-        {
-            return ItemCount - 1;
         }
 
         public virtual void ScrollToPositionWithOffset(int position, int offset)
@@ -1331,16 +1115,6 @@ namespace AndroidX.RecyclerView.Widget
         public int Orientation { get; private set; }
 
         public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
-
-        public void SetOrientation(int orientation)
-        {
-            Orientation = orientation;
-        }
-
-        public void SetDrawable(Android.Graphics.Drawables.Drawable drawable)
-        {
-            Drawable = drawable;
-        }
     }
 
     /// <summary>
@@ -1470,26 +1244,6 @@ namespace AndroidX.RecyclerView.Widget
             public abstract bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target);
 
             public abstract void OnSwiped(RecyclerView.ViewHolder viewHolder, int direction);
-
-            public virtual bool IsItemViewSwipeEnabled
-            {
-                get
-                {
-                    return true;
-                }
-            }
-
-            public virtual bool IsLongPressDragEnabled
-            {
-                get
-                {
-                    return true;
-                }
-            }
-
-            public virtual void ClearView(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)
-            {
-            }
         }
 
         /// <summary>
@@ -1509,16 +1263,6 @@ namespace AndroidX.RecyclerView.Widget
             protected SimpleCallback(IntPtr javaReference, JniHandleOwnership transfer)
                 : base(javaReference, transfer)
             {
-            }
-
-            public void SetDefaultDragDirs(int defaultDragDirs)
-            {
-                dragDirs = defaultDragDirs;
-            }
-
-            public void SetDefaultSwipeDirs(int defaultSwipeDirs)
-            {
-                swipeDirs = defaultSwipeDirs;
             }
 
             public virtual int GetDragDirs(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)

@@ -70,19 +70,6 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
-        public int OffscreenPageLimit
-        {
-            get
-            {
-                return offscreenPageLimit;
-            }
-            set
-            {
-                offscreenPageLimit = Math.Max(1, value);
-                Populate();
-            }
-        }
-
         public int PageMargin { get; set; }
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
@@ -145,21 +132,6 @@ namespace AndroidX.ViewPager.Widget
             pageChangeListeners.Remove(listener);
         }
 
-        public void ClearOnPageChangeListeners()
-        {
-            pageChangeListeners.Clear();
-        }
-
-        [Obsolete]
-        public void SetOnPageChangeListener(IOnPageChangeListener listener)
-        {
-            pageChangeListeners.Clear();
-            if (listener != null)
-            {
-                pageChangeListeners.Add(listener);
-            }
-        }
-
         public void AddOnAdapterChangeListener(IOnAdapterChangeListener listener)
         {
             adapterChangeListeners.Add(listener);
@@ -168,13 +140,6 @@ namespace AndroidX.ViewPager.Widget
         public void RemoveOnAdapterChangeListener(IOnAdapterChangeListener listener)
         {
             adapterChangeListeners.Remove(listener);
-        }
-
-        public bool ArrowScroll(int direction)
-        {
-            int before = currentItem;
-            SetCurrentItem(direction == (int)FocusSearchDirection.Left ? currentItem - 1 : currentItem + 1, true);
-            return before != currentItem;
         }
 
         private void SetAdapter(PagerAdapter value)
@@ -438,16 +403,6 @@ namespace AndroidX.ViewPager.Widget
             return null;
         }
 
-        public string GetPageTitle(int position)
-        {
-            return GetPageTitleFormatted(position)?.ToString();
-        }
-
-        public virtual float GetPageWidth(int position)
-        {
-            return 1f;
-        }
-
         public void NotifyDataSetChanged()
         {
             observer?.DataSetChanged();
@@ -471,7 +426,6 @@ namespace AndroidX.Fragment.App
     public abstract class FragmentPagerAdapter : PagerAdapter
     {
         public const int BehaviorSetUserVisibleHint = 0;
-        public const int BehaviorResumeOnlyCurrentFragment = 1;
 
         private readonly FragmentManager fragmentManager;
         private FragmentTransaction currentTransaction;

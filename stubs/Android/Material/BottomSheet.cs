@@ -40,8 +40,6 @@ namespace Google.Android.Material.BottomSheet
         {
         }
 
-        public bool DismissWithAnimation { get; set; }
-
         public BottomSheetBehavior Behavior
         {
             get
@@ -121,12 +119,8 @@ namespace Google.Android.Material.BottomSheet
     /// </summary>
     public class BottomSheetBehavior : CoordinatorLayout.Behavior
     {
-        public const int StateDragging = 1;
-        public const int StateSettling = 2;
-        public const int StateExpanded = 3;
         public const int StateCollapsed = 4;
         public const int StateHidden = 5;
-        public const int StateHalfExpanded = 6;
         public const int PeekHeightAuto = -1;
 
         private static readonly ConditionalWeakTable<View, BottomSheetBehavior> behaviors = new ConditionalWeakTable<View, BottomSheetBehavior>();
@@ -154,14 +148,6 @@ namespace Google.Android.Material.BottomSheet
 
         public int PeekHeight { get; set; } = PeekHeightAuto;
 
-        public bool Hideable { get; set; }
-
-        public bool SkipCollapsed { get; set; }
-
-        public bool Draggable { get; set; } = true;
-
-        public bool FitToContents { get; set; } = true;
-
         public int State
         {
             get
@@ -182,33 +168,11 @@ namespace Google.Android.Material.BottomSheet
             }
         }
 
-        public void AddBottomSheetCallback(BottomSheetCallback callback)
-        {
-            callbacks.Add(callback);
-        }
-
-        public void RemoveBottomSheetCallback(BottomSheetCallback callback)
-        {
-            callbacks.Remove(callback);
-        }
-
-        [Obsolete]
-        public void SetBottomSheetCallback(BottomSheetCallback callback)
-        {
-            callbacks.Clear();
-            if (callback != null)
-            {
-                callbacks.Add(callback);
-            }
-        }
-
         /// <summary>
         /// Hears the sheet's state changes.
         /// </summary>
         public abstract class BottomSheetCallback : Java.Lang.Object
         {
-            public abstract void OnSlide(View bottomSheet, float slideOffset);
-
             public abstract void OnStateChanged(View bottomSheet, int newState);
         }
     }

@@ -19,12 +19,8 @@ namespace Google.Android.Material.Tabs
     [Register("com/google/android/material/tabs/TabLayout", DoNotGenerateAcw = true)]
     public class TabLayout : HorizontalScrollView
     {
-        public const int ModeScrollable = 0;
         public const int ModeFixed = 1;
-        public const int ModeAuto = 2;
         public const int GravityFill = 0;
-        public const int GravityCenter = 1;
-        public const int GravityStart = 2;
 
         private readonly List<Tab> tabs = new List<Tab>();
         private readonly List<IOnTabSelectedListener> listeners = new List<IOnTabSelectedListener>();
@@ -61,26 +57,6 @@ namespace Google.Android.Material.Tabs
             strip = new LinearLayout(Context);
             base.AddView(strip);
         }
-
-        public int TabCount
-        {
-            get
-            {
-                return tabs.Count;
-            }
-        }
-
-        public int SelectedTabPosition
-        {
-            get
-            {
-                return selected?.Position ?? -1;
-            }
-        }
-
-        public int TabMode { get; set; } = ModeFixed;
-
-        public int TabGravity { get; set; } = GravityFill;
 
         public event EventHandler<TabSelectedEventArgs> TabSelected;
 
@@ -131,11 +107,6 @@ namespace Google.Android.Material.Tabs
             return index >= 0 && index < tabs.Count ? tabs[index] : null;
         }
 
-        public void RemoveTab(Tab tab)
-        {
-            RemoveTabAt(tab.Position);
-        }
-
         public void RemoveTabAt(int position)
         {
             if (position < 0 || position >= tabs.Count)
@@ -166,26 +137,6 @@ namespace Google.Android.Material.Tabs
         public void AddOnTabSelectedListener(IOnTabSelectedListener listener)
         {
             if (!listeners.Contains(listener))
-            {
-                listeners.Add(listener);
-            }
-        }
-
-        public void RemoveOnTabSelectedListener(IOnTabSelectedListener listener)
-        {
-            listeners.Remove(listener);
-        }
-
-        public void ClearOnTabSelectedListeners()
-        {
-            listeners.Clear();
-        }
-
-        [Obsolete]
-        public void SetOnTabSelectedListener(IOnTabSelectedListener listener)
-        {
-            listeners.Clear();
-            if (listener != null)
             {
                 listeners.Add(listener);
             }

@@ -120,11 +120,6 @@ namespace Android.App
             get { return State == ActivityState.Destroyed; }
         }
 
-        public bool HasWindowFocus
-        {
-            get { return ActivityStack.Top == this; }
-        }
-
         public string Title
         {
             get { return title; }
@@ -144,24 +139,9 @@ namespace Android.App
 
         public ScreenOrientation RequestedOrientation { get; set; }
 
-        public virtual string LocalClassName
-        {
-            get { return GetType().Name; }
-        }
-
         public ComponentName ComponentName
         {
             get { return new ComponentName(PackageName, GetType().FullName); }
-        }
-
-        public ComponentName CallingActivity
-        {
-            get { return ResultTo == null ? null : new ComponentName(PackageName, ResultTo.GetType().FullName); }
-        }
-
-        public int TaskId
-        {
-            get { return 1; }
         }
 
         /// <summary>The options menu as built by OnCreateOptionsMenu/OnPrepareOptionsMenu (stand-in helper for the Device).</summary>
@@ -184,11 +164,6 @@ namespace Android.App
                 OnPrepareOptionsMenu(optionsMenu);
                 return optionsMenu;
             }
-        }
-
-        public void InvalidateOptionsMenu()
-        {
-            optionsMenu = null;
         }
 
         /// <summary>Selects an options-menu item as a user tap would (stand-in helper).</summary>
@@ -252,10 +227,6 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState)
-        {
-        }
-
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
         }
@@ -270,10 +241,6 @@ namespace Android.App
         }
 
         public virtual void OnUserInteraction()
-        {
-        }
-
-        public virtual void OnUserLeaveHint()
         {
         }
 
@@ -381,11 +348,6 @@ namespace Android.App
         {
         }
 
-        public virtual bool OnContextItemSelected(IMenuItem item)
-        {
-            return false;
-        }
-
         public virtual void OnAttachFragment(Fragment fragment)
         {
         }
@@ -408,12 +370,6 @@ namespace Android.App
         {
             view.LayoutParameters = @params;
             SetContentView(view);
-        }
-
-        public virtual void AddContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            view.LayoutParameters = @params;
-            Window.ContentParent.AddView(view);
         }
 
         public virtual View FindViewById(int id)
@@ -497,31 +453,9 @@ namespace Android.App
             ActivityStack.FinishAffinity(this);
         }
 
-        public void FinishAndRemoveTask()
-        {
-            ActivityStack.FinishAffinity(this);
-        }
-
         public void FinishActivity(int requestCode)
         {
             ActivityStack.FinishActivity(this, requestCode);
-        }
-
-        public bool MoveTaskToBack(bool nonRoot)
-        {
-            return true;
-        }
-
-        public void Recreate()
-        {
-            var intent = Intent;
-            var type = GetType();
-            Finish();
-            ActivityStack.Start(this, intent ?? new Intent(this, type), -1, null);
-        }
-
-        public void OverridePendingTransition(int enterAnim, int exitAnim)
-        {
         }
 
         public virtual void RequestPermissions(string[] permissions, int requestCode)
@@ -532,14 +466,6 @@ namespace Android.App
         public bool ShouldShowRequestPermissionRationale(string permission)
         {
             return false;
-        }
-
-        public void RegisterForContextMenu(View view)
-        {
-        }
-
-        public void OpenOptionsMenu()
-        {
         }
 
         public Android.Views.InputMethods.InputMethodManager InputMethodManager

@@ -129,16 +129,6 @@ namespace Android.App
         {
         }
 
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
-        {
-            LifecycleCallbacks.Add(callback);
-        }
-
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
-        {
-            LifecycleCallbacks.Remove(callback);
-        }
-
         public interface IActivityLifecycleCallbacks : IJavaObject, IDisposable
         {
             void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState);
@@ -231,26 +221,6 @@ namespace Android.App
                 }
                 OnDestroy();
             });
-        }
-
-        public void StartForeground(int id, Notification notification)
-        {
-        }
-
-        public void StopForeground(bool removeNotification)
-        {
-        }
-
-        /// <summary>The services started now (stand-in helper).</summary>
-        public static IList<Service> RunningServices
-        {
-            get
-            {
-                lock (Running)
-                {
-                    return new List<Service>(Running.Values);
-                }
-            }
         }
 
         internal static void StartFromIntent(Context context, Intent intent)

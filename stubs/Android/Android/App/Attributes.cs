@@ -8,15 +8,9 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ActivityAttribute : Attribute
     {
-        public bool AllowEmbedded { get; set; }
-        public bool AllowTaskReparenting { get; set; }
-        public bool AlwaysRetainTaskState { get; set; }
-        public bool ClearTaskOnLaunch { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
         public bool Enabled { get; set; }
         public bool ExcludeFromRecents { get; set; }
         public bool Exported { get; set; }
-        public bool FinishOnTaskLaunch { get; set; }
         public bool HardwareAccelerated { get; set; }
         public string Icon { get; set; }
         public string Label { get; set; }
@@ -24,7 +18,6 @@ namespace Android.App
         public bool MainLauncher { get; set; }
         public string Name { get; set; }
         public bool NoHistory { get; set; }
-        public Type ParentActivity { get; set; }
         public string Permission { get; set; }
         public string Process { get; set; }
         public string RoundIcon { get; set; }
@@ -37,26 +30,18 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public bool AllowBackup { get; set; }
-        public Type BackupAgent { get; set; }
         public bool Debuggable { get; set; }
         public string Description { get; set; }
         public bool Enabled { get; set; }
         public bool HardwareAccelerated { get; set; }
         public string Icon { get; set; }
         public string Label { get; set; }
-        public bool LargeHeap { get; set; }
         public string Logo { get; set; }
-        public Type ManageSpaceActivity { get; set; }
         public string Name { get; set; }
-        public string NetworkSecurityConfig { get; set; }
-        public bool Persistent { get; set; }
         public string Process { get; set; }
         public string RoundIcon { get; set; }
-        public bool SupportsRtl { get; set; }
         public string TaskAffinity { get; set; }
         public string Theme { get; set; }
-        public bool UsesCleartextTraffic { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
@@ -65,7 +50,6 @@ namespace Android.App
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
         public string Icon { get; set; }
-        public bool IsolatedProcess { get; set; }
         public string Label { get; set; }
         public string Name { get; set; }
         public string Permission { get; set; }
@@ -82,15 +66,9 @@ namespace Android.App
 
         public string[] Actions { get; }
         public string[] Categories { get; set; }
-        public string DataHost { get; set; }
-        public string DataMimeType { get; set; }
-        public string DataPath { get; set; }
-        public string DataPathPrefix { get; set; }
-        public string DataScheme { get; set; }
         public string Icon { get; set; }
         public string Label { get; set; }
         public int Priority { get; set; }
-        public bool AutoVerify { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
@@ -119,7 +97,6 @@ namespace Android.App
         }
 
         public string Name { get; set; }
-        public int MaxSdkVersion { get; set; }
     }
 
     public enum LaunchMode
@@ -136,7 +113,6 @@ namespace Android.Content
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class BroadcastReceiverAttribute : Attribute
     {
-        public bool DirectBootAware { get; set; }
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
         public string Icon { get; set; }
@@ -156,7 +132,6 @@ namespace Android.Content
 
         public string[] Authorities { get; }
         public bool Exported { get; set; }
-        public bool GrantUriPermissions { get; set; }
         public string Name { get; set; }
     }
 }

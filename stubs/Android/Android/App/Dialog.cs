@@ -494,16 +494,6 @@ namespace Android.App
             SetButton(DialogInterface.ButtonPositive, text?.ToString(), handler);
         }
 
-        public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler)
-        {
-            SetButton(DialogInterface.ButtonNegative, text, handler);
-        }
-
-        public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler)
-        {
-            SetButton(DialogInterface.ButtonNeutral, text, handler);
-        }
-
         internal void AddButton(int which, string text, Action<int> onClick)
         {
             if (!buttons.TryGetValue(which, out Button button))
@@ -642,11 +632,6 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetCustomTitle(View customTitleView)
-            {
-                return this;
-            }
-
             public Builder SetCancelable(bool cancelable)
             {
                 this.cancelable = cancelable;
@@ -731,18 +716,6 @@ namespace Android.App
                 return SetItems(Array.ConvertAll(items, i => i?.ToString()), handler);
             }
 
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
-            {
-                steps.Add(d => d.SetItems(items, which => handler?.Invoke(d, new DialogClickEventArgs(which)), null, checkedItem, false, null));
-                return this;
-            }
-
-            public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> handler)
-            {
-                steps.Add(d => d.SetItems(items, null, checkedItems ?? new bool[items.Length], -1, true, (which, isChecked) => handler?.Invoke(d, new DialogMultiChoiceClickEventArgs(which, isChecked))));
-                return this;
-            }
-
             public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
             {
                 steps.Add(d => d.SetOnDismissListener(listener));
@@ -783,10 +756,6 @@ namespace Android.App
         }
 
         public bool Indeterminate { get; set; }
-
-        public void SetProgressStyle(ProgressDialogStyle style)
-        {
-        }
 
         public static ProgressDialog Show(Context context, string title, string message)
         {
@@ -909,12 +878,6 @@ namespace Android.App
         public int Hour { get; set; }
 
         public int Minute { get; set; }
-
-        public void UpdateTime(int hourOfDay, int minuteOfHour)
-        {
-            Hour = hourOfDay;
-            Minute = minuteOfHour;
-        }
 
         public interface IOnTimeSetListener : IJavaObject, IDisposable
         {

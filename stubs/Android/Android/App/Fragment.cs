@@ -44,11 +44,6 @@ namespace Android.App
 
         public FragmentManager FragmentManager { get; internal set; }
 
-        public FragmentManager ChildFragmentManager
-        {
-            get { return new FragmentManager(Activity); }
-        }
-
         public Android.Content.Res.Resources Resources
         {
             get { return Activity?.Resources ?? Android.Content.Res.Resources.System; }

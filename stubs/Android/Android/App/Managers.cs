@@ -14,16 +14,6 @@ namespace Android.App
         {
             get { return Secure; }
         }
-
-        public bool IsDeviceSecure
-        {
-            get { return Secure; }
-        }
-
-        public bool IsKeyguardLocked
-        {
-            get { return false; }
-        }
     }
 
     public enum NotificationImportance
@@ -64,8 +54,6 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
-        public string ChannelId { get; set; }
-
         public string Title { get; set; }
 
         public string Text { get; set; }
@@ -131,38 +119,5 @@ namespace Android.App
         UpdateCurrent = 134217728,
         Immutable = 67108864,
         Mutable = 33554432
-    }
-
-    public sealed class PendingIntent : Java.Lang.Object
-    {
-        private PendingIntent(Context context, Intent intent)
-        {
-            Context = context;
-            Intent = intent;
-        }
-
-        public Context Context { get; }
-
-        public Intent Intent { get; }
-
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-        {
-            return new PendingIntent(context, intent);
-        }
-
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-        {
-            return new PendingIntent(context, intent);
-        }
-
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-        {
-            return new PendingIntent(context, intent);
-        }
-
-        public void Send()
-        {
-            Context.StartActivity(Intent);
-        }
     }
 }

@@ -9,9 +9,7 @@ namespace Android.Content
     /// <summary>Resolves file:// URIs and content:// URIs that carry a file (Uri.FilePath) to the files on disk.</summary>
     public class ContentResolver : Java.Lang.Object
     {
-        public const string SchemeContent = "content";
         public const string SchemeFile = "file";
-        public const string SchemeAndroidResource = "android.resource";
 
         internal static readonly ContentResolver Instance = new ContentResolver();
 
@@ -61,17 +59,6 @@ namespace Android.Content
             return System.IO.File.OpenRead(path);
         }
 
-        public System.IO.Stream OpenOutputStream(Android.Net.Uri uri)
-        {
-            string path = FilePathOf(uri);
-            if (path == null)
-            {
-                throw new Java.IO.FileNotFoundException("No content provider: " + uri);
-            }
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
-            return System.IO.File.Create(path);
-        }
-
         public string GetType(Android.Net.Uri uri)
         {
             string path = FilePathOf(uri) ?? uri?.Path;
@@ -112,14 +99,6 @@ namespace Android.Content
             }
             return 0;
         }
-
-        public void TakePersistableUriPermission(Android.Net.Uri uri, ActivityFlags modeFlags)
-        {
-        }
-
-        public void NotifyChange(Android.Net.Uri uri, Android.Database.ContentObserver observer)
-        {
-        }
     }
 
     public static class ContentUris
@@ -127,11 +106,6 @@ namespace Android.Content
         public static Android.Net.Uri WithAppendedId(Android.Net.Uri contentUri, long id)
         {
             return Android.Net.Uri.Parse(contentUri.ToString().TrimEnd('/') + "/" + id);
-        }
-
-        public static long ParseId(Android.Net.Uri contentUri)
-        {
-            return long.TryParse(contentUri.LastPathSegment, out long id) ? id : -1;
         }
     }
 
@@ -152,11 +126,6 @@ namespace Android.Content
         public void Put(string key, long value)
         {
             values[key] = value;
-        }
-
-        public string GetAsString(string key)
-        {
-            return values.TryGetValue(key, out object value) ? value?.ToString() : null;
         }
     }
 
@@ -192,16 +161,6 @@ namespace Android.Content
             return new ClipData(label, new[] { "text/plain" }, new Item(text));
         }
 
-        public static ClipData NewUri(ContentResolver resolver, string label, Android.Net.Uri uri)
-        {
-            return new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
-        }
-
-        public static ClipData NewRawUri(string label, Android.Net.Uri uri)
-        {
-            return new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
-        }
-
         public class Item : Java.Lang.Object
         {
             public Item(string text)
@@ -227,11 +186,6 @@ namespace Android.Content
         internal static readonly ClipboardManager Instance = new ClipboardManager();
 
         public ClipData PrimaryClip { get; set; }
-
-        public bool HasPrimaryClip
-        {
-            get { return PrimaryClip != null; }
-        }
 
         public string Text
         {

@@ -23,25 +23,15 @@ namespace Android.Content
 
     public abstract class Context : Java.Lang.Object
     {
-        public const string AccessibilityService = "accessibility";
-        public const string ActivityService = "activity";
-        public const string AlarmService = "alarm";
-        public const string AudioService = "audio";
         public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
-        public const string DownloadService = "download";
         public const string FingerprintService = "fingerprint";
         public const string InputMethodService = "input_method";
         public const string KeyguardService = "keyguard";
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
         public const string NotificationService = "notification";
-        public const string PowerService = "power";
-        public const string TelephonyService = "phone";
-        public const string VibratorService = "vibrator";
-        public const string WifiService = "wifi";
         public const string WindowService = "window";
-        public const string CameraService = "camera";
 
         private static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> Receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
         private readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
@@ -104,16 +94,6 @@ namespace Android.Content
             get { return Folder("files"); }
         }
 
-        public virtual Java.IO.File CacheDir
-        {
-            get { return Folder("cache"); }
-        }
-
-        public virtual Java.IO.File ExternalCacheDir
-        {
-            get { return Folder("external", "cache"); }
-        }
-
         public virtual Java.IO.File DataDir
         {
             get { return Folder(); }
@@ -127,27 +107,6 @@ namespace Android.Content
         public virtual Java.IO.File[] GetExternalFilesDirs(string type)
         {
             return new[] { GetExternalFilesDir(type) };
-        }
-
-        public virtual Java.IO.File GetDir(string name, FileCreationMode mode)
-        {
-            return Folder("app_" + name);
-        }
-
-        public virtual Java.IO.File GetDatabasePath(string name)
-        {
-            return new Java.IO.File(Folder("databases"), name);
-        }
-
-        public virtual System.IO.Stream OpenFileOutput(string name, FileCreationMode mode)
-        {
-            string path = System.IO.Path.Combine(FilesDir.AbsolutePath, name);
-            return new System.IO.FileStream(path, mode == FileCreationMode.Append ? System.IO.FileMode.Append : System.IO.FileMode.Create);
-        }
-
-        public virtual System.IO.Stream OpenFileInput(string name)
-        {
-            return System.IO.File.OpenRead(System.IO.Path.Combine(FilesDir.AbsolutePath, name));
         }
 
         public virtual bool DeleteFile(string name)
@@ -232,11 +191,6 @@ namespace Android.Content
             return Android.Content.PM.PackageManager.Instance.CheckPermission(permission, PackageName);
         }
 
-        public virtual Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission)
-        {
-            return CheckSelfPermission(permission);
-        }
-
         public virtual void StartActivity(Intent intent)
         {
             Android.App.ActivityStack.Start(this, intent, -1, null);
@@ -256,16 +210,6 @@ namespace Android.Content
         {
             Android.App.Service.StartFromIntent(this, service);
             return service?.Component;
-        }
-
-        public virtual ComponentName StartForegroundService(Intent service)
-        {
-            return StartService(service);
-        }
-
-        public virtual bool StopService(Intent service)
-        {
-            return Android.App.Service.StopFromIntent(service);
         }
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
@@ -288,23 +232,6 @@ namespace Android.Content
             }
         }
 
-        /// <summary>The receivers registered now (stand-in helper).</summary>
-        public static IList<BroadcastReceiver> RegisteredReceivers
-        {
-            get
-            {
-                lock (Receivers)
-                {
-                    return Receivers.ConvertAll(pair => pair.Key);
-                }
-            }
-        }
-
-        public virtual void SendBroadcast(Intent intent)
-        {
-            SendBroadcastFrom(this, intent);
-        }
-
         /// <summary>Delivers a broadcast on the main queue to each registered receiver whose filter matches.</summary>
         public static void SendBroadcastFrom(Context context, Intent intent)
         {
@@ -321,11 +248,6 @@ namespace Android.Content
                     Android.OS.MainThreadQueue.Post(() => receiver.OnReceive(context ?? Android.App.Application.Context, intent));
                 }
             }
-        }
-
-        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
-        {
-            return SharedPreferences.Get(name);
         }
 
         public string GetString(int resId)
@@ -356,10 +278,6 @@ namespace Android.Content
         public Android.Graphics.Drawables.Drawable GetDrawable(int id)
         {
             return Resources.GetDrawable(id, Theme);
-        }
-
-        public virtual void SetTheme(int resid)
-        {
         }
 
         public virtual Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs)
@@ -398,11 +316,6 @@ namespace Android.Content
         public virtual Context BaseContext
         {
             get { return baseContext ?? this; }
-        }
-
-        protected virtual void AttachBaseContext(Context @base)
-        {
-            baseContext = @base;
         }
     }
 }

@@ -46,27 +46,15 @@ namespace Android.Content
     {
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionEdit = "android.intent.action.EDIT";
         public const string ActionPick = "android.intent.action.PICK";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
-        public const string ActionDial = "android.intent.action.DIAL";
-        public const string ActionCall = "android.intent.action.CALL";
         public const string ActionChooser = "android.intent.action.CHOOSER";
-        public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
-        public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
         public const string CategoryHome = "android.intent.category.HOME";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string ExtraStream = "android.intent.extra.STREAM";
-        public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraTitle = "android.intent.extra.TITLE";
         public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
         public const string ExtraLocalOnly = "android.intent.extra.LOCAL_ONLY";
@@ -212,21 +200,10 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetPackage(string packageName)
-        {
-            Package = packageName;
-            return this;
-        }
-
         public Intent AddCategory(string category)
         {
             categories.Add(category);
             return this;
-        }
-
-        public bool HasCategory(string category)
-        {
-            return categories.Contains(category);
         }
 
         public Intent SetClass(Context packageContext, Type type)
@@ -239,26 +216,6 @@ namespace Android.Content
         public Intent SetClass(Context packageContext, Java.Lang.Class cls)
         {
             return SetClass(packageContext, cls.Type);
-        }
-
-        public Intent SetComponent(ComponentName component)
-        {
-            Component = component;
-            return this;
-        }
-
-        public Intent SetClassName(Context packageContext, string className)
-        {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var t = assembly.GetType(className, false, true);
-                if (t != null)
-                {
-                    return SetClass(packageContext, t);
-                }
-            }
-            Component = new ComponentName(packageContext?.PackageName, className);
-            return this;
         }
 
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
@@ -288,12 +245,6 @@ namespace Android.Content
             return ExtrasBundle != null && ExtrasBundle.ContainsKey(name);
         }
 
-        public Intent RemoveExtra(string name)
-        {
-            ExtrasBundle?.Remove(name);
-            return this;
-        }
-
         public Intent PutExtras(Bundle extras)
         {
             EnsureExtras().PutAll(extras);
@@ -303,12 +254,6 @@ namespace Android.Content
         public Intent PutExtras(Intent src)
         {
             EnsureExtras().PutAll(src?.Extras);
-            return this;
-        }
-
-        public Intent ReplaceExtras(Bundle extras)
-        {
-            ExtrasBundle = extras == null ? null : new Bundle(extras);
             return this;
         }
 
@@ -418,16 +363,6 @@ namespace Android.Content
             return Put(name, value == null ? null : new List<string>(value));
         }
 
-        public Intent PutIntegerArrayListExtra(string name, IList<Java.Lang.Integer> value)
-        {
-            return Put(name, value);
-        }
-
-        public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value)
-        {
-            return Put(name, value);
-        }
-
         public string GetStringExtra(string name)
         {
             object value = Get(name);
@@ -452,41 +387,9 @@ namespace Android.Content
             return value is bool b ? b : defaultValue;
         }
 
-        public double GetDoubleExtra(string name, double defaultValue)
-        {
-            object value = Get(name);
-            return value is double d ? d : defaultValue;
-        }
-
-        public float GetFloatExtra(string name, float defaultValue)
-        {
-            object value = Get(name);
-            return value is float f ? f : defaultValue;
-        }
-
-        public string[] GetStringArrayExtra(string name)
-        {
-            return Get(name) as string[];
-        }
-
-        public int[] GetIntArrayExtra(string name)
-        {
-            return Get(name) as int[];
-        }
-
-        public byte[] GetByteArrayExtra(string name)
-        {
-            return Get(name) as byte[];
-        }
-
         public IList<string> GetStringArrayListExtra(string name)
         {
             return Get(name) as IList<string>;
-        }
-
-        public Bundle GetBundleExtra(string name)
-        {
-            return Get(name) as Bundle;
         }
 
         public Java.Lang.Object GetParcelableExtra(string name)
@@ -502,17 +405,6 @@ namespace Android.Content
         public IList<IParcelable> GetParcelableArrayListExtra(string name)
         {
             return Get(name) as IList<IParcelable>;
-        }
-
-        public Java.IO.ISerializable GetSerializableExtra(string name)
-        {
-            return Get(name) as Java.IO.ISerializable;
-        }
-
-        public Java.Lang.ICharSequence GetCharSequenceExtra(string name)
-        {
-            string s = GetStringExtra(name);
-            return s == null ? null : new Java.Lang.String(s);
         }
 
         public override string ToString()
@@ -544,11 +436,6 @@ namespace Android.Content
         public string PackageName { get; }
 
         public string ClassName { get; }
-
-        public string ShortClassName
-        {
-            get { return ClassName; }
-        }
 
         public string FlattenToString()
         {
@@ -595,21 +482,6 @@ namespace Android.Content
             categories.Add(category);
         }
 
-        public bool HasAction(string action)
-        {
-            return actions.Contains(action);
-        }
-
-        public int CountActions()
-        {
-            return actions.Count;
-        }
-
-        public string GetAction(int index)
-        {
-            return actions[index];
-        }
-
         public bool Matches(Intent intent)
         {
             return intent != null && (actions.Count == 0 || actions.Contains(intent.Action));
@@ -631,15 +503,6 @@ namespace Android.Content
         public int ResultCode { get; set; }
 
         public string ResultData { get; set; }
-
-        public bool IsOrderedBroadcast
-        {
-            get { return false; }
-        }
-
-        public void AbortBroadcast()
-        {
-        }
     }
 
     public class ActivityNotFoundException : Java.Lang.RuntimeException

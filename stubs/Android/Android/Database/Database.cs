@@ -214,20 +214,11 @@ namespace Android.Database
             cursor.MoveToPosition(start);
             return sb.ToString();
         }
-
-        public static string SqlEscapeString(string value)
-        {
-            return "'" + (value ?? string.Empty).Replace("'", "''") + "'";
-        }
     }
 
     public abstract class ContentObserver : Java.Lang.Object
     {
         protected ContentObserver(Android.OS.Handler handler)
-        {
-        }
-
-        public virtual void OnChange(bool selfChange)
         {
         }
     }

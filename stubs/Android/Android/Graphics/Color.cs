@@ -117,31 +117,6 @@ namespace Android.Graphics
             return new Color(red, green, blue);
         }
 
-        public static Color Argb(int alpha, int red, int green, int blue)
-        {
-            return new Color(red, green, blue, alpha);
-        }
-
-        public static int GetRedComponent(int color)
-        {
-            return (color >> 16) & 0xFF;
-        }
-
-        public static int GetGreenComponent(int color)
-        {
-            return (color >> 8) & 0xFF;
-        }
-
-        public static int GetBlueComponent(int color)
-        {
-            return color & 0xFF;
-        }
-
-        public static int GetAlphaComponent(int color)
-        {
-            return (color >> 24) & 0xFF;
-        }
-
         public static Color Black
         {
             get { return new Color(0xFF000000u); }
@@ -172,24 +147,9 @@ namespace Android.Graphics
             get { return new Color(0xFF888888u); }
         }
 
-        public static Color DarkGray
-        {
-            get { return new Color(0xFF444444u); }
-        }
-
-        public static Color LightGray
-        {
-            get { return new Color(0xFFCCCCCCu); }
-        }
-
         public static Color Yellow
         {
             get { return new Color(0xFFFFFF00u); }
-        }
-
-        public static Color Orange
-        {
-            get { return new Color(0xFFFFA500u); }
         }
 
         public static Color Transparent

@@ -6,24 +6,9 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
     {
-        public virtual int IntrinsicWidth
-        {
-            get { return -1; }
-        }
-
-        public virtual int IntrinsicHeight
-        {
-            get { return -1; }
-        }
-
         public int Alpha { get; set; } = 255;
 
         public Rect Bounds { get; set; } = new Rect();
-
-        public void SetBounds(int left, int top, int right, int bottom)
-        {
-            Bounds = new Rect(left, top, right, bottom);
-        }
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode)
         {
@@ -35,19 +20,6 @@ namespace Android.Graphics.Drawables
 
         public void ClearColorFilter()
         {
-        }
-
-        public void SetTint(int tintColor)
-        {
-        }
-
-        public void SetTintList(Android.Content.Res.ColorStateList tint)
-        {
-        }
-
-        public virtual Drawable Mutate()
-        {
-            return this;
         }
 
         public virtual void Draw(Canvas canvas)
@@ -150,10 +122,6 @@ namespace Android.Graphics.Drawables
             CornerRadius = radius;
         }
 
-        public void SetCornerRadii(float[] radii)
-        {
-        }
-
         public void SetStroke(int width, Color color)
         {
             StrokeWidth = width;
@@ -164,11 +132,6 @@ namespace Android.Graphics.Drawables
         {
             StrokeWidth = width;
             StrokeColor = new Color(colorStateList?.DefaultColor ?? 0);
-        }
-
-        public void SetShape(ShapeType shape)
-        {
-            Shape = shape;
         }
     }
 

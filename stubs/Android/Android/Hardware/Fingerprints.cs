@@ -91,10 +91,6 @@ namespace Android.Hardware.Fingerprints
             {
             }
 
-            public virtual void OnAuthenticationHelp(FingerprintState helpCode, Java.Lang.ICharSequence helpString)
-            {
-            }
-
             public virtual void OnAuthenticationSucceeded(AuthenticationResult result)
             {
             }

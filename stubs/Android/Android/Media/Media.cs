@@ -11,11 +11,6 @@ namespace Android.Media
         {
             return System.IO.File.Exists(filePath) ? Bitmap.CreateBitmap(96, 96, Bitmap.Config.Argb8888) : null;
         }
-
-        public static Bitmap ExtractThumbnail(Bitmap source, int width, int height)
-        {
-            return source == null ? null : Bitmap.CreateScaledBitmap(source, width, height, true);
-        }
     }
 
     public enum Orientation
@@ -29,8 +24,6 @@ namespace Android.Media
 
     public class ExifInterface : Java.Lang.Object
     {
-        public const string TagOrientation = "Orientation";
-
         public ExifInterface(string filename)
         {
         }
@@ -38,39 +31,14 @@ namespace Android.Media
         public ExifInterface(System.IO.Stream stream)
         {
         }
-
-        public int GetAttributeInt(string tag, int defaultValue)
-        {
-            return defaultValue;
-        }
-
-        public string GetAttribute(string tag)
-        {
-            return null;
-        }
-
-        public void SetAttribute(string tag, string value)
-        {
-        }
-
-        public void SaveAttributes()
-        {
-        }
     }
 
     public static class MediaScannerConnection
     {
-        public static void ScanFile(Context context, string[] paths, string[] mimeTypes, object callback)
-        {
-        }
     }
 
     public class MediaPlayer : Java.Lang.Object
     {
-        public void SetDataSource(string path)
-        {
-        }
-
         public void Prepare()
         {
         }

@@ -21,28 +21,13 @@ namespace Android.Net
 
         public string Authority { get; private set; }
 
-        public string EncodedAuthority
-        {
-            get { return Authority; }
-        }
-
         public string Host { get; private set; }
 
         public int Port { get; private set; } = -1;
 
         public string Path { get; private set; }
 
-        public string EncodedPath
-        {
-            get { return Path == null ? null : string.Join("/", Array.ConvertAll(Path.Split('/'), System.Uri.EscapeDataString)); }
-        }
-
         public string Query { get; private set; }
-
-        public string EncodedQuery
-        {
-            get { return Query; }
-        }
 
         public string Fragment { get; private set; }
 
@@ -50,16 +35,6 @@ namespace Android.Net
 
         /// <summary>Where this URI's content is on disk, when known (stand-in helper).</summary>
         public string FilePath { get; set; }
-
-        public bool IsAbsolute
-        {
-            get { return Scheme != null; }
-        }
-
-        public bool IsRelative
-        {
-            get { return Scheme == null; }
-        }
 
         public IList<string> PathSegments
         {
@@ -89,24 +64,6 @@ namespace Android.Net
         public string GetPath()
         {
             return Path;
-        }
-
-        public string GetQueryParameter(string key)
-        {
-            if (Query == null)
-            {
-                return null;
-            }
-            foreach (var pair in Query.Split('&'))
-            {
-                int eq = pair.IndexOf('=');
-                string k = eq < 0 ? pair : pair.Substring(0, eq);
-                if (System.Uri.UnescapeDataString(k) == key)
-                {
-                    return eq < 0 ? string.Empty : System.Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
-                }
-            }
-            return null;
         }
 
         private void ParseParts(string s)
@@ -171,16 +128,6 @@ namespace Android.Net
             return uri;
         }
 
-        public static Uri FromParts(string scheme, string ssp, string fragment)
-        {
-            return new Uri(scheme + ":" + ssp + (fragment == null ? string.Empty : "#" + fragment));
-        }
-
-        public static Uri WithAppendedPath(Uri baseUri, string pathSegment)
-        {
-            return new Uri(baseUri.ToString().TrimEnd('/') + "/" + System.Uri.EscapeDataString(pathSegment));
-        }
-
         public static string Encode(string s)
         {
             return s == null ? null : System.Uri.EscapeDataString(s);
@@ -189,11 +136,6 @@ namespace Android.Net
         public static string Decode(string s)
         {
             return s == null ? null : System.Uri.UnescapeDataString(s);
-        }
-
-        public Builder BuildUpon()
-        {
-            return new Builder(value);
         }
 
         public override string ToString()
@@ -257,18 +199,6 @@ namespace Android.Net
                 return this;
             }
 
-            public Builder AppendPath(string segment)
-            {
-                path = path.TrimEnd('/') + "/" + System.Uri.EscapeDataString(segment);
-                return this;
-            }
-
-            public Builder AppendQueryParameter(string key, string value)
-            {
-                query.Add(System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value ?? string.Empty));
-                return this;
-            }
-
             public Uri Build()
             {
                 string s = (scheme == null ? string.Empty : scheme + ":") + (authority == null ? string.Empty : "//" + authority) + path + (query.Count == 0 ? string.Empty : "?" + string.Join("&", query));
@@ -305,21 +235,6 @@ namespace Android.Net
                 }
             }
         }
-
-        public NetworkInfo ActiveNetworkInfo
-        {
-            get { return connected ? new NetworkInfo() : null; }
-        }
-
-        public Network ActiveNetwork
-        {
-            get { return connected ? new Network() : null; }
-        }
-
-        public NetworkCapabilities GetNetworkCapabilities(Network network)
-        {
-            return network == null ? null : new NetworkCapabilities();
-        }
     }
 
     public class Network : Java.Lang.Object
@@ -328,15 +243,6 @@ namespace Android.Net
 
     public class NetworkCapabilities : Java.Lang.Object
     {
-        public bool HasTransport(TransportType transportType)
-        {
-            return transportType == TransportType.Wifi;
-        }
-
-        public bool HasCapability(NetCapability capability)
-        {
-            return true;
-        }
     }
 
     public enum TransportType
@@ -356,16 +262,6 @@ namespace Android.Net
     public class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected
-        {
-            get { return ConnectivityManager.IsConnected; }
-        }
-
-        public bool IsConnectedOrConnecting
-        {
-            get { return ConnectivityManager.IsConnected; }
-        }
-
-        public bool IsAvailable
         {
             get { return ConnectivityManager.IsConnected; }
         }

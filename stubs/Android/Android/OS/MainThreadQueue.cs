@@ -110,12 +110,6 @@ namespace Android.OS
             get { lock (Gate) { return Messages.Count; } }
         }
 
-        /// <summary>Number of messages due now.</summary>
-        public static int DueCount
-        {
-            get { lock (Gate) { return Messages.FindAll(m => m.When <= now).Count; } }
-        }
-
         /// <summary>When the next waiting message is due, or null.</summary>
         public static long? NextDue
         {
@@ -290,11 +284,6 @@ namespace Android.OS
                     throw new System.Reflection.TargetInvocationException(error);
                 }
             }
-        }
-
-        public override SynchronizationContext CreateCopy()
-        {
-            return this;
         }
     }
 }

@@ -46,11 +46,6 @@ namespace Android.OS
             get { return values.Count == 0; }
         }
 
-        public ICollection<string> KeySet()
-        {
-            return new List<string>(values.Keys);
-        }
-
         public bool ContainsKey(string key)
         {
             return key != null && values.ContainsKey(key);
@@ -141,11 +136,6 @@ namespace Android.OS
             return value is long l ? l : value is int i ? i : defaultValue;
         }
 
-        public void PutDouble(string key, double value)
-        {
-            values[key] = value;
-        }
-
         public double GetDouble(string key)
         {
             object value = GetValue(key);
@@ -179,69 +169,9 @@ namespace Android.OS
             return value is bool b ? b : defaultValue;
         }
 
-        public void PutStringArray(string key, string[] value)
-        {
-            values[key] = value;
-        }
-
         public string[] GetStringArray(string key)
         {
             return GetValue(key) as string[];
-        }
-
-        public void PutStringArrayList(string key, IList<string> value)
-        {
-            values[key] = value == null ? null : new List<string>(value);
-        }
-
-        public IList<string> GetStringArrayList(string key)
-        {
-            return GetValue(key) as IList<string>;
-        }
-
-        public void PutIntArray(string key, int[] value)
-        {
-            values[key] = value;
-        }
-
-        public int[] GetIntArray(string key)
-        {
-            return GetValue(key) as int[];
-        }
-
-        public void PutBundle(string key, Bundle value)
-        {
-            values[key] = value;
-        }
-
-        public Bundle GetBundle(string key)
-        {
-            return GetValue(key) as Bundle;
-        }
-
-        public void PutParcelable(string key, IParcelable value)
-        {
-            values[key] = value;
-        }
-
-        public Java.Lang.Object GetParcelable(string key)
-        {
-            return GetValue(key) as Java.Lang.Object;
-        }
-
-        public void PutSerializable(string key, Java.IO.ISerializable value)
-        {
-            values[key] = value;
-        }
-
-        public Java.IO.ISerializable GetSerializable(string key)
-        {
-            return GetValue(key) as Java.IO.ISerializable;
-        }
-
-        public void PutCharSequence(string key, Java.Lang.ICharSequence value)
-        {
-            values[key] = value?.ToString();
         }
     }
 
@@ -262,11 +192,6 @@ namespace Android.OS
             get { return Main; }
         }
 
-        public static Looper MyLooper()
-        {
-            return MainThreadQueue.IsMainThread || MainThreadQueue.MainThread == null ? Main : null;
-        }
-
         public static void Prepare()
         {
         }
@@ -279,22 +204,11 @@ namespace Android.OS
         {
             get { return new Java.Lang.Thread(); }
         }
-
-        public bool IsCurrentThread
-        {
-            get { return MainThreadQueue.IsMainThread; }
-        }
     }
 
     public class Message : Java.Lang.Object
     {
         public int What { get; set; }
-
-        public int Arg1 { get; set; }
-
-        public int Arg2 { get; set; }
-
-        public Java.Lang.Object Obj { get; set; }
 
         public Bundle Data { get; set; }
     }
@@ -364,23 +278,6 @@ namespace Android.OS
             MainThreadQueue.Remove(action);
         }
 
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token)
-        {
-            MainThreadQueue.Remove(token ?? (object)this);
-        }
-
-        public bool SendEmptyMessage(int what)
-        {
-            return SendMessage(new Message { What = what });
-        }
-
-        public bool SendEmptyMessageDelayed(int what, long delayMillis)
-        {
-            var message = new Message { What = what };
-            MainThreadQueue.PostDelayed(() => DispatchMessage(message), delayMillis, this);
-            return true;
-        }
-
         public bool SendMessage(Message message)
         {
             MainThreadQueue.Post(() => DispatchMessage(message), this);
@@ -432,12 +329,8 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Manufacturer { get; set; } = "Stand-in";
         public static string Model { get; set; } = "Device";
-        public static string Brand { get; set; } = "Stand-in";
         public static string Device { get; set; } = "standin";
-        public static string Product { get; set; } = "standin";
-        public static string Serial { get; set; } = "0000";
         public static string Id { get; set; } = "STANDIN";
 
         public static class VERSION
@@ -445,11 +338,6 @@ namespace Android.OS
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.P;
 
             public static string Release { get; set; } = "9";
-
-            public static string Sdk
-            {
-                get { return ((int)SdkInt).ToString(); }
-            }
         }
     }
 
@@ -458,11 +346,6 @@ namespace Android.OS
         public const string MediaMounted = "mounted";
 
         public static string DirectoryPictures = "Pictures";
-        public static string DirectoryDownloads = "Download";
-        public static string DirectoryDocuments = "Documents";
-        public static string DirectoryDcim = "DCIM";
-        public static string DirectoryMovies = "Movies";
-        public static string DirectoryMusic = "Music";
 
         public static Java.IO.File ExternalStorageDirectory
         {
@@ -473,33 +356,11 @@ namespace Android.OS
                 return dir;
             }
         }
-
-        public static string ExternalStorageState
-        {
-            get { return MediaMounted; }
-        }
-
-        public static Java.IO.File DataDirectory
-        {
-            get { return new Java.IO.File(Android.App.Application.DataFolder); }
-        }
-
-        public static Java.IO.File GetExternalStoragePublicDirectory(string type)
-        {
-            var dir = new Java.IO.File(System.IO.Path.Combine(ExternalStorageDirectory.AbsolutePath, type ?? string.Empty));
-            dir.Mkdirs();
-            return dir;
-        }
     }
 
     public static class SystemClock
     {
         public static long ElapsedRealtime()
-        {
-            return MainThreadQueue.Now;
-        }
-
-        public static long UptimeMillis()
         {
             return MainThreadQueue.Now;
         }
@@ -522,24 +383,6 @@ namespace Android.OS
             {
                 IsCanceled = true;
                 CancelEvent?.Invoke(this, EventArgs.Empty);
-            }
-        }
-    }
-
-    public class StrictMode
-    {
-        public static void SetVmPolicy(VmPolicy policy)
-        {
-        }
-
-        public sealed class VmPolicy : Java.Lang.Object
-        {
-            public sealed class Builder : Java.Lang.Object
-            {
-                public VmPolicy Build()
-                {
-                    return new VmPolicy();
-                }
             }
         }
     }

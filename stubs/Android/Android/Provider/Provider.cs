@@ -18,8 +18,6 @@ namespace Android.Provider
         public const string ActionVideoCapture = "android.media.action.VIDEO_CAPTURE";
         public const string ExtraOutput = "output";
         public const string ExtraDurationLimit = "android.intent.extra.durationLimit";
-        public const string ExtraVideoQuality = "android.intent.extra.videoQuality";
-        public const string ExtraSizeLimit = "android.intent.extra.sizeLimit";
         public const string Authority = "media";
 
         public static class IOpenableColumns
@@ -28,22 +26,11 @@ namespace Android.Provider
             public const string Size = "_size";
         }
 
-        public static class MediaColumns
-        {
-            public const string Data = "_data";
-            public const string DisplayName = "_display_name";
-            public const string MimeType = "mime_type";
-            public const string Size = "_size";
-            public const string Title = "title";
-            public const string DateAdded = "date_added";
-        }
-
         public static class Images
         {
             public static class Media
             {
                 public static readonly Android.Net.Uri ExternalContentUri = Android.Net.Uri.Parse("content://media/external/images/media");
-                public static readonly Android.Net.Uri InternalContentUri = Android.Net.Uri.Parse("content://media/internal/images/media");
 
                 public static class InterfaceConsts
                 {
@@ -54,8 +41,6 @@ namespace Android.Provider
                     public const string Size = "_size";
                     public const string Title = "title";
                     public const string DateAdded = "date_added";
-                    public const string DateTaken = "datetaken";
-                    public const string BucketDisplayName = "bucket_display_name";
                 }
 
                 public static Bitmap GetBitmap(ContentResolver cr, Android.Net.Uri url)
@@ -80,11 +65,6 @@ namespace Android.Provider
                     ContentResolver.RegisterContentFile(uri, path);
                     return uri.ToString();
                 }
-            }
-
-            public static class Thumbnails
-            {
-                public static readonly Android.Net.Uri ExternalContentUri = Android.Net.Uri.Parse("content://media/external/images/thumbnails");
             }
         }
 
@@ -127,20 +107,7 @@ namespace Android.Provider
             {
                 return Android.Net.Uri.Parse("content://media/" + volumeName + "/file");
             }
-
-            public static class FileColumns
-            {
-                public const string Data = "_data";
-                public const string MediaType = "media_type";
-                public const string MimeType = "mime_type";
-            }
         }
-    }
-
-    public static class OpenableColumns
-    {
-        public const string DisplayName = "_display_name";
-        public const string Size = "_size";
     }
 
     public interface IOpenableColumns
@@ -151,8 +118,6 @@ namespace Android.Provider
 
     public static class DocumentsContract
     {
-        public const string ExtraInitialUri = "android.provider.extra.INITIAL_URI";
-
         /// <summary>A URI made by the documents provider: content://com.android.*.documents/document/&lt;id&gt;.</summary>
         public static bool IsDocumentUri(Context context, Android.Net.Uri uri)
         {
@@ -169,26 +134,14 @@ namespace Android.Provider
             return segments[1];
         }
 
-        public static Android.Net.Uri BuildDocumentUri(string authority, string documentId)
-        {
-            return Android.Net.Uri.Parse("content://" + authority + "/document/" + Android.Net.Uri.Encode(documentId));
-        }
-
         public static class Document
         {
-            public const string ColumnDisplayName = "_display_name";
-            public const string ColumnMimeType = "mime_type";
-            public const string ColumnSize = "_size";
         }
     }
 
     public static class Settings
     {
         public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-        public const string ActionSettings = "android.settings.SETTINGS";
-        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
-        public const string ActionWirelessSettings = "android.settings.WIRELESS_SETTINGS";
-        public const string ActionSecuritySettings = "android.settings.SECURITY_SETTINGS";
 
         public static class Secure
         {

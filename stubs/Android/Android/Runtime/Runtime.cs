@@ -45,8 +45,6 @@ namespace Android.Runtime
         public string Connector { get; set; }
 
         public bool DoNotGenerateAcw { get; set; }
-
-        public int ApiSince { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
@@ -78,14 +76,6 @@ namespace Android.Runtime
                 return inner;
             }
             throw new InvalidCastException("Unable to convert instance of type '" + instance.GetType().FullName + "' to type '" + typeof(TResult).FullName + "'.");
-        }
-    }
-
-    public static class JNIEnv
-    {
-        public static IntPtr Handle
-        {
-            get { return IntPtr.Zero; }
         }
     }
 

@@ -12,15 +12,6 @@ namespace Android.Security.Keystore
         Verify = 8
     }
 
-    public static class KeyProperties
-    {
-        public const string KeyAlgorithmAes = "AES";
-        public const string BlockModeCbc = "CBC";
-        public const string BlockModeGcm = "GCM";
-        public const string EncryptionPaddingPkcs7 = "PKCS7Padding";
-        public const string EncryptionPaddingNone = "NoPadding";
-    }
-
     public class KeyPermanentlyInvalidatedException : Java.Lang.Exception
     {
     }
@@ -67,16 +58,6 @@ namespace Android.Security.Keystore
             public Builder SetUserAuthenticationRequired(bool required)
             {
                 spec.IsUserAuthenticationRequired = required;
-                return this;
-            }
-
-            public Builder SetKeySize(int keySize)
-            {
-                return this;
-            }
-
-            public Builder SetRandomizedEncryptionRequired(bool required)
-            {
                 return this;
             }
 

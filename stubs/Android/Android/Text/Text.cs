@@ -386,18 +386,6 @@ namespace Android.Text
             return a == b;
         }
 
-        public static bool IsDigitsOnly(string str)
-        {
-            foreach (char c in str ?? string.Empty)
-            {
-                if (!char.IsDigit(c))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
         public enum TruncateAt
         {
             Start = 0,
@@ -420,11 +408,6 @@ namespace Android.Text
         public static ISpanned FromHtml(string source, FromHtmlOptions flags)
         {
             return new SpannedHtml(source);
-        }
-
-        public static string ToHtml(ISpanned text)
-        {
-            return System.Net.WebUtility.HtmlEncode(text?.ToString());
         }
     }
 
@@ -556,18 +539,6 @@ namespace Android.Text.Util
         PhoneNumbers = 4,
         MapAddresses = 8,
         All = 15
-    }
-
-    public static class Linkify
-    {
-        public static bool AddLinks(Android.Widget.TextView text, MatchOptions mask)
-        {
-            if (text != null)
-            {
-                text.AutoLinkMask = mask;
-            }
-            return true;
-        }
     }
 }
 

@@ -293,16 +293,6 @@ namespace Android.Util
         }
     }
 
-    public enum LogPriority
-    {
-        Verbose = 2,
-        Debug = 3,
-        Info = 4,
-        Warn = 5,
-        Error = 6,
-        Assert = 7
-    }
-
     /// <summary>Android's log: kept in <see cref="Lines"/> (and written to the debug output).</summary>
     public static class Log
     {
@@ -371,11 +361,6 @@ namespace Android.Util
         public static int Verbose(string tag, string msg)
         {
             return Write("V", tag, msg);
-        }
-
-        public static int Wtf(string tag, string msg)
-        {
-            return Write("F", tag, msg);
         }
 
         private static string SafeFormat(string format, object[] args)

@@ -147,28 +147,6 @@ namespace Android.Views
         BlockDescendants = 393216
     }
 
-    [Flags]
-    public enum SystemUiFlags
-    {
-        Visible = 0,
-        LowProfile = 1,
-        HideNavigation = 2,
-        Fullscreen = 4,
-        LayoutStable = 256,
-        LayoutHideNavigation = 512,
-        LayoutFullscreen = 1024,
-        Immersive = 2048,
-        ImmersiveSticky = 4096,
-        LightStatusBar = 8192
-    }
-
-    [Flags]
-    public enum StatusBarVisibility
-    {
-        Visible = 0,
-        Hidden = 1
-    }
-
     public enum MotionEventActions
     {
         Down = 0,
@@ -253,26 +231,10 @@ namespace Android.Views
         CollapseActionView = 8
     }
 
-    public enum MenuAppendFlags
-    {
-        None = 0,
-        AppendToGroup = 1
-    }
-
     public enum HapticFeedbackConstants
     {
         LongPress = 0,
         VirtualKey = 1,
         KeyboardTap = 3
-    }
-
-    public enum DragAction
-    {
-        Started = 1,
-        Location = 2,
-        Drop = 3,
-        Ended = 4,
-        Entered = 5,
-        Exited = 6
     }
 }

@@ -43,11 +43,6 @@ namespace Android.Views
             return new LayoutInflater(context ?? Android.App.Application.Context);
         }
 
-        public virtual LayoutInflater CloneInContext(Context newContext)
-        {
-            return new LayoutInflater(newContext);
-        }
-
         public View Inflate(int resource, ViewGroup root)
         {
             return Inflate(resource, root, root != null);
@@ -383,12 +378,7 @@ namespace Android
             public const int Empty = 16908292;
             public const int Title = 16908310;
             public const int Message = 16908299;
-            public const int Button1 = 16908313;
-            public const int Button2 = 16908314;
-            public const int Button3 = 16908315;
             public const int Icon = 16908294;
-            public const int Input = 16908297;
-            public const int Checkbox = 16908289;
             public const int Edit = 16908291;
         }
 
@@ -410,26 +400,18 @@ namespace Android
             public const int Transparent = 17170445;
             public const int White = 17170443;
             public const int Black = 17170444;
-            public const int DarkerGray = 17170432;
         }
 
         public static class Drawable
         {
-            public const int IcDialogAlert = 17301543;
-            public const int IcMenuCamera = 17301559;
         }
 
         public static class Attribute
         {
-            public const int SelectableItemBackground = 16843534;
-            public const int StateChecked = 16842912;
-            public const int StatePressed = 16842919;
-            public const int StateEnabled = 16842910;
         }
 
         public static class Style
         {
-            public const int ThemeHoloLightDialog = 16973935;
         }
 
         public static class String

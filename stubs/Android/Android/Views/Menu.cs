@@ -173,11 +173,6 @@ namespace Android.Views
     {
         public const int None = 0;
         public const int First = 1;
-        public const int CategoryAlternative = 262144;
-        public const int CategoryContainer = 65536;
-        public const int CategorySecondary = 196608;
-        public const int CategorySystem = 131072;
-        public const int FlagAppendToGroup = 1;
 
         private readonly List<MenuItem> items = new List<MenuItem>();
 

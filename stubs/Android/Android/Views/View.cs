@@ -40,7 +40,6 @@ namespace Android.Views
         private IOnFocusChangeListener focusChangeListener;
         private IOnKeyListener keyListener;
         private IOnScrollChangeListener scrollChangeListener;
-        private IOnLayoutChangeListener layoutChangeListener;
         private ViewStates visibility = ViewStates.Visible;
         private bool enabled = true;
         private bool clickable;
@@ -224,10 +223,6 @@ namespace Android.Views
 
         public bool Selected { get; set; }
 
-        public bool Activated { get; set; }
-
-        public bool Pressed { get; set; }
-
         public virtual float Alpha { get; set; } = 1f;
 
         public Java.Lang.Object Tag { get; set; }
@@ -307,8 +302,6 @@ namespace Android.Views
 
         public bool VerticalScrollBarEnabled { get; set; } = true;
 
-        public bool HorizontalScrollBarEnabled { get; set; } = true;
-
         public ScrollbarStyles ScrollBarStyle { get; set; }
 
         public virtual OverScrollMode OverScrollMode { get; set; }
@@ -321,15 +314,7 @@ namespace Android.Views
 
         public bool NestedScrollingEnabled { get; set; }
 
-        public bool SoundEffectsEnabled { get; set; } = true;
-
-        public bool HapticFeedbackEnabled { get; set; } = true;
-
         public bool KeepScreenOn { get; set; }
-
-        public bool FitsSystemWindows { get; set; }
-
-        public bool DrawingCacheEnabled { get; set; }
 
         public bool IsAttachedToWindow
         {
@@ -342,11 +327,6 @@ namespace Android.Views
         }
 
         private static readonly IBinder WindowTokenInstance = new Binder();
-
-        public IBinder ApplicationWindowToken
-        {
-            get { return WindowTokenInstance; }
-        }
 
         public Android.Content.Res.Resources Resources
         {
@@ -368,11 +348,6 @@ namespace Android.Views
         public static int GenerateViewId()
         {
             return 0x00F00000 + System.Threading.Interlocked.Increment(ref nextGeneratedId);
-        }
-
-        public Java.Lang.Object GetTag(int key)
-        {
-            return keyedTags.TryGetValue(key, out Java.Lang.Object value) ? value : null;
         }
 
         public void SetTag(int key, Java.Lang.Object tag)
@@ -432,11 +407,6 @@ namespace Android.Views
             return id == Id ? this : null;
         }
 
-        public View FindViewWithTag(Java.Lang.Object tag)
-        {
-            return FindViewWithTagTraversal(tag);
-        }
-
         protected internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag)
         {
             return tag != null && tag.Equals(Tag) ? this : null;
@@ -477,12 +447,6 @@ namespace Android.Views
             focusChangeListener = l;
         }
 
-        public IOnFocusChangeListener OnFocusChangeListener
-        {
-            get { return focusChangeListener; }
-            set { focusChangeListener = value; }
-        }
-
         public void SetOnKeyListener(IOnKeyListener l)
         {
             keyListener = l;
@@ -491,15 +455,6 @@ namespace Android.Views
         public void SetOnScrollChangeListener(IOnScrollChangeListener l)
         {
             scrollChangeListener = l;
-        }
-
-        public void AddOnLayoutChangeListener(IOnLayoutChangeListener l)
-        {
-            layoutChangeListener = l;
-        }
-
-        public void SetOnCreateContextMenuListener(IOnCreateContextMenuListener l)
-        {
         }
 
         public event EventHandler Click
@@ -646,11 +601,6 @@ namespace Android.Views
             return true;
         }
 
-        public virtual bool CallOnClick()
-        {
-            return PerformClick();
-        }
-
         /// <summary>A user's tap (stand-in helper): only on a shown, enabled view; touch listeners first, then the click.</summary>
         public virtual bool Tap()
         {
@@ -680,11 +630,6 @@ namespace Android.Views
                 RequestFocus();
             }
             return PerformClick();
-        }
-
-        public virtual bool PerformLongClick()
-        {
-            return longClickListener != null && longClickListener.OnLongClick(this);
         }
 
         public virtual bool OnTouchEvent(MotionEvent e)
@@ -758,11 +703,6 @@ namespace Android.Views
             return RequestFocus();
         }
 
-        public bool RequestFocusFromTouch()
-        {
-            return RequestFocus();
-        }
-
         public virtual void ClearFocus()
         {
             if (!hasFocus)
@@ -826,11 +766,6 @@ namespace Android.Views
             Background = background;
         }
 
-        public void SetBackground(Drawable background)
-        {
-            Background = background;
-        }
-
         public virtual void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left;
@@ -839,63 +774,18 @@ namespace Android.Views
             PaddingBottom = bottom;
         }
 
-        public virtual void SetPaddingRelative(int start, int top, int end, int bottom)
-        {
-            SetPadding(start, top, end, bottom);
-        }
-
         public void SetMinimumHeight(int minHeight)
         {
             MinimumHeight = minHeight;
-        }
-
-        public void SetMinimumWidth(int minWidth)
-        {
-            MinimumWidth = minWidth;
         }
 
         public void SetScrollContainer(bool isScrollContainer)
         {
         }
 
-        public void SetLayerType(LayerType layerType, Paint paint)
-        {
-        }
-
-        public void SetX(float x)
-        {
-            Left = (int)x;
-        }
-
-        public void SetY(float y)
-        {
-            Top = (int)y;
-        }
-
-        public virtual void Invalidate()
-        {
-        }
-
-        public virtual void PostInvalidate()
-        {
-        }
-
         public virtual void RequestLayout()
         {
             Parent?.RequestLayout();
-        }
-
-        public void ForceLayout()
-        {
-        }
-
-        public void BringToFront()
-        {
-        }
-
-        public bool PerformHapticFeedback(HapticFeedbackConstants feedbackConstant)
-        {
-            return true;
         }
 
         public void ScrollTo(int x, int y)
@@ -925,52 +815,12 @@ namespace Android.Views
             return false;
         }
 
-        public ViewPropertyAnimator Animate()
-        {
-            return new ViewPropertyAnimator(this);
-        }
-
-        public void StartAnimation(Android.Views.Animations.Animation animation)
-        {
-        }
-
-        public void ClearAnimation()
-        {
-        }
-
-        public Bitmap GetDrawingCache(bool autoScale)
-        {
-            return Bitmap.CreateBitmap(Math.Max(1, Width), Math.Max(1, Height), Bitmap.Config.Argb8888);
-        }
-
         public void GetLocationOnScreen(int[] outLocation)
         {
             if (outLocation != null && outLocation.Length >= 2)
             {
                 outLocation[0] = Left;
                 outLocation[1] = Top;
-            }
-        }
-
-        public void GetLocationInWindow(int[] outLocation)
-        {
-            GetLocationOnScreen(outLocation);
-        }
-
-        public bool GetGlobalVisibleRect(Rect r)
-        {
-            return IsShown;
-        }
-
-        public void GetHitRect(Rect outRect)
-        {
-        }
-
-        public void GetWindowVisibleDisplayFrame(Rect outRect)
-        {
-            if (outRect != null)
-            {
-                outRect.Set(0, 0, DisplayMetrics.Default.WidthPixels, DisplayMetrics.Default.HeightPixels);
             }
         }
 
@@ -1003,14 +853,9 @@ namespace Android.Views
             Height = b - t;
             OnLayout(true, l, t, r, b);
             LayoutChange?.Invoke(this, new LayoutChangeEventArgs(l, t, r, b, oldL, oldT, oldR, oldB));
-            layoutChangeListener?.OnLayoutChange(this, l, t, r, b, oldL, oldT, oldR, oldB);
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
-        {
-        }
-
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
         {
         }
 
@@ -1415,11 +1260,6 @@ namespace Android.Views
             {
                 return measureSpec & ~ModeMask;
             }
-
-            public static MeasureSpecMode GetMode(int measureSpec)
-            {
-                return (MeasureSpecMode)(measureSpec & ModeMask);
-            }
         }
     }
 
@@ -1445,31 +1285,6 @@ namespace Android.Views
         public event EventHandler GlobalLayout;
 
         public event EventHandler PreDraw;
-
-        public bool IsAlive
-        {
-            get { return true; }
-        }
-
-        /// <summary>Raises GlobalLayout (the view tree calls it after laying out; stand-in helper).</summary>
-        public void DispatchGlobalLayout()
-        {
-            GlobalLayout?.Invoke(this, EventArgs.Empty);
-            PreDraw?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
-        {
-            GlobalLayout += (s, e) => listener.OnGlobalLayout();
-        }
-
-        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
-        {
-        }
-
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener listener)
-        {
-        }
 
         public interface IOnGlobalLayoutListener : IJavaObject, IDisposable
         {
@@ -1523,16 +1338,6 @@ namespace Android.Views
             return this;
         }
 
-        public ViewPropertyAnimator SetDuration(long duration)
-        {
-            return this;
-        }
-
-        public ViewPropertyAnimator SetStartDelay(long delay)
-        {
-            return this;
-        }
-
         public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable)
         {
             endAction = runnable.Run;
@@ -1560,13 +1365,5 @@ namespace Android.Views.Animations
     public class Animation : Java.Lang.Object
     {
         public long Duration { get; set; }
-    }
-
-    public static class AnimationUtils
-    {
-        public static Animation LoadAnimation(Android.Content.Context context, int id)
-        {
-            return new Animation();
-        }
     }
 }

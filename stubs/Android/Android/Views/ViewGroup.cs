@@ -44,10 +44,6 @@ namespace Android.Views
 
         public DescendantFocusability DescendantFocusability { get; set; }
 
-        public bool ClipChildren { get; set; } = true;
-
-        public bool ClipToPadding { get; set; } = true;
-
         public View GetChildAt(int index)
         {
             return index >= 0 && index < children.Count ? children[index] : null;
@@ -108,12 +104,6 @@ namespace Android.Views
             }
         }
 
-        public bool AddViewInLayout(View child, int index, LayoutParams @params)
-        {
-            AddView(child, index, @params);
-            return true;
-        }
-
         public void UpdateViewLayout(View view, LayoutParams @params)
         {
             view.LayoutParameters = @params;
@@ -141,30 +131,12 @@ namespace Android.Views
             }
         }
 
-        public void RemoveViewInLayout(View view)
-        {
-            RemoveView(view);
-        }
-
-        public void RemoveViews(int start, int count)
-        {
-            for (int i = start + count - 1; i >= start; i--)
-            {
-                RemoveViewAt(i);
-            }
-        }
-
         public virtual void RemoveAllViews()
         {
             for (int i = children.Count - 1; i >= 0; i--)
             {
                 RemoveViewAt(i);
             }
-        }
-
-        public void RemoveAllViewsInLayout()
-        {
-            RemoveAllViews();
         }
 
         public virtual void OnViewAdded(View child)
@@ -261,21 +233,6 @@ namespace Android.Views
             }
         }
 
-        public View FocusedChild
-        {
-            get
-            {
-                foreach (var child in children)
-                {
-                    if (child.HasFocus)
-                    {
-                        return child;
-                    }
-                }
-                return null;
-            }
-        }
-
         public override bool HasFocus
         {
             get
@@ -313,7 +270,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
@@ -372,18 +328,6 @@ namespace Android.Views
             public int RightMargin { get; set; }
 
             public int BottomMargin { get; set; }
-
-            public int MarginStart
-            {
-                get { return LeftMargin; }
-                set { LeftMargin = value; }
-            }
-
-            public int MarginEnd
-            {
-                get { return RightMargin; }
-                set { RightMargin = value; }
-            }
 
             public void SetMargins(int left, int top, int right, int bottom)
             {

@@ -66,11 +66,6 @@ namespace Android.Views
 
         public int StatusBarColorValue { get; private set; }
 
-        public IWindowManager WindowManager
-        {
-            get { return WindowManagerImpl.Instance; }
-        }
-
         public void SetContentView(int layoutResID)
         {
             contentParent.RemoveAllViews();
@@ -115,10 +110,6 @@ namespace Android.Views
         {
         }
 
-        public void SetBackgroundDrawableResource(int resId)
-        {
-        }
-
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
         {
             Flags = (Flags & ~mask) | (flags & mask);
@@ -134,37 +125,9 @@ namespace Android.Views
             Flags &= ~flags;
         }
 
-        public void SetLayout(int width, int height)
-        {
-            Attributes.Width = width;
-            Attributes.Height = height;
-        }
-
         public void SetGravity(GravityFlags gravity)
         {
             Attributes.Gravity = gravity;
-        }
-
-        public void SetStatusBarColor(Color color)
-        {
-            StatusBarColorValue = color.ToArgb();
-        }
-
-        public void SetNavigationBarColor(Color color)
-        {
-        }
-
-        public void SetDimAmount(float amount)
-        {
-        }
-
-        public void SetWindowAnimations(int resId)
-        {
-        }
-
-        public bool RequestFeature(WindowFeatures featureId)
-        {
-            return true;
         }
 
         public interface ICallback : IJavaObject, IDisposable
@@ -199,11 +162,7 @@ namespace Android.Views
 
         public int Y { get; set; }
 
-        public float DimAmount { get; set; }
-
         public float Alpha { get; set; } = 1f;
-
-        public int WindowAnimations { get; set; }
     }
 
     public interface IWindowManager : IViewManager
@@ -260,11 +219,6 @@ namespace Android.Views
             outMetrics?.SetTo(DisplayMetrics.Default);
         }
 
-        public void GetRealMetrics(DisplayMetrics outMetrics)
-        {
-            outMetrics?.SetTo(DisplayMetrics.Default);
-        }
-
         public void GetSize(Point outSize)
         {
             if (outSize != null)
@@ -272,11 +226,6 @@ namespace Android.Views
                 outSize.X = Width;
                 outSize.Y = Height;
             }
-        }
-
-        public void GetRealSize(Point outSize)
-        {
-            GetSize(outSize);
         }
     }
 
@@ -300,11 +249,6 @@ namespace Android.Views
         public float RawX { get; private set; }
 
         public float RawY { get; private set; }
-
-        public int PointerCount
-        {
-            get { return 1; }
-        }
 
         public float GetX()
         {
@@ -357,19 +301,7 @@ namespace Android.Views
 
         public Keycode KeyCode { get; }
 
-        public int RepeatCount { get; set; }
-
         public MetaKeyStates MetaState { get; set; }
-
-        public bool IsShiftPressed
-        {
-            get { return (MetaState & MetaKeyStates.ShiftOn) != 0; }
-        }
-
-        public int UnicodeChar
-        {
-            get { return 0; }
-        }
 
         public interface ICallback : IJavaObject, IDisposable
         {
@@ -401,8 +333,6 @@ namespace Android.Views
         {
             this.listener = listener;
         }
-
-        public bool IsLongpressEnabled { get; set; } = true;
 
         public bool OnTouchEvent(MotionEvent ev)
         {
@@ -517,14 +447,6 @@ namespace Android.Views.InputMethods
     }
 
     [Flags]
-    public enum ShowSoftInputFlags
-    {
-        None = 0,
-        Implicit = 1,
-        Forced = 2
-    }
-
-    [Flags]
     public enum ImeAction
     {
         ImeNull = 0,
@@ -541,13 +463,6 @@ namespace Android.Views.InputMethods
         ImeFlagNoFullscreen = 33554432
     }
 
-    [Flags]
-    public enum ImeFlags
-    {
-        NoFullscreen = 33554432,
-        NoExtractUi = 268435456
-    }
-
     public class EditorInfo : Java.Lang.Object
     {
         public ImeAction ImeOptions { get; set; }
@@ -562,41 +477,11 @@ namespace Android.Views.InputMethods
 
         public static bool KeyboardShown { get; set; }
 
-        public bool IsActive
-        {
-            get { return KeyboardShown; }
-        }
-
-        public bool IsAcceptingText
-        {
-            get { return KeyboardShown; }
-        }
-
         public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, [GeneratedEnum] HideSoftInputFlags flags)
         {
             bool was = KeyboardShown;
             KeyboardShown = false;
             return was;
-        }
-
-        public bool ShowSoftInput(View view, [GeneratedEnum] ShowFlags flags)
-        {
-            KeyboardShown = true;
-            return true;
-        }
-
-        public void ToggleSoftInput([GeneratedEnum] ShowFlags showFlags, [GeneratedEnum] HideSoftInputFlags hideFlags)
-        {
-            KeyboardShown = !KeyboardShown;
-        }
-
-        public void ToggleSoftInputFromWindow(Android.OS.IBinder windowToken, [GeneratedEnum] ShowFlags showFlags, [GeneratedEnum] HideSoftInputFlags hideFlags)
-        {
-            KeyboardShown = !KeyboardShown;
-        }
-
-        public void RestartInput(View view)
-        {
         }
     }
 }

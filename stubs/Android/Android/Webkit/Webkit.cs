@@ -65,50 +65,16 @@ namespace Android.Webkit
             }
             return null;
         }
-
-        public bool HasExtension(string extension)
-        {
-            return extension != null && Types.ContainsKey(extension);
-        }
-
-        public bool HasMimeType(string mimeType)
-        {
-            return GetExtensionFromMimeType(mimeType) != null;
-        }
     }
 
     public class WebSettings : Java.Lang.Object
     {
-        public bool JavaScriptEnabled { get; set; }
-
-        public bool DomStorageEnabled { get; set; }
-
-        public bool BuiltInZoomControls { get; set; }
-
-        public bool DisplayZoomControls { get; set; }
-
-        public bool LoadWithOverviewMode { get; set; }
-
-        public bool UseWideViewPort { get; set; }
-
-        public bool AllowFileAccess { get; set; }
-
-        public string DefaultTextEncodingName { get; set; }
-
-        public void SetSupportZoom(bool support)
-        {
-        }
     }
 
     public class WebViewClient : Java.Lang.Object
     {
         public virtual void OnPageFinished(WebView view, string url)
         {
-        }
-
-        public virtual bool ShouldOverrideUrlLoading(WebView view, string url)
-        {
-            return false;
         }
     }
 
@@ -144,15 +110,6 @@ namespace Android.Webkit
 
         public WebViewClient WebViewClient { get; private set; }
 
-        public void SetWebViewClient(WebViewClient client)
-        {
-            WebViewClient = client;
-        }
-
-        public void SetWebChromeClient(WebChromeClient client)
-        {
-        }
-
         public void LoadUrl(string url)
         {
             Url = url;
@@ -173,27 +130,6 @@ namespace Android.Webkit
             Data = data;
             var client = WebViewClient;
             Android.OS.MainThreadQueue.Post(() => client?.OnPageFinished(this, baseUrl));
-        }
-
-        public void Reload()
-        {
-        }
-
-        public bool CanGoBack()
-        {
-            return false;
-        }
-
-        public void GoBack()
-        {
-        }
-
-        public void StopLoading()
-        {
-        }
-
-        public void ClearCache(bool includeDiskFiles)
-        {
         }
     }
 }

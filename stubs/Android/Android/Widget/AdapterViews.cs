@@ -29,9 +29,6 @@ namespace Android.Widget
         public const int InvalidPosition = -1;
         public const long InvalidRowId = long.MinValue;
 
-        private IOnItemClickListener itemClickListener;
-        private IOnItemLongClickListener itemLongClickListener;
-        private IOnItemSelectedListener itemSelectedListener;
         private DataSetObserver observer;
         protected bool layoutPosted;
 
@@ -59,72 +56,14 @@ namespace Android.Widget
             get { return RawAdapter?.Count ?? 0; }
         }
 
-        public int FirstVisiblePosition
-        {
-            get { return 0; }
-        }
-
-        public int LastVisiblePosition
-        {
-            get { return Count - 1; }
-        }
-
         public virtual int SelectedItemPosition { get; protected set; } = InvalidPosition;
-
-        public long SelectedItemId
-        {
-            get { return SelectedItemPosition < 0 || RawAdapter == null ? InvalidRowId : RawAdapter.GetItemId(SelectedItemPosition); }
-        }
 
         public Java.Lang.Object SelectedItem
         {
             get { return SelectedItemPosition < 0 || RawAdapter == null || SelectedItemPosition >= RawAdapter.Count ? null : RawAdapter.GetItem(SelectedItemPosition); }
         }
 
-        public virtual View SelectedView
-        {
-            get { return GetChildAt(SelectedItemPosition); }
-        }
-
         public View EmptyView { get; set; }
-
-        public Java.Lang.Object GetItemAtPosition(int position)
-        {
-            return RawAdapter == null || position < 0 || position >= RawAdapter.Count ? null : RawAdapter.GetItem(position);
-        }
-
-        public long GetItemIdAtPosition(int position)
-        {
-            return RawAdapter == null || position < 0 || position >= RawAdapter.Count ? InvalidRowId : RawAdapter.GetItemId(position);
-        }
-
-        public int GetPositionForView(View view)
-        {
-            View v = view;
-            while (v != null && v.Parent != this)
-            {
-                v = v.Parent as View;
-            }
-            return v == null ? InvalidPosition : IndexOfChild(v);
-        }
-
-        public IOnItemClickListener OnItemClickListener
-        {
-            get { return itemClickListener; }
-            set { itemClickListener = value; }
-        }
-
-        public IOnItemLongClickListener OnItemLongClickListener
-        {
-            get { return itemLongClickListener; }
-            set { itemLongClickListener = value; }
-        }
-
-        public IOnItemSelectedListener OnItemSelectedListener
-        {
-            get { return itemSelectedListener; }
-            set { itemSelectedListener = value; }
-        }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
@@ -137,27 +76,10 @@ namespace Android.Widget
         public virtual bool PerformItemClick(View view, int position, long id)
         {
             bool handled = false;
-            if (itemClickListener != null)
-            {
-                itemClickListener.OnItemClick(this, view, position, id);
-                handled = true;
-            }
             if (ItemClick != null)
             {
                 ItemClick(this, new ItemClickEventArgs(this, view, position, id));
                 handled = true;
-            }
-            return handled;
-        }
-
-        public bool PerformItemLongClick(View view, int position, long id)
-        {
-            bool handled = itemLongClickListener != null && itemLongClickListener.OnItemLongClick(this, view, position, id);
-            if (ItemLongClick != null)
-            {
-                var args = new ItemLongClickEventArgs(true, this, view, position, id);
-                ItemLongClick(this, args);
-                handled = handled || args.Handled;
             }
             return handled;
         }
@@ -182,13 +104,11 @@ namespace Android.Widget
         {
             if (position < 0 || RawAdapter == null || position >= RawAdapter.Count)
             {
-                itemSelectedListener?.OnNothingSelected(this);
                 NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
                 return;
             }
             var view = GetChildAt(position);
             long id = RawAdapter.GetItemId(position);
-            itemSelectedListener?.OnItemSelected(this, view, position, id);
             ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
         }
 
@@ -411,20 +331,7 @@ namespace Android.Widget
 
         public ChoiceMode ChoiceMode { get; set; }
 
-        public bool FastScrollEnabled { get; set; }
-
-        public bool SmoothScrollbarEnabled { get; set; } = true;
-
-        public bool StackFromBottom { get; set; }
-
-        public bool TextFilterEnabled { get; set; }
-
         public int CheckedItemPosition { get; private set; } = InvalidPosition;
-
-        public void SetItemChecked(int position, bool value)
-        {
-            CheckedItemPosition = value ? position : CheckedItemPosition == position ? InvalidPosition : CheckedItemPosition;
-        }
 
         public void SetAdapter(IListAdapter adapter)
         {
@@ -537,33 +444,6 @@ namespace Android.Widget
         protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
-
-        public Android.Graphics.Drawables.Drawable Divider { get; set; }
-
-        public int DividerHeight { get; set; }
-
-        public int HeaderViewsCount
-        {
-            get { return 0; }
-        }
-
-        public int FooterViewsCount
-        {
-            get { return 0; }
-        }
-
-        public void AddHeaderView(View v)
-        {
-        }
-
-        public void AddFooterView(View v)
-        {
-        }
-
-        public bool RemoveFooterView(View v)
-        {
-            return false;
-        }
     }
 
     public class GridView : AbsListView
@@ -589,11 +469,6 @@ namespace Android.Widget
         }
 
         public int NumColumns { get; set; } = 1;
-
-        public void SetNumColumns(int numColumns)
-        {
-            NumColumns = numColumns;
-        }
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
@@ -689,17 +564,6 @@ namespace Android.Widget
 
         public string Prompt { get; set; }
 
-        public Java.Lang.ICharSequence PromptFormatted
-        {
-            get { return Prompt == null ? null : new Java.Lang.String(Prompt); }
-            set { Prompt = value?.ToString(); }
-        }
-
-        public void SetPromptId(int promptId)
-        {
-            Prompt = Context.GetString(promptId);
-        }
-
         public int DropDownWidth { get; set; }
 
         public GravityFlags Gravity { get; set; }
@@ -718,9 +582,6 @@ namespace Android.Widget
         private readonly List<Row> rows = new List<Row>();
         private DataSetObserver expandableObserver;
         private IOnGroupClickListener groupClickListener;
-        private IOnChildClickListener childClickListener;
-        private IOnGroupExpandListener groupExpandListener;
-        private IOnGroupCollapseListener groupCollapseListener;
 
         public ExpandableListView(Context context) : base(context)
         {
@@ -793,14 +654,6 @@ namespace Android.Widget
             SelectedGroup = groupPosition;
         }
 
-        public void SetGroupIndicator(Android.Graphics.Drawables.Drawable groupIndicator)
-        {
-        }
-
-        public void SetChildIndicator(Android.Graphics.Drawables.Drawable childIndicator)
-        {
-        }
-
         public bool IsGroupExpanded(int groupPosition)
         {
             return expanded.Contains(groupPosition);
@@ -818,7 +671,6 @@ namespace Android.Widget
                 return false;
             }
             expandableAdapter?.OnGroupExpanded(groupPosition);
-            groupExpandListener?.OnGroupExpand(groupPosition);
             GroupExpand?.Invoke(this, new GroupExpandEventArgs(groupPosition));
             RequestItemsLayout();
             return true;
@@ -831,7 +683,6 @@ namespace Android.Widget
                 return false;
             }
             expandableAdapter?.OnGroupCollapsed(groupPosition);
-            groupCollapseListener?.OnGroupCollapse(groupPosition);
             GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPosition));
             RequestItemsLayout();
             return true;
@@ -840,21 +691,6 @@ namespace Android.Widget
         public void SetOnGroupClickListener(IOnGroupClickListener onGroupClickListener)
         {
             groupClickListener = onGroupClickListener;
-        }
-
-        public void SetOnChildClickListener(IOnChildClickListener onChildClickListener)
-        {
-            childClickListener = onChildClickListener;
-        }
-
-        public void SetOnGroupExpandListener(IOnGroupExpandListener onGroupExpandListener)
-        {
-            groupExpandListener = onGroupExpandListener;
-        }
-
-        public void SetOnGroupCollapseListener(IOnGroupCollapseListener onGroupCollapseListener)
-        {
-            groupCollapseListener = onGroupCollapseListener;
         }
 
         public event EventHandler<GroupClickEventArgs> GroupClick;
@@ -901,7 +737,7 @@ namespace Android.Widget
             LayoutItems();
             var row = rows.Find(r => r.Group == groupPosition && r.Child == childPosition);
             long id = expandableAdapter?.GetChildId(groupPosition, childPosition) ?? 0;
-            bool handled = childClickListener != null && childClickListener.OnChildClick(this, row?.View, groupPosition, childPosition, id);
+            bool handled = false;
             if (ChildClick != null)
             {
                 var args = new ChildClickEventArgs(true, this, row?.View, groupPosition, childPosition, id);

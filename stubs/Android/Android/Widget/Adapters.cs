@@ -313,11 +313,6 @@ namespace Android.Widget
             }
         }
 
-        public void SetDropDownViewResource(int resource)
-        {
-            dropDownResource = resource;
-        }
-
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             return CreateView(position, convertView, parent, resource);
@@ -540,22 +535,7 @@ namespace Android.Widget
 
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 
-        public virtual int GetChildType(int groupPosition, int childPosition)
-        {
-            return 0;
-        }
-
         public virtual int ChildTypeCount
-        {
-            get { return 1; }
-        }
-
-        public virtual int GetGroupType(int groupPosition)
-        {
-            return 0;
-        }
-
-        public virtual int GroupTypeCount
         {
             get { return 1; }
         }
@@ -635,11 +615,6 @@ namespace Android.Widget
                 PublishResults(constraint, results);
                 listener?.OnFilterComplete(results.Count);
             });
-        }
-
-        public virtual Java.Lang.ICharSequence ConvertResultToStringFormatted(Java.Lang.Object resultValue)
-        {
-            return resultValue == null ? new Java.Lang.String(string.Empty) : new Java.Lang.String(resultValue.ToString());
         }
 
         public class FilterResults : Java.Lang.Object

@@ -64,8 +64,6 @@ namespace Android.Widget
         {
         }
 
-        public bool MeasureAllChildren { get; set; }
-
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
             return new LayoutParams(Context, attrs);
@@ -126,19 +124,7 @@ namespace Android.Widget
 
         public GravityFlags Gravity { get; set; }
 
-        public bool BaselineAligned { get; set; }
-
         public void SetGravity(GravityFlags gravity)
-        {
-            Gravity = gravity;
-        }
-
-        public void SetHorizontalGravity(GravityFlags gravity)
-        {
-            Gravity = gravity;
-        }
-
-        public void SetVerticalGravity(GravityFlags gravity)
         {
             Gravity = gravity;
         }
@@ -253,24 +239,6 @@ namespace Android.Widget
             {
                 rules[verb] = subject;
             }
-
-            public void RemoveRule(LayoutRules verb)
-            {
-                rules.Remove(verb);
-            }
-
-            public int[] GetRules()
-            {
-                var result = new int[22];
-                foreach (var pair in rules)
-                {
-                    if ((int)pair.Key >= 0 && (int)pair.Key < result.Length)
-                    {
-                        result[(int)pair.Key] = pair.Value;
-                    }
-                }
-                return result;
-            }
         }
     }
 
@@ -326,18 +294,6 @@ namespace Android.Widget
             {
                 button.Checked = true;
             }
-        }
-
-        public void ClearCheck()
-        {
-            for (int i = 0; i < ChildCount; i++)
-            {
-                if (GetChildAt(i) is RadioButton b)
-                {
-                    b.Checked = false;
-                }
-            }
-            CheckedRadioButtonId = -1;
         }
 
         internal void OnChildChecked(RadioButton button)
@@ -403,11 +359,6 @@ namespace Android.Widget
         }
 
         public bool FullScroll(FocusSearchDirection direction)
-        {
-            return true;
-        }
-
-        public bool PageScroll(FocusSearchDirection direction)
         {
             return true;
         }
@@ -499,11 +450,7 @@ namespace Android.Widget
 
         public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
 
-        private ScaleType scaleType = ScaleType.FitCenter;
-
         public bool AdjustViewBounds { get; set; }
-
-        public Android.Content.Res.ColorStateList ImageTintList { get; set; }
 
         public virtual void SetImageResource(int resId)
         {
@@ -521,14 +468,6 @@ namespace Android.Widget
             Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(bm);
         }
 
-        public virtual void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable)
-        {
-            ImageResource = drawable is Android.Graphics.Drawables.ResourceDrawable r ? r.ResourceId : 0;
-            ImageBitmap = (drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap;
-            ImageUri = null;
-            Drawable = drawable;
-        }
-
         public virtual void SetImageURI(Android.Net.Uri uri)
         {
             ImageResource = 0;
@@ -540,7 +479,6 @@ namespace Android.Widget
 
         public void SetScaleType(ScaleType scaleType)
         {
-            this.scaleType = scaleType;
         }
 
         public void SetColorFilter(Color color)
@@ -555,15 +493,6 @@ namespace Android.Widget
         {
         }
 
-        public void SetImageAlpha(int alpha)
-        {
-        }
-
-        public void SetAdjustViewBounds(bool adjustViewBounds)
-        {
-            AdjustViewBounds = adjustViewBounds;
-        }
-
         public void SetMaxHeight(int maxHeight)
         {
         }
@@ -572,19 +501,12 @@ namespace Android.Widget
         {
         }
 
-        public ScaleType GetScaleType()
-        {
-            return scaleType;
-        }
-
         public sealed class ScaleType : Java.Lang.Object
         {
             public static readonly ScaleType Center = new ScaleType("CENTER");
             public static readonly ScaleType CenterCrop = new ScaleType("CENTER_CROP");
             public static readonly ScaleType CenterInside = new ScaleType("CENTER_INSIDE");
             public static readonly ScaleType FitCenter = new ScaleType("FIT_CENTER");
-            public static readonly ScaleType FitEnd = new ScaleType("FIT_END");
-            public static readonly ScaleType FitStart = new ScaleType("FIT_START");
             public static readonly ScaleType FitXy = new ScaleType("FIT_XY");
             public static readonly ScaleType Matrix = new ScaleType("MATRIX");
 
@@ -677,26 +599,11 @@ namespace Android.Widget
 
         public int Min { get; set; }
 
-        public int SecondaryProgress { get; set; }
-
         public bool Indeterminate { get; set; }
-
-        public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
-
-        public Android.Content.Res.ColorStateList IndeterminateTintList { get; set; }
-
-        public Android.Graphics.Drawables.Drawable ProgressDrawable { get; set; }
-
-        public Android.Graphics.Drawables.Drawable IndeterminateDrawable { get; set; }
 
         public void SetProgress(int value, bool animate)
         {
             Progress = value;
-        }
-
-        public void IncrementProgressBy(int diff)
-        {
-            Progress += diff;
         }
     }
 
@@ -713,8 +620,6 @@ namespace Android.Widget
 
     public class SeekBar : AbsSeekBar
     {
-        private IOnSeekBarChangeListener listener;
-
         public SeekBar(Context context) : base(context)
         {
         }
@@ -729,29 +634,9 @@ namespace Android.Widget
 
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
 
-        public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l)
-        {
-            listener = l;
-        }
-
         internal override void OnProgressSet(int value)
         {
-            listener?.OnProgressChanged(this, value, false);
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, false));
-        }
-
-        /// <summary>Drags the bar to a value as a user would (stand-in helper).</summary>
-        public void Drag(int value)
-        {
-            listener?.OnStartTrackingTouch(this);
-            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
-            int clamped = Math.Max(Min, Math.Min(Max, value));
-            if (clamped != Progress)
-            {
-                base.Progress = clamped;
-            }
-            listener?.OnStopTrackingTouch(this);
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
         }
 
         public interface IOnSeekBarChangeListener : IJavaObject, IDisposable
@@ -809,10 +694,6 @@ namespace Android.Widget
         public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public float Rating { get; set; }
-
-        public int NumStars { get; set; } = 5;
     }
 
     public class DatePicker : FrameLayout
@@ -898,8 +779,6 @@ namespace Android.Widget
         public ViewAnimator(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public int DisplayedChild { get; set; }
     }
 
     public class ViewFlipper : ViewAnimator
@@ -924,13 +803,6 @@ namespace Android.Widget
         }
 
         public string Query { get; private set; } = string.Empty;
-
-        public string QueryHint { get; set; }
-
-        public void SetQuery(string query, bool submit)
-        {
-            Query = query ?? string.Empty;
-        }
     }
 
     public class VideoView : View
@@ -945,31 +817,9 @@ namespace Android.Widget
 
         public bool IsPlaying { get; private set; }
 
-        public void SetVideoURI(Android.Net.Uri uri)
-        {
-        }
-
-        public void SetVideoPath(string path)
-        {
-        }
-
         public void Start()
         {
             IsPlaying = true;
-        }
-
-        public void Pause()
-        {
-            IsPlaying = false;
-        }
-
-        public void StopPlayback()
-        {
-            IsPlaying = false;
-        }
-
-        public void SetMediaController(MediaController controller)
-        {
         }
     }
 
@@ -1039,14 +889,6 @@ namespace Android.Widget
                     long span = last.Duration == ToastLength.Long ? 3500 : 2000;
                     return Android.OS.MainThreadQueue.Now - last.ShownAt < span ? last : null;
                 }
-            }
-        }
-
-        public static void ClearShown()
-        {
-            lock (ShownList)
-            {
-                ShownList.Clear();
             }
         }
 
@@ -1151,8 +993,6 @@ namespace Android.Widget
 
         public bool Focusable { get; set; }
 
-        public bool OutsideTouchable { get; set; }
-
         public bool IsShowing { get; private set; }
 
         public Android.Graphics.Drawables.Drawable BackgroundDrawable { get; set; }
@@ -1172,11 +1012,6 @@ namespace Android.Widget
         }
 
         public void ShowAsDropDown(View anchor, int xoff, int yoff)
-        {
-            Show();
-        }
-
-        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y)
         {
             Show();
         }

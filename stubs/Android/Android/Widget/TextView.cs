@@ -80,11 +80,6 @@ namespace Android.Widget
             return text.Length;
         }
 
-        public IEditable EditableText
-        {
-            get { return new Editable(this); }
-        }
-
         public string Hint { get; set; }
 
         public Java.Lang.ICharSequence HintFormatted
@@ -109,12 +104,6 @@ namespace Android.Widget
 
         public bool LinksClickable { get; set; } = true;
 
-        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
-
-        public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
-
-        public Android.Text.TextUtils.TruncateAt Ellipsize { get; set; }
-
         public int MaxLines { get; private set; } = int.MaxValue;
 
         public int MinLines { get; private set; }
@@ -133,26 +122,11 @@ namespace Android.Widget
 
         public Android.Content.Res.ColorStateList TextColors { get; private set; }
 
-        public IInputFilter[] GetFilters()
-        {
-            return Filters;
-        }
-
         public IInputFilter[] Filters { get; private set; } = new IInputFilter[0];
 
         public int SelectionStart { get; private set; }
 
         public int SelectionEnd { get; private set; }
-
-        public int LineCount
-        {
-            get { return Math.Max(1, text.Split('\n').Length); }
-        }
-
-        public bool IsSuggestionsEnabled
-        {
-            get { return true; }
-        }
 
         public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 
@@ -254,21 +228,6 @@ namespace Android.Widget
             Text = this.text + text;
         }
 
-        public void SetHint(int resid)
-        {
-            Hint = Context?.GetString(resid);
-        }
-
-        public void AddTextChangedListener(ITextWatcher watcher)
-        {
-            watchers.Add(watcher);
-        }
-
-        public void RemoveTextChangedListener(ITextWatcher watcher)
-        {
-            watchers.Remove(watcher);
-        }
-
         public void SetOnEditorActionListener(IOnEditorActionListener l)
         {
             editorActionListener = l;
@@ -356,14 +315,6 @@ namespace Android.Widget
         {
         }
 
-        public void SetMinHeight(int minPixels)
-        {
-        }
-
-        public void SetEms(int ems)
-        {
-        }
-
         public void SetAllCaps(bool allCaps)
         {
             AllCaps = allCaps;
@@ -384,47 +335,11 @@ namespace Android.Widget
             InputType = type;
         }
 
-        public void SetImeActionLabel(Java.Lang.ICharSequence label, ImeAction actionId)
-        {
-        }
-
-        public void SetHorizontallyScrolling(bool whether)
-        {
-        }
-
-        public void SetLineSpacing(float add, float mult)
-        {
-        }
-
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
         {
         }
 
         public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
-        {
-        }
-
-        public void SetCompoundDrawables(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
-        {
-        }
-
-        public void SetHintTextColor(Color color)
-        {
-        }
-
-        public void SetLinkTextColor(Color color)
-        {
-        }
-
-        public void SetHighlightColor(Color color)
-        {
-        }
-
-        public void SetTextIsSelectable(bool selectable)
-        {
-        }
-
-        public void SetShadowLayer(float radius, float dx, float dy, Color color)
         {
         }
 
@@ -605,11 +520,6 @@ namespace Android.Widget
         {
             SetSelectionRange(0, Text.Length);
         }
-
-        public void ExtendSelection(int index)
-        {
-            SetSelectionRange(SelectionStart, index);
-        }
     }
 
     public class AutoCompleteTextView : EditText, IFilterListener
@@ -643,10 +553,6 @@ namespace Android.Widget
             this.adapter = adapter;
         }
 
-        public int Threshold { get; set; } = 2;
-
-        public int DropDownHeight { get; set; }
-
         public int DropDownWidth { get; set; }
 
         public bool IsPopupShowing { get; private set; }
@@ -654,28 +560,6 @@ namespace Android.Widget
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
         public event EventHandler<AdapterView.ItemSelectedEventArgs> ItemSelected;
-
-        public void ShowDropDown()
-        {
-            IsPopupShowing = true;
-        }
-
-        public void DismissDropDown()
-        {
-            IsPopupShowing = false;
-        }
-
-        /// <summary>Picks suggestion n as a user tap would: the text becomes the item and ItemClick fires (stand-in helper).</summary>
-        public void PerformCompletion(int position)
-        {
-            if (adapter == null || position < 0 || position >= adapter.Count)
-            {
-                return;
-            }
-            Text = adapter.GetItem(position)?.ToString();
-            IsPopupShowing = false;
-            ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, this, position, adapter.GetItemId(position)));
-        }
 
         public void OnFilterComplete(int count)
         {
@@ -794,8 +678,6 @@ namespace Android.Widget
         }
 
         public Android.Graphics.Drawables.Drawable ButtonDrawable { get; private set; }
-
-        public Android.Content.Res.ColorStateList ButtonTintList { get; set; }
 
         public void SetButtonDrawable(int resId)
         {

@@ -39,8 +39,6 @@ namespace Java.IO
     public class File : Java.Lang.Object, ISerializable, IComparable
     {
         public static readonly string Separator = "/";
-        public static readonly char SeparatorChar = '/';
-        public static readonly string PathSeparator = ":";
 
         private readonly string path;
 
@@ -74,19 +72,9 @@ namespace Java.IO
             get { return System.IO.Path.GetFullPath(path); }
         }
 
-        public File AbsoluteFile
-        {
-            get { return new File(AbsolutePath); }
-        }
-
         public string CanonicalPath
         {
             get { return System.IO.Path.GetFullPath(path); }
-        }
-
-        public File CanonicalFile
-        {
-            get { return new File(CanonicalPath); }
         }
 
         public string Name
@@ -97,20 +85,6 @@ namespace Java.IO
         public string Parent
         {
             get { return System.IO.Path.GetDirectoryName(AbsolutePath); }
-        }
-
-        public File ParentFile
-        {
-            get
-            {
-                string parent = Parent;
-                return parent == null ? null : new File(parent);
-            }
-        }
-
-        public bool IsDirectory
-        {
-            get { return System.IO.Directory.Exists(path); }
         }
 
         public bool IsFile
@@ -128,11 +102,6 @@ namespace Java.IO
             return System.IO.File.Exists(path) ? new System.IO.FileInfo(path).Length : 0;
         }
 
-        public long LastModified()
-        {
-            return Exists() ? new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
-        }
-
         public bool Mkdirs()
         {
             if (System.IO.Directory.Exists(path))
@@ -141,11 +110,6 @@ namespace Java.IO
             }
             System.IO.Directory.CreateDirectory(path);
             return true;
-        }
-
-        public bool Mkdir()
-        {
-            return Mkdirs();
         }
 
         public bool CreateNewFile()
@@ -180,30 +144,6 @@ namespace Java.IO
             return false;
         }
 
-        public void DeleteOnExit()
-        {
-        }
-
-        public bool RenameTo(File dest)
-        {
-            try
-            {
-                if (System.IO.Directory.Exists(path))
-                {
-                    System.IO.Directory.Move(path, dest.path);
-                }
-                else
-                {
-                    System.IO.File.Move(path, dest.path, true);
-                }
-                return true;
-            }
-            catch (System.Exception)
-            {
-                return false;
-            }
-        }
-
         public bool CanRead()
         {
             return Exists();
@@ -228,20 +168,6 @@ namespace Java.IO
             return names.ToArray();
         }
 
-        public File[] ListFiles()
-        {
-            if (!System.IO.Directory.Exists(path))
-            {
-                return null;
-            }
-            var files = new List<File>();
-            foreach (var entry in System.IO.Directory.GetFileSystemEntries(path))
-            {
-                files.Add(new File(entry));
-            }
-            return files.ToArray();
-        }
-
         public static File CreateTempFile(string prefix, string suffix)
         {
             return CreateTempFile(prefix, suffix, null);
@@ -255,11 +181,6 @@ namespace Java.IO
             var file = new File(System.IO.Path.Combine(dir, name));
             file.CreateNewFile();
             return file;
-        }
-
-        public Java.Net.URI ToURI()
-        {
-            return new Java.Net.URI("file://" + AbsolutePath);
         }
 
         public override string ToString()
@@ -435,12 +356,6 @@ namespace Java.IO
         protected override void Dispose(bool disposing)
         {
             stream.Dispose();
-        }
-
-        /// <summary>The underlying .NET stream (Xamarin lets a FileOutputStream stand for a Stream in Bitmap.Compress).</summary>
-        public System.IO.Stream BaseStream
-        {
-            get { return stream; }
         }
 
         public static implicit operator System.IO.Stream(FileOutputStream output)

@@ -32,16 +32,6 @@ namespace Java.Lang
             get { return InnerException as Throwable; }
         }
 
-        public virtual string LocalizedMessage
-        {
-            get { return Message; }
-        }
-
-        public void PrintStackTrace()
-        {
-            Console.Error.WriteLine(ToString());
-        }
-
         public static Throwable FromException(System.Exception e)
         {
             return e as Throwable ?? new Throwable(e.Message);

@@ -11,11 +11,6 @@ namespace Java.Lang
         public abstract long LongValue();
 
         public abstract double DoubleValue();
-
-        public virtual float FloatValue()
-        {
-            return (float)DoubleValue();
-        }
     }
 
     public sealed class Integer : Number, IComparable
@@ -142,15 +137,6 @@ namespace Java.Lang
             return value;
         }
 
-        public static long ParseLong(string s)
-        {
-            if (!long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public static Long ValueOf(long value)
         {
             return new Long(value);
@@ -196,15 +182,6 @@ namespace Java.Lang
             return value;
         }
 
-        public static double ParseDouble(string s)
-        {
-            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -245,15 +222,6 @@ namespace Java.Lang
             return value;
         }
 
-        public static float ParseFloat(string s)
-        {
-            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -277,16 +245,6 @@ namespace Java.Lang
         public Boolean(bool value)
         {
             this.value = value;
-        }
-
-        public bool BooleanValue()
-        {
-            return value;
-        }
-
-        public static bool ParseBoolean(string s)
-        {
-            return string.Equals(s, "true", StringComparison.OrdinalIgnoreCase);
         }
 
         public override string ToString()

@@ -169,34 +169,6 @@ namespace Java.Lang
         {
             get { return Type.FullName; }
         }
-
-        public string SimpleName
-        {
-            get { return Type.Name; }
-        }
-
-        public string CanonicalName
-        {
-            get { return Type.FullName; }
-        }
-
-        public static Class FromType(Type type)
-        {
-            return new Class(type);
-        }
-
-        public static Class ForName(string name)
-        {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var type = assembly.GetType(name, false);
-                if (type != null)
-                {
-                    return new Class(type);
-                }
-            }
-            throw new ClassNotFoundException(name);
-        }
     }
 
     public interface ICharSequence : IJavaObject, IDisposable, IEnumerable<char>
@@ -315,14 +287,6 @@ namespace Java.Lang
         }
     }
 
-    public static class StringExtensions
-    {
-        public static ICharSequence ToCharSequence(this string value)
-        {
-            return value == null ? null : new String(value);
-        }
-    }
-
     public interface IRunnable : IJavaObject, IDisposable
     {
         void Run();
@@ -389,28 +353,9 @@ namespace Java.Lang
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
-        public static long NanoTime()
-        {
-            return System.Diagnostics.Stopwatch.GetTimestamp() * (1000000000L / System.Diagnostics.Stopwatch.Frequency);
-        }
-
         public static string GetProperty(string key)
         {
             return key == "line.separator" ? "\n" : null;
         }
-
-        public static string LineSeparator()
-        {
-            return "\n";
-        }
-
-        public static void Gc()
-        {
-            GC.Collect();
-        }
-    }
-
-    public static class JavaSystemExtensions
-    {
     }
 }

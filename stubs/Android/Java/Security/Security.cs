@@ -82,22 +82,6 @@ namespace Java.Security
             }
         }
 
-        public bool ContainsAlias(string alias)
-        {
-            lock (AndroidKeys)
-            {
-                return AndroidKeys.ContainsKey(alias);
-            }
-        }
-
-        public void DeleteEntry(string alias)
-        {
-            lock (AndroidKeys)
-            {
-                AndroidKeys.Remove(alias);
-            }
-        }
-
         public interface ILoadStoreParameter : IJavaObject, IDisposable
         {
         }
@@ -113,10 +97,6 @@ namespace Java.Security
 
     public class SecureRandom : Java.Lang.Object
     {
-        public void NextBytes(byte[] bytes)
-        {
-            System.Security.Cryptography.RandomNumberGenerator.Fill(bytes);
-        }
     }
 
     public class MessageDigest : Java.Lang.Object

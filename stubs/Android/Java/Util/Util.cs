@@ -91,12 +91,6 @@ namespace Java.Util
             set { current = value == null ? DateTime.Now : value.ToDateTime(); }
         }
 
-        public long TimeInMillis
-        {
-            get { return new DateTimeOffset(current).ToUnixTimeMilliseconds(); }
-            set { current = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime; }
-        }
-
         public int Get(int field)
         {
             return Get((CalendarField)field);
@@ -219,11 +213,6 @@ namespace Java.Util
         {
             get { return TimeZoneInfo.Local.Id; }
         }
-
-        public static TimeZone GetTimeZone(string id)
-        {
-            return new TimeZone();
-        }
     }
 
     public sealed class Locale : Java.Lang.Object, Java.IO.ISerializable
@@ -251,8 +240,6 @@ namespace Java.Util
         }
 
         public static readonly Locale English = new Locale(CultureInfo.GetCultureInfo("en"));
-        public static readonly Locale Us = new Locale(CultureInfo.GetCultureInfo("en-US"));
-        public static readonly Locale Uk = new Locale(CultureInfo.GetCultureInfo("en-GB"));
 
         public string Language
         {
@@ -268,63 +255,14 @@ namespace Java.Util
             }
         }
 
-        public string DisplayLanguage
-        {
-            get { return culture.EnglishName; }
-        }
-
         public string DisplayName
         {
             get { return culture.EnglishName; }
-        }
-
-        public string ToLanguageTag()
-        {
-            return culture.Name;
         }
 
         public override string ToString()
         {
             return culture.Name.Replace('-', '_');
         }
-    }
-
-    public sealed class UUID : Java.Lang.Object
-    {
-        private readonly Guid value;
-
-        private UUID(Guid value)
-        {
-            this.value = value;
-        }
-
-        public static UUID RandomUUID()
-        {
-            return new UUID(Guid.NewGuid());
-        }
-
-        public static UUID FromString(string name)
-        {
-            return new UUID(Guid.Parse(name));
-        }
-
-        public override string ToString()
-        {
-            return value.ToString();
-        }
-    }
-}
-
-namespace Java.Util.Concurrent
-{
-    public enum TimeUnit
-    {
-        Nanoseconds,
-        Microseconds,
-        Milliseconds,
-        Seconds,
-        Minutes,
-        Hours,
-        Days
     }
 }

@@ -90,21 +90,12 @@ namespace Javax.Crypto
 
     public class Cipher : Java.Lang.Object
     {
-        private IKey key;
-        private CipherMode mode;
-        private byte[] iv;
-
         private Cipher(string transformation)
         {
             Transformation = transformation;
         }
 
         public string Transformation { get; }
-
-        public byte[] GetIV()
-        {
-            return iv == null ? null : (byte[])iv.Clone();
-        }
 
         public static Cipher GetInstance(string transformation)
         {
@@ -113,33 +104,11 @@ namespace Javax.Crypto
 
         public void Init(CipherMode opmode, IKey key)
         {
-            mode = opmode;
-            this.key = key;
-            iv = new byte[12];
-            System.Security.Cryptography.RandomNumberGenerator.Fill(iv);
         }
 
         public void Init(CipherMode opmode, IKey key, Java.Security.Spec.IAlgorithmParameterSpec @params)
         {
             Init(opmode, key);
-        }
-
-        public byte[] DoFinal(byte[] input)
-        {
-            if (key == null)
-            {
-                throw new Java.Lang.IllegalStateException("Cipher not initialized");
-            }
-            using (var aes = System.Security.Cryptography.Aes.Create())
-            {
-                aes.Key = key.GetEncoded();
-                var ivBytes = new byte[16];
-                Array.Copy(iv, ivBytes, Math.Min(iv.Length, 16));
-                aes.IV = ivBytes;
-                return mode == CipherMode.EncryptMode
-                    ? aes.EncryptCbc(input, ivBytes)
-                    : aes.DecryptCbc(input, ivBytes);
-            }
         }
     }
 

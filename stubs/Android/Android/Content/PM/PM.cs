@@ -78,8 +78,6 @@ namespace Android.Content.PM
         public string DataDir { get; set; }
 
         public ApplicationInfoFlags Flags { get; set; }
-
-        public int TargetSdkVersion { get; set; } = 28;
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -89,11 +87,6 @@ namespace Android.Content.PM
         public string VersionName { get; set; }
 
         public int VersionCode { get; set; }
-
-        public long LongVersionCode
-        {
-            get { return VersionCode; }
-        }
 
         public ApplicationInfo ApplicationInfo { get; set; }
     }
@@ -110,7 +103,6 @@ namespace Android.Content.PM
         public const string FeatureCameraAny = "android.hardware.camera.any";
         public const string FeatureFingerprint = "android.hardware.fingerprint";
         public const string FeatureLocation = "android.hardware.location";
-        public const string FeatureTelephony = "android.hardware.telephony";
 
         internal static readonly PackageManager Instance = new PackageManager();
 
@@ -162,21 +154,6 @@ namespace Android.Content.PM
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
             return GetPackageInfo(packageName, (PackageInfoFlags)flags);
-        }
-
-        public Intent GetLaunchIntentForPackage(string packageName)
-        {
-            return null;
-        }
-
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
-        {
-            var list = new List<ResolveInfo>();
-            if (intent?.ResolveActivity(this) != null)
-            {
-                list.Add(new ResolveInfo());
-            }
-            return list;
         }
     }
 

@@ -274,11 +274,6 @@ namespace Android.Content.Res
     {
         internal static readonly Resources System = new Resources();
 
-        public static Resources SystemResources
-        {
-            get { return System; }
-        }
-
         public virtual Android.Util.DisplayMetrics DisplayMetrics
         {
             get { return Android.Util.DisplayMetrics.Default; }
@@ -313,22 +308,6 @@ namespace Android.Content.Res
         public Java.Lang.ICharSequence GetText(int id)
         {
             return new Java.Lang.String(GetString(id));
-        }
-
-        public string GetResourceName(int resid)
-        {
-            return ResourceTable.NameOfAny(resid);
-        }
-
-        public string GetResourceEntryName(int resid)
-        {
-            return ResourceTable.NameOfAny(resid);
-        }
-
-        public int GetIdentifier(string name, string defType, string defPackage)
-        {
-            string kind = defType == null ? "Id" : char.ToUpperInvariant(defType[0]) + defType.Substring(1);
-            return ResourceTable.IdOf(kind, name);
         }
 
         public int GetColor(int id)
@@ -384,11 +363,6 @@ namespace Android.Content.Res
         public string[] GetStringArray(int id)
         {
             return new string[0];
-        }
-
-        public System.IO.Stream OpenRawResource(int id)
-        {
-            return new global::System.IO.MemoryStream();
         }
 
         public class Theme : Java.Lang.Object
@@ -479,11 +453,6 @@ namespace Android.Content.Res
         public string GetString(int index)
         {
             return null;
-        }
-
-        public int GetResourceId(int index, int defValue)
-        {
-            return defValue;
         }
 
         public void Recycle()
