@@ -60,10 +60,6 @@ namespace FFImageLoading.Work
 
         public Func<CancellationToken, Task<Stream>> Stream { get; private set; }
 
-        public string LoadingPlaceholderPath { get; private set; }
-
-        public string ErrorPlaceholderPath { get; private set; }
-
         internal Action OnSuccessAction { get; private set; }
 
         internal Action<Exception> OnErrorAction { get; private set; }

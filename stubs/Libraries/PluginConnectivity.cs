@@ -93,14 +93,6 @@ namespace Plugin.Connectivity
             }
         }
 
-        public static bool IsSupported
-        {
-            get
-            {
-                return true;
-            }
-        }
-
         /// <summary>
         /// The device's network state (what Current.IsConnected reports). Setting it raises ConnectivityChanged
         /// on the current implementation when the state changes.

@@ -85,8 +85,6 @@ namespace Syncfusion.SfImageEditor.Android
 
         public event EventHandler<ImageSavedEventArgs> ImageSaved;
 
-        public event EventHandler ImageLoaded;
-
         public void Save()
         {
             Save(".png", null);

@@ -257,8 +257,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public bool HasOptionsMenu { get; private set; }
-
         public bool UserVisibleHint { get; set; } = true;
 
         public Android.Content.Res.Resources Resources

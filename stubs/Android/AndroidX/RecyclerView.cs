@@ -330,20 +330,6 @@ namespace AndroidX.RecyclerView.Widget
             return holders.FirstOrDefault(h => h.ItemView == child);
         }
 
-        public View FindContainingItemView(View view)
-        {
-            while (view != null)
-            {
-                var parent = view.Parent;
-                if (parent == this)
-                {
-                    return view;
-                }
-                view = parent as View;
-            }
-            return null;
-        }
-
         public int GetChildAdapterPosition(View child)
         {
             var holder = GetChildViewHolder(child);

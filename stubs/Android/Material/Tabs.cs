@@ -19,9 +19,6 @@ namespace Google.Android.Material.Tabs
     [Register("com/google/android/material/tabs/TabLayout", DoNotGenerateAcw = true)]
     public class TabLayout : HorizontalScrollView
     {
-        public const int ModeFixed = 1;
-        public const int GravityFill = 0;
-
         private readonly List<Tab> tabs = new List<Tab>();
         private readonly List<IOnTabSelectedListener> listeners = new List<IOnTabSelectedListener>();
         private LinearLayout strip;
@@ -105,26 +102,6 @@ namespace Google.Android.Material.Tabs
         public Tab GetTabAt(int index)
         {
             return index >= 0 && index < tabs.Count ? tabs[index] : null;
-        }
-
-        public void RemoveTabAt(int position)
-        {
-            if (position < 0 || position >= tabs.Count)
-            {
-                return;
-            }
-            var tab = tabs[position];
-            tabs.RemoveAt(position);
-            strip.RemoveView(tab.View);
-            Renumber();
-            if (tab == selected)
-            {
-                selected = null;
-                if (tabs.Count > 0)
-                {
-                    tabs[Math.Max(0, position - 1)].Select();
-                }
-            }
         }
 
         public void RemoveAllTabs()

@@ -250,22 +250,6 @@ namespace Android.App
                 service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
             });
         }
-
-        internal static bool StopFromIntent(Intent intent)
-        {
-            Type type = intent?.ComponentType;
-            Service service;
-            lock (Running)
-            {
-                if (type == null || !Running.TryGetValue(type, out service))
-                {
-                    return false;
-                }
-                Running.Remove(type);
-            }
-            Android.OS.MainThreadQueue.Post(service.OnDestroy);
-            return true;
-        }
     }
 
     public abstract class IntentService : Service

@@ -767,12 +767,6 @@ namespace Android.App
         }
     }
 
-    public enum ProgressDialogStyle
-    {
-        Spinner = 0,
-        Horizontal = 1
-    }
-
     public class DatePickerDialog : AlertDialog
     {
         private readonly EventHandler<DateSetEventArgs> callBack;

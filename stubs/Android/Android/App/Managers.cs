@@ -109,15 +109,4 @@ namespace Android.App
             return true;
         }
     }
-
-    [Flags]
-    public enum PendingIntentFlags
-    {
-        OneShot = 1073741824,
-        NoCreate = 536870912,
-        CancelCurrent = 268435456,
-        UpdateCurrent = 134217728,
-        Immutable = 67108864,
-        Mutable = 33554432
-    }
 }

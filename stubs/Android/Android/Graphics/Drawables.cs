@@ -8,8 +8,6 @@ namespace Android.Graphics.Drawables
     {
         public int Alpha { get; set; } = 255;
 
-        public Rect Bounds { get; set; } = new Rect();
-
         public void SetColorFilter(Color color, PorterDuff.Mode mode)
         {
         }
@@ -104,8 +102,6 @@ namespace Android.Graphics.Drawables
         public int StrokeWidth { get; private set; }
 
         public Color StrokeColor { get; private set; }
-
-        public ShapeType Shape { get; private set; }
 
         public void SetColor(int argb)
         {

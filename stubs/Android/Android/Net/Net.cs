@@ -245,20 +245,6 @@ namespace Android.Net
     {
     }
 
-    public enum TransportType
-    {
-        Cellular = 0,
-        Wifi = 1,
-        Bluetooth = 2,
-        Ethernet = 3
-    }
-
-    public enum NetCapability
-    {
-        Internet = 12,
-        Validated = 16
-    }
-
     public class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected

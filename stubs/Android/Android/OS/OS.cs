@@ -278,12 +278,6 @@ namespace Android.OS
             MainThreadQueue.Remove(action);
         }
 
-        public bool SendMessage(Message message)
-        {
-            MainThreadQueue.Post(() => DispatchMessage(message), this);
-            return true;
-        }
-
         public Message ObtainMessage()
         {
             return new Message();
@@ -343,8 +337,6 @@ namespace Android.OS
 
     public static class Environment
     {
-        public const string MediaMounted = "mounted";
-
         public static string DirectoryPictures = "Pictures";
 
         public static Java.IO.File ExternalStorageDirectory

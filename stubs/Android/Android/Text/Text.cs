@@ -385,14 +385,6 @@ namespace Android.Text
         {
             return a == b;
         }
-
-        public enum TruncateAt
-        {
-            Start = 0,
-            Middle = 1,
-            End = 2,
-            Marquee = 3
-        }
     }
 
     public static class Html

@@ -358,11 +358,6 @@ namespace Android.Util
             return Write("E", tag, msg + " " + tr);
         }
 
-        public static int Verbose(string tag, string msg)
-        {
-            return Write("V", tag, msg);
-        }
-
         private static string SafeFormat(string format, object[] args)
         {
             try

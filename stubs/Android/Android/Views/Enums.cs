@@ -230,11 +230,4 @@ namespace Android.Views
         WithText = 4,
         CollapseActionView = 8
     }
-
-    public enum HapticFeedbackConstants
-    {
-        LongPress = 0,
-        VirtualKey = 1,
-        KeyboardTap = 3
-    }
 }

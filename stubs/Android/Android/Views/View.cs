@@ -256,8 +256,6 @@ namespace Android.Views
 
         public int MinimumHeight { get; set; }
 
-        public int MinimumWidth { get; set; }
-
         public int Left { get; set; }
 
         public int Top { get; set; }
@@ -1273,19 +1271,8 @@ namespace Android.Views
         Down = 130
     }
 
-    public enum LayerType
-    {
-        None = 0,
-        Software = 1,
-        Hardware = 2
-    }
-
     public class ViewTreeObserver : Java.Lang.Object
     {
-        public event EventHandler GlobalLayout;
-
-        public event EventHandler PreDraw;
-
         public interface IOnGlobalLayoutListener : IJavaObject, IDisposable
         {
             void OnGlobalLayout();

@@ -10,22 +10,6 @@ using Android.Widget;
 
 namespace Android.Views
 {
-    public enum WindowFeatures
-    {
-        OptionsPanel = 0,
-        NoTitle = 1,
-        Progress = 2,
-        LeftIcon = 3,
-        RightIcon = 4,
-        IndeterminateProgress = 5,
-        ContextMenu = 6,
-        CustomTitle = 7,
-        ActionBar = 8,
-        ActionBarOverlay = 9,
-        ActionModeOverlay = 10,
-        ContentTransitions = 12
-    }
-
     public class Window : Java.Lang.Object
     {
         private readonly DecorViewGroup decor;
@@ -47,12 +31,6 @@ namespace Android.Views
             get { return decor; }
         }
 
-        /// <summary>The frame the content view goes in (android.R.id.content).</summary>
-        public ViewGroup ContentParent
-        {
-            get { return contentParent; }
-        }
-
         public View CurrentFocus { get; internal set; }
 
         /// <summary>Whether the window was taken off the screen (a dismissed dialog's); stand-in helper.</summary>
@@ -63,8 +41,6 @@ namespace Android.Views
         public SoftInput SoftInputMode { get; private set; }
 
         public WindowManagerFlags Flags { get; private set; }
-
-        public int StatusBarColorValue { get; private set; }
 
         public void SetContentView(int layoutResID)
         {
@@ -301,8 +277,6 @@ namespace Android.Views
 
         public Keycode KeyCode { get; }
 
-        public MetaKeyStates MetaState { get; set; }
-
         public interface ICallback : IJavaObject, IDisposable
         {
             bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e);
@@ -436,14 +410,6 @@ namespace Android.Views.InputMethods
         None = 0,
         ImplicitOnly = 1,
         NotAlways = 2
-    }
-
-    [Flags]
-    public enum ShowFlags
-    {
-        None = 0,
-        Implicit = 1,
-        Forced = 2
     }
 
     [Flags]

@@ -27,7 +27,6 @@ namespace Android.Widget
     public abstract class AdapterView : ViewGroup
     {
         public const int InvalidPosition = -1;
-        public const long InvalidRowId = long.MinValue;
 
         private DataSetObserver observer;
         protected bool layoutPosted;
@@ -66,8 +65,6 @@ namespace Android.Widget
         public View EmptyView { get; set; }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
-
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
@@ -331,8 +328,6 @@ namespace Android.Widget
 
         public ChoiceMode ChoiceMode { get; set; }
 
-        public int CheckedItemPosition { get; private set; } = InvalidPosition;
-
         public void SetAdapter(IListAdapter adapter)
         {
             Adapter = adapter;
@@ -467,8 +462,6 @@ namespace Android.Widget
         protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
-
-        public int NumColumns { get; set; } = 1;
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>

@@ -450,8 +450,6 @@ namespace Android.Widget
 
         public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
 
-        public bool AdjustViewBounds { get; set; }
-
         public virtual void SetImageResource(int resId)
         {
             ImageResource = resId;
@@ -629,10 +627,6 @@ namespace Android.Widget
         }
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-
-        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
-
-        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
 
         internal override void OnProgressSet(int value)
         {

@@ -555,8 +555,6 @@ namespace Android.Widget
 
         public int DropDownWidth { get; set; }
 
-        public bool IsPopupShowing { get; private set; }
-
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
         public event EventHandler<AdapterView.ItemSelectedEventArgs> ItemSelected;
