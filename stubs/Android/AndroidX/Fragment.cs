@@ -1013,11 +1013,6 @@ namespace AndroidX.Fragment.App
             return CommitInternal(false);
         }
 
-        public void CommitNow()
-        {
-            CommitInternal(true);
-        }
-
         public void CommitNowAllowingStateLoss()
         {
             CommitInternal(true);

@@ -254,17 +254,4 @@ namespace Android.Content
 
         public int Which { get; }
     }
-
-    public class DialogMultiChoiceClickEventArgs : EventArgs
-    {
-        public DialogMultiChoiceClickEventArgs(int which, bool isChecked)
-        {
-            Which = which;
-            IsChecked = isChecked;
-        }
-
-        public int Which { get; }
-
-        public bool IsChecked { get; }
-    }
 }

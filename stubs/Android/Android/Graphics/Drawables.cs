@@ -130,12 +130,4 @@ namespace Android.Graphics.Drawables
             StrokeColor = new Color(colorStateList?.DefaultColor ?? 0);
         }
     }
-
-    public enum ShapeType
-    {
-        Rectangle = 0,
-        Oval = 1,
-        Line = 2,
-        Ring = 3
-    }
 }

@@ -128,11 +128,6 @@ namespace Android.Net
             return uri;
         }
 
-        public static string Encode(string s)
-        {
-            return s == null ? null : System.Uri.EscapeDataString(s);
-        }
-
         public static string Decode(string s)
         {
             return s == null ? null : System.Uri.UnescapeDataString(s);
@@ -239,22 +234,5 @@ namespace Android.Net
 
     public class Network : Java.Lang.Object
     {
-    }
-
-    public class NetworkCapabilities : Java.Lang.Object
-    {
-    }
-
-    public class NetworkInfo : Java.Lang.Object
-    {
-        public bool IsConnected
-        {
-            get { return ConnectivityManager.IsConnected; }
-        }
-
-        public ConnectivityType Type
-        {
-            get { return ConnectivityType.Wifi; }
-        }
     }
 }

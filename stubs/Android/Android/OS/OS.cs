@@ -288,11 +288,6 @@ namespace Android.OS
             return new Message { What = what };
         }
 
-        public virtual void DispatchMessage(Message msg)
-        {
-            HandleMessage(msg);
-        }
-
         public virtual void HandleMessage(Message msg)
         {
             callback?.Invoke(msg);

@@ -980,11 +980,6 @@ namespace Android.Views
             void OnScrollChange(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY);
         }
 
-        public interface IOnLayoutChangeListener : IJavaObject, IDisposable
-        {
-            void OnLayoutChange(View v, int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom);
-        }
-
         public interface IOnCreateContextMenuListener : IJavaObject, IDisposable
         {
             void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo);
@@ -1273,77 +1268,6 @@ namespace Android.Views
 
     public class ViewTreeObserver : Java.Lang.Object
     {
-        public interface IOnGlobalLayoutListener : IJavaObject, IDisposable
-        {
-            void OnGlobalLayout();
-        }
-    }
-
-    public class ViewPropertyAnimator : Java.Lang.Object
-    {
-        private readonly View view;
-        private Action endAction;
-
-        internal ViewPropertyAnimator(View view)
-        {
-            this.view = view;
-        }
-
-        public ViewPropertyAnimator Alpha(float value)
-        {
-            view.Alpha = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator TranslationX(float value)
-        {
-            view.TranslationX = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator TranslationY(float value)
-        {
-            view.TranslationY = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator Rotation(float value)
-        {
-            view.Rotation = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator ScaleX(float value)
-        {
-            view.ScaleX = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator ScaleY(float value)
-        {
-            view.ScaleY = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable)
-        {
-            endAction = runnable.Run;
-            return this;
-        }
-
-        public ViewPropertyAnimator WithEndAction(Action action)
-        {
-            endAction = action;
-            return this;
-        }
-
-        public void Start()
-        {
-            if (endAction != null)
-            {
-                MainThreadQueue.Post(endAction);
-            }
-        }
     }
 }
 
@@ -1351,6 +1275,5 @@ namespace Android.Views.Animations
 {
     public class Animation : Java.Lang.Object
     {
-        public long Duration { get; set; }
     }
 }

@@ -78,10 +78,6 @@ namespace Android.Webkit
         }
     }
 
-    public class WebChromeClient : Java.Lang.Object
-    {
-    }
-
     /// <summary>A web view: keeps the URL or the HTML it was given (and the HTML as plain text); no rendering.</summary>
     public class WebView : Android.Widget.AbsoluteLayout
     {

@@ -180,23 +180,6 @@ namespace Android.Widget
         {
         }
 
-        public interface IOnItemClickListener : IJavaObject, IDisposable
-        {
-            void OnItemClick(AdapterView parent, View view, int position, long id);
-        }
-
-        public interface IOnItemLongClickListener : IJavaObject, IDisposable
-        {
-            bool OnItemLongClick(AdapterView parent, View view, int position, long id);
-        }
-
-        public interface IOnItemSelectedListener : IJavaObject, IDisposable
-        {
-            void OnItemSelected(AdapterView parent, View view, int position, long id);
-
-            void OnNothingSelected(AdapterView parent);
-        }
-
         public class ItemClickEventArgs : EventArgs
         {
             public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
@@ -206,28 +189,6 @@ namespace Android.Widget
                 Position = position;
                 Id = id;
             }
-
-            public AdapterView Parent { get; }
-
-            public View View { get; }
-
-            public int Position { get; }
-
-            public long Id { get; }
-        }
-
-        public class ItemLongClickEventArgs : EventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-            {
-                Handled = handled;
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public bool Handled { get; set; }
 
             public AdapterView Parent { get; }
 
@@ -817,21 +778,6 @@ namespace Android.Widget
         public interface IOnGroupClickListener : IJavaObject, IDisposable
         {
             bool OnGroupClick(ExpandableListView parent, View clickedView, int groupPosition, long id);
-        }
-
-        public interface IOnChildClickListener : IJavaObject, IDisposable
-        {
-            bool OnChildClick(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id);
-        }
-
-        public interface IOnGroupExpandListener : IJavaObject, IDisposable
-        {
-            void OnGroupExpand(int groupPosition);
-        }
-
-        public interface IOnGroupCollapseListener : IJavaObject, IDisposable
-        {
-            void OnGroupCollapse(int groupPosition);
         }
 
         public class GroupClickEventArgs : EventArgs

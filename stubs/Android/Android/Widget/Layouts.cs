@@ -633,15 +633,6 @@ namespace Android.Widget
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, false));
         }
 
-        public interface IOnSeekBarChangeListener : IJavaObject, IDisposable
-        {
-            void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
-
-            void OnStartTrackingTouch(SeekBar seekBar);
-
-            void OnStopTrackingTouch(SeekBar seekBar);
-        }
-
         public class ProgressChangedEventArgs : EventArgs
         {
             public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
@@ -656,26 +647,6 @@ namespace Android.Widget
             public int Progress { get; }
 
             public bool FromUser { get; }
-        }
-
-        public class StartTrackingTouchEventArgs : EventArgs
-        {
-            public StartTrackingTouchEventArgs(SeekBar seekBar)
-            {
-                SeekBar = seekBar;
-            }
-
-            public SeekBar SeekBar { get; }
-        }
-
-        public class StopTrackingTouchEventArgs : EventArgs
-        {
-            public StopTrackingTouchEventArgs(SeekBar seekBar)
-            {
-                SeekBar = seekBar;
-            }
-
-            public SeekBar SeekBar { get; }
         }
     }
 
@@ -814,17 +785,6 @@ namespace Android.Widget
         public void Start()
         {
             IsPlaying = true;
-        }
-    }
-
-    public class MediaController : FrameLayout
-    {
-        public MediaController(Context context) : base(context)
-        {
-        }
-
-        public void SetAnchorView(View view)
-        {
         }
     }
 

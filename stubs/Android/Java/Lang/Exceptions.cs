@@ -160,17 +160,6 @@ namespace Java.Lang
         }
     }
 
-    public class ClassNotFoundException : Exception
-    {
-        public ClassNotFoundException()
-        {
-        }
-
-        public ClassNotFoundException(string message) : base(message)
-        {
-        }
-    }
-
     public class InterruptedException : Exception
     {
         public InterruptedException()

@@ -9,8 +9,6 @@ namespace Java.Lang
         public abstract int IntValue();
 
         public abstract long LongValue();
-
-        public abstract double DoubleValue();
     }
 
     public sealed class Integer : Number, IComparable
@@ -30,11 +28,6 @@ namespace Java.Lang
         }
 
         public override long LongValue()
-        {
-            return value;
-        }
-
-        public override double DoubleValue()
         {
             return value;
         }
@@ -132,11 +125,6 @@ namespace Java.Lang
             return value;
         }
 
-        public override double DoubleValue()
-        {
-            return value;
-        }
-
         public static Long ValueOf(long value)
         {
             return new Long(value);
@@ -177,11 +165,6 @@ namespace Java.Lang
             return (long)value;
         }
 
-        public override double DoubleValue()
-        {
-            return value;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -215,11 +198,6 @@ namespace Java.Lang
         public override long LongValue()
         {
             return (long)value;
-        }
-
-        public override double DoubleValue()
-        {
-            return value;
         }
 
         public override string ToString()

@@ -71,10 +71,6 @@ namespace Android.Content.PM
         public ApplicationInfo ApplicationInfo { get; set; }
     }
 
-    public class ResolveInfo : Java.Lang.Object
-    {
-    }
-
     /// <summary>Package facts come from the statics below (the Device fills them from the manifest); permissions from the granted set.</summary>
     public class PackageManager : Java.Lang.Object
     {

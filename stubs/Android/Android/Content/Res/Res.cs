@@ -386,8 +386,6 @@ namespace Android.Content.Res
         public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
 
         public Orientation Orientation { get; set; } = Orientation.Portrait;
-
-        public float FontScale { get; set; } = 1f;
     }
 
     public enum Orientation
