@@ -84,11 +84,6 @@ namespace AndroidX.AppCompat.View.Menu
             ForceShowIcon = forceShowIcon;
         }
 
-        public void SetAnchorView(Android.Views.View anchor)
-        {
-            AnchorView = anchor;
-        }
-
         public void Show()
         {
             if (!TryShow())

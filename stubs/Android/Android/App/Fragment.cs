@@ -360,13 +360,5 @@ namespace Android.App
         {
             return Commit();
         }
-
-        public void CommitNow()
-        {
-            foreach (var op in operations)
-            {
-                op();
-            }
-        }
     }
 }

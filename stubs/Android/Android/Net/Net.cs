@@ -202,13 +202,6 @@ namespace Android.Net
         }
     }
 
-    public enum ConnectivityType
-    {
-        Mobile = 0,
-        Wifi = 1,
-        None = -1
-    }
-
     /// <summary>Network state: <see cref="IsConnected"/> is what the phone reports (the Device switches it).</summary>
     public class ConnectivityManager : Java.Lang.Object
     {

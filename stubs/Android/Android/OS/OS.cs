@@ -215,24 +215,12 @@ namespace Android.OS
 
     public class Handler : Java.Lang.Object
     {
-        private readonly Action<Message> callback;
-
         public Handler()
         {
         }
 
         public Handler(Looper looper)
         {
-        }
-
-        public Handler(Action<Message> handler)
-        {
-            callback = handler;
-        }
-
-        public Handler(Looper looper, Action<Message> handler)
-        {
-            callback = handler;
         }
 
         public Handler(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -286,11 +274,6 @@ namespace Android.OS
         public Message ObtainMessage(int what)
         {
             return new Message { What = what };
-        }
-
-        public virtual void HandleMessage(Message msg)
-        {
-            callback?.Invoke(msg);
         }
     }
 

@@ -396,11 +396,6 @@ namespace Android.Util
             }
             return s;
         }
-
-        public static byte[] Encode(byte[] input, Base64Flags flags)
-        {
-            return System.Text.Encoding.ASCII.GetBytes(EncodeToString(input, flags));
-        }
     }
 
     [Flags]

@@ -274,17 +274,7 @@ namespace Android.Views
             return Top;
         }
 
-        public float TranslationX { get; set; }
-
-        public float TranslationY { get; set; }
-
         public float Elevation { get; set; }
-
-        public float Rotation { get; set; }
-
-        public float ScaleX { get; set; } = 1f;
-
-        public float ScaleY { get; set; } = 1f;
 
         public int PaddingLeft { get; private set; }
 
