@@ -382,20 +382,6 @@ namespace Android.Util
         {
             return Decode(System.Text.Encoding.ASCII.GetString(input), flags);
         }
-
-        public static string EncodeToString(byte[] input, Base64Flags flags)
-        {
-            string s = Convert.ToBase64String(input);
-            if ((flags & Base64Flags.UrlSafe) != 0)
-            {
-                s = s.Replace('+', '-').Replace('/', '_');
-            }
-            if ((flags & Base64Flags.NoPadding) != 0)
-            {
-                s = s.TrimEnd('=');
-            }
-            return s;
-        }
     }
 
     [Flags]

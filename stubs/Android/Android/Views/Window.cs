@@ -185,11 +185,6 @@ namespace Android.Views
             get { return DisplayMetrics.Default.HeightPixels; }
         }
 
-        public SurfaceOrientation Rotation
-        {
-            get { return SurfaceOrientation.Rotation0; }
-        }
-
         public void GetMetrics(DisplayMetrics outMetrics)
         {
             outMetrics?.SetTo(DisplayMetrics.Default);
