@@ -165,14 +165,6 @@ namespace Android.Views
         }
     }
 
-    public enum SurfaceOrientation
-    {
-        Rotation0 = 0,
-        Rotation90 = 1,
-        Rotation180 = 2,
-        Rotation270 = 3
-    }
-
     public class Display : Java.Lang.Object
     {
         public int Width
