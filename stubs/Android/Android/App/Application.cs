@@ -129,16 +129,6 @@ namespace Android.App
         {
         }
 
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
-        {
-            LifecycleCallbacks.Add(callback);
-        }
-
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
-        {
-            LifecycleCallbacks.Remove(callback);
-        }
-
         public interface IActivityLifecycleCallbacks : IJavaObject, IDisposable
         {
             void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState);
@@ -233,26 +223,6 @@ namespace Android.App
             });
         }
 
-        public void StartForeground(int id, Notification notification)
-        {
-        }
-
-        public void StopForeground(bool removeNotification)
-        {
-        }
-
-        /// <summary>The services started now (stand-in helper).</summary>
-        public static IList<Service> RunningServices
-        {
-            get
-            {
-                lock (Running)
-                {
-                    return new List<Service>(Running.Values);
-                }
-            }
-        }
-
         internal static void StartFromIntent(Context context, Intent intent)
         {
             Type type = intent?.ComponentType;
@@ -279,22 +249,6 @@ namespace Android.App
                 }
                 service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
             });
-        }
-
-        internal static bool StopFromIntent(Intent intent)
-        {
-            Type type = intent?.ComponentType;
-            Service service;
-            lock (Running)
-            {
-                if (type == null || !Running.TryGetValue(type, out service))
-                {
-                    return false;
-                }
-                Running.Remove(type);
-            }
-            Android.OS.MainThreadQueue.Post(service.OnDestroy);
-            return true;
         }
     }
 

@@ -6,24 +6,7 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
     {
-        public virtual int IntrinsicWidth
-        {
-            get { return -1; }
-        }
-
-        public virtual int IntrinsicHeight
-        {
-            get { return -1; }
-        }
-
         public int Alpha { get; set; } = 255;
-
-        public Rect Bounds { get; set; } = new Rect();
-
-        public void SetBounds(int left, int top, int right, int bottom)
-        {
-            Bounds = new Rect(left, top, right, bottom);
-        }
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode)
         {
@@ -35,19 +18,6 @@ namespace Android.Graphics.Drawables
 
         public void ClearColorFilter()
         {
-        }
-
-        public void SetTint(int tintColor)
-        {
-        }
-
-        public void SetTintList(Android.Content.Res.ColorStateList tint)
-        {
-        }
-
-        public virtual Drawable Mutate()
-        {
-            return this;
         }
 
         public virtual void Draw(Canvas canvas)
@@ -133,8 +103,6 @@ namespace Android.Graphics.Drawables
 
         public Color StrokeColor { get; private set; }
 
-        public ShapeType Shape { get; private set; }
-
         public void SetColor(int argb)
         {
             Color = new Color(argb);
@@ -150,10 +118,6 @@ namespace Android.Graphics.Drawables
             CornerRadius = radius;
         }
 
-        public void SetCornerRadii(float[] radii)
-        {
-        }
-
         public void SetStroke(int width, Color color)
         {
             StrokeWidth = width;
@@ -165,18 +129,5 @@ namespace Android.Graphics.Drawables
             StrokeWidth = width;
             StrokeColor = new Color(colorStateList?.DefaultColor ?? 0);
         }
-
-        public void SetShape(ShapeType shape)
-        {
-            Shape = shape;
-        }
-    }
-
-    public enum ShapeType
-    {
-        Rectangle = 0,
-        Oval = 1,
-        Line = 2,
-        Ring = 3
     }
 }

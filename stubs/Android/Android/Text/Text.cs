@@ -385,26 +385,6 @@ namespace Android.Text
         {
             return a == b;
         }
-
-        public static bool IsDigitsOnly(string str)
-        {
-            foreach (char c in str ?? string.Empty)
-            {
-                if (!char.IsDigit(c))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        public enum TruncateAt
-        {
-            Start = 0,
-            Middle = 1,
-            End = 2,
-            Marquee = 3
-        }
     }
 
     public static class Html
@@ -420,11 +400,6 @@ namespace Android.Text
         public static ISpanned FromHtml(string source, FromHtmlOptions flags)
         {
             return new SpannedHtml(source);
-        }
-
-        public static string ToHtml(ISpanned text)
-        {
-            return System.Net.WebUtility.HtmlEncode(text?.ToString());
         }
     }
 
@@ -556,18 +531,6 @@ namespace Android.Text.Util
         PhoneNumbers = 4,
         MapAddresses = 8,
         All = 15
-    }
-
-    public static class Linkify
-    {
-        public static bool AddLinks(Android.Widget.TextView text, MatchOptions mask)
-        {
-            if (text != null)
-            {
-                text.AutoLinkMask = mask;
-            }
-            return true;
-        }
     }
 }
 

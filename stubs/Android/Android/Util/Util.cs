@@ -293,16 +293,6 @@ namespace Android.Util
         }
     }
 
-    public enum LogPriority
-    {
-        Verbose = 2,
-        Debug = 3,
-        Info = 4,
-        Warn = 5,
-        Error = 6,
-        Assert = 7
-    }
-
     /// <summary>Android's log: kept in <see cref="Lines"/> (and written to the debug output).</summary>
     public static class Log
     {
@@ -368,16 +358,6 @@ namespace Android.Util
             return Write("E", tag, msg + " " + tr);
         }
 
-        public static int Verbose(string tag, string msg)
-        {
-            return Write("V", tag, msg);
-        }
-
-        public static int Wtf(string tag, string msg)
-        {
-            return Write("F", tag, msg);
-        }
-
         private static string SafeFormat(string format, object[] args)
         {
             try
@@ -401,25 +381,6 @@ namespace Android.Util
         public static byte[] Decode(byte[] input, Base64Flags flags)
         {
             return Decode(System.Text.Encoding.ASCII.GetString(input), flags);
-        }
-
-        public static string EncodeToString(byte[] input, Base64Flags flags)
-        {
-            string s = Convert.ToBase64String(input);
-            if ((flags & Base64Flags.UrlSafe) != 0)
-            {
-                s = s.Replace('+', '-').Replace('/', '_');
-            }
-            if ((flags & Base64Flags.NoPadding) != 0)
-            {
-                s = s.TrimEnd('=');
-            }
-            return s;
-        }
-
-        public static byte[] Encode(byte[] input, Base64Flags flags)
-        {
-            return System.Text.Encoding.ASCII.GetBytes(EncodeToString(input, flags));
         }
     }
 

@@ -40,7 +40,6 @@ namespace Android.Views
         private IOnFocusChangeListener focusChangeListener;
         private IOnKeyListener keyListener;
         private IOnScrollChangeListener scrollChangeListener;
-        private IOnLayoutChangeListener layoutChangeListener;
         private ViewStates visibility = ViewStates.Visible;
         private bool enabled = true;
         private bool clickable;
@@ -224,10 +223,6 @@ namespace Android.Views
 
         public bool Selected { get; set; }
 
-        public bool Activated { get; set; }
-
-        public bool Pressed { get; set; }
-
         public virtual float Alpha { get; set; } = 1f;
 
         public Java.Lang.Object Tag { get; set; }
@@ -261,8 +256,6 @@ namespace Android.Views
 
         public int MinimumHeight { get; set; }
 
-        public int MinimumWidth { get; set; }
-
         public int Left { get; set; }
 
         public int Top { get; set; }
@@ -281,17 +274,7 @@ namespace Android.Views
             return Top;
         }
 
-        public float TranslationX { get; set; }
-
-        public float TranslationY { get; set; }
-
         public float Elevation { get; set; }
-
-        public float Rotation { get; set; }
-
-        public float ScaleX { get; set; } = 1f;
-
-        public float ScaleY { get; set; } = 1f;
 
         public int PaddingLeft { get; private set; }
 
@@ -307,8 +290,6 @@ namespace Android.Views
 
         public bool VerticalScrollBarEnabled { get; set; } = true;
 
-        public bool HorizontalScrollBarEnabled { get; set; } = true;
-
         public ScrollbarStyles ScrollBarStyle { get; set; }
 
         public virtual OverScrollMode OverScrollMode { get; set; }
@@ -321,15 +302,7 @@ namespace Android.Views
 
         public bool NestedScrollingEnabled { get; set; }
 
-        public bool SoundEffectsEnabled { get; set; } = true;
-
-        public bool HapticFeedbackEnabled { get; set; } = true;
-
         public bool KeepScreenOn { get; set; }
-
-        public bool FitsSystemWindows { get; set; }
-
-        public bool DrawingCacheEnabled { get; set; }
 
         public bool IsAttachedToWindow
         {
@@ -342,11 +315,6 @@ namespace Android.Views
         }
 
         private static readonly IBinder WindowTokenInstance = new Binder();
-
-        public IBinder ApplicationWindowToken
-        {
-            get { return WindowTokenInstance; }
-        }
 
         public Android.Content.Res.Resources Resources
         {
@@ -368,11 +336,6 @@ namespace Android.Views
         public static int GenerateViewId()
         {
             return 0x00F00000 + System.Threading.Interlocked.Increment(ref nextGeneratedId);
-        }
-
-        public Java.Lang.Object GetTag(int key)
-        {
-            return keyedTags.TryGetValue(key, out Java.Lang.Object value) ? value : null;
         }
 
         public void SetTag(int key, Java.Lang.Object tag)
@@ -432,11 +395,6 @@ namespace Android.Views
             return id == Id ? this : null;
         }
 
-        public View FindViewWithTag(Java.Lang.Object tag)
-        {
-            return FindViewWithTagTraversal(tag);
-        }
-
         protected internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag)
         {
             return tag != null && tag.Equals(Tag) ? this : null;
@@ -477,12 +435,6 @@ namespace Android.Views
             focusChangeListener = l;
         }
 
-        public IOnFocusChangeListener OnFocusChangeListener
-        {
-            get { return focusChangeListener; }
-            set { focusChangeListener = value; }
-        }
-
         public void SetOnKeyListener(IOnKeyListener l)
         {
             keyListener = l;
@@ -491,15 +443,6 @@ namespace Android.Views
         public void SetOnScrollChangeListener(IOnScrollChangeListener l)
         {
             scrollChangeListener = l;
-        }
-
-        public void AddOnLayoutChangeListener(IOnLayoutChangeListener l)
-        {
-            layoutChangeListener = l;
-        }
-
-        public void SetOnCreateContextMenuListener(IOnCreateContextMenuListener l)
-        {
         }
 
         public event EventHandler Click
@@ -646,11 +589,6 @@ namespace Android.Views
             return true;
         }
 
-        public virtual bool CallOnClick()
-        {
-            return PerformClick();
-        }
-
         /// <summary>A user's tap (stand-in helper): only on a shown, enabled view; touch listeners first, then the click.</summary>
         public virtual bool Tap()
         {
@@ -680,11 +618,6 @@ namespace Android.Views
                 RequestFocus();
             }
             return PerformClick();
-        }
-
-        public virtual bool PerformLongClick()
-        {
-            return longClickListener != null && longClickListener.OnLongClick(this);
         }
 
         public virtual bool OnTouchEvent(MotionEvent e)
@@ -758,11 +691,6 @@ namespace Android.Views
             return RequestFocus();
         }
 
-        public bool RequestFocusFromTouch()
-        {
-            return RequestFocus();
-        }
-
         public virtual void ClearFocus()
         {
             if (!hasFocus)
@@ -826,11 +754,6 @@ namespace Android.Views
             Background = background;
         }
 
-        public void SetBackground(Drawable background)
-        {
-            Background = background;
-        }
-
         public virtual void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left;
@@ -839,63 +762,18 @@ namespace Android.Views
             PaddingBottom = bottom;
         }
 
-        public virtual void SetPaddingRelative(int start, int top, int end, int bottom)
-        {
-            SetPadding(start, top, end, bottom);
-        }
-
         public void SetMinimumHeight(int minHeight)
         {
             MinimumHeight = minHeight;
-        }
-
-        public void SetMinimumWidth(int minWidth)
-        {
-            MinimumWidth = minWidth;
         }
 
         public void SetScrollContainer(bool isScrollContainer)
         {
         }
 
-        public void SetLayerType(LayerType layerType, Paint paint)
-        {
-        }
-
-        public void SetX(float x)
-        {
-            Left = (int)x;
-        }
-
-        public void SetY(float y)
-        {
-            Top = (int)y;
-        }
-
-        public virtual void Invalidate()
-        {
-        }
-
-        public virtual void PostInvalidate()
-        {
-        }
-
         public virtual void RequestLayout()
         {
             Parent?.RequestLayout();
-        }
-
-        public void ForceLayout()
-        {
-        }
-
-        public void BringToFront()
-        {
-        }
-
-        public bool PerformHapticFeedback(HapticFeedbackConstants feedbackConstant)
-        {
-            return true;
         }
 
         public void ScrollTo(int x, int y)
@@ -925,52 +803,12 @@ namespace Android.Views
             return false;
         }
 
-        public ViewPropertyAnimator Animate()
-        {
-            return new ViewPropertyAnimator(this);
-        }
-
-        public void StartAnimation(Android.Views.Animations.Animation animation)
-        {
-        }
-
-        public void ClearAnimation()
-        {
-        }
-
-        public Bitmap GetDrawingCache(bool autoScale)
-        {
-            return Bitmap.CreateBitmap(Math.Max(1, Width), Math.Max(1, Height), Bitmap.Config.Argb8888);
-        }
-
         public void GetLocationOnScreen(int[] outLocation)
         {
             if (outLocation != null && outLocation.Length >= 2)
             {
                 outLocation[0] = Left;
                 outLocation[1] = Top;
-            }
-        }
-
-        public void GetLocationInWindow(int[] outLocation)
-        {
-            GetLocationOnScreen(outLocation);
-        }
-
-        public bool GetGlobalVisibleRect(Rect r)
-        {
-            return IsShown;
-        }
-
-        public void GetHitRect(Rect outRect)
-        {
-        }
-
-        public void GetWindowVisibleDisplayFrame(Rect outRect)
-        {
-            if (outRect != null)
-            {
-                outRect.Set(0, 0, DisplayMetrics.Default.WidthPixels, DisplayMetrics.Default.HeightPixels);
             }
         }
 
@@ -1003,14 +841,9 @@ namespace Android.Views
             Height = b - t;
             OnLayout(true, l, t, r, b);
             LayoutChange?.Invoke(this, new LayoutChangeEventArgs(l, t, r, b, oldL, oldT, oldR, oldB));
-            layoutChangeListener?.OnLayoutChange(this, l, t, r, b, oldL, oldT, oldR, oldB);
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
-        {
-        }
-
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
         {
         }
 
@@ -1135,11 +968,6 @@ namespace Android.Views
         public interface IOnScrollChangeListener : IJavaObject, IDisposable
         {
             void OnScrollChange(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY);
-        }
-
-        public interface IOnLayoutChangeListener : IJavaObject, IDisposable
-        {
-            void OnLayoutChange(View v, int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom);
         }
 
         public interface IOnCreateContextMenuListener : IJavaObject, IDisposable
@@ -1415,11 +1243,6 @@ namespace Android.Views
             {
                 return measureSpec & ~ModeMask;
             }
-
-            public static MeasureSpecMode GetMode(int measureSpec)
-            {
-                return (MeasureSpecMode)(measureSpec & ModeMask);
-            }
         }
     }
 
@@ -1433,125 +1256,8 @@ namespace Android.Views
         Down = 130
     }
 
-    public enum LayerType
-    {
-        None = 0,
-        Software = 1,
-        Hardware = 2
-    }
-
     public class ViewTreeObserver : Java.Lang.Object
     {
-        public event EventHandler GlobalLayout;
-
-        public event EventHandler PreDraw;
-
-        public bool IsAlive
-        {
-            get { return true; }
-        }
-
-        /// <summary>Raises GlobalLayout (the view tree calls it after laying out; stand-in helper).</summary>
-        public void DispatchGlobalLayout()
-        {
-            GlobalLayout?.Invoke(this, EventArgs.Empty);
-            PreDraw?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
-        {
-            GlobalLayout += (s, e) => listener.OnGlobalLayout();
-        }
-
-        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
-        {
-        }
-
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener listener)
-        {
-        }
-
-        public interface IOnGlobalLayoutListener : IJavaObject, IDisposable
-        {
-            void OnGlobalLayout();
-        }
-    }
-
-    public class ViewPropertyAnimator : Java.Lang.Object
-    {
-        private readonly View view;
-        private Action endAction;
-
-        internal ViewPropertyAnimator(View view)
-        {
-            this.view = view;
-        }
-
-        public ViewPropertyAnimator Alpha(float value)
-        {
-            view.Alpha = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator TranslationX(float value)
-        {
-            view.TranslationX = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator TranslationY(float value)
-        {
-            view.TranslationY = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator Rotation(float value)
-        {
-            view.Rotation = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator ScaleX(float value)
-        {
-            view.ScaleX = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator ScaleY(float value)
-        {
-            view.ScaleY = value;
-            return this;
-        }
-
-        public ViewPropertyAnimator SetDuration(long duration)
-        {
-            return this;
-        }
-
-        public ViewPropertyAnimator SetStartDelay(long delay)
-        {
-            return this;
-        }
-
-        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable)
-        {
-            endAction = runnable.Run;
-            return this;
-        }
-
-        public ViewPropertyAnimator WithEndAction(Action action)
-        {
-            endAction = action;
-            return this;
-        }
-
-        public void Start()
-        {
-            if (endAction != null)
-            {
-                MainThreadQueue.Post(endAction);
-            }
-        }
     }
 }
 
@@ -1559,14 +1265,5 @@ namespace Android.Views.Animations
 {
     public class Animation : Java.Lang.Object
     {
-        public long Duration { get; set; }
-    }
-
-    public static class AnimationUtils
-    {
-        public static Animation LoadAnimation(Android.Content.Context context, int id)
-        {
-            return new Animation();
-        }
     }
 }

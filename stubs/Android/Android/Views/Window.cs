@@ -10,22 +10,6 @@ using Android.Widget;
 
 namespace Android.Views
 {
-    public enum WindowFeatures
-    {
-        OptionsPanel = 0,
-        NoTitle = 1,
-        Progress = 2,
-        LeftIcon = 3,
-        RightIcon = 4,
-        IndeterminateProgress = 5,
-        ContextMenu = 6,
-        CustomTitle = 7,
-        ActionBar = 8,
-        ActionBarOverlay = 9,
-        ActionModeOverlay = 10,
-        ContentTransitions = 12
-    }
-
     public class Window : Java.Lang.Object
     {
         private readonly DecorViewGroup decor;
@@ -47,12 +31,6 @@ namespace Android.Views
             get { return decor; }
         }
 
-        /// <summary>The frame the content view goes in (android.R.id.content).</summary>
-        public ViewGroup ContentParent
-        {
-            get { return contentParent; }
-        }
-
         public View CurrentFocus { get; internal set; }
 
         /// <summary>Whether the window was taken off the screen (a dismissed dialog's); stand-in helper.</summary>
@@ -63,13 +41,6 @@ namespace Android.Views
         public SoftInput SoftInputMode { get; private set; }
 
         public WindowManagerFlags Flags { get; private set; }
-
-        public int StatusBarColorValue { get; private set; }
-
-        public IWindowManager WindowManager
-        {
-            get { return WindowManagerImpl.Instance; }
-        }
 
         public void SetContentView(int layoutResID)
         {
@@ -115,10 +86,6 @@ namespace Android.Views
         {
         }
 
-        public void SetBackgroundDrawableResource(int resId)
-        {
-        }
-
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
         {
             Flags = (Flags & ~mask) | (flags & mask);
@@ -134,37 +101,9 @@ namespace Android.Views
             Flags &= ~flags;
         }
 
-        public void SetLayout(int width, int height)
-        {
-            Attributes.Width = width;
-            Attributes.Height = height;
-        }
-
         public void SetGravity(GravityFlags gravity)
         {
             Attributes.Gravity = gravity;
-        }
-
-        public void SetStatusBarColor(Color color)
-        {
-            StatusBarColorValue = color.ToArgb();
-        }
-
-        public void SetNavigationBarColor(Color color)
-        {
-        }
-
-        public void SetDimAmount(float amount)
-        {
-        }
-
-        public void SetWindowAnimations(int resId)
-        {
-        }
-
-        public bool RequestFeature(WindowFeatures featureId)
-        {
-            return true;
         }
 
         public interface ICallback : IJavaObject, IDisposable
@@ -199,11 +138,7 @@ namespace Android.Views
 
         public int Y { get; set; }
 
-        public float DimAmount { get; set; }
-
         public float Alpha { get; set; } = 1f;
-
-        public int WindowAnimations { get; set; }
     }
 
     public interface IWindowManager : IViewManager
@@ -230,14 +165,6 @@ namespace Android.Views
         }
     }
 
-    public enum SurfaceOrientation
-    {
-        Rotation0 = 0,
-        Rotation90 = 1,
-        Rotation180 = 2,
-        Rotation270 = 3
-    }
-
     public class Display : Java.Lang.Object
     {
         public int Width
@@ -250,17 +177,7 @@ namespace Android.Views
             get { return DisplayMetrics.Default.HeightPixels; }
         }
 
-        public SurfaceOrientation Rotation
-        {
-            get { return SurfaceOrientation.Rotation0; }
-        }
-
         public void GetMetrics(DisplayMetrics outMetrics)
-        {
-            outMetrics?.SetTo(DisplayMetrics.Default);
-        }
-
-        public void GetRealMetrics(DisplayMetrics outMetrics)
         {
             outMetrics?.SetTo(DisplayMetrics.Default);
         }
@@ -272,11 +189,6 @@ namespace Android.Views
                 outSize.X = Width;
                 outSize.Y = Height;
             }
-        }
-
-        public void GetRealSize(Point outSize)
-        {
-            GetSize(outSize);
         }
     }
 
@@ -300,11 +212,6 @@ namespace Android.Views
         public float RawX { get; private set; }
 
         public float RawY { get; private set; }
-
-        public int PointerCount
-        {
-            get { return 1; }
-        }
 
         public float GetX()
         {
@@ -357,20 +264,6 @@ namespace Android.Views
 
         public Keycode KeyCode { get; }
 
-        public int RepeatCount { get; set; }
-
-        public MetaKeyStates MetaState { get; set; }
-
-        public bool IsShiftPressed
-        {
-            get { return (MetaState & MetaKeyStates.ShiftOn) != 0; }
-        }
-
-        public int UnicodeChar
-        {
-            get { return 0; }
-        }
-
         public interface ICallback : IJavaObject, IDisposable
         {
             bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e);
@@ -401,8 +294,6 @@ namespace Android.Views
         {
             this.listener = listener;
         }
-
-        public bool IsLongpressEnabled { get; set; } = true;
 
         public bool OnTouchEvent(MotionEvent ev)
         {
@@ -509,22 +400,6 @@ namespace Android.Views.InputMethods
     }
 
     [Flags]
-    public enum ShowFlags
-    {
-        None = 0,
-        Implicit = 1,
-        Forced = 2
-    }
-
-    [Flags]
-    public enum ShowSoftInputFlags
-    {
-        None = 0,
-        Implicit = 1,
-        Forced = 2
-    }
-
-    [Flags]
     public enum ImeAction
     {
         ImeNull = 0,
@@ -541,13 +416,6 @@ namespace Android.Views.InputMethods
         ImeFlagNoFullscreen = 33554432
     }
 
-    [Flags]
-    public enum ImeFlags
-    {
-        NoFullscreen = 33554432,
-        NoExtractUi = 268435456
-    }
-
     public class EditorInfo : Java.Lang.Object
     {
         public ImeAction ImeOptions { get; set; }
@@ -562,41 +430,11 @@ namespace Android.Views.InputMethods
 
         public static bool KeyboardShown { get; set; }
 
-        public bool IsActive
-        {
-            get { return KeyboardShown; }
-        }
-
-        public bool IsAcceptingText
-        {
-            get { return KeyboardShown; }
-        }
-
         public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, [GeneratedEnum] HideSoftInputFlags flags)
         {
             bool was = KeyboardShown;
             KeyboardShown = false;
             return was;
-        }
-
-        public bool ShowSoftInput(View view, [GeneratedEnum] ShowFlags flags)
-        {
-            KeyboardShown = true;
-            return true;
-        }
-
-        public void ToggleSoftInput([GeneratedEnum] ShowFlags showFlags, [GeneratedEnum] HideSoftInputFlags hideFlags)
-        {
-            KeyboardShown = !KeyboardShown;
-        }
-
-        public void ToggleSoftInputFromWindow(Android.OS.IBinder windowToken, [GeneratedEnum] ShowFlags showFlags, [GeneratedEnum] HideSoftInputFlags hideFlags)
-        {
-            KeyboardShown = !KeyboardShown;
-        }
-
-        public void RestartInput(View view)
-        {
         }
     }
 }

@@ -9,13 +9,6 @@ namespace Java.Lang
         public abstract int IntValue();
 
         public abstract long LongValue();
-
-        public abstract double DoubleValue();
-
-        public virtual float FloatValue()
-        {
-            return (float)DoubleValue();
-        }
     }
 
     public sealed class Integer : Number, IComparable
@@ -35,11 +28,6 @@ namespace Java.Lang
         }
 
         public override long LongValue()
-        {
-            return value;
-        }
-
-        public override double DoubleValue()
         {
             return value;
         }
@@ -137,20 +125,6 @@ namespace Java.Lang
             return value;
         }
 
-        public override double DoubleValue()
-        {
-            return value;
-        }
-
-        public static long ParseLong(string s)
-        {
-            if (!long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public static Long ValueOf(long value)
         {
             return new Long(value);
@@ -191,20 +165,6 @@ namespace Java.Lang
             return (long)value;
         }
 
-        public override double DoubleValue()
-        {
-            return value;
-        }
-
-        public static double ParseDouble(string s)
-        {
-            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -240,20 +200,6 @@ namespace Java.Lang
             return (long)value;
         }
 
-        public override double DoubleValue()
-        {
-            return value;
-        }
-
-        public static float ParseFloat(string s)
-        {
-            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float result))
-            {
-                throw new NumberFormatException("For input string: \"" + s + "\"");
-            }
-            return result;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -277,16 +223,6 @@ namespace Java.Lang
         public Boolean(bool value)
         {
             this.value = value;
-        }
-
-        public bool BooleanValue()
-        {
-            return value;
-        }
-
-        public static bool ParseBoolean(string s)
-        {
-            return string.Equals(s, "true", StringComparison.OrdinalIgnoreCase);
         }
 
         public override string ToString()

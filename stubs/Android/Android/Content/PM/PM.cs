@@ -31,26 +31,6 @@ namespace Android.Content.PM
     }
 
     [Flags]
-    public enum ConfigChanges
-    {
-        Mcc = 1,
-        Mnc = 2,
-        Locale = 4,
-        Touchscreen = 8,
-        Keyboard = 16,
-        KeyboardHidden = 32,
-        Navigation = 64,
-        Orientation = 128,
-        ScreenLayout = 256,
-        UiMode = 512,
-        ScreenSize = 1024,
-        SmallestScreenSize = 2048,
-        Density = 4096,
-        LayoutDirection = 8192,
-        FontScale = 1073741824
-    }
-
-    [Flags]
     public enum PackageInfoFlags
     {
         Activities = 1,
@@ -78,8 +58,6 @@ namespace Android.Content.PM
         public string DataDir { get; set; }
 
         public ApplicationInfoFlags Flags { get; set; }
-
-        public int TargetSdkVersion { get; set; } = 28;
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -90,16 +68,7 @@ namespace Android.Content.PM
 
         public int VersionCode { get; set; }
 
-        public long LongVersionCode
-        {
-            get { return VersionCode; }
-        }
-
         public ApplicationInfo ApplicationInfo { get; set; }
-    }
-
-    public class ResolveInfo : Java.Lang.Object
-    {
     }
 
     /// <summary>Package facts come from the statics below (the Device fills them from the manifest); permissions from the granted set.</summary>
@@ -110,7 +79,6 @@ namespace Android.Content.PM
         public const string FeatureCameraAny = "android.hardware.camera.any";
         public const string FeatureFingerprint = "android.hardware.fingerprint";
         public const string FeatureLocation = "android.hardware.location";
-        public const string FeatureTelephony = "android.hardware.telephony";
 
         internal static readonly PackageManager Instance = new PackageManager();
 
@@ -162,21 +130,6 @@ namespace Android.Content.PM
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
             return GetPackageInfo(packageName, (PackageInfoFlags)flags);
-        }
-
-        public Intent GetLaunchIntentForPackage(string packageName)
-        {
-            return null;
-        }
-
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
-        {
-            var list = new List<ResolveInfo>();
-            if (intent?.ResolveActivity(this) != null)
-            {
-                list.Add(new ResolveInfo());
-            }
-            return list;
         }
     }
 
