@@ -392,24 +392,31 @@ namespace Android
             {
                 throw new InvalidOperationException("No view '" + idName + "' on the screen");
             }
-            MainThreadQueue.RunOnMainThread(() => Taker(view).Tap());
+            MainThreadQueue.RunOnMainThread(() => Touch(view));
             Settle();
         }
 
         /// <summary>
-        /// The view a touch on this one reaches, as Android dispatches it: the view itself when it takes touches, else its
-        /// nearest parent that does, inside the same list item (a list takes the touches of its items).
+        /// A touch on the view, as Android dispatches it: the view takes it when it takes touches, else its nearest parent
+        /// that does; a list view takes the touches of its items as an item click (a recycler view leaves them to the item).
         /// </summary>
-        private static View Taker(View view)
+        private static void Touch(View view)
         {
-            for (var v = view; v != null && !(v is AdapterView) && !(v is AndroidX.RecyclerView.Widget.RecyclerView); v = v.Parent as View)
+            for (var v = view; v != null && !(v is AndroidX.RecyclerView.Widget.RecyclerView); v = v.Parent as View)
             {
                 if (v.TakesTouch)
                 {
-                    return v;
+                    v.Tap();
+                    return;
+                }
+                var list = v.Parent as AdapterView;
+                if (list != null)
+                {
+                    list.TapItem(list.IndexOfChild(v));
+                    return;
                 }
             }
-            return view;
+            view.Tap();
         }
 
         public void Type(string idName, string text)
@@ -451,7 +458,7 @@ namespace Android
                 {
                     throw new InvalidOperationException("No view '" + innerIdName + "' in item " + index + " of '" + listIdName + "'");
                 }
-                Taker(target).Tap();
+                Touch(target);
             }
             Settle();
         }
