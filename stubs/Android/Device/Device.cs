@@ -573,8 +573,9 @@ namespace Android
                     break;
                 case "type":
                     var typeArgs = rest.Split(new[] { ' ' }, 3);
+                    var typeList = Find(arg);
                     int typeIndex;
-                    if (typeArgs.Length > 1 && int.TryParse(typeArgs[0], out typeIndex) && (Find(arg) is AdapterView || Find(arg) is AndroidX.RecyclerView.Widget.RecyclerView))
+                    if (typeArgs.Length > 1 && int.TryParse(typeArgs[0], out typeIndex) && (typeList is AdapterView || typeList is AndroidX.RecyclerView.Widget.RecyclerView))
                     {
                         Type(arg, typeIndex, typeArgs[1], typeArgs.Length > 2 ? typeArgs[2] : "");
                     }

@@ -17,10 +17,7 @@ namespace Android.Locations
     {
         public Location(string provider)
         {
-            Provider = provider;
         }
-
-        public string Provider { get; }
 
         public double Latitude { get; set; }
 
