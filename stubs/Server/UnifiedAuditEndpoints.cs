@@ -46,6 +46,8 @@ namespace SYDALIX.Server
                 Keep(store, session, Api.Query(context, "id"), await Api.ReadJson(context), false))));
             app.MapPost("/msa/connect/audit/submit", Api.Handler(context => Api.WithSession(context, store, async session =>
                 Keep(store, session, Api.Query(context, "id"), await Api.ReadJson(context), true))));
+            app.MapPost("/msa/connect/audit/payment", Api.Handler(context => Api.WithSession(context, store, async session =>
+                Pay(store, session, await Api.ReadJson(context)))));
 
             app.MapPost("/msa/connect/upload/Attachment", Api.Handler(context => Api.WithSession(context, store, async session =>
                 await Upload(context, store, session, "Attachments"))));
@@ -197,6 +199,35 @@ namespace SYDALIX.Server
             audit["State"] = "Submitted";
             audit["SuperStatus"] = "Decision";
             return Api.Success(answer, "The audit is submitted.");
+        }
+
+        /// <summary>
+        /// Takes an audit's fee with the Drop-in's nonce (NonceId, and PayerId for PayPal): marks its Payment paid under a
+        /// transaction id made here, keeps the nonce, and answers with the Payment whose Fields the app lists.
+        /// </summary>
+        private static IResult Pay(Store store, Session session, JObject body)
+        {
+            JObject audit = Find(store, session, Api.Field(body, "AuditId"));
+            if (audit?["Payment"] == null)
+            {
+                return Api.NotFound("There is no supplier audit fee of " + Api.Field(body, "AuditId") + ".");
+            }
+            string nonce = Api.Field(body, "NonceId");
+            if (string.IsNullOrEmpty(nonce))
+            {
+                return Api.Invalid("A payment nonce is expected.");
+            }
+            var payment = (JObject)audit["Payment"];
+            string transaction = "TX" + audit["Id"] + "-" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            payment["Status"] = "Paid";
+            payment["NonceId"] = nonce;
+            payment["PayerId"] = Api.Field(body, "PayerId");
+            payment["Fields"] = new JArray
+            {
+                new JObject { ["Name"] = "Transaction ID", ["Value"] = transaction },
+                new JObject { ["Name"] = "Amount", ["Value"] = payment["AmountText"] },
+            };
+            return Api.Success(new JObject { ["Payment"] = payment.DeepClone() }, "The audit fee is paid: " + transaction + ".");
         }
 
         private static IEnumerable<string> Unanswered(JObject model)

@@ -252,6 +252,17 @@ namespace SYDALIX.Tests
             app.Device.Tap("paypalcreditpaybtn");
             app.Device.Wait(1500);
             Assert.DoesNotContain("-- dialog: Cancel", app.Device.Screen());
+
+            // Paid: the server took the fee, the success view lists its transaction, and Submit ends the audit.
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("trsactionISccesTV")), app.Device.Screen());
+            var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Title == 'Fabrikam Metals annual audit')]");
+            Assert.Equal("Paid", (string)audit["Payment"]["Status"]);
+            Assert.Contains("\"" + audit["Payment"]["Fields"][0]["Value"] + "\"", app.Device.Screen());
+            app.Device.Tap("submitBtn");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Screen().Contains("-- dialog:")), app.Device.Screen());
+            Assert.Equal("Submitted", (string)audit["State"]);
+            app.Device.DialogButton("OK");
+            Assert.True(app.Device.WaitUntil(() => app.Device.Current?.GetType().Name == "AuditListingActivity"), app.Device.Screen());
         }
     }
 }

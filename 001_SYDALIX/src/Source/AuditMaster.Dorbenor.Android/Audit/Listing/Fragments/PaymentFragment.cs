@@ -177,6 +177,11 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
                 IsPaymentSuccessful.Invoke(false);
                 CommonFunctionality.alertDialogShow(Context, StringExtensionClass.Localised(DisplayStrings.Common.Cancel), "", null, isCancelable: true);
             }
+            else if (requestCode == REQUEST_CODE && resultCode == (int)Result.Ok)
+            {
+                var nonce = ((Com.Braintreepayments.Api.Dropin.DropInResult)data.GetParcelableExtra(Com.Braintreepayments.Api.Dropin.DropInResult.ExtraDropInResult)).PaymentMethodNonce;
+                CallPaymentAPI(nonce.Nonce, (nonce as Com.Braintreepayments.Api.Models.PayPalAccountNonce)?.PayerId);
+            }
         }
 
         private void CallPaymentAPI(string nonceId, string payerId)
@@ -191,6 +196,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
                     SetPaymentList(response.Payment);
                     transationSucess.Visibility = ViewStates.Visible;
                     CShowProgress.hideProgress();
+                    IsPaymentSuccessful.Invoke(true);
                 }
                 else
                 {
