@@ -561,14 +561,6 @@ namespace AndroidX.RecyclerView.Widget
             {
             }
 
-            public virtual void OnViewAttachedToWindow(Java.Lang.Object holder)
-            {
-            }
-
-            public virtual void OnViewDetachedFromWindow(Java.Lang.Object holder)
-            {
-            }
-
             public ViewHolder CreateViewHolder(ViewGroup parent, int viewType)
             {
                 var holder = OnCreateViewHolder(parent, viewType);
@@ -1117,10 +1109,6 @@ namespace AndroidX.RecyclerView.Widget
     }
 
     public class LinearSnapHelper : SnapHelper
-    {
-    }
-
-    public class PagerSnapHelper : SnapHelper
     {
     }
 

@@ -292,24 +292,6 @@ namespace AndroidX.ViewPager.Widget
             void OnAdapterChanged(ViewPager viewPager, PagerAdapter oldAdapter, PagerAdapter newAdapter);
         }
 
-        /// <summary>
-        /// A page change listener with empty methods.
-        /// </summary>
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrollStateChanged(int state)
-            {
-            }
-
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels)
-            {
-            }
-
-            public virtual void OnPageSelected(int position)
-            {
-            }
-        }
-
         public class PageSelectedEventArgs : EventArgs
         {
             public PageSelectedEventArgs(int position)
@@ -518,76 +500,6 @@ namespace AndroidX.Fragment.App
                 }
                 currentPrimaryItem = fragment;
             }
-        }
-
-        public override void FinishUpdate(ViewGroup container)
-        {
-            if (currentTransaction != null)
-            {
-                var transaction = currentTransaction;
-                currentTransaction = null;
-                transaction.CommitNowAllowingStateLoss();
-            }
-        }
-
-        public override bool IsViewFromObject(View view, Java.Lang.Object @object)
-        {
-            return ((Fragment)@object).View == view;
-        }
-    }
-
-    /// <summary>
-    /// A pager adapter whose off-screen fragments are removed.
-    /// </summary>
-    [Register("androidx/fragment/app/FragmentStatePagerAdapter", DoNotGenerateAcw = true)]
-    public abstract class FragmentStatePagerAdapter : PagerAdapter
-    {
-        private readonly FragmentManager fragmentManager;
-        private readonly Dictionary<int, Fragment> fragments = new Dictionary<int, Fragment>();
-        private FragmentTransaction currentTransaction;
-
-        protected FragmentStatePagerAdapter(FragmentManager fm)
-            : this(fm, 0)
-        {
-        }
-
-        protected FragmentStatePagerAdapter(FragmentManager fm, int behavior)
-        {
-            fragmentManager = fm;
-        }
-
-        protected FragmentStatePagerAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public abstract Fragment GetItem(int position);
-
-        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-        {
-            Fragment existing;
-            if (fragments.TryGetValue(position, out existing))
-            {
-                return existing;
-            }
-            if (currentTransaction == null)
-            {
-                currentTransaction = fragmentManager.BeginTransaction();
-            }
-            var fragment = GetItem(position);
-            fragments[position] = fragment;
-            currentTransaction.Add(container, fragment, null);
-            return fragment;
-        }
-
-        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-            if (currentTransaction == null)
-            {
-                currentTransaction = fragmentManager.BeginTransaction();
-            }
-            fragments.Remove(position);
-            currentTransaction.Remove((Fragment)@object);
         }
 
         public override void FinishUpdate(ViewGroup container)

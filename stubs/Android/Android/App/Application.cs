@@ -203,26 +203,6 @@ namespace Android.App
 
         public abstract Android.OS.IBinder OnBind(Intent intent);
 
-        public virtual void OnDestroy()
-        {
-        }
-
-        public void StopSelf()
-        {
-            Type type = GetType();
-            Android.OS.MainThreadQueue.Post(() =>
-            {
-                lock (Running)
-                {
-                    if (!Running.Remove(type))
-                    {
-                        return;
-                    }
-                }
-                OnDestroy();
-            });
-        }
-
         internal static void StartFromIntent(Context context, Intent intent)
         {
             Type type = intent?.ComponentType;
@@ -249,31 +229,6 @@ namespace Android.App
                 }
                 service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
             });
-        }
-    }
-
-    public abstract class IntentService : Service
-    {
-        protected IntentService()
-        {
-        }
-
-        protected IntentService(string name)
-        {
-        }
-
-        protected abstract void OnHandleIntent(Intent intent);
-
-        public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
-        {
-            OnHandleIntent(intent);
-            StopSelf();
-            return StartCommandResult.NotSticky;
-        }
-
-        public override Android.OS.IBinder OnBind(Intent intent)
-        {
-            return null;
         }
     }
 }

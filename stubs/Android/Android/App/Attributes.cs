@@ -84,21 +84,6 @@ namespace Android.App
         public string Value { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class UsesPermissionAttribute : Attribute
-    {
-        public UsesPermissionAttribute()
-        {
-        }
-
-        public UsesPermissionAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; set; }
-    }
-
     public enum LaunchMode
     {
         Multiple = 0,
@@ -120,18 +105,5 @@ namespace Android.Content
         public string Name { get; set; }
         public string Permission { get; set; }
         public string Process { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-    public sealed class ContentProviderAttribute : Attribute
-    {
-        public ContentProviderAttribute(string[] authorities)
-        {
-            Authorities = authorities;
-        }
-
-        public string[] Authorities { get; }
-        public bool Exported { get; set; }
-        public string Name { get; set; }
     }
 }

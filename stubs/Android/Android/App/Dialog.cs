@@ -749,24 +749,6 @@ namespace Android.App
         }
     }
 
-    public class ProgressDialog : AlertDialog
-    {
-        public ProgressDialog(Context context) : base(context)
-        {
-        }
-
-        public bool Indeterminate { get; set; }
-
-        public static ProgressDialog Show(Context context, string title, string message)
-        {
-            var dialog = new ProgressDialog(context);
-            dialog.SetTitle(title);
-            dialog.SetMessage(message);
-            dialog.Show();
-            return dialog;
-        }
-    }
-
     public class DatePickerDialog : AlertDialog
     {
         private readonly EventHandler<DateSetEventArgs> callBack;

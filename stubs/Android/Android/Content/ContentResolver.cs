@@ -109,26 +109,6 @@ namespace Android.Content
         }
     }
 
-    public class ContentValues : Java.Lang.Object
-    {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        public void Put(string key, string value)
-        {
-            values[key] = value;
-        }
-
-        public void Put(string key, int value)
-        {
-            values[key] = value;
-        }
-
-        public void Put(string key, long value)
-        {
-            values[key] = value;
-        }
-    }
-
     public class ClipData : Java.Lang.Object, Android.OS.IParcelable
     {
         private readonly List<Item> items = new List<Item>();
@@ -206,11 +186,6 @@ namespace Android.Content
         void OnClick(IDialogInterface dialog, int which);
     }
 
-    public interface IDialogInterfaceOnMultiChoiceClickListener : IJavaObject, IDisposable
-    {
-        void OnClick(IDialogInterface dialog, int which, bool isChecked);
-    }
-
     public interface IDialogInterfaceOnShowListener : IJavaObject, IDisposable
     {
         void OnShow(IDialogInterface dialog);
@@ -224,11 +199,6 @@ namespace Android.Content
     public interface IDialogInterfaceOnCancelListener : IJavaObject, IDisposable
     {
         void OnCancel(IDialogInterface dialog);
-    }
-
-    public interface IDialogInterfaceOnKeyListener : IJavaObject, IDisposable
-    {
-        bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
     }
 
     public static class DialogInterface

@@ -1,4 +1,4 @@
-// Stand-in for Android (Mono.Android): Android.Database (ICursor over in-memory rows, DatabaseUtils, ContentObserver).
+// Stand-in for Android (Mono.Android): Android.Database (ICursor over in-memory rows, DatabaseUtils).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -213,13 +213,6 @@ namespace Android.Database
             }
             cursor.MoveToPosition(start);
             return sb.ToString();
-        }
-    }
-
-    public abstract class ContentObserver : Java.Lang.Object
-    {
-        protected ContentObserver(Android.OS.Handler handler)
-        {
         }
     }
 }

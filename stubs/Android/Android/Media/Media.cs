@@ -1,4 +1,4 @@
-// Stand-in for Android (Mono.Android): Android.Media (ThumbnailUtils, ExifInterface, MediaScannerConnection).
+// Stand-in for Android (Mono.Android): Android.Media (ThumbnailUtils).
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -20,39 +20,5 @@ namespace Android.Media
         Rotate180 = 3,
         Rotate90 = 6,
         Rotate270 = 8
-    }
-
-    public class ExifInterface : Java.Lang.Object
-    {
-        public ExifInterface(string filename)
-        {
-        }
-
-        public ExifInterface(System.IO.Stream stream)
-        {
-        }
-    }
-
-    public static class MediaScannerConnection
-    {
-    }
-
-    public class MediaPlayer : Java.Lang.Object
-    {
-        public void Prepare()
-        {
-        }
-
-        public void Start()
-        {
-        }
-
-        public void Stop()
-        {
-        }
-
-        public void Release()
-        {
-        }
     }
 }

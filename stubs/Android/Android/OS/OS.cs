@@ -357,10 +357,6 @@ namespace Android.OS
         }
     }
 
-    public class OperationCanceledException : Java.Lang.RuntimeException
-    {
-    }
-
     /// <summary>Hands a result code back to whoever made it; with a handler the result is posted to the main queue.</summary>
     public class ResultReceiver : Java.Lang.Object, IParcelable
     {

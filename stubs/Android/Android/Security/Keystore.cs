@@ -12,10 +12,6 @@ namespace Android.Security.Keystore
         Verify = 8
     }
 
-    public class KeyPermanentlyInvalidatedException : Java.Lang.Exception
-    {
-    }
-
     public sealed class KeyGenParameterSpec : Java.Lang.Object, Java.Security.Spec.IAlgorithmParameterSpec
     {
         private KeyGenParameterSpec(string keystoreAlias, KeyStorePurpose purposes)

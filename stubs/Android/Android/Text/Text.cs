@@ -232,66 +232,6 @@ namespace Android.Text
         }
     }
 
-    public class SpannableStringBuilder : SpannableString, IEditable
-    {
-        private string current;
-
-        public SpannableStringBuilder() : base(string.Empty)
-        {
-            current = string.Empty;
-        }
-
-        public SpannableStringBuilder(string text) : base(text)
-        {
-            current = text ?? string.Empty;
-        }
-
-        public SpannableStringBuilder(Java.Lang.ICharSequence text) : base(text)
-        {
-            current = text?.ToString() ?? string.Empty;
-        }
-
-        public IEditable Append(Java.Lang.ICharSequence text)
-        {
-            current += text?.ToString();
-            return this;
-        }
-
-        public SpannableStringBuilder Append(string text)
-        {
-            current += text;
-            return this;
-        }
-
-        public void Clear()
-        {
-            current = string.Empty;
-        }
-
-        public IEditable Delete(int st, int en)
-        {
-            current = current.Substring(0, st) + current.Substring(en);
-            return this;
-        }
-
-        public IEditable Insert(int where, Java.Lang.ICharSequence text)
-        {
-            current = current.Insert(where, text?.ToString() ?? string.Empty);
-            return this;
-        }
-
-        public IEditable Replace(int st, int en, Java.Lang.ICharSequence text)
-        {
-            current = current.Substring(0, st) + text + current.Substring(en);
-            return this;
-        }
-
-        public override string ToString()
-        {
-            return current;
-        }
-    }
-
     public interface IInputFilter : IJavaObject, IDisposable
     {
         Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend);
@@ -309,14 +249,6 @@ namespace Android.Text
         public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
         {
             return null;
-        }
-    }
-
-    public class InputFilterAllCaps : Java.Lang.Object, IInputFilter
-    {
-        public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
-        {
-            return new Java.Lang.String(source?.ToString().ToUpperInvariant());
         }
     }
 
@@ -455,16 +387,6 @@ namespace Android.Text.Style
         public Android.Graphics.Color ForegroundColor { get; }
     }
 
-    public class BackgroundColorSpan : CharacterStyle
-    {
-        public BackgroundColorSpan(Android.Graphics.Color color)
-        {
-            BackgroundColor = color;
-        }
-
-        public Android.Graphics.Color BackgroundColor { get; }
-    }
-
     public class StyleSpan : CharacterStyle
     {
         public StyleSpan(Android.Graphics.TypefaceStyle style)
@@ -473,51 +395,6 @@ namespace Android.Text.Style
         }
 
         public Android.Graphics.TypefaceStyle Style { get; }
-    }
-
-    public class UnderlineSpan : CharacterStyle
-    {
-    }
-
-    public class RelativeSizeSpan : CharacterStyle
-    {
-        public RelativeSizeSpan(float proportion)
-        {
-            SizeChange = proportion;
-        }
-
-        public float SizeChange { get; }
-    }
-
-    public class AbsoluteSizeSpan : CharacterStyle
-    {
-        public AbsoluteSizeSpan(int size)
-        {
-            Size = size;
-        }
-
-        public AbsoluteSizeSpan(int size, bool dip)
-        {
-            Size = size;
-        }
-
-        public int Size { get; }
-    }
-
-    public abstract class ClickableSpan : CharacterStyle
-    {
-        public abstract void OnClick(Android.Views.View widget);
-    }
-
-    public class ImageSpan : CharacterStyle
-    {
-        public ImageSpan(Android.Content.Context context, int resourceId)
-        {
-        }
-
-        public ImageSpan(Android.Graphics.Drawables.Drawable drawable)
-        {
-        }
     }
 }
 
@@ -538,60 +415,5 @@ namespace Android.Text.Method
 {
     public interface IKeyListener : IJavaObject, IDisposable
     {
-    }
-
-    public interface IMovementMethod : IJavaObject, IDisposable
-    {
-    }
-
-    public interface ITransformationMethod : IJavaObject, IDisposable
-    {
-    }
-
-    public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
-    {
-        private static readonly LinkMovementMethod Singleton = new LinkMovementMethod();
-
-        public static IMovementMethod Instance
-        {
-            get { return Singleton; }
-        }
-    }
-
-    public class ScrollingMovementMethod : Java.Lang.Object, IMovementMethod
-    {
-    }
-
-    public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
-    {
-        private static readonly PasswordTransformationMethod Singleton = new PasswordTransformationMethod();
-
-        public static PasswordTransformationMethod Instance
-        {
-            get { return Singleton; }
-        }
-    }
-
-    public class HideReturnsTransformationMethod : Java.Lang.Object, ITransformationMethod
-    {
-        private static readonly HideReturnsTransformationMethod Singleton = new HideReturnsTransformationMethod();
-
-        public static HideReturnsTransformationMethod Instance
-        {
-            get { return Singleton; }
-        }
-    }
-
-    public class DigitsKeyListener : Java.Lang.Object, IKeyListener
-    {
-        public static DigitsKeyListener GetInstance(string accepted)
-        {
-            return new DigitsKeyListener();
-        }
-
-        public static DigitsKeyListener GetInstance(bool sign, bool @decimal)
-        {
-            return new DigitsKeyListener();
-        }
     }
 }

@@ -394,24 +394,4 @@ namespace Android.Util
         UrlSafe = 8,
         NoClose = 16
     }
-
-    public class SparseArray : Java.Lang.Object
-    {
-        private readonly SortedDictionary<int, Java.Lang.Object> items = new SortedDictionary<int, Java.Lang.Object>();
-
-        public int Size()
-        {
-            return items.Count;
-        }
-
-        public void Put(int key, Java.Lang.Object value)
-        {
-            items[key] = value;
-        }
-
-        public Java.Lang.Object Get(int key)
-        {
-            return items.TryGetValue(key, out Java.Lang.Object value) ? value : null;
-        }
-    }
 }

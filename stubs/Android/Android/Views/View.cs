@@ -274,8 +274,6 @@ namespace Android.Views
             return Top;
         }
 
-        public float Elevation { get; set; }
-
         public int PaddingLeft { get; private set; }
 
         public int PaddingTop { get; private set; }
@@ -973,13 +971,6 @@ namespace Android.Views
         public interface IOnCreateContextMenuListener : IJavaObject, IDisposable
         {
             void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo);
-        }
-
-        public interface IOnAttachStateChangeListener : IJavaObject, IDisposable
-        {
-            void OnViewAttachedToWindow(View attachedView);
-
-            void OnViewDetachedFromWindow(View detachedView);
         }
 
         /// <summary>A click listener from a delegate (stand-in helper; also the implementor behind the Click event).</summary>

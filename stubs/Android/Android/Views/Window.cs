@@ -416,13 +416,6 @@ namespace Android.Views.InputMethods
         ImeFlagNoFullscreen = 33554432
     }
 
-    public class EditorInfo : Java.Lang.Object
-    {
-        public ImeAction ImeOptions { get; set; }
-
-        public Android.Text.InputTypes InputType { get; set; }
-    }
-
     /// <summary>Keeps whether the soft keyboard is shown (stand-in helper property <see cref="KeyboardShown"/>).</summary>
     public class InputMethodManager : Java.Lang.Object
     {

@@ -242,30 +242,6 @@ namespace Android.Widget
         }
     }
 
-    public class TableLayout : LinearLayout
-    {
-        public TableLayout(Context context) : base(context)
-        {
-            Orientation = Orientation.Vertical;
-        }
-
-        public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Orientation = Orientation.Vertical;
-        }
-    }
-
-    public class TableRow : LinearLayout
-    {
-        public TableRow(Context context) : base(context)
-        {
-        }
-
-        public TableRow(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public class RadioGroup : LinearLayout
     {
         private IOnCheckedChangeListener listener;
@@ -650,17 +626,6 @@ namespace Android.Widget
         }
     }
 
-    public class RatingBar : AbsSeekBar
-    {
-        public RatingBar(Context context) : base(context)
-        {
-        }
-
-        public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public class DatePicker : FrameLayout
     {
         public DatePicker(Context context) : base(context)
@@ -716,76 +681,6 @@ namespace Android.Widget
         public int Hour { get; set; }
 
         public int Minute { get; set; }
-    }
-
-    public class NumberPicker : LinearLayout
-    {
-        public NumberPicker(Context context) : base(context)
-        {
-        }
-
-        public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public int MinValue { get; set; }
-
-        public int MaxValue { get; set; }
-
-        public int Value { get; set; }
-    }
-
-    public class ViewAnimator : FrameLayout
-    {
-        public ViewAnimator(Context context) : base(context)
-        {
-        }
-
-        public ViewAnimator(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class ViewFlipper : ViewAnimator
-    {
-        public ViewFlipper(Context context) : base(context)
-        {
-        }
-
-        public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class SearchView : LinearLayout
-    {
-        public SearchView(Context context) : base(context)
-        {
-        }
-
-        public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public string Query { get; private set; } = string.Empty;
-    }
-
-    public class VideoView : View
-    {
-        public VideoView(Context context) : base(context)
-        {
-        }
-
-        public VideoView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public bool IsPlaying { get; private set; }
-
-        public void Start()
-        {
-            IsPlaying = true;
-        }
     }
 
     public enum ToastLength
@@ -901,100 +796,6 @@ namespace Android.Widget
         public override string ToString()
         {
             return Text;
-        }
-    }
-
-    public class PopupWindow : Java.Lang.Object
-    {
-        private static readonly List<PopupWindow> ShowingList = new List<PopupWindow>();
-
-        public PopupWindow()
-        {
-        }
-
-        public PopupWindow(Context context)
-        {
-        }
-
-        public PopupWindow(View contentView, int width, int height)
-        {
-            ContentView = contentView;
-            Width = width;
-            Height = height;
-        }
-
-        public PopupWindow(View contentView, int width, int height, bool focusable) : this(contentView, width, height)
-        {
-            Focusable = focusable;
-        }
-
-        public static IList<PopupWindow> Showing
-        {
-            get
-            {
-                lock (ShowingList)
-                {
-                    return new List<PopupWindow>(ShowingList);
-                }
-            }
-        }
-
-        public View ContentView { get; set; }
-
-        public int Width { get; set; }
-
-        public int Height { get; set; }
-
-        public bool Focusable { get; set; }
-
-        public bool IsShowing { get; private set; }
-
-        public Android.Graphics.Drawables.Drawable BackgroundDrawable { get; set; }
-
-        public float Elevation { get; set; }
-
-        public event EventHandler DismissEvent;
-
-        public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable background)
-        {
-            BackgroundDrawable = background;
-        }
-
-        public void ShowAsDropDown(View anchor)
-        {
-            Show();
-        }
-
-        public void ShowAsDropDown(View anchor, int xoff, int yoff)
-        {
-            Show();
-        }
-
-        private void Show()
-        {
-            IsShowing = true;
-            lock (ShowingList)
-            {
-                ShowingList.Add(this);
-            }
-        }
-
-        public void Dismiss()
-        {
-            if (!IsShowing)
-            {
-                return;
-            }
-            IsShowing = false;
-            lock (ShowingList)
-            {
-                ShowingList.Remove(this);
-            }
-            DismissEvent?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void Update()
-        {
         }
     }
 }

@@ -564,17 +564,6 @@ namespace Android.Widget
         }
     }
 
-    public class MultiAutoCompleteTextView : AutoCompleteTextView
-    {
-        public MultiAutoCompleteTextView(Context context) : base(context)
-        {
-        }
-
-        public MultiAutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public class Button : TextView
     {
         public Button(Context context) : base(context)
@@ -834,17 +823,6 @@ namespace Android.Widget
         public string TextOn { get; set; }
 
         public string TextOff { get; set; }
-    }
-
-    public class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context)
-        {
-        }
-
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
     }
 
     public class CheckedTextView : TextView, ICheckable

@@ -144,11 +144,6 @@ namespace Java.IO
             return false;
         }
 
-        public bool CanRead()
-        {
-            return Exists();
-        }
-
         public bool CanWrite()
         {
             return true;
@@ -409,21 +404,6 @@ namespace Java.IO
         public static implicit operator System.IO.Stream(ByteArrayOutputStream output)
         {
             return output?.stream;
-        }
-    }
-
-    public class ByteArrayInputStream : InputStream
-    {
-        private readonly System.IO.MemoryStream stream;
-
-        public ByteArrayInputStream(byte[] buffer)
-        {
-            stream = new System.IO.MemoryStream(buffer);
-        }
-
-        public override int Read()
-        {
-            return stream.ReadByte();
         }
     }
 }

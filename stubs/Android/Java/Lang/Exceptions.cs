@@ -127,17 +127,6 @@ namespace Java.Lang
         }
     }
 
-    public class IndexOutOfBoundsException : RuntimeException
-    {
-        public IndexOutOfBoundsException()
-        {
-        }
-
-        public IndexOutOfBoundsException(string message) : base(message)
-        {
-        }
-    }
-
     public class NullPointerException : RuntimeException
     {
         public NullPointerException()
@@ -145,39 +134,6 @@ namespace Java.Lang
         }
 
         public NullPointerException(string message) : base(message)
-        {
-        }
-    }
-
-    public class SecurityException : RuntimeException
-    {
-        public SecurityException()
-        {
-        }
-
-        public SecurityException(string message) : base(message)
-        {
-        }
-    }
-
-    public class InterruptedException : Exception
-    {
-        public InterruptedException()
-        {
-        }
-
-        public InterruptedException(string message) : base(message)
-        {
-        }
-    }
-
-    public class OutOfMemoryError : Throwable
-    {
-        public OutOfMemoryError()
-        {
-        }
-
-        public OutOfMemoryError(string message) : base(message)
         {
         }
     }

@@ -119,16 +119,4 @@ namespace Javax.Crypto
             return new Mac();
         }
     }
-
-    public class BadPaddingException : GeneralSecurityException
-    {
-    }
-
-    public class IllegalBlockSizeException : GeneralSecurityException
-    {
-    }
-
-    public class NoSuchPaddingException : GeneralSecurityException
-    {
-    }
 }

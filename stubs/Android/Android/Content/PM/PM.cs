@@ -132,8 +132,4 @@ namespace Android.Content.PM
             return GetPackageInfo(packageName, (PackageInfoFlags)flags);
         }
     }
-
-    public class PackageManagerNameNotFoundException : Java.Lang.Exception
-    {
-    }
 }
