@@ -1,7 +1,6 @@
 // Stand-in for the Xamarin.FFImageLoading package: ImageService.Instance.LoadUrl/LoadFile/LoadStream(...).Into(imageView)
 // records the image source on the ImageView (ImageService.GetSource; a URL or file also as ImageView.ImageUri) and draws nothing.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -21,14 +20,6 @@ namespace FFImageLoading.Work
     }
 
     /// <summary>
-    /// A transformation applied to a loaded image (recorded only).
-    /// </summary>
-    public interface ITransformation
-    {
-        string Key { get; }
-    }
-
-    /// <summary>
     /// A load that has been handed to the service.
     /// </summary>
     public interface IScheduledWork
@@ -45,8 +36,6 @@ namespace FFImageLoading.Work
     /// </summary>
     public class TaskParameter : IDisposable
     {
-        private readonly List<ITransformation> transformations = new List<ITransformation>();
-
         internal TaskParameter(ImageSource source, string path, Func<CancellationToken, Task<Stream>> stream)
         {
             Source = source;
@@ -65,24 +54,6 @@ namespace FFImageLoading.Work
         internal Action<Exception> OnErrorAction { get; private set; }
 
         internal Action<IScheduledWork> OnFinishAction { get; private set; }
-
-        public TaskParameter Transform(ITransformation transformation)
-        {
-            if (transformation != null)
-            {
-                transformations.Add(transformation);
-            }
-            return this;
-        }
-
-        public TaskParameter Transform(IEnumerable<ITransformation> transformationList)
-        {
-            if (transformationList != null)
-            {
-                transformations.AddRange(transformationList);
-            }
-            return this;
-        }
 
         public TaskParameter Retry(int retryCount = 0, int millisecondDelay = 0)
         {

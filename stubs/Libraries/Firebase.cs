@@ -138,11 +138,6 @@ namespace Firebase.Iid
             System.Threading.Tasks.Task.Run(OnTokenRefresh);
             return Android.App.StartCommandResult.NotSticky;
         }
-
-        public override Android.OS.IBinder OnBind(Intent intent)
-        {
-            return null;
-        }
     }
 }
 

@@ -55,10 +55,6 @@ namespace Android.Gms.Tasks
     /// </summary>
     public abstract class Task : Java.Lang.Object
     {
-        public abstract bool IsComplete { get; }
-
-        public abstract bool IsSuccessful { get; }
-
         public abstract bool IsCanceled { get; }
 
         public abstract Java.Lang.Object Result { get; }
@@ -84,22 +80,6 @@ namespace Android.Gms.Tasks
             {
                 this.result = result;
                 this.exception = exception;
-            }
-
-            public override bool IsComplete
-            {
-                get
-                {
-                    return true;
-                }
-            }
-
-            public override bool IsSuccessful
-            {
-                get
-                {
-                    return exception == null;
-                }
             }
 
             public override bool IsCanceled
@@ -209,11 +189,6 @@ namespace Android.Gms.Gcm
             string tag = intent?.GetStringExtra("tag");
             System.Threading.Tasks.Task.Run(() => callback?.Send(OnRunTask(new TaskParams(tag)), null));
             return Android.App.StartCommandResult.NotSticky;
-        }
-
-        public override IBinder OnBind(Intent intent)
-        {
-            return null;
         }
     }
 }

@@ -454,10 +454,6 @@ namespace AndroidX.AppCompat.Widget
             : base(javaReference, transfer)
         {
         }
-
-        public string TextOn { get; set; }
-
-        public string TextOff { get; set; }
     }
 }
 

@@ -11,7 +11,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 using Android.Widget;
 
 namespace AndroidX.Core.Content
@@ -117,10 +116,6 @@ namespace AndroidX.Core.App
         public void Cancel(int id)
         {
         }
-
-        public void CancelAll()
-        {
-        }
     }
 }
 
@@ -212,10 +207,6 @@ namespace AndroidX.Core.Widget
         {
         }
 
-        public bool FillViewport { get; set; }
-
-        public bool SmoothScrollingEnabled { get; set; } = true;
-
         public new event EventHandler<ScrollChangeEventArgs> ScrollChange;
 
         public void SetOnScrollChangeListener(IOnScrollChangeListener listener)
@@ -226,17 +217,6 @@ namespace AndroidX.Core.Widget
         public void SmoothScrollTo(int x, int y)
         {
             MoveTo(x, y);
-        }
-
-        public void SmoothScrollBy(int dx, int dy)
-        {
-            MoveTo(ScrollX + dx, ScrollY + dy);
-        }
-
-        public bool FullScroll(int direction)
-        {
-            MoveTo(ScrollX, direction == (int)FocusSearchDirection.Up ? 0 : Math.Max(ScrollY, 1));
-            return true;
         }
 
         private void MoveTo(int x, int y)

@@ -79,15 +79,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public void SetStyle(int style, int theme)
-        {
-            this.style = style;
-            if (theme != 0)
-            {
-                this.theme = theme;
-            }
-        }
-
         public virtual void Show(FragmentManager manager, string tag)
         {
             dismissed = false;
@@ -104,11 +95,6 @@ namespace AndroidX.Fragment.App
         public virtual void Dismiss()
         {
             DismissInternal(false);
-        }
-
-        public virtual void DismissAllowingStateLoss()
-        {
-            DismissInternal(true);
         }
 
         private void DismissInternal(bool allowStateLoss)

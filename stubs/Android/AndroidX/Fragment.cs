@@ -249,14 +249,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public bool IsStateSaved
-        {
-            get
-            {
-                return false;
-            }
-        }
-
         public bool UserVisibleHint { get; set; } = true;
 
         public Android.Content.Res.Resources Resources
@@ -413,10 +405,6 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        public virtual void OnSaveInstanceState(Bundle outState)
-        {
-        }
-
         public virtual void OnHiddenChanged(bool hidden)
         {
         }
@@ -436,14 +424,6 @@ namespace AndroidX.Fragment.App
         public virtual bool OnOptionsItemSelected(IMenuItem item)
         {
             return false;
-        }
-
-        public virtual void OnLowMemory()
-        {
-        }
-
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
-        {
         }
 
         // Lifecycle steps (called by the FragmentManager).
@@ -558,22 +538,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public bool IsDestroyed
-        {
-            get
-            {
-                return Host == null || Host.State == ActivityState.Destroyed;
-            }
-        }
-
-        public bool IsStateSaved
-        {
-            get
-            {
-                return false;
-            }
-        }
-
         public FragmentTransaction BeginTransaction()
         {
             return new FragmentTransaction(this);
@@ -588,14 +552,6 @@ namespace AndroidX.Fragment.App
             lock (fragments)
             {
                 return fragments.LastOrDefault(f => f.Tag == tag);
-            }
-        }
-
-        public Fragment FindFragmentById(int id)
-        {
-            lock (fragments)
-            {
-                return fragments.LastOrDefault(f => f.Id == id && f.added);
             }
         }
 
@@ -633,24 +589,6 @@ namespace AndroidX.Fragment.App
                 executing = false;
             }
             return ran;
-        }
-
-        public void PopBackStack()
-        {
-            Android.OS.MainThreadQueue.Post(() => PopBackStackImmediate());
-        }
-
-        public bool PopBackStackImmediate()
-        {
-            ExecutePendingTransactions();
-            if (backStack.Count == 0)
-            {
-                return false;
-            }
-            var last = backStack[backStack.Count - 1];
-            backStack.RemoveAt(backStack.Count - 1);
-            last.Reverse();
-            return true;
         }
 
         internal void Enqueue(FragmentTransaction transaction, bool now)
@@ -988,21 +926,6 @@ namespace AndroidX.Fragment.App
             return this;
         }
 
-        public FragmentTransaction SetTransition(int transit)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
-        {
-            return this;
-        }
-
         public int Commit()
         {
             return CommitInternal(false);
@@ -1106,46 +1029,6 @@ namespace AndroidX.Fragment.App
             if (addToBackStack)
             {
                 manager.AddToBackStack(this);
-            }
-        }
-
-        internal void Reverse()
-        {
-            for (int i = operations.Count - 1; i >= 0; i--)
-            {
-                var op = operations[i];
-                var f = op.Fragment;
-                switch (op.Kind)
-                {
-                    case Op.Add:
-                    case Op.Replace:
-                        if (f.manager == manager)
-                        {
-                            manager.RemoveFragment(f);
-                        }
-                        foreach (var old in op.Removed)
-                        {
-                            old.containerView = null;
-                            manager.AddFragment(old);
-                        }
-                        break;
-                    case Op.Remove:
-                        f.containerView = null;
-                        manager.AddFragment(f);
-                        break;
-                    case Op.Hide:
-                        manager.SetHidden(f, false);
-                        break;
-                    case Op.Show:
-                        manager.SetHidden(f, true);
-                        break;
-                    case Op.Detach:
-                        manager.AttachFragment(f);
-                        break;
-                    case Op.Attach:
-                        manager.DetachFragment(f);
-                        break;
-                }
             }
         }
     }

@@ -25,7 +25,6 @@ namespace AndroidX.RecyclerView.Widget
         public const int NoPosition = -1;
         public const long NoId = -1;
         public const int ScrollStateIdle = 0;
-        public const int ScrollStateDragging = 1;
         public const int ScrollStateSettling = 2;
 
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
@@ -236,25 +235,6 @@ namespace AndroidX.RecyclerView.Widget
             {
                 ScrollToItem(position, true);
             }
-        }
-
-        public void SmoothScrollBy(int dx, int dy)
-        {
-            ScrollBy(dx, dy);
-        }
-
-        public new void ScrollBy(int x, int y)
-        {
-            if (x == 0 && y == 0)
-            {
-                return;
-            }
-            int count = adapter?.ItemCount ?? 0;
-            int step = y != 0 ? Math.Sign(y) : Math.Sign(x);
-            scrollPosition = Math.Max(0, Math.Min(Math.Max(0, count - 1), scrollPosition + step));
-            DispatchScrollState(ScrollStateDragging);
-            DispatchScrolled(x, y);
-            DispatchScrollState(ScrollStateIdle);
         }
 
         internal int ScrollPositionInternal
@@ -848,16 +828,6 @@ namespace AndroidX.RecyclerView.Widget
                 RecyclerView?.RequestItemsLayout(true);
             }
 
-            public virtual bool CanScrollHorizontally()
-            {
-                return false;
-            }
-
-            public virtual bool CanScrollVertically()
-            {
-                return false;
-            }
-
             public virtual void ScrollToPosition(int position)
             {
                 RecyclerView?.ScrollToItem(position, false);
@@ -921,10 +891,6 @@ namespace AndroidX.RecyclerView.Widget
             }
 
             public virtual void GetItemOffsets(Android.Graphics.Rect outRect, View view, RecyclerView parent, State state)
-            {
-            }
-
-            public virtual void OnDraw(Android.Graphics.Canvas c, RecyclerView parent, State state)
             {
             }
         }
@@ -1023,16 +989,6 @@ namespace AndroidX.RecyclerView.Widget
         public override RecyclerView.LayoutParams GenerateDefaultLayoutParams()
         {
             return new RecyclerView.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
-        }
-
-        public override bool CanScrollHorizontally()
-        {
-            return Orientation == Horizontal;
-        }
-
-        public override bool CanScrollVertically()
-        {
-            return Orientation == Vertical;
         }
 
         public int FindFirstVisibleItemPosition()

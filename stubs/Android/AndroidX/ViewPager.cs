@@ -20,7 +20,6 @@ namespace AndroidX.ViewPager.Widget
     public class ViewPager : ViewGroup
     {
         public const int ScrollStateIdle = 0;
-        public const int ScrollStateDragging = 1;
         public const int ScrollStateSettling = 2;
 
         private readonly SortedDictionary<int, Java.Lang.Object> items = new SortedDictionary<int, Java.Lang.Object>();

@@ -355,12 +355,6 @@ namespace Google.Android.Material.Tabs
                 return SetContentDescription(Parent?.Context?.GetString(resId));
             }
 
-            public Tab SetTag(Java.Lang.Object tag)
-            {
-                Tag = tag;
-                return this;
-            }
-
             public Tab SetIcon(int resId)
             {
                 return this;

@@ -115,11 +115,6 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
-        public bool IsDestroyed
-        {
-            get { return State == ActivityState.Destroyed; }
-        }
-
         public string Title
         {
             get { return title; }
@@ -223,10 +218,6 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnSaveInstanceState(Bundle outState)
-        {
-        }
-
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
         }
@@ -260,33 +251,9 @@ namespace Android.App
         {
         }
 
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
-        {
-        }
-
-        public virtual void OnLowMemory()
-        {
-        }
-
-        public virtual void OnTrimMemory(TrimMemory level)
-        {
-        }
-
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             return false;
-        }
-
-        public virtual bool DispatchTouchEvent(MotionEvent ev)
-        {
-            OnUserInteraction();
-            return OnTouchEvent(ev);
-        }
-
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            OnUserInteraction();
-            return e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e);
         }
 
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
@@ -380,16 +347,6 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View
         {
             return FindViewById(id) as T;
-        }
-
-        public T RequireViewById<T>(int id) where T : View
-        {
-            var view = FindViewById<T>(id);
-            if (view == null)
-            {
-                throw new Java.Lang.IllegalArgumentException("ID does not reference a View inside this Activity");
-            }
-            return view;
         }
 
         // Threads.

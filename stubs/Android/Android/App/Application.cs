@@ -117,18 +117,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnLowMemory()
-        {
-        }
-
-        public virtual void OnTrimMemory(TrimMemory level)
-        {
-        }
-
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
-        {
-        }
-
         public interface IActivityLifecycleCallbacks : IJavaObject, IDisposable
         {
             void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState);
@@ -145,17 +133,6 @@ namespace Android.App
 
             void OnActivityStopped(Activity activity);
         }
-    }
-
-    public enum TrimMemory
-    {
-        Complete = 80,
-        Moderate = 60,
-        Background = 40,
-        UiHidden = 20,
-        RunningCritical = 15,
-        RunningLow = 10,
-        RunningModerate = 5
     }
 
     public enum StartCommandResult
@@ -200,8 +177,6 @@ namespace Android.App
         {
             return StartCommandResult.NotSticky;
         }
-
-        public abstract Android.OS.IBinder OnBind(Intent intent);
 
         internal static void StartFromIntent(Context context, Intent intent)
         {

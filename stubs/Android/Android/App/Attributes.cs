@@ -11,7 +11,6 @@ namespace Android.App
         public bool Enabled { get; set; }
         public bool ExcludeFromRecents { get; set; }
         public bool Exported { get; set; }
-        public bool HardwareAccelerated { get; set; }
         public string Icon { get; set; }
         public string Label { get; set; }
         public LaunchMode LaunchMode { get; set; }
@@ -20,9 +19,7 @@ namespace Android.App
         public bool NoHistory { get; set; }
         public string Permission { get; set; }
         public string Process { get; set; }
-        public string RoundIcon { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
-        public string TaskAffinity { get; set; }
         public string Theme { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
     }
@@ -33,14 +30,11 @@ namespace Android.App
         public bool Debuggable { get; set; }
         public string Description { get; set; }
         public bool Enabled { get; set; }
-        public bool HardwareAccelerated { get; set; }
         public string Icon { get; set; }
         public string Label { get; set; }
         public string Logo { get; set; }
         public string Name { get; set; }
         public string Process { get; set; }
-        public string RoundIcon { get; set; }
-        public string TaskAffinity { get; set; }
         public string Theme { get; set; }
     }
 

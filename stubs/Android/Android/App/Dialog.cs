@@ -70,8 +70,6 @@ namespace Android.App
 
         public event EventHandler CancelEvent;
 
-        public event EventHandler<DialogKeyEventArgs> KeyPress;
-
         public virtual Window Window
         {
             get
@@ -130,21 +128,6 @@ namespace Android.App
 
         public virtual void OnWindowFocusChanged(bool hasFocus)
         {
-        }
-
-        public virtual bool OnTouchEvent(MotionEvent e)
-        {
-            return false;
-        }
-
-        public virtual bool DispatchTouchEvent(MotionEvent ev)
-        {
-            return OnTouchEvent(ev);
-        }
-
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            return false;
         }
 
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
@@ -312,22 +295,6 @@ namespace Android.App
                 dialog.DismissSilently();
             }
         }
-    }
-
-    public class DialogKeyEventArgs : EventArgs
-    {
-        public DialogKeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
-        {
-            Handled = handled;
-            KeyCode = keyCode;
-            Event = e;
-        }
-
-        public bool Handled { get; set; }
-
-        public Keycode KeyCode { get; }
-
-        public KeyEvent Event { get; }
     }
 
     /// <summary>An AlertDialog: title, message, optional custom view, item list and up to three buttons, built as real views.</summary>

@@ -185,11 +185,6 @@ namespace Android.App
             FragmentManager?.BeginTransaction().Remove(this).Commit();
         }
 
-        public void DismissAllowingStateLoss()
-        {
-            Dismiss();
-        }
-
         public virtual void OnCancel(IDialogInterface dialog)
         {
         }
@@ -242,18 +237,9 @@ namespace Android.App
             return fragments.Find(f => f.Tag == tag);
         }
 
-        public Fragment FindFragmentById(int id)
-        {
-            return fragments.Find(f => f.Id == id);
-        }
-
         public bool ExecutePendingTransactions()
         {
             return Android.OS.MainThreadQueue.RunPending() > 0;
-        }
-
-        public void PopBackStack()
-        {
         }
 
         internal void DoAdd(int containerViewId, Fragment fragment, string tag)
@@ -334,11 +320,6 @@ namespace Android.App
         }
 
         public FragmentTransaction AddToBackStack(string name)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetTransition(int transit)
         {
             return this;
         }

@@ -96,14 +96,6 @@ namespace Android.App
             }
         }
 
-        public void CancelAll()
-        {
-            lock (Posted)
-            {
-                Posted.Clear();
-            }
-        }
-
         public bool AreNotificationsEnabled()
         {
             return true;

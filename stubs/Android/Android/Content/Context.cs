@@ -270,21 +270,6 @@ namespace Android.Content
         {
             return Resources.GetDrawable(id, Theme);
         }
-
-        public virtual Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs)
-        {
-            return new Android.Content.Res.TypedArray();
-        }
-
-        public virtual Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs)
-        {
-            return new Android.Content.Res.TypedArray();
-        }
-
-        public virtual Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes)
-        {
-            return new Android.Content.Res.TypedArray();
-        }
     }
 
     public class ContextWrapper : Context

@@ -8,22 +8,6 @@ namespace Android.Graphics.Drawables
     {
         public int Alpha { get; set; } = 255;
 
-        public void SetColorFilter(Color color, PorterDuff.Mode mode)
-        {
-        }
-
-        public void SetColorFilter(ColorFilter colorFilter)
-        {
-        }
-
-        public void ClearColorFilter()
-        {
-        }
-
-        public virtual void Draw(Canvas canvas)
-        {
-        }
-
         public interface ICallback : IJavaObject, IDisposable
         {
             void InvalidateDrawable(Drawable who);

@@ -83,19 +83,6 @@ namespace Android.OS
             Posted?.Invoke(null, EventArgs.Empty);
         }
 
-        /// <summary>Removes the messages posted with this token (or with this action when token is null).</summary>
-        public static void Remove(object token)
-        {
-            if (token == null)
-            {
-                return;
-            }
-            lock (Gate)
-            {
-                Messages.RemoveAll(m => ReferenceEquals(m.Token, token) || Equals(m.Action, token));
-            }
-        }
-
         public static void Clear()
         {
             lock (Gate)

@@ -168,11 +168,6 @@ namespace Android.OS
             object value = GetValue(key);
             return value is bool b ? b : defaultValue;
         }
-
-        public string[] GetStringArray(string key)
-        {
-            return GetValue(key) as string[];
-        }
     }
 
     public class PersistableBundle : Bundle
@@ -254,26 +249,6 @@ namespace Android.OS
         {
             MainThreadQueue.PostDelayed(r.Run, delayMillis, r);
             return true;
-        }
-
-        public void RemoveCallbacks(Java.Lang.IRunnable r)
-        {
-            MainThreadQueue.Remove(r);
-        }
-
-        public void RemoveCallbacks(Action action)
-        {
-            MainThreadQueue.Remove(action);
-        }
-
-        public Message ObtainMessage()
-        {
-            return new Message();
-        }
-
-        public Message ObtainMessage(int what)
-        {
-            return new Message { What = what };
         }
     }
 

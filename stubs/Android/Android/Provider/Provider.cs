@@ -37,10 +37,8 @@ namespace Android.Provider
                     public const string Id = "_id";
                     public const string Data = "_data";
                     public const string DisplayName = "_display_name";
-                    public const string MimeType = "mime_type";
                     public const string Size = "_size";
                     public const string Title = "title";
-                    public const string DateAdded = "date_added";
                 }
 
                 public static Bitmap GetBitmap(ContentResolver cr, Android.Net.Uri url)
@@ -79,10 +77,8 @@ namespace Android.Provider
                     public const string Id = "_id";
                     public const string Data = "_data";
                     public const string DisplayName = "_display_name";
-                    public const string MimeType = "mime_type";
                     public const string Size = "_size";
                     public const string Duration = "duration";
-                    public const string DateAdded = "date_added";
                 }
             }
         }

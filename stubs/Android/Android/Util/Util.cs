@@ -333,16 +333,6 @@ namespace Android.Util
             return Write("I", tag, SafeFormat(format, args));
         }
 
-        public static int Warn(string tag, string msg)
-        {
-            return Write("W", tag, msg);
-        }
-
-        public static int Warn(string tag, string format, params object[] args)
-        {
-            return Write("W", tag, SafeFormat(format, args));
-        }
-
         public static int Error(string tag, string msg)
         {
             return Write("E", tag, msg);

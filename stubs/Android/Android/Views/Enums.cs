@@ -163,13 +163,6 @@ namespace Android.Views
         Mask = 255
     }
 
-    public enum KeyEventActions
-    {
-        Down = 0,
-        Up = 1,
-        Multiple = 2
-    }
-
     public enum Keycode
     {
         Unknown = 0,

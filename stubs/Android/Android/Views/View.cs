@@ -38,14 +38,12 @@ namespace Android.Views
         private IOnLongClickListener longClickListener;
         private IOnTouchListener touchListener;
         private IOnFocusChangeListener focusChangeListener;
-        private IOnKeyListener keyListener;
         private IOnScrollChangeListener scrollChangeListener;
         private ViewStates visibility = ViewStates.Visible;
         private bool enabled = true;
         private bool clickable;
         private bool focusable;
         private bool hasFocus;
-        private readonly Dictionary<int, Java.Lang.Object> keyedTags = new Dictionary<int, Java.Lang.Object>();
 
         public View(Context context)
         {
@@ -336,11 +334,6 @@ namespace Android.Views
             return 0x00F00000 + System.Threading.Interlocked.Increment(ref nextGeneratedId);
         }
 
-        public void SetTag(int key, Java.Lang.Object tag)
-        {
-            keyedTags[key] = tag;
-        }
-
         // Finding views.
 
         public View FindViewById(int id)
@@ -376,16 +369,6 @@ namespace Android.Views
                     }
                 }
             }
-        }
-
-        public T RequireViewById<T>(int id) where T : View
-        {
-            var view = FindViewById<T>(id);
-            if (view == null)
-            {
-                throw new Java.Lang.IllegalArgumentException("ID does not reference a View inside this View");
-            }
-            return view;
         }
 
         protected internal virtual View FindViewTraversal(int id)
@@ -431,11 +414,6 @@ namespace Android.Views
         public void SetOnFocusChangeListener(IOnFocusChangeListener l)
         {
             focusChangeListener = l;
-        }
-
-        public void SetOnKeyListener(IOnKeyListener l)
-        {
-            keyListener = l;
         }
 
         public void SetOnScrollChangeListener(IOnScrollChangeListener l)
@@ -527,27 +505,6 @@ namespace Android.Views
             }
         }
 
-        public event EventHandler<KeyEventArgs> KeyPress
-        {
-            add
-            {
-                var implementor = keyListener as KeyImplementor;
-                if (implementor == null)
-                {
-                    implementor = new KeyImplementor(this);
-                    SetOnKeyListener(implementor);
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (keyListener is KeyImplementor implementor)
-                {
-                    implementor.Handlers -= value;
-                }
-            }
-        }
-
         public event EventHandler<ScrollChangeEventArgs> ScrollChange
         {
             add
@@ -623,15 +580,6 @@ namespace Android.Views
             return false;
         }
 
-        public virtual bool DispatchTouchEvent(MotionEvent e)
-        {
-            if (touchListener != null && touchListener.OnTouch(this, e))
-            {
-                return true;
-            }
-            return OnTouchEvent(e);
-        }
-
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
             return false;
@@ -650,15 +598,6 @@ namespace Android.Views
         public virtual bool OnKeyMultiple([GeneratedEnum] Keycode keyCode, int repeatCount, KeyEvent e)
         {
             return false;
-        }
-
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            if (keyListener != null && keyListener.OnKey(this, e.KeyCode, e))
-            {
-                return true;
-            }
-            return e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e);
         }
 
         // Focus.
@@ -786,19 +725,9 @@ namespace Android.Views
             }
         }
 
-        public void ScrollBy(int x, int y)
-        {
-            ScrollTo(ScrollX + x, ScrollY + y);
-        }
-
         protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt)
         {
             scrollChangeListener?.OnScrollChange(this, l, t, oldl, oldt);
-        }
-
-        public virtual bool CanScrollVertically(int direction)
-        {
-            return false;
         }
 
         public void GetLocationOnScreen(int[] outLocation)
@@ -842,14 +771,6 @@ namespace Android.Views
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
-        {
-        }
-
-        protected virtual void OnDraw(Canvas canvas)
-        {
-        }
-
-        public virtual void Draw(Canvas canvas)
         {
         }
 
@@ -912,12 +833,6 @@ namespace Android.Views
             return true;
         }
 
-        public bool RemoveCallbacks(Java.Lang.IRunnable action)
-        {
-            MainThreadQueue.Remove(action);
-            return true;
-        }
-
         public void InvalidateDrawable(Drawable drawable)
         {
         }
@@ -956,11 +871,6 @@ namespace Android.Views
         public interface IOnFocusChangeListener : IJavaObject, IDisposable
         {
             void OnFocusChange(View v, bool hasFocus);
-        }
-
-        public interface IOnKeyListener : IJavaObject, IDisposable
-        {
-            bool OnKey(View v, [GeneratedEnum] Keycode keyCode, KeyEvent e);
         }
 
         public interface IOnScrollChangeListener : IJavaObject, IDisposable
@@ -1059,30 +969,6 @@ namespace Android.Views
             }
         }
 
-        private sealed class KeyImplementor : Java.Lang.Object, IOnKeyListener
-        {
-            private readonly View sender;
-
-            public KeyImplementor(View sender)
-            {
-                this.sender = sender;
-            }
-
-            public EventHandler<KeyEventArgs> Handlers { get; set; }
-
-            public bool OnKey(View v, Keycode keyCode, KeyEvent e)
-            {
-                var h = Handlers;
-                if (h == null)
-                {
-                    return false;
-                }
-                var args = new KeyEventArgs(true, keyCode, e);
-                h(sender, args);
-                return args.Handled;
-            }
-        }
-
         private sealed class ScrollChangeImplementor : Java.Lang.Object, IOnScrollChangeListener
         {
             private readonly View sender;
@@ -1133,22 +1019,6 @@ namespace Android.Views
             }
 
             public bool HasFocus { get; }
-        }
-
-        public class KeyEventArgs : EventArgs
-        {
-            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
-            {
-                Handled = handled;
-                KeyCode = keyCode;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public Keycode KeyCode { get; }
-
-            public KeyEvent Event { get; }
         }
 
         public class ScrollChangeEventArgs : EventArgs

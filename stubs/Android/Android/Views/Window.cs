@@ -101,11 +101,6 @@ namespace Android.Views
             Flags &= ~flags;
         }
 
-        public void SetGravity(GravityFlags gravity)
-        {
-            Attributes.Gravity = gravity;
-        }
-
         public interface ICallback : IJavaObject, IDisposable
         {
         }
@@ -242,10 +237,6 @@ namespace Android.Views
         {
             return Obtain(downTime, eventTime, (MotionEventActions)action, x, y, (MetaKeyStates)metaState);
         }
-
-        public void Recycle()
-        {
-        }
     }
 
     public abstract class InputEvent : Java.Lang.Object
@@ -254,16 +245,6 @@ namespace Android.Views
 
     public class KeyEvent : InputEvent
     {
-        public KeyEvent([GeneratedEnum] KeyEventActions action, [GeneratedEnum] Keycode code)
-        {
-            Action = action;
-            KeyCode = code;
-        }
-
-        public KeyEventActions Action { get; }
-
-        public Keycode KeyCode { get; }
-
         public interface ICallback : IJavaObject, IDisposable
         {
             bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e);

@@ -518,8 +518,6 @@ namespace Android.Widget
 
         public string Prompt { get; set; }
 
-        public int DropDownWidth { get; set; }
-
         public GravityFlags Gravity { get; set; }
     }
 

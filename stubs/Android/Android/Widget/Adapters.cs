@@ -132,19 +132,6 @@ namespace Android.Widget
                 o.OnChanged();
             }
         }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            DataSetObserver[] copy;
-            lock (observers)
-            {
-                copy = observers.ToArray();
-            }
-            foreach (var o in copy)
-            {
-                o.OnInvalidated();
-            }
-        }
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -576,19 +563,6 @@ namespace Android.Widget
                 o.OnChanged();
             }
         }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            DataSetObserver[] copy;
-            lock (observers)
-            {
-                copy = observers.ToArray();
-            }
-            foreach (var o in copy)
-            {
-                o.OnInvalidated();
-            }
-        }
     }
 
     public abstract class Filter : Java.Lang.Object
@@ -633,10 +607,6 @@ namespace Android.Database
         public virtual void OnChanged()
         {
         }
-
-        public virtual void OnInvalidated()
-        {
-        }
     }
 
     /// <summary>A data-set observer from delegates (stand-in helper).</summary>
@@ -650,11 +620,6 @@ namespace Android.Database
         }
 
         public override void OnChanged()
-        {
-            changed?.Invoke();
-        }
-
-        public override void OnInvalidated()
         {
             changed?.Invoke();
         }

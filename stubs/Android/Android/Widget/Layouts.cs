@@ -124,11 +124,6 @@ namespace Android.Widget
 
         public GravityFlags Gravity { get; set; }
 
-        public void SetGravity(GravityFlags gravity)
-        {
-            Gravity = gravity;
-        }
-
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
         {
             return Orientation == Orientation.Horizontal
@@ -197,11 +192,6 @@ namespace Android.Widget
         }
 
         public GravityFlags Gravity { get; set; }
-
-        public void SetGravity(GravityFlags gravity)
-        {
-            Gravity = gravity;
-        }
 
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
@@ -320,23 +310,9 @@ namespace Android.Widget
         {
         }
 
-        public bool FillViewport { get; set; }
-
-        public bool SmoothScrollingEnabled { get; set; } = true;
-
         public void SmoothScrollTo(int x, int y)
         {
             ScrollTo(x, y);
-        }
-
-        public void SmoothScrollBy(int dx, int dy)
-        {
-            ScrollBy(dx, dy);
-        }
-
-        public bool FullScroll(FocusSearchDirection direction)
-        {
-            return true;
         }
     }
 
@@ -361,11 +337,6 @@ namespace Android.Widget
         public void SmoothScrollTo(int x, int y)
         {
             ScrollTo(x, y);
-        }
-
-        public bool FullScroll(FocusSearchDirection direction)
-        {
-            return true;
         }
     }
 
@@ -452,22 +423,6 @@ namespace Android.Widget
         }
 
         public void SetScaleType(ScaleType scaleType)
-        {
-        }
-
-        public void SetColorFilter(Color color)
-        {
-        }
-
-        public void SetColorFilter(Color color, PorterDuff.Mode mode)
-        {
-        }
-
-        public void ClearColorFilter()
-        {
-        }
-
-        public void SetMaxHeight(int maxHeight)
         {
         }
 
@@ -764,11 +719,6 @@ namespace Android.Widget
         public void SetText(int resId)
         {
             Text = Context.GetString(resId);
-        }
-
-        public void SetGravity(GravityFlags gravity, int xOffset, int yOffset)
-        {
-            Gravity = gravity;
         }
 
         public virtual void Show()

@@ -260,14 +260,6 @@ namespace Android.Widget
             TextSize = size;
         }
 
-        public void SetTextAppearance(int resId)
-        {
-        }
-
-        public void SetTextAppearance(Context context, int resId)
-        {
-        }
-
         public void SetTypeface(Typeface tf)
         {
             Typeface = tf;
@@ -311,10 +303,6 @@ namespace Android.Widget
         {
         }
 
-        public void SetMaxHeight(int maxPixels)
-        {
-        }
-
         public void SetAllCaps(bool allCaps)
         {
             AllCaps = allCaps;
@@ -333,14 +321,6 @@ namespace Android.Widget
         public void SetRawInputType(InputTypes type)
         {
             InputType = type;
-        }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
-        {
-        }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
-        {
         }
 
         public void ClearComposingText()
@@ -552,8 +532,6 @@ namespace Android.Widget
         {
             this.adapter = adapter;
         }
-
-        public int DropDownWidth { get; set; }
 
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
@@ -819,10 +797,6 @@ namespace Android.Widget
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public string TextOn { get; set; }
-
-        public string TextOff { get; set; }
     }
 
     public class CheckedTextView : TextView, ICheckable

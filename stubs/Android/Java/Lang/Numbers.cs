@@ -7,8 +7,6 @@ namespace Java.Lang
     public abstract class Number : Object
     {
         public abstract int IntValue();
-
-        public abstract long LongValue();
     }
 
     public sealed class Integer : Number, IComparable
@@ -23,11 +21,6 @@ namespace Java.Lang
         }
 
         public override int IntValue()
-        {
-            return value;
-        }
-
-        public override long LongValue()
         {
             return value;
         }
@@ -120,11 +113,6 @@ namespace Java.Lang
             return (int)value;
         }
 
-        public override long LongValue()
-        {
-            return value;
-        }
-
         public static Long ValueOf(long value)
         {
             return new Long(value);
@@ -160,11 +148,6 @@ namespace Java.Lang
             return (int)value;
         }
 
-        public override long LongValue()
-        {
-            return (long)value;
-        }
-
         public override string ToString()
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -193,11 +176,6 @@ namespace Java.Lang
         public override int IntValue()
         {
             return (int)value;
-        }
-
-        public override long LongValue()
-        {
-            return (long)value;
         }
 
         public override string ToString()

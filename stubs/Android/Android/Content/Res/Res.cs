@@ -340,29 +340,9 @@ namespace Android.Content.Res
             return GetDrawable(id);
         }
 
-        public float GetDimension(int id)
-        {
-            return 0;
-        }
-
-        public int GetDimensionPixelSize(int id)
-        {
-            return 0;
-        }
-
-        public int GetInteger(int id)
-        {
-            return 0;
-        }
-
         public bool GetBoolean(int id)
         {
             return false;
-        }
-
-        public string[] GetStringArray(int id)
-        {
-            return new string[0];
         }
 
         public class Theme : Java.Lang.Object
@@ -413,48 +393,6 @@ namespace Android.Content.Res
         public override string ToString()
         {
             return "ColorStateList{" + new Android.Graphics.Color(DefaultColor) + "}";
-        }
-    }
-
-    public class TypedArray : Java.Lang.Object
-    {
-        public int GetInt(int index, int defValue)
-        {
-            return defValue;
-        }
-
-        public int GetInteger(int index, int defValue)
-        {
-            return defValue;
-        }
-
-        public bool GetBoolean(int index, bool defValue)
-        {
-            return defValue;
-        }
-
-        public float GetDimension(int index, float defValue)
-        {
-            return defValue;
-        }
-
-        public int GetDimensionPixelSize(int index, int defValue)
-        {
-            return defValue;
-        }
-
-        public int GetColor(int index, int defValue)
-        {
-            return defValue;
-        }
-
-        public string GetString(int index)
-        {
-            return null;
-        }
-
-        public void Recycle()
-        {
         }
     }
 
