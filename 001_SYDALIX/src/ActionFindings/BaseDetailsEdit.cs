@@ -128,17 +128,19 @@ namespace SYDALIX.Controller.ActionFindings
             Layout.LayoutParameters.Height = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, metrics);
             ShowMultiOptionView.Visibility = ViewStates.Visible;
             Answer.AfterTextChanged -= Answer_AfterTextChanged;
+            Answer.Touch -= Answer_Touch;
+            Answer.Visibility = ViewStates.Visible;
             MultiTextLayout.Visibility = ViewStates.Gone;
             Icon.ContentDescription = "btn" + dataFields.FieldLabel;
             switch (dataFields.FieldType)
             {
                 case "DataFieldSequence":
+                case "DataFieldDecimal":
                 case "DataFieldTitle":
                 case "DataFieldUnitOfMeasure":
                     Answer.InputType = Android.Text.InputTypes.ClassText;
                     Icon.Visibility = ViewStates.Gone;
                     ShowMultiOptionView.Visibility = ViewStates.Gone;
-                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     if (dataFields.FieldType == "DataFieldDecimal" || dataFields.FieldType == "DataFieldUnitOfMeasure")
                     {
                         Answer.Hint = "0.00";
@@ -154,6 +156,7 @@ namespace SYDALIX.Controller.ActionFindings
                     {
                         Answer.Text = "*****";
                     }
+                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     Answer.LayoutParameters.Width = LinearLayout.LayoutParams.MatchParent;
                     Answer.LayoutParameters.Height = LinearLayout.LayoutParams.MatchParent;
                     break;
@@ -229,11 +232,7 @@ namespace SYDALIX.Controller.ActionFindings
                     Answer.Hint = StringExtensionClass.Localised(DisplayStrings.Common.Select);
                     Answer.LayoutParameters.Width = LinearLayout.LayoutParams.MatchParent;
                     Answer.LayoutParameters.Height = LinearLayout.LayoutParams.MatchParent;
-                    Answer.Touch += (sender, e) =>
-                    {
-                        Listener(new ListAdapterClickEventArgs { View = ItemView, Position = AdapterPosition });
-                        return;
-                    };
+                    Answer.Touch += Answer_Touch;
                     if (editable)
                     {
                         Icon.SetImageResource(Resource.Drawable.b_down_arrow);
@@ -279,11 +278,11 @@ namespace SYDALIX.Controller.ActionFindings
                         Answer.Text = s;
                     }
                     Answer.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagMultiLine;
-                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     if (_CellViewModel.IsFieldConfidentail)
                     {
                         Answer.Text = "*****";
                     }
+                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     Answer.LayoutParameters.Width = LinearLayout.LayoutParams.MatchParent;
                     Answer.LayoutParameters.Height = LinearLayout.LayoutParams.MatchParent;
                     break;
@@ -335,6 +334,12 @@ namespace SYDALIX.Controller.ActionFindings
          
         }
 
+        private void Answer_Touch(object sender, Android.Views.View.TouchEventArgs e)
+        {
+            if (e.Event.Action == MotionEventActions.Up)
+                Listener(new ListAdapterClickEventArgs { View = ItemView, Position = AdapterPosition });
+        }
+
         void SetMandatoryData(AuditDatafield fields, ActionFindingDetailTVCellViewModel CellViewModel, bool editable = true)
         {
             if (fields.IsMandatory && fields.IsEditable && editable)
@@ -354,14 +359,22 @@ namespace SYDALIX.Controller.ActionFindings
                 }
                 HeaderText.Text = fields.FieldLabel;
             }
-            var  s = _CellViewModel.GetDisplayStringFromValue().Length == 0 ? "" : _CellViewModel.GetDisplayStringFromValue();
-            if (AndroidX.Core.Text.HtmlCompat.FromHtml(s, HtmlCompat.FromHtmlModeCompact) != null)
+            if (_CellViewModel.IsFieldConfidentail)
             {
-                Answer.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(s, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Normal);
+                if (Answer.Text != "*****")
+                    Answer.Text = "*****";
             }
             else
             {
-                Answer.Text = s;
+                var  s = _CellViewModel.GetDisplayStringFromValue().Length == 0 ? "" : _CellViewModel.GetDisplayStringFromValue();
+                if (AndroidX.Core.Text.HtmlCompat.FromHtml(s, HtmlCompat.FromHtmlModeCompact) != null)
+                {
+                    Answer.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(s, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Normal);
+                }
+                else
+                {
+                    Answer.Text = s;
+                }
             }
             if (!editable)
             {
