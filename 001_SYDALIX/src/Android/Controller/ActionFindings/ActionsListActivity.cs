@@ -1246,7 +1246,8 @@ namespace SYDALIX.Controller.ActionFindings
 
         public void DeleteAudit(int row)
         {
-            if (int.Parse(auditListViewModel.GetRecordID(row)) == 0)
+            var recordId = auditListViewModel.GetRecordID(row);
+            if (string.IsNullOrEmpty(recordId) || recordId == "0")
             {
                 CommonFunctionality.alertDialogShow(this, "", DisplayStrings.Audit.CannotDelete.Localised(), null, null, true, null, null);
                 return;
@@ -1914,7 +1915,7 @@ namespace SYDALIX.Controller.ActionFindings
 
         public void ShowResultForRecentSearchTap(string text)
         {
-            auditListViewModel.FilterSearchResults(SearchText.Text.Trim(), () =>
+            auditListViewModel.FilterSearchResults(text.Trim(), () =>
             {
                 listAdapter.NotifyDataSetChanged();
             });
