@@ -124,6 +124,7 @@ namespace SYDALIX.Controller.Audit
             DetailFieldsModel datamodel = ViewModel.GetDataField(index);
             LinearLayoutManager layoutManager = new LinearLayoutManager(this, LinearLayoutManager.Vertical, false);
             DropDownRecycler.SetLayoutManager(layoutManager);
+            DropDownListAdapter2 = null;
             if (DropDownListAdapter2 == null)
             {
                 DropDownListAdapter2 = new ListAdapter<DetailFieldOptionsModel, ListAdapterViewHolder>(datamodel.Options.MSCategoryList.ToList(), (option, holder) =>
