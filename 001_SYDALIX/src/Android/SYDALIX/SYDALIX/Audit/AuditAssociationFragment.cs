@@ -137,7 +137,7 @@ namespace SYDALIX.Views.Audit
                     }
                     catch (Exception e)
                     {
-
+                        isRecording = false;
                     }
                 }
             }
@@ -145,15 +145,16 @@ namespace SYDALIX.Views.Audit
 
         void LoadPickList(List<AuditOptions> Options, int selectedIndex)
         {
-            if (DropDownListAdapter == null)
+            var isNewAdapter = DropDownListAdapter == null;
+            DropDownListAdapter = new ListAdapter<AuditOptions, ListAdapterViewHolder>(Options, (option, holder) =>
             {
-                DropDownListAdapter = new ListAdapter<AuditOptions, ListAdapterViewHolder>(Options, (option, holder) =>
-                {
-                    var data = Options[holder.AdapterPosition];
-                    holder.genericText.Text = data.DisplayValue;
-                }, Resource.Layout.PickListViewCell, SelectedOption);
+                var data = Options[holder.AdapterPosition];
+                holder.genericText.Text = data.DisplayValue;
+            }, Resource.Layout.PickListViewCell, SelectedOption);
 
-                DropDownRecycler.SetAdapter(DropDownListAdapter);
+            DropDownRecycler.SetAdapter(DropDownListAdapter);
+            if (isNewAdapter)
+            {
                 var dividerItemDecoration = new AndroidX.RecyclerView.Widget.DividerItemDecoration(DropDownRecycler.Context, AndroidX.RecyclerView.Widget.DividerItemDecoration.Vertical);
                 DropDownRecycler.AddItemDecoration(dividerItemDecoration);
             }
@@ -444,6 +445,7 @@ namespace SYDALIX.Views.Audit
 
                         break;
                     case 10:
+                        isRecording = false;
                         string currentText = "";
                         if (resultCode == -1)
                         {
