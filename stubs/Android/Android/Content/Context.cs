@@ -85,6 +85,11 @@ namespace Android.Content
             get { return Folder("files"); }
         }
 
+        public virtual Java.IO.File CacheDir
+        {
+            get { return Folder("cache"); }
+        }
+
         public virtual Java.IO.File DataDir
         {
             get { return Folder(); }

@@ -204,7 +204,9 @@ namespace SYDALIX.UnifiedAudit.AuditMaster
                                     }
                                 }
                                 catch (Exception ex)
-                                { }
+                                {
+                                    cancle(pos, null);
+                                }
 
                                 break;
                             }
@@ -214,7 +216,7 @@ namespace SYDALIX.UnifiedAudit.AuditMaster
                             Android.Net.Uri selectedImage = data.Data;
 
                             var fileName = GetPath(selectedImage);
-                            var filename1 = fileName.Substring(fileName.LastIndexOf("/") + 1);
+                            var filename1 = string.IsNullOrEmpty(fileName) ? GetFileName(selectedImage) : fileName.Substring(fileName.LastIndexOf("/") + 1);
                             var extesion1Chec = filename1.Split(".").Last();
 
                             var validFile1 = AlteRix.FileTypes.CheckValidFileType(extesion1Chec);
@@ -222,6 +224,11 @@ namespace SYDALIX.UnifiedAudit.AuditMaster
                             {
                                 sourceBitmap = Android.Provider.MediaStore.Images.Media.GetBitmap(this.Context.ContentResolver, data.Data);
                                 var data_1 = GetByteArrayFromURI(selectedImage);
+                                if (data_1 != null && string.IsNullOrEmpty(fileName))
+                                {
+                                    fileName = System.IO.Path.Combine(this.Context.CacheDir.AbsolutePath, filename1);
+                                    System.IO.File.WriteAllBytes(fileName, data_1);
+                                }
 
                                 if (data_1 != null)
                                 {
