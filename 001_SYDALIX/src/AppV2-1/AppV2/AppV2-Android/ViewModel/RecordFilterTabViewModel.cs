@@ -199,11 +199,11 @@ namespace SYDALIX
             var SavedFilter = RealmManager.GetObject<SavedFilter>(Tag);
             var ViewModel = new OrganisationScopeBreadCrumViewModel(Audit.Location.Localised(), "LocationType", true);
 
-            var FilterType = SavedFilter.Filter?.ToList().Find(x => x.alias == alias);
+            var FilterType = SavedFilter?.Filter?.ToList().Find(x => x.alias == alias);
 
             if (FilterType != null)
             {
-                if (FilterType?.filter?.appliedFilter?[0].arrValue != null)
+                if (FilterType?.filter?.appliedFilter?.Count > 0 && FilterType.filter.appliedFilter[0].arrValue != null)
                 {
                     foreach (var id in FilterType?.filter?.appliedFilter?[0].arrValue)
                     {
