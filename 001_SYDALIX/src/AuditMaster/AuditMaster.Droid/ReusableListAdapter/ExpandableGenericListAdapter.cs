@@ -443,10 +443,21 @@ namespace SYDALIX.ReusableListAdapter
         public void ConfigurePinnedHeader(View v, int position, int alpha)
         {
             var datasource = _collections[position];
+            var section = datasource as AuditCreateSectionItem;
 
             var viewholder = v.Tag as AuditCreateHeaderHolder;
+            if (section == null)
+            {
+                viewholder.ItemView.Visibility = ViewStates.Gone;
+                return;
+            }
+            int count = section.IsPhotoSection() ? _ViewModel.mediaAttachments.Count
+                : section.IsReferenceSection() ? (int)_ViewModel.AuditReferences.Count
+                : section.IsAssociatedActionSection() ? _ViewModel.RecordActions.Count
+                : section.IsCorrectiveActionPlanHistory() ? (int)_ViewModel.DetailResponse.correctiveActionPlanHistory.Count
+                : 0;
             
-            viewholder.CreateAuditSectionHeader(datasource as AuditCreateSectionItem, position, (datasource as AuditCreateSectionItem).IsPhotoSection() ? _ViewModel.mediaAttachments.Count : 0);
+            viewholder.CreateAuditSectionHeader(section, position, count);
             viewholder.SectionTapped = SectionTapped;
             viewholder.longPress = ExpandAll;
             if (alpha == 255)
