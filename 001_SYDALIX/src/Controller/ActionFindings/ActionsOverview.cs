@@ -402,7 +402,7 @@ namespace SYDALIX.Controller.ActionFindings
 
         private void ApplySelectedFilterList(FilterOperationType OperationType, List<FilterOption> selectedKeywords)
         {
-            ListAdapter.NotifyDataSetChanged();
+            ListAdapter?.NotifyDataSetChanged();
 
             HeaderAdapter.NotifyDataSetChanged();
 
