@@ -483,7 +483,7 @@ namespace SYDALIX.Controller.Audit
 
         public void ShouldShowEmptyListMessage(bool flag)
         {
-            RecyclerViewCheckList.Visibility = ViewStates.Gone;
+            RecyclerViewCheckList.Visibility = flag ? ViewStates.Gone : ViewStates.Visible;
         }
 
         #endregion
