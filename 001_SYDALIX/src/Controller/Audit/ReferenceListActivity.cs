@@ -266,8 +266,14 @@ namespace SYDALIX.Controller.Audit
                         DocumentPicker.FileReferences[i].FileData = GetFileData(localFile);
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    RunOnUiThread(() =>
+                    {
+                        HideLoading();
+                        CommonFunctionality.alertDialogShow(this, DisplayStrings.Common.Warning.Localised(), ex.Message);
+                    });
+                    return;
                 }
 
                 RunOnUiThread(() =>
