@@ -189,7 +189,7 @@ namespace SYDALIX.Views
                                 }
 
                             }
-                            catch (Java.Lang.NumberFormatException /*e*/)
+                            catch (FormatException /*e*/)
                             {
                                 return uri.Path.Replace("^/document/raw:", "").Replace("^raw:", "");
                             }
@@ -220,7 +220,7 @@ namespace SYDALIX.Views
 
                             }
                         }
-                        catch (Java.Lang.NumberFormatException /*e*/)
+                        catch (FormatException /*e*/)
                         {
                             return uri.Path.Replace("^/document/raw:", "").Replace("^raw:", "");
                         }
@@ -284,7 +284,7 @@ namespace SYDALIX.Views
             var mime = MimeTypeMap.Singleton;
             if ((int)Build.VERSION.SdkInt >= 24)
             {
-                if (cr.GetType(uri).Equals("application/x-tika-msoffice") || cr.GetType(uri).Equals("application/octet-stream"))
+                if ("application/x-tika-msoffice".Equals(cr.GetType(uri)) || "application/octet-stream".Equals(cr.GetType(uri)))
                 {
                     file_type = ".pub";
                 }
