@@ -1124,6 +1124,7 @@ namespace SYDALIX.Controller.DownloadActivity
 
                                 });
                                 CommonFunctionality.alertDialogShow(this, null, refrenceErrorMessage, null);
+                                return;
                             }
                             UpdateNorlaniaEntropyReference();
                         });
