@@ -119,6 +119,10 @@ namespace SYDALIX.Controller.Findings
                         Finish();
                     }
                 }
+                else
+                {
+                    Finish();
+                }
             }
             catch (System.Exception)
             {
