@@ -188,9 +188,18 @@ namespace SYDALIX.Views.Fragments
 											}
 											catch (Exception)
 											{
-												Directory.CreateDirectory(System.IO.Path.Combine(dirPath, Constants.AttachmentsLocDir, RecordIdStr));
-												docPath = ResolveAttachmentPath(System.IO.Path.Combine(dirPath, Constants.AttachmentsLocDir, RecordIdStr), fileName);
-												System.IO.File.WriteAllBytes(docPath, bytes);
+												try
+												{
+													Directory.CreateDirectory(System.IO.Path.Combine(dirPath, Constants.AttachmentsLocDir, RecordIdStr));
+													docPath = ResolveAttachmentPath(System.IO.Path.Combine(dirPath, Constants.AttachmentsLocDir, RecordIdStr), fileName);
+													System.IO.File.WriteAllBytes(docPath, bytes);
+												}
+												catch (Exception ex)
+												{
+													this.Loader.Visibility = ViewStates.Gone;
+													CommonFunctionality.alertDialogShow(Activity, null, ex.Message, null, null, true);
+													return;
+												}
 											}
 
 
