@@ -30,6 +30,11 @@ namespace SYDALIX.Controller.InfoActivity
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (ViewModel == null)
+            {
+                Finish();
+                return;
+            }
             SetContentView(Resource.Layout.InfoPageStaticActivity);
             Initialize();
             AddTabs();
