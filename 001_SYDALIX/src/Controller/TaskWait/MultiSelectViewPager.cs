@@ -31,6 +31,7 @@ namespace SYDALIX.Controller.BaseActivity
         public static CIndexPath selectedCreateIndex = null;
         public static BreadCrumTabViewModel ViewModel;
         MultiSelectFragment fragment;
+        List<MultiSelectFragment> fragments = new List<MultiSelectFragment>();
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -48,7 +49,8 @@ namespace SYDALIX.Controller.BaseActivity
                         ViewPager.CurrentItem = 0;
                         if (ViewModel.CrumViewModels.Count > 0)
                         {
-                            fragment.Update(ViewModel.CrumViewModels[0]);
+                            for (int i = 0; i < fragments.Count && i < ViewModel.CrumViewModels.Count; i++)
+                                fragments[i].Update(ViewModel.CrumViewModels[i]);
                         }
                     }
                     else
@@ -101,6 +103,7 @@ namespace SYDALIX.Controller.BaseActivity
                 viewModel.Title = viewModel.TabTitle;
                 fragment = MultiSelectFragment.NewInstance(viewModel, CanSubmit);
                 fragment.ForceEnabled = viewModel.isForceEnabled;
+                fragments.Add(fragment);
                 viewPageAdapter.addFragment(fragment, new Java.Lang.String(viewModel.TabTitle));
             }
             ViewPager.Adapter = viewPageAdapter;
