@@ -43,8 +43,10 @@ namespace SYDALIX.Views.Audit
             }
             else
             {
-                listAdapter.NotifyDataSetChanged();
+                listAdapter = new ExpandableListAdapter(ExpandableListRecycler, ExpandableListRecycler.Context, newData, completion, ViewModel);
+                ExpandableListRecycler.SetAdapter(listAdapter);
             }
+            listAdapter.SubItemTapped -= SelectionAction;
             listAdapter.SubItemTapped += SelectionAction;
             listAdapter.InfoTapped = InfoTapped;
             listAdapter.BottomItemSelected = SelectedBottomItem;
