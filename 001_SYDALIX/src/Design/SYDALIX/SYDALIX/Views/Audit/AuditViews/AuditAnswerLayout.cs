@@ -202,8 +202,8 @@ namespace SYDALIX.Views.Audit
                 Answer.InputType = 0;
                 HeaderText.Text = headerText;
             }
-            Answer.ContentDescription = "lbl" + fieldValueCell.FieldTitle;
-            Icon.ContentDescription = "btn" + fieldValueCell.FieldTitle;
+            Answer.ContentDescription = "lbl" + fieldValueCell?.FieldTitle;
+            Icon.ContentDescription = "btn" + fieldValueCell?.FieldTitle;
         }
 
         void Answer_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
@@ -221,6 +221,7 @@ namespace SYDALIX.Views.Audit
             {
                 Layout2.Visibility = ViewStates.Gone;
                 HeaderText.Text = "";
+                HeaderText.Visibility = ViewStates.Visible;
                 Answer.SetSingleLine(true);
                 Answer.SetPadding(20, 0, 20, 0);
                 Answer.Clickable = true;
@@ -379,7 +380,6 @@ namespace SYDALIX.Views.Audit
                         else
                             Answer.Text = answerText;
                         Answer.InputType = InputTypes.TextFlagMultiLine | InputTypes.ClassText;
-                        Answer.TextChanged += Answer_AfterTextChanged;
                         Layout.Visibility = ViewStates.Visible;
                         Layout.SetBackgroundResource(Resource.Drawable.transparent_rounded_box_gray_border);
                         Icon.Visibility = ViewStates.Visible;
@@ -387,6 +387,7 @@ namespace SYDALIX.Views.Audit
                         {
                             Answer.Text = "*****";
                         }
+                        Answer.TextChanged += Answer_AfterTextChanged;
                         break;
                     case "DataFieldUnitOfMeasure":
                         Icon.Visibility = ViewStates.Gone;
@@ -435,11 +436,11 @@ namespace SYDALIX.Views.Audit
                         {
                             Answer.InputType = InputTypes.ClassText;
                         }
-                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         if (actionFindingDetailTVCellViewModel.IsFieldConfidentail)
                         {
                             Answer.Text = "*****";
                         }
+                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         Answer.LayoutParameters.Width = ViewGroup.LayoutParams.MatchParent;
                         Answer.LayoutParameters.Height = ViewGroup.LayoutParams.MatchParent;
                         break;
@@ -581,13 +582,13 @@ namespace SYDALIX.Views.Audit
                         var textval = fieldValueCell.GetDisplayStringFromValue().Length == 0 ? "" : fieldValueCell.GetDisplayStringFromValue();
                         Answer.Text = textval;
                         Answer.InputType = InputTypes.TextFlagMultiLine | InputTypes.ClassText;
-                        Answer.TextChanged += Answer_AfterTextChanged;
                         Layout.Visibility = ViewStates.Visible;
                         Layout.SetBackgroundResource(Resource.Drawable.transparent_rounded_box_gray_border);
                         if (actionFindingDetailTVCellViewModel.IsFieldConfidentail)
                         {
                             Answer.Text = "*****";
                         }
+                        Answer.TextChanged += Answer_AfterTextChanged;
                         break;
                     case "Display State":
                     case "DataFieldDisplayState":
