@@ -31,6 +31,7 @@ namespace SYDALIX.Controller.ActionFindings
         CheckBox TickBox;
         LinearLayout MultiText,peopleLayout;
         ImageButton RemoveItem;
+        private ColorStateList peopleLayoutTint;
         public Button ShowMultiOptionView,choosefiles;
         AndroidX.RecyclerView.Widget.RecyclerView capRecyclerview;
         TextView HeaderText, CountLabel, ItemText;
@@ -66,6 +67,7 @@ namespace SYDALIX.Controller.ActionFindings
             capRecyclerview = itemView.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.caprecycler);
             RemoveItem = MultiText.FindViewById<ImageButton>(Resource.Id.removeEN);
             peopleLayout = MultiText.FindViewById<LinearLayout>(Resource.Id.peopleLayout);
+            peopleLayoutTint = peopleLayout.BackgroundTintList;
             CountLabel = itemView.FindViewById<TextView>(Resource.Id.listActionFindCountLabel);
             Answer = itemView.FindViewById<EditText>(Resource.Id.tableViewCell_answer);
             ClearDate = itemView.FindViewById<ImageButton>(Resource.Id.ClearDate);
@@ -150,6 +152,11 @@ namespace SYDALIX.Controller.ActionFindings
             Answer.Visibility = ViewStates.Visible;
             Answer.Enabled = true;
             Answer.Clickable = true;
+            ItemView.Clickable = true;
+            ItemView.Enabled = true;
+            ItemView.Alpha = 1f;
+            RemoveItem.Visibility = ViewStates.Visible;
+            peopleLayout.BackgroundTintList = peopleLayoutTint;
             HeaderText.Text = "";
             Answer.Focusable = true;
             Answer.SetCursorVisible(true);
@@ -223,12 +230,12 @@ namespace SYDALIX.Controller.ActionFindings
                         Answer.Hint = DisplayStrings.Common.TypeHere.Localised();
                     }
                     Answer.Text = _CellViewModel.GetDisplayStringFromValue();
-                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     Answer.ContentDescription = "lbl" + DatafieldName.Title;
                     if (_CellViewModel.IsFieldConfidentail)
                     {
                         Answer.Text = "*****";
                     }
+                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     Answer.LayoutParameters.Width = -1;
                     Answer.LayoutParameters.Height = -1;
                     break;
@@ -346,11 +353,11 @@ namespace SYDALIX.Controller.ActionFindings
                         Answer.Text = htmlString;
                     }
                     Answer.InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
-                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     if (_CellViewModel.IsFieldConfidentail)
                     {
                         Answer.Text = "*****";
                     }
+                    Answer.AfterTextChanged += Answer_AfterTextChanged;
                     try
                     {
                         Icon.ContentDescription = "btn" + dataFields.FieldLabel;
