@@ -104,6 +104,7 @@ namespace SYDALIX.Controller.Audit
 							return;
 						}
 					}
+					AddButtonClicked = false;
 					if (viewModel.DataSource.Count >= 1) {
 						List<FilterOption> filters = viewModel.DataSource.First().Filters;
 						dialogFragment = new BottomSheetFragment<FilterOption, ListAdapterViewHolder>(filters, Resource.Layout.bottom_sheet_list_item, StringExtensionClass.Localised(DisplayStrings.Common.SelectRecordType), StringExtensionClass.Localised(DisplayStrings.Common.Cancel));
@@ -386,7 +387,7 @@ namespace SYDALIX.Controller.Audit
                             try
                             {
                                 var files = (Java.IO.File)new DocManager(this).ReceiveAttachment(e.Result, reference.Filename ?? "Docs", RecordIdStr);
-                                var outputUri = Android.Net.Uri.FromFile(files);
+                                var outputUri = FileProvider.GetUriForFile(this, Constants.FileProvider, files);
 
                                 var shareIntent = new Intent(Intent.ActionView);
                                 shareIntent.SetDataAndType(outputUri, StringExtensionClass.GetMimeType(files?.ToString()));
@@ -541,6 +542,7 @@ namespace SYDALIX.Controller.Audit
 		void SelectedOption(FilterOption filterOption, ListAdapterClickEventArgs arg2)
 		{
 			string internalId = null;
+			AddButtonClicked = true;
 			dialogFragment?.Dismiss();
 
 			RunOnUiThread(() => {
