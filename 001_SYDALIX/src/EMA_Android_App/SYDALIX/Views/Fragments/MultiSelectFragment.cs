@@ -84,6 +84,7 @@ namespace SYDALIX.Views.Fragments
         {
             HorizontalAdapter = null;
             VerticalAdapter = null;
+            SearchAdapter = null;
             ViewModel = mViewModel;
             LoadBreadCrumData();
             LoadHorizontalList();
