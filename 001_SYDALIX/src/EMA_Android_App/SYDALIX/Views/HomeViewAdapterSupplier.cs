@@ -84,7 +84,7 @@ namespace SYDALIX.Views.Home
         {
             get
             {
-                return _homeModel.MenuModel.Elements[0].Elements.Count;
+                return _homeModel.MenuModel.Elements[0].Elements.Count > 0 ? 1 : 0;
             }
         }
     }
@@ -159,7 +159,7 @@ namespace SYDALIX.Views.Home
             TitleTextView = itemView.FindViewById<TextView>(Resource.Id.TitleTextView);
             ContentTextView = itemView.FindViewById<TextView>(Resource.Id.ContentTextView);
 
-            itemView.Click += (sender, e) => clickListener(new ListAdapterClickEventArgs { View = itemView, Position = position });
+            itemView.Click += (sender, e) => clickListener(new ListAdapterClickEventArgs { View = itemView, Position = AdapterPosition });
         }
 
         public void SetOpesity(bool IsRead)
