@@ -155,12 +155,12 @@ namespace SYDALIX.Incident
         {
             if (SubLocations != null)
             {
-                var selectedLocation = SubLocations[locationAdapter.selectedPosition];
+                var selectedLocation = SubLocations.Find(l => l.isSelected);
 
-                location = SubLocations[args.Position];
+                location = locationAdapter._list[args.Position];
                 RealmManager.Update(() =>
                 {
-                    selectedLocation.isSelected = false;
+                    if (selectedLocation != null) selectedLocation.isSelected = false;
                     location.isSelected = true;
                 });
                 locationAdapter.selectedPosition = args.Position;
