@@ -82,7 +82,8 @@ namespace SYDALIX.Views.Audit
                 HeaderText.Text = fields.FieldLabel;
             }
             Answer.SetPadding(10, 0, 10, 0);
-            Answer.Text = HtmlCompat.FromHtml(CellViewModel.GetDisplayStringFromValue(), HtmlCompat.FromHtmlModeLegacy).ToString();
+            if (!CellViewModel.IsFieldConfidentail)
+                Answer.Text = HtmlCompat.FromHtml(CellViewModel.GetDisplayStringFromValue(), HtmlCompat.FromHtmlModeLegacy).ToString();
         }
         public void SetDataFields(AuditDatafield Fields, AuditAssociationViewModel CellViewModel)
         {
@@ -251,6 +252,7 @@ namespace SYDALIX.Views.Audit
                         Answer.LayoutParameters.Height = ViewGroup.LayoutParams.MatchParent;
                         break;
                     case "DataFieldTitle":
+                    case "DataFieldDecimal":
                     case "DataFieldUnitOfMeasure":
                         Icon.Visibility = ViewStates.Gone;
                         ShowMultiOptionView.Visibility = ViewStates.Gone;
@@ -265,12 +267,12 @@ namespace SYDALIX.Views.Audit
                         {
                             Answer.InputType = InputTypes.ClassText;
                         }
-                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         Layout.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
                         if (cellViewModel.IsFieldConfidentail)
                         {
                             Answer.Text = "*****";
                         }
+                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         if (!showTickbox)
                         {
                             Answer.InputType = InputTypes.Null;
@@ -425,11 +427,11 @@ namespace SYDALIX.Views.Audit
                             Answer.SetText(HtmlCompat.FromHtml(cellViewModel.GetDisplayStringFromValue(), HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Normal);
                         }
 
-                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         if (cellViewModel.IsFieldConfidentail)
                         {
                             Answer.Text = "*****";
                         }
+                        Answer.AfterTextChanged += Answer_AfterTextChanged;
                         if (!showTickbox)
                         {
                             Answer.InputType = InputTypes.Null;
