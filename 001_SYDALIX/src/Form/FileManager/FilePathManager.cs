@@ -75,7 +75,12 @@ namespace SYDALIX.Account
                 else if (isDownloadsDocument(uri))
                 {
                     string Id = DocumentsContract.GetDocumentId(uri);
-                    Uri contentUri = ContentUris.WithAppendedId(Uri.Parse(Android.App.Application.Context.Resources.GetString(Resource.String.download_content_path)), long.Parse(Id));
+                    if (Id.StartsWith("raw:", StringComparison.OrdinalIgnoreCase))
+                        return Id.Substring(4);
+                    long downloadId;
+                    if (!long.TryParse(Id, out downloadId))
+                        return null;
+                    Uri contentUri = ContentUris.WithAppendedId(Uri.Parse(Android.App.Application.Context.Resources.GetString(Resource.String.download_content_path)), downloadId);
                     return getDataColumn(context, contentUri, null, null);
                 }
                 else if (isMediaDocument(uri))
