@@ -128,6 +128,11 @@ namespace Android.Net
             return uri;
         }
 
+        public static Uri FromParts(string scheme, string ssp, string fragment)
+        {
+            return new Uri(scheme + ":" + ssp + (fragment == null ? string.Empty : "#" + fragment));
+        }
+
         public static string Decode(string s)
         {
             return s == null ? null : System.Uri.UnescapeDataString(s);

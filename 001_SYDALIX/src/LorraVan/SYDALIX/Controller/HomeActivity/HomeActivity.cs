@@ -211,7 +211,7 @@ namespace SYDALIX.Controller.HomeActivity
                                 {
                                     CommonFunctionality.alertDialogShow(this, AlteRix.DisplayStrings.PushNotification.PermissionTitle.Localised(), AlteRix.DisplayStrings.PushNotification.PermissionMessage.Localised(), () =>
                                     {
-                                        StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));
+                                        StartActivity(new Intent(Android.Provider.Settings.ActionApplicationDetailsSettings, Android.Net.Uri.FromParts("package", PackageName, null)));
                                     }, null, true, null, null);
                                 }
 
