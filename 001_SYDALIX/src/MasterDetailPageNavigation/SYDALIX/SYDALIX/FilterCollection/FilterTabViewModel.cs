@@ -126,7 +126,9 @@ namespace SYDALIX
                 }
                 else
                 {
-                    foreach (var item in (((homeModel.MenuModel.Elements.ToList().Find(item => item.ElementKey == "Items")).Elements).ToList()).Find(item => item.ElementKey == ElementKey).Elements)
+                    var menuElement = homeModel?.MenuModel?.Elements?.ToList().Find(item => item.ElementKey == "Items")?.Elements?.ToList().Find(item => item.ElementKey == ElementKey);
+                    if (menuElement != null)
+                    foreach (var item in menuElement.Elements)
                     {
                         Filters.Add(new FilterOption(item.DisplayName, ItemsType: -1, item.ElementKey));
                     }
@@ -224,7 +226,9 @@ namespace SYDALIX
                     FiltersSectionList AuditTemplate = new FiltersSectionList();
                     HomeMenuModel homeModel = RealmManager.GetObject<HomeMenuModel>(SharedAppManager.Instance.GetDatabaseTag(Constants.HomeMenuTag));
                     List<FilterOption> Filters = new List<FilterOption>();
-                    foreach (var item in (((homeModel.MenuModel.Elements.ToList().Find(item => item.ElementKey == "Items")).Elements).ToList()).Find(item => item.ElementKey == "Mobile:Auditing").SubTypes)
+                    var menuElement = homeModel?.MenuModel?.Elements?.ToList().Find(item => item.ElementKey == "Items")?.Elements?.ToList().Find(item => item.ElementKey == "Mobile:Auditing");
+                    if (menuElement != null)
+                    foreach (var item in menuElement.SubTypes)
                     {
                         Filters.Add(new FilterOption(item.SubTypeName, ItemsType: -1, item.SubTypeKey, ""));
                     }
@@ -260,7 +264,9 @@ namespace SYDALIX
                     if (homeModel != null)
                     {
                         List<FilterOption> Filters = new List<FilterOption>();
-                        foreach (var item in (((homeModel.MenuModel.Elements.ToList().Find(item => item.ElementKey == "Items")).Elements).ToList()).Find(item => item.ElementKey == "Mobile:AllActions").SubTypes)
+                        var menuElement = homeModel.MenuModel?.Elements?.ToList().Find(item => item.ElementKey == "Items")?.Elements?.ToList().Find(item => item.ElementKey == "Mobile:AllActions");
+                        if (menuElement != null)
+                        foreach (var item in menuElement.SubTypes)
                         {
                             Filters.Add(new FilterOption(item.SubTypeName, ItemsType: -1, item.SubTypeKey, ""));
                         }
@@ -372,8 +378,10 @@ namespace SYDALIX
                     if (homeModel != null)
                     {
                         List<FilterOption> Filters = new List<FilterOption>();
-                        foreach (var item in (((((homeModel.MenuModel.Elements.ToList().Find(item => item.ElementKey == "Items")).Elements).ToList()).Find(item => item.ElementKey ==
-                            "Mobile:AllFindings")).Elements).ToList().Find(item => item.ElementKey == "Mobile:AllFindings").SubTypes)
+                        var menuElement = homeModel.MenuModel?.Elements?.ToList().Find(item => item.ElementKey == "Items")?.Elements?.ToList().Find(item => item.ElementKey ==
+                            "Mobile:AllFindings")?.Elements?.ToList().Find(item => item.ElementKey == "Mobile:AllFindings");
+                        if (menuElement != null)
+                        foreach (var item in menuElement.SubTypes)
                         {
                             Filters.Add(new FilterOption(item.SubTypeName, ItemsType: -1, item.SubTypeKey, ""));
                         }
@@ -392,7 +400,9 @@ namespace SYDALIX
                     FiltersSectionList FindingCategories = new FiltersSectionList();
                     HomeMenuModel homeModel = RealmManager.GetObject<HomeMenuModel>(SharedAppManager.Instance.GetDatabaseTag(Constants.HomeMenuTag));
                     List<FilterOption> Filters = new List<FilterOption>();
-                    foreach (var item in (((homeModel.MenuModel.Elements.ToList().Find(item => item.ElementKey == "Items")).Elements).ToList()).Find(item => item.ElementKey == "Mobile:AllFindings").Elements)
+                    var menuElement = homeModel?.MenuModel?.Elements?.ToList().Find(item => item.ElementKey == "Items")?.Elements?.ToList().Find(item => item.ElementKey == "Mobile:AllFindings");
+                    if (menuElement != null)
+                    foreach (var item in menuElement.Elements)
                     {
                         Filters.Add(new FilterOption(item.DisplayName, ItemsType: -1, item.ElementKey, ""));
                     }
