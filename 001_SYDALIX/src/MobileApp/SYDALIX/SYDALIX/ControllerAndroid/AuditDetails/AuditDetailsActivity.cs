@@ -451,7 +451,7 @@ namespace SYDALIX.Controller.Audit
 
                             case AuditItemType.Subheader:
 
-                                AuditSubsectionItem subsectionItem = datasourceItem as AuditSubsectionItem;
+                                AuditSubsectionItem subsectionItem = childItem as AuditSubsectionItem;
                                 {
                                     var subsections = ViewModel.SubSections(subsectionItem.ViewModel, subsectionItem); var selectedItem = subsections[childPosition];
                                     var question = (selectedItem as AuditQuestionItem).GetQuestionsCellViewModel();
@@ -1022,7 +1022,7 @@ namespace SYDALIX.Controller.Audit
 
                         case AuditItemType.Subheader:
 
-                            AuditSubsectionItem subsectionItem = datasourceItem as AuditSubsectionItem;
+                            AuditSubsectionItem subsectionItem = childItem as AuditSubsectionItem;
                             {
                                 List<AuditBaseItem> subsections = ViewModel.SubSections(subsectionItem.ViewModel, subsectionItem); var selectedItem = subsections[childPosition];
                                 ViewModel.NavigateToQuestionsPage(groupPosition, (selectedItem as AuditQuestionItem).Question);
@@ -1171,7 +1171,7 @@ namespace SYDALIX.Controller.Audit
         {
             try
             {
-                ViewModel?.FilterSearchResults(SearchText.Text.Trim(), listAdapter.NotifyDataSetChanged);
+                ViewModel?.FilterSearchResults(text?.Trim(), listAdapter.NotifyDataSetChanged);
                 RemoveSearchFragment();
             }
             catch (Exception)
@@ -1412,7 +1412,7 @@ namespace SYDALIX.Controller.Audit
 
             actionFindingError = null;
 
-            int auditId = internalId != 0 ? internalId : ViewModel.AuditID();
+            int auditId = ViewModel.AuditID();
             if (auditId == 0)
             {
                 RunOnUiThread(() =>
