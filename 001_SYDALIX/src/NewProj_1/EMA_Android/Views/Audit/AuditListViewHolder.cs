@@ -58,6 +58,8 @@ namespace SYDALIX.Views.Audit
         Context context;
         PopupMenu menu;
         MenuPopupHelper menuHelper;
+        int bottomItemPosition;
+        EventHandler<CompoundButton.CheckedChangeEventArgs> checkedChangeHandler;
 
 
         public AuditListViewHolder(View itemView, Action<ListAdapterClickEventArgs> clickListener, int position) : base(itemView)
@@ -117,18 +119,20 @@ namespace SYDALIX.Views.Audit
             
             AuditIcon.Visibility = ViewStates.Gone;
             ViewModel.SetDownloadInProgressStatus(true);
+            var vm = ViewModel;
             if (!ViewModel.IsNORLANIAFindings)
             {
                 DownloadAudit(ViewModel.InternalID, (totalFileSize, totalBytesDownloaded, progressPercentage) =>
                 {
                 }, (success) =>
                 {
-                    if(success)
+                    if(success && ViewModel?.InternalGUID == vm.InternalGUID)
                     {
                         EnableData();
                     }
-                    ViewModel.SetDownloadInProgressStatus(false);
-                    AuditIcon.Visibility = ViewStates.Visible;
+                    vm.SetDownloadInProgressStatus(false);
+                    if (ViewModel?.InternalGUID == vm.InternalGUID)
+                        AuditIcon.Visibility = ViewStates.Visible;
                 });
             }
             else
@@ -137,12 +141,13 @@ namespace SYDALIX.Views.Audit
                 {
                 }, (success) =>
                 {
-                    if (success)
+                    if (success && ViewModel?.InternalGUID == vm.InternalGUID)
                     {
                         EnableData();
                     }
-                    ViewModel.SetDownloadInProgressStatus(false);
-                    AuditIcon.Visibility = ViewStates.Visible;
+                    vm.SetDownloadInProgressStatus(false);
+                    if (ViewModel?.InternalGUID == vm.InternalGUID)
+                        AuditIcon.Visibility = ViewStates.Visible;
                 });
             }
         }
@@ -176,13 +181,20 @@ namespace SYDALIX.Views.Audit
             BottomBar.Visibility = ViewStates.Gone;
             ViewModel = data;
             AuditIcon.Visibility = data.IsAuditDownloadInProgress ? ViewStates.Gone : ViewStates.Visible;
+            SubLayoutTwo.Visibility = ViewStates.Visible;
+            FindingsLayout.Visibility = ViewStates.Visible;
+            ActionsLayout.Visibility = ViewStates.Visible;
+            bottomItemPosition = position;
             if (!MediaLayout.HasOnClickListeners)
-                MediaLayout.Click += (sender, e) => BottomItemSelected(BottomItem.MediaReference, position);
+                MediaLayout.Click += (sender, e) => BottomItemSelected(BottomItem.MediaReference, bottomItemPosition);
 
 
-            ActionsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.ActionReference, position);
-            FindingsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.FindingsReference, position);
-            AttachmentLayout.Click += (sender, e) => BottomItemSelected(BottomItem.AttachmentReference, position);
+            if (!ActionsLayout.HasOnClickListeners)
+                ActionsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.ActionReference, bottomItemPosition);
+            if (!FindingsLayout.HasOnClickListeners)
+                FindingsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.FindingsReference, bottomItemPosition);
+            if (!AttachmentLayout.HasOnClickListeners)
+                AttachmentLayout.Click += (sender, e) => BottomItemSelected(BottomItem.AttachmentReference, bottomItemPosition);
 
 
             switch (RecordType)
@@ -528,11 +540,14 @@ namespace SYDALIX.Views.Audit
                 {
                     AuditItemLayout = (LinearLayout)ItemView.FindViewById(Resource.Id.audit_item_layout);
                     more_icon = (ImageView)ItemView.FindViewById(Resource.Id.group_popup);
+                    more_icon.Click -= MoreImageClick;
                     more_icon.Click += MoreImageClick;
                     sublayout = (LinearLayout)ItemView.FindViewById(Resource.Id.container);
                     AuditIconLayout = (RelativeLayout)ItemView.FindViewById(Resource.Id.imgButtonAuditList_layout);
                     CheckBoxLayout = (RelativeLayout)ItemView.FindViewById(Resource.Id.chkboxAudit_layout);
                     DownloadCheckBox = (CheckBox)ItemView.FindViewById(Resource.Id.chkboxAudit);
+                    if (checkedChangeHandler != null)
+                        DownloadCheckBox.CheckedChange -= checkedChangeHandler;
 
 
                     if (selectAll)
@@ -549,7 +564,7 @@ namespace SYDALIX.Views.Audit
 
 
 
-                    DownloadCheckBox.CheckedChange += (sender, e) => {
+                    checkedChangeHandler = (sender, e) => {
                         if (e.IsChecked)
                         {
                             CheckBoxChanged(data.InternalID, true, AdapterPosition);
@@ -559,15 +574,21 @@ namespace SYDALIX.Views.Audit
                             CheckBoxChanged(data.InternalID, false, AdapterPosition);
                         }
                     };
+                    DownloadCheckBox.CheckedChange += checkedChangeHandler;
 
 
                     ViewModel = data;
                     AuditIcon.Visibility = data.IsAuditDownloadInProgress ? ViewStates.Gone : ViewStates.Visible;
                    
-                    MediaLayout.Click += (sender, e) => BottomItemSelected(BottomItem.MediaReference, position);
-                    ActionsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.ActionReference, position);
-                    FindingsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.FindingsReference, position);
-                    AttachmentLayout.Click += (sender, e) => BottomItemSelected(BottomItem.AttachmentReference, position);
+                    bottomItemPosition = position;
+                    if (!MediaLayout.HasOnClickListeners)
+                        MediaLayout.Click += (sender, e) => BottomItemSelected(BottomItem.MediaReference, bottomItemPosition);
+                    if (!ActionsLayout.HasOnClickListeners)
+                        ActionsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.ActionReference, bottomItemPosition);
+                    if (!FindingsLayout.HasOnClickListeners)
+                        FindingsLayout.Click += (sender, e) => BottomItemSelected(BottomItem.FindingsReference, bottomItemPosition);
+                    if (!AttachmentLayout.HasOnClickListeners)
+                        AttachmentLayout.Click += (sender, e) => BottomItemSelected(BottomItem.AttachmentReference, bottomItemPosition);
 
 
                     DueDate.Text = data.DueDate;
@@ -633,9 +654,12 @@ namespace SYDALIX.Views.Audit
                         sublayout.LayoutParameters = layoutParameter2;
 
                         AuditItemLayout.WeightSum = 1.0f;
-                        AuditItemLayout.AddView(CheckBoxLayout);
-                        AuditItemLayout.AddView(AuditIconLayout);
-                        AuditItemLayout.AddView(sublayout);
+                        if (CheckBoxLayout.Parent == null)
+                            AuditItemLayout.AddView(CheckBoxLayout);
+                        if (AuditIconLayout.Parent == null)
+                            AuditItemLayout.AddView(AuditIconLayout);
+                        if (sublayout.Parent == null)
+                            AuditItemLayout.AddView(sublayout);
 
 
                     }
@@ -656,9 +680,12 @@ namespace SYDALIX.Views.Audit
                         sublayout.LayoutParameters = layoutParameter2;
 
                         AuditItemLayout.WeightSum = 1.0f;
-                        AuditItemLayout.AddView(CheckBoxLayout);
-                        AuditItemLayout.AddView(AuditIconLayout);
-                        AuditItemLayout.AddView(sublayout);
+                        if (CheckBoxLayout.Parent == null)
+                            AuditItemLayout.AddView(CheckBoxLayout);
+                        if (AuditIconLayout.Parent == null)
+                            AuditItemLayout.AddView(AuditIconLayout);
+                        if (sublayout.Parent == null)
+                            AuditItemLayout.AddView(sublayout);
                     }
 
                     AuditItemLayout.SetPadding(10, 10, 10, 10);
