@@ -205,7 +205,9 @@ namespace SYDALIX.Account
             catch (Exception ex)
             {
                 cSProgress.hideProgress();
-
+                System.Console.Write(ex);
+                errormessage.Visibility = ViewStates.Visible;
+                HideErrorMessage();
             }
         }
 
