@@ -474,7 +474,7 @@ namespace SYDALIX.Controller.ActionFindings
             var orgFileName = auditDetailAttachments.FileName;
             var extDir = Android.App.Application.Context.GetExternalFilesDir(null).ToString();
             if (orgFileName == null) { orgFileName = ""; }
-            var info = orgFileName;
+            var info = orgFileName.Replace("/", "-");
 
             var questionID = !string.IsNullOrEmpty(PreviewViewModel.RecordId) ? PreviewViewModel.RecordId ?? "" : Constants.RecordTempAttachmentsDir;
 
@@ -517,6 +517,7 @@ namespace SYDALIX.Controller.ActionFindings
             }
             catch (Exception ex1)
             {
+                return;
             }
 
             AuditDetailAttachments attachment = new AuditDetailAttachments()
