@@ -46,7 +46,7 @@ namespace SYDALIX
         }
         public static bool IsValidEmail(this string email)
         {
-            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             Match match = regex.Match(email);
             return match.Success;
         }
@@ -227,7 +227,7 @@ namespace SYDALIX
         public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             var knownKeys = new HashSet<TKey>();
-            return source.Where(element => knownKeys.Add(keySelector(element)));
+            foreach (var element in source) if (knownKeys.Add(keySelector(element))) yield return element;
         }
 
 
@@ -237,12 +237,12 @@ namespace SYDALIX
             {
                 if (lastUpdatedDateTime.Contains("00:00") && !lastUpdatedDateTime.Contains("+00:00"))
                 {
-                    lastUpdatedDateTime = lastUpdatedDateTime.Replace("00:00", "+00:00");
+                    lastUpdatedDateTime = Regex.Replace(lastUpdatedDateTime, @"(?<=:\d{2}(\.\d+)?)\s?00:00$", "+00:00");
                 }
 
                 if (mobileUpdatedDateTime.Contains("00:00") && !mobileUpdatedDateTime.Contains("+00:00"))
                 {
-                    mobileUpdatedDateTime = mobileUpdatedDateTime.Replace("00:00", "+00:00");
+                    mobileUpdatedDateTime = Regex.Replace(mobileUpdatedDateTime, @"(?<=:\d{2}(\.\d+)?)\s?00:00$", "+00:00");
                 }
                 DateTimeOffset date = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture);
                 DateTimeOffset secondDate = DateTimeOffset.Parse(mobileUpdatedDateTime, CultureInfo.InvariantCulture);
@@ -263,7 +263,7 @@ namespace SYDALIX
 
                     if (lastDownloadedTime.Contains("00:00") && !lastDownloadedTime.Contains("+00:00"))
                     {
-                        lastDownloadedTime = lastDownloadedTime.Replace("00:00", "+00:00");
+                        lastDownloadedTime = Regex.Replace(lastDownloadedTime, @"(?<=:\d{2}(\.\d+)?)\s?00:00$", "+00:00");
                     }
                     DateTimeOffset date1 = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture);
                     DateTimeOffset secondDate1 = DateTimeOffset.Parse(lastDownloadedTime, CultureInfo.InvariantCulture);
