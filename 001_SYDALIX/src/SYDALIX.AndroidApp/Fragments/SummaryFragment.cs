@@ -284,6 +284,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             {
                 if (requestCode == VOICE)
                 {
+                    isRecording = false;
                     var matches = data.GetStringArrayListExtra(RecognizerIntent.ExtraResults);
                     if (matches.Count != 0)
                     {
@@ -467,10 +468,10 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             }
             if (!CrossConnectivity.Current.IsConnected)
             {
-                summaryViewModel.UpdateAttachmentOfflineValue(categoryposition, pos, auditDetailAttachments);
+                summaryViewModel.UpdateAttachmentOfflineValue(categoryposition, subPos, auditDetailAttachments);
                 ((AndroidX.Fragment.App.FragmentActivity)Activity).RunOnUiThread(() =>
                 {
-                    adapter.NotifyItemChanged(pos);
+                    listAdapter.NotifyDataSetChanged();
                 });
                 return;
             }
@@ -484,7 +485,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
                     progress.hideProgress();
                 if (res.Errors.Count == 0)
                 {
-                    summaryViewModel.UpdateAttachmentValue(categoryposition, pos, res.AttachmentDetails);
+                    summaryViewModel.UpdateAttachmentValue(categoryposition, subPos, res.AttachmentDetails);
                     ((AndroidX.Fragment.App.FragmentActivity)Activity).RunOnUiThread(() =>
                     {
                         listAdapter.NotifyDataSetChanged();
