@@ -145,11 +145,13 @@ namespace SYDALIX.Controller.Audit
         {
             try
             {
-                ViewModel = dataSource?.GetAuditDetailViewModel()?.GetPreviewViewModel();
+                var refreshedViewModel = dataSource?.GetAuditDetailViewModel()?.GetPreviewViewModel();
+                if (refreshedViewModel == null) return;
+                ViewModel = refreshedViewModel;
             }
             catch(Exception ex)
             {
-
+                return;
             }
             
             PercentComplete.Text = ViewModel.CompletedPercentage;
@@ -205,6 +207,10 @@ namespace SYDALIX.Controller.Audit
 
         void SubmitPreview()
         {
+            RunOnUiThread(() =>
+            {
+                ShowLoading();
+            });
             try
             {
                 ViewModel.SubmitAudit((errorList, successMessage) =>
@@ -248,11 +254,11 @@ namespace SYDALIX.Controller.Audit
             }
             catch (Exception ex)
             {
+                RunOnUiThread(() =>
+                {
+                    HideLoading();
+                });
             }
-            RunOnUiThread(() =>
-            {
-                ShowLoading();
-            });
         }
 
         void NavigateToAuditListPageOnSubmit()
