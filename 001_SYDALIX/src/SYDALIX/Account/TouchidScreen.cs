@@ -22,6 +22,8 @@ namespace SYDALIX.Account
         public static Context mContext = Application.Context;
         LinearLayout touchMain;
         FingerprintHandler fingerPrintHelper;
+        AlertDialog dialog;
+        bool touchAlertActive;
         [Obsolete]
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -35,6 +37,11 @@ namespace SYDALIX.Account
         [Obsolete]
         private void SetTouchAlert()
         {
+            if (touchAlertActive)
+            {
+                return;
+            }
+            touchAlertActive = true;
             TouchidCustomAlertDialog();
             KeyguardManager keyguardManager = (KeyguardManager)GetSystemService(Android.Content.Context.KeyguardService);
             FingerprintManager fingerPrintManager = (FingerprintManager)GetSystemService(Android.Content.Context.FingerprintService);
@@ -85,6 +92,14 @@ namespace SYDALIX.Account
             SetTouchAlert();
         }
 
+        protected override void OnPause()
+        {
+            base.OnPause();
+            fingerPrintHelper?.StopListeningAuthentication();
+            dialog?.Dismiss();
+            touchAlertActive = false;
+        }
+
         [Obsolete]
         internal void TouchEventCaptured(bool success)
         {
@@ -112,7 +127,7 @@ namespace SYDALIX.Account
                 cancelBtn.Text = DisplayStrings.Common.Cancel.Localised();
 
                 AlertDialog.Builder builder = new AlertDialog.Builder(this);
-                AlertDialog dialog = builder.Create();
+                dialog = builder.Create();
                 dialog.SetView(view);
                 dialog.SetCancelable(false);
                 dialog.SetCanceledOnTouchOutside(false);
