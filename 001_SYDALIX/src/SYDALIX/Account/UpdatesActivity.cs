@@ -57,7 +57,7 @@ namespace SYDALIX.Account
         {
             position = Intent.GetIntExtra("position", 0);
             homeUpdatesResponse = HomeViewModel.GetHomeUpdatesResponse();
-            updatesModel = homeUpdatesResponse.Updates[position];
+            updatesModel = homeUpdatesResponse.Updates.Where(u => u.Thumbnail != null || u.ImageText != null).ToList()[position];
             viewModel = new HomeUpdatesViewModel(updatesModel);
             OpenUpdate();
         }
@@ -152,12 +152,12 @@ namespace SYDALIX.Account
                     {
                         if (errorList.Count <= 0)
                         {
-                            if (!string.IsNullOrEmpty(Message))
-                            {
-                                RunOnUiThread(() =>
+                            RunOnUiThread(() =>
                             {
                                 HideLoading();
                             });
+                            if (!string.IsNullOrEmpty(Message))
+                            {
                                 CommonFunctionality.alertDialogWithOkButtonShow(this, DisplayStrings.Common.Success.Localised(), Message, null);
                                 return;
                             }
