@@ -55,7 +55,7 @@ namespace SYDALIX
         // called when the scanned fingerprint is not recognized by the device's fingerprint reader.
         public override void OnAuthenticationFailed()
         {
-			successHandler.Invoke(false);
+			successHandler?.Invoke(false);
         }
 
         // Implement the OnAuthenticationSucceeded() method, which is the method that will be 
@@ -63,7 +63,7 @@ namespace SYDALIX
         [Obsolete]
         public override void OnAuthenticationSucceeded(FingerprintManager.AuthenticationResult result)
         {
-            successHandler.Invoke(true);
+            successHandler?.Invoke(true);
 
         }
     }
