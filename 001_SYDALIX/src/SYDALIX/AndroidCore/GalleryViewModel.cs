@@ -316,6 +316,7 @@ namespace SYDALIX {
 			int length;
 			while (-1 != (length = fis.Read(buffer)))
 				bytearrayoutputstream.Write(buffer, 0, length);
+			fis.Close();
 			var videodata = bytearrayoutputstream.ToByteArray();
 			return new ImageData(new Random().ToString(), videodata, filetype, Marshal.AllocHGlobal(videodata.Length), videodata.Length, "");
 		}
@@ -367,6 +368,7 @@ namespace SYDALIX {
 			int length;
 			while (-1 != (length = fis.Read(buffer)))
 				bytearrayoutputstream.Write(buffer, 0, length);
+			fis.Close();
 
 			var videodata = bytearrayoutputstream.ToByteArray();
 			var osthumb = ThumbnailUtils.CreateVideoThumbnail(currentPhotoPath, ThumbnailKind.MiniKind);
