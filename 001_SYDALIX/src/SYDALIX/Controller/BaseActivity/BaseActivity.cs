@@ -48,6 +48,7 @@ namespace SYDALIX.Controller.BaseActivity
         public static System.Timers.Timer activeTimer; //for session timeout
         public RelativeLayout.LayoutParams Parameters;
         public const string TAG = "BaseActivity";
+        private System.Timers.Timer sessionTimer; //timer created by this activity
 
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -416,6 +417,7 @@ namespace SYDALIX.Controller.BaseActivity
                 activeTimer.Enabled = true;
                 activeTimer.Elapsed -= ShowSessionAlert;
                 activeTimer.Elapsed += ShowSessionAlert;
+                sessionTimer = activeTimer;
             }
             activeTimer.Start();
         }
@@ -487,7 +489,8 @@ namespace SYDALIX.Controller.BaseActivity
         //Session Timeout
         protected override void OnDestroy()
         {
-            InvalidateSession();
+            if (activeTimer == sessionTimer)
+                InvalidateSession();
             base.OnDestroy();
         }
 
@@ -527,7 +530,7 @@ namespace SYDALIX.Controller.BaseActivity
                     chooserIntent.PutExtra(Intent.ExtraInitialIntents, new Intent[] { cameraImageIntent, cameraVideoIntent });
                     StartActivityForResult(chooserIntent, MEDIA_PICKER);
                 }
-                catch (System.IO.IOException)
+                catch (Java.IO.IOException)
                 {
                 }
             }
