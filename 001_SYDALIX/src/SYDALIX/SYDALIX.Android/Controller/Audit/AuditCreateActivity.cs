@@ -85,16 +85,14 @@ namespace SYDALIX.Controller.Audit
                         RunOnUiThread(() => HideLoading());
                         if (!IsFinishing)
                         {
-                            BaseActivity.BaseActivity.ShowResponseWithoutTitle(this, errorList, false, null);
-                        }
-
-                        if (errorList.Any(item => item.Code == "101"))
-                        {
-                            BaseActivity.BaseActivity.ShowResponseWithoutTitle(this, errorList, false, () => NavigateToAuditListPageOnSubmit());
-                        }
-                        else
-                        {
-                            BaseActivity.BaseActivity.ShowResponseWithoutTitle(this, errorList, false, () => { });
+                            if (errorList.Any(item => item.Code == "101"))
+                            {
+                                BaseActivity.BaseActivity.ShowResponseWithoutTitle(this, errorList, false, () => NavigateToAuditListPageOnSubmit());
+                            }
+                            else
+                            {
+                                BaseActivity.BaseActivity.ShowResponseWithoutTitle(this, errorList, false, () => { });
+                            }
                         }
 
                     }
