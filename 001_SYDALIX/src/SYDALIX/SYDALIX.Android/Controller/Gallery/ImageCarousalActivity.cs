@@ -145,9 +145,11 @@ namespace SYDALIX.Controller.Gallery
                    ViewModel.MediaAttachementList,
                    (media, holder) =>
                    {
+                       var currentSelectedIndex = ViewModel.SelectedIndex;
                        ViewModel.SelectedIndex = holder.AdapterPosition;
                        holder.EditAction = UpdateImage;
                        holder.SetMedia(ViewModel, RecyclerType.Preview, (!ViewModel.IsFromCamera() && ViewModel.OpType() == ImageAccessType.Edit), true);
+                       ViewModel.SelectedIndex = currentSelectedIndex;
                    },
                    Resource.Layout.Photo, SelectedImage, false);
                 ImageRecycler.SetAdapter(ImageAdapter);
