@@ -84,8 +84,8 @@ namespace SYDALIX.Controller.HomeActivity
 
         private void More_logout_lbl_Click(object sender, EventArgs e)
         {
-            OnDestroy();
             Android.Content.Intent intent = new Android.Content.Intent(Activity, typeof(Login));
+            intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
             StartActivity(intent);
         }
         private void More_settingslbl_Click(object sender, EventArgs e)
