@@ -147,11 +147,8 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                         ShowtAttachment(item.ShowAttachments);
 
                         AuditOptions options = item.Options.ToList().Find(x => x.IsDefault == true);
-                        if (options != null)
-                        {
-                            ShowCommentRequired(options.CommentsRequired);
-                            ShowAttahchmentRequired(options.AttachmentsRequired);
-                        }
+                        ShowCommentRequired(options != null && options.CommentsRequired);
+                        ShowAttahchmentRequired(options != null && options.AttachmentsRequired);
 
                         view.Visibility = ViewStates.Visible;
                         mailLL.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
@@ -171,11 +168,8 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                         ShowInternalCommentRequired(false);
                         ShowtAttachment(item.ShowAttachments);
                         AuditOptions options = item.Options.ToList().Find(x => x.IsChecked == true);
-                        if (options != null)
-                        {
-                            ShowCommentRequired(options.CommentsRequired);
-                            ShowAttahchmentRequired(options.AttachmentsRequired);
-                        }
+                        ShowCommentRequired(options != null && options.CommentsRequired);
+                        ShowAttahchmentRequired(options != null && options.AttachmentsRequired);
                         view.Visibility = ViewStates.Visible;
                         mailLL.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
                     }
@@ -268,7 +262,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                 add_button_tv.Text = DisplayStrings.Attachments.Attach.Localised();
                 attchmentRecyclerView.Visibility = ViewStates.Gone;
             }
-            addAttachLayout.Visibility = ViewStates.Visible;
+            addAttachLayout.Visibility = IsRequired ? ViewStates.Visible : ViewStates.Gone;
         }
 
         void DeleteAttachment(int pos)
@@ -441,7 +435,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
             }
             else if (item.QuestionType == "Free Text")
             {
-                foreach (var items in item.Options.Select((value, i) => new { i, value }))
+                foreach (var items in item.Options.Where(o => o.InternalId == -1).Select((value, i) => new { i, value }))
                 {
                     if (items.i == pos)
                     {
