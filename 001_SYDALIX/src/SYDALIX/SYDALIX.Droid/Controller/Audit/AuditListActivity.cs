@@ -1025,7 +1025,7 @@ namespace SYDALIX.Controller.Audit
                     {
                         if (int.Parse(internalId) == 0)
                         {
-                            if (!PopVisible)
+                            if (PopVisible)
                             {
                                 ShowDownloadAlert(DisplayStrings.Audit.CannotDelete.Localised(), this);
                                 return;
@@ -1048,7 +1048,7 @@ namespace SYDALIX.Controller.Audit
                     }
                     else
                     {
-                        if (!PopVisible)
+                        if (PopVisible)
                         {
                             ShowDownloadAlert(DisplayStrings.Audit.CannotDelete.Localised(), this);
                             return;
