@@ -70,7 +70,8 @@ namespace SYDALIX
             for (int i = 0; i < mediaArray.Count; i++)
             {
                 AuditDetailAttachments auditDetailAttachment = mediaArray[i];
-                string ext = auditDetailAttachment.FileName.Substring(auditDetailAttachment.FileName.LastIndexOf("."));
+                int dotIndex = auditDetailAttachment.FileName.LastIndexOf(".");
+                string ext = dotIndex >= 0 ? auditDetailAttachment.FileName.Substring(dotIndex) : null;
                 if (ext == null)
                     ext = auditDetailAttachment.FileExtension;
                 else
