@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using Android.Content;
@@ -109,7 +110,9 @@ namespace SYDALIX.Controller.ActionFindings
                     break;
                 case DataFieldTypes.DataFieldDecimal:
                     var decimalString = changedText.ToString().Trim().Length == 0 ? "0.0" : changedText.ToString().Trim();
-                    ViewModel.UpdateSelectedDecimalField(index, float.Parse(decimalString));
+                    if (float.TryParse(decimalString, out var decimalValue)
+                        || float.TryParse(decimalString, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalValue))
+                        ViewModel.UpdateSelectedDecimalField(index, decimalValue);
                     break;
                 case DataFieldTypes.DataFieldLongString:
                 case DataFieldTypes.DataFieldHtml:
