@@ -580,6 +580,7 @@ namespace SYDALIX.Controller.ActionFindings
                 }
                 else
                 {
+                    HideLoading();
                     CommonFunctionality.alertDialogShow(this, DisplayStrings.Login.Failure.Localised(), message.Localised());
                 }
             });
