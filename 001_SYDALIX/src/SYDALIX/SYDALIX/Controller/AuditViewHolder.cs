@@ -225,6 +225,8 @@ namespace SYDALIX.Controller.Audit
             }
             else
             {
+                CollectionAdapter._list.Clear();
+                CollectionAdapter._list.AddRange(displayValues);
                 CollectionAdapter.NotifyDataSetChanged();
             }
             PeopleInvolvedText_TextChanged(displayValues);
