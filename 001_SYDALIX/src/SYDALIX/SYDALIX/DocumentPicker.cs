@@ -170,6 +170,7 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
+                return;
             }
             #endregion
 
@@ -239,7 +240,7 @@ namespace SYDALIX
                     filesize = (float)(filesize / 1024);
                     suffixIndex2++;
                 }
-                if (suffixIndex2 >= suffixIndex && filesize > filesizemax)
+                if (suffixIndex2 > suffixIndex || (suffixIndex2 == suffixIndex && filesize > filesizemax))
                 {
                     string maxSizeValue = string.Format("{0:N1} {1}", filesizemax, suffix[suffixIndex]);
                     string exceedsMaxSizeWarningMessage = string.Format( StringExtensionClass.Localised(DisplayStrings.Common.ExceededFileSize), maxSizeValue);
@@ -274,7 +275,7 @@ namespace SYDALIX
                     filesize = (float)(filesize / 1024);
                     suffixIndex2++;
                 }
-                if (suffixIndex2 >= suffixIndex && filesize > filesizemax)
+                if (suffixIndex2 > suffixIndex || (suffixIndex2 == suffixIndex && filesize > filesizemax))
                 {
                     string maxSizeValue = string.Format("{0:N1} {1}", filesizemax, suffix[suffixIndex]);
                     string exceedsMaxSizeWarningMessage = string.Format(StringExtensionClass.Localised(DisplayStrings.Common.ExceededFileSize), maxSizeValue);
