@@ -261,7 +261,7 @@ namespace SYDALIX.Controller.Audit
                                             }
                                             else
                                             {
-                                                CommonFunctionality.alertDialogWithOkButtonShow(this, "", errorList[0]);
+                                                CommonFunctionality.alertDialogWithOkButtonShow(this, "", DisplayStrings.Common.ServerConnectionError.Localised());
                                             }
                                         }
                                         else
