@@ -95,10 +95,16 @@ namespace SYDALIX.Controller.DownloadActivity
             MoreClick((View)more_icon,AdapterPosition);
         }
 
+        private void DownloadCheckBox_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+        {
+            CheckBoxChanged(ViewModel.InternalID, e.IsChecked, AdapterPosition);
+        }
+
         public void SetDownloadedAudit(AuditListCellViewModel data, bool isCheckBoxVisible,int position,bool selectAll = false,bool bottombar=true,string RecordType="")
         {
             if (data.IsAuditDownloaded)
             {
+                DownloadCheckBox.CheckedChange -= DownloadCheckBox_CheckedChange;
                 if (selectAll)
                 {
                     DownloadCheckBox.Checked = true;
@@ -107,27 +113,21 @@ namespace SYDALIX.Controller.DownloadActivity
                 { 
                     DownloadCheckBox.Checked = false;
                 }
-                DownloadCheckBox.CheckedChange += (sender, e) =>
-                {
-                    if(e.IsChecked)
-                        CheckBoxChanged(data.InternalID,true, AdapterPosition);
-                    else
-                        CheckBoxChanged(data.InternalID,false, AdapterPosition);
-                };
+                DownloadCheckBox.CheckedChange += DownloadCheckBox_CheckedChange;
                 
                 ViewModel = data;
                 AuditIcon.Visibility = data.IsAuditDownloadInProgress? ViewStates.Gone: ViewStates.Visible;
                 if (!(MediaLayout.HasOnClickListeners))
-                    MediaLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.MediaReference, position);
+                    MediaLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.MediaReference, AdapterPosition);
 
                 if (!(ActionsLayout.HasOnClickListeners))
-                    ActionsLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.ActionReference, position);
+                    ActionsLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.ActionReference, AdapterPosition);
                 
                 if (!(FindingsLayout.HasOnClickListeners))
-                    FindingsLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.FindingsReference, position);
+                    FindingsLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.FindingsReference, AdapterPosition);
                 
                 if (!(AttachmentLayout.HasOnClickListeners))
-                    AttachmentLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.AttachmentReference, position);
+                    AttachmentLayout.Click += (sender, e) => BottomItemSelected(ReusableListAdapter.BottomItem.AttachmentReference, AdapterPosition);
                 
                 DueDate.Text = data.DueDate;
                 Title.Text = data.GetTitle();
@@ -196,6 +196,9 @@ namespace SYDALIX.Controller.DownloadActivity
                     DueDate.SetTextColor(Utility.Helper.GetColor(ItemView.Context, Resource.Color.StatusFailedNew));
                 else
                     DueDate.SetTextColor(Utility.Helper.GetColor(ItemView.Context, Resource.Color.StatusRead));
+                FindingsLayout.Visibility = ViewStates.Visible;
+                ActionsLayout.Visibility = ViewStates.Visible;
+                SubLayoutTwo.Visibility = ViewStates.Visible;
                 if (bottombar)
                 {
                     BottomBar.Visibility = ViewStates.Visible;
@@ -249,6 +252,9 @@ namespace SYDALIX.Controller.DownloadActivity
                 {
                     AuditIcon.SetImageResource(Resource.Drawable.overdue_icon);
                 }
+                (CheckBoxLayout.Parent as ViewGroup)?.RemoveView(CheckBoxLayout);
+                (AuditIconLayout.Parent as ViewGroup)?.RemoveView(AuditIconLayout);
+                (sublayout.Parent as ViewGroup)?.RemoveView(sublayout);
                 
                 if (isCheckBoxVisible)
                 {
