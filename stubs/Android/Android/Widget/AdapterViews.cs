@@ -64,6 +64,11 @@ namespace Android.Widget
 
         public View EmptyView { get; set; }
 
+        public Java.Lang.Object GetItemAtPosition(int position)
+        {
+            return RawAdapter?.GetItem(position);
+        }
+
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;

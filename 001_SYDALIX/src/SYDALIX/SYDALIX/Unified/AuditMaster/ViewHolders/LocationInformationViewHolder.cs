@@ -376,7 +376,7 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
                 //These null checks and auditFields null checks are only to check for right data field value text changed.
                 if (auditDatafield.FieldType == "Pick Text")
                 {
-                    locationInformationViewModel.UpdatePickListValues(e.Position, AdapterPosition);
+                    locationInformationViewModel.UpdatePickListValues(list.IndexOf(e.Parent.GetItemAtPosition(e.Position).ToString()), AdapterPosition);
                 }
 
 
@@ -418,7 +418,7 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
 
                 for (int i = 0; i < auditDatafield.Options.Count; i++)
                 {
-                    if (auditDatafield.Value != null && auditDatafield.Options[i].DisplayValue.Equals(auditDatafield.Value.ValueDict.DisplayValue))
+                    if (auditDatafield.Value != null && auditDatafield.Value.ValueDict != null && auditDatafield.Options[i].DisplayValue.Equals(auditDatafield.Value.ValueDict.DisplayValue))
                         selectedPosition = i;
                     data.Add(auditDatafield.Options[i].DisplayValue);
                 }
@@ -546,6 +546,12 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
             }
 
 
+            latTv.TextChanged -= LatitudeTextChage;
+            longTv.TextChanged -= LongtitudeTextChange;
+            latTv.Text = "";
+            longTv.Text = "";
+            latTv.TextChanged += LatitudeTextChage;
+            longTv.TextChanged += LongtitudeTextChange;
             if (auditDatafield.Value != null)
             {
                 if (auditDatafield.Value.ValueGeoLocation != null)
@@ -571,8 +577,8 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
 
             }
 
-            latTv.SetRawInputType(InputTypes.ClassNumber);
-            longTv.SetRawInputType(InputTypes.ClassNumber);
+            latTv.SetRawInputType(InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned);
+            longTv.SetRawInputType(InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned);
         }
 
         private void SetShortTextData()
