@@ -31,12 +31,23 @@ namespace SYDALIX.Utility
             try
             {
                 int input = int.Parse(dest.ToString().Insert(dstart, source.ToString()));
-                if (IsInRange(min, max, input))
+                if (IsInRange(min, max, input) || CanReachRange(min, max, input))
                     return null;
             }
             catch (Exception) { }
 
             return new Java.Lang.String("");
+        }
+
+        private bool CanReachRange(int min, int max, int input)
+        {
+            long lo = Math.Min(min, max), hi = Math.Max(min, max);
+            if (input < 0)
+                return false;
+            for (long scale = 1, value = input; value <= hi; scale *= 10, value *= 10)
+                if (value + scale - 1 >= lo)
+                    return true;
+            return false;
         }
 
         private bool IsInRange(int min, int max, int input)
