@@ -185,6 +185,7 @@ namespace SYDALIX.Views.RecordList
                 {
                     RecordType.Visibility = ViewStates.Visible;
                     Location.Visibility = ViewStates.Visible;
+                    StatusView.Visibility = ViewStates.Visible;
                     this.Title.Text = auditReference.Detail.Title;
                     RecordType.Text = auditReference.Detail.Type;
                     if (auditReference.Detail.DueDate.DDMMYYFormattedDate() != null)
@@ -316,10 +317,18 @@ namespace SYDALIX.Views.RecordList
                     SubmittedDate.Text = "Submitted " + auditReference.Submited;
                     SubmittedDate.Visibility = ViewStates.Visible;
                 }
+                else
+                {
+                    SubmittedDate.Visibility = ViewStates.Gone;
+                }
                 if (!string.IsNullOrEmpty(auditReference.Reviewed))
                 {
                     ReviewedDate.Text = "Reviewed " + auditReference.Reviewed;
                     ReviewedDate.Visibility = ViewStates.Visible;
+                }
+                else
+                {
+                    ReviewedDate.Visibility = ViewStates.Gone;
                 }
                 Location.Visibility = ViewStates.Gone;
                 GradientDrawable gradientDrawable = new GradientDrawable();
@@ -346,7 +355,7 @@ namespace SYDALIX.Views.RecordList
                 }
                 else
                 {
-                    if (AuditReference.Detail.Peoples.Count > 1)
+                    if (AuditReference.Detail.Locations.Count > 1)
                     {
                         string location = "";
                         int type = 0;
@@ -365,6 +374,7 @@ namespace SYDALIX.Views.RecordList
                             location += loc;
                             type = 2;
                         }
+                        return location;
                     }
                 }
             }
