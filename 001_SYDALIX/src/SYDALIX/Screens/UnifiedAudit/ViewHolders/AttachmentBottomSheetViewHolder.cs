@@ -70,7 +70,7 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
 			if (auditDatafield == null)
 				return;
 
-			if (auditDatafield.FieldType == "DataFieldPickList")
+			if (auditDatafield.FieldType == "DataFieldPickList" && auditDatafield.Options != null && auditDatafield.Options.Count > e.Position)
 			{
 				UpdatePickListValues(e.Position);
 				attachmentSelectionViewModel.UpdateRequiredAttachment(auditDatafield.Options[e.Position], () =>
