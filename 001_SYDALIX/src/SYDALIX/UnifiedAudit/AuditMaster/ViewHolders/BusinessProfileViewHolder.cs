@@ -366,6 +366,7 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
                         SetDateVisibity(false);
                         SetNumericValue();
                         SetNumericVisibility(true);
+                        SetConsolidate(false);
                         SetNoteLayout(false);
                         SetViews(true);
                         SetLableVisible(true);
@@ -431,6 +432,18 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
                 date_edit_tv.Hint = auditDatafield.PlaceHolder;
                 if (!string.IsNullOrEmpty(((AuditDatafieldValues)auditDatafield.Value).ValueStr))
                     date_edit_tv.Text = DateTime.Parse(((AuditDatafieldValues)auditDatafield.Value).ValueStr).ToString(dateFormatter);
+                else
+                {
+                    date_edit_tv.TextChanged -= DateChanged;
+                    date_edit_tv.Text = "";
+                    date_edit_tv.TextChanged += DateChanged;
+                }
+            }
+            else
+            {
+                date_edit_tv.TextChanged -= DateChanged;
+                date_edit_tv.Text = "";
+                date_edit_tv.TextChanged += DateChanged;
             }
         }
         public void SetNumericValue()
@@ -454,13 +467,17 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
                         edit_tv.SetFilters(new IInputFilter[] { new InputFilterLengthFilter((int)auditDatafield.MaximumCharLimit) });
                     }
                 }
+                else
+                {
+                    edit_tv.Text = "";
+                }
             }
         }
         public void SetConsolidate(bool IsVisible)
         {
             if (IsVisible)
             {
-                if (auditDatafield.Options.Any(x => x.Id == ((AuditDatafieldValues)auditDatafield.Value).ValueInt && x.ActionRequired))
+                if (auditDatafield.Value != null && auditDatafield.Options.Any(x => x.Id == ((AuditDatafieldValues)auditDatafield.Value).ValueInt && x.ActionRequired))
                 {
                     consolidateLayout.Visibility = ViewStates.Visible;
                     if (auditDatafield.IsMandatory)
@@ -660,7 +677,7 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
         {
             ListAdapter<AuditOptions, FilterItemViewHolder> adapter = new ListAdapter<AuditOptions, FilterItemViewHolder>(dataList.ToList(), (item, holder) =>
             {
-                if (((AuditDatafieldValues)auditDatafield.Value).ValueInt == item.Id)
+                if (auditDatafield.Value != null && ((AuditDatafieldValues)auditDatafield.Value).ValueInt == item.Id)
                 {
                     RealmManager.Update(() =>
                     {
