@@ -186,6 +186,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             {
                 SetRichTextLayoutData();
             }
+            else
+            {
+                richTextLayout.Visibility = ViewStates.Gone;
+            }
             setattachment();
             
             
@@ -201,6 +205,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             if (auditDatafield.FieldType == "Free Text")
             {
                 SetRichTextLayoutData();
+            }
+            else
+            {
+                richTextLayout.Visibility = ViewStates.Gone;
             }
             setattachment();
         }
