@@ -127,7 +127,7 @@ namespace SYDALIX.UnifiedAudit.MyProfile
                 int defvalue = -1;
                 for (int i = 0; i < myprof_result.Options.Count; i++)
                 {
-                    if (myprof_result.Options[i].DisplayValue.Equals(myprof_result.Value.ValueDict.DisplayValue))
+                    if (myprof_result.Options[i].DisplayValue.Equals(myprof_result.Value?.ValueDict?.DisplayValue))
                     {
 
                         defvalue = i;
@@ -150,11 +150,13 @@ namespace SYDALIX.UnifiedAudit.MyProfile
             else if (myprof_result.FieldType == "DataFieldString")
             {
 
+                DisplayTextMyprof.TextChanged -= ValueTextChanged;
                 if (myprof_result.Value != null)
                 {
                     // If there is no value show a placeholder and description
                     if (myprof_result.Value.ValueStr == "")
                     {
+                        DisplayTextMyprof.Text = "";
                         DisplayTextMyprof.Hint = myprof_result.PlaceHolder;
                         DisplayTextMyprof.ContentDescription = "txt" + myprof_result.FieldLabel + "--";
                     }
@@ -168,9 +170,11 @@ namespace SYDALIX.UnifiedAudit.MyProfile
                 else
                 {
                     // Set placeholder and description if there is no value
+                    DisplayTextMyprof.Text = "";
                     DisplayTextMyprof.Hint = myprof_result.PlaceHolder;
                     DisplayTextMyprof.ContentDescription = "txt" + myprof_result.FieldLabel + "--";
                 }
+                DisplayTextMyprof.TextChanged += ValueTextChanged;
 
                 DisplayTextMyprof.Visibility = ViewStates.Visible;
                 spinnerRl.Visibility = ViewStates.Gone;
@@ -279,6 +283,7 @@ namespace SYDALIX.UnifiedAudit.MyProfile
                 DisplayTextMyprof.FocusableInTouchMode = false;
             }
 
+            DisplayTextMyprof.TextChanged -= ValueTextChanged;
             // If there is no value show a dash and description
             if (myprof_result.Value != null)
             {
@@ -299,6 +304,7 @@ namespace SYDALIX.UnifiedAudit.MyProfile
                 DisplayTextMyprof.ContentDescription = "txt" + myprof_result.FieldLabel + "--";
                 DisplayTextMyprof.Text = "--";
             }
+            DisplayTextMyprof.TextChanged += ValueTextChanged;
 
 
 
@@ -318,8 +324,8 @@ namespace SYDALIX.UnifiedAudit.MyProfile
             // If there is a PickList Value
             if (myprof_result.FieldType == "Drop Down")
             {
-                DisplayTextMyprof.ContentDescription = "txt" + myprof_result.FieldLabel + myprof_result.Value.ValueDict.DisplayValue;
-                DisplayTextMyprof.Text = myprof_result.Value.ValueDict.DisplayValue;
+                DisplayTextMyprof.ContentDescription = "txt" + myprof_result.FieldLabel + myprof_result.Value?.ValueDict?.DisplayValue;
+                DisplayTextMyprof.Text = myprof_result.Value?.ValueDict?.DisplayValue;
 
                 DisplayTextMyprof.Visibility = ViewStates.Visible;
 
