@@ -501,7 +501,7 @@ namespace SYDALIX.Views.Audit
     {
         AndroidX.AppCompat.Widget.SwitchCompat ToggleReferences;
         public CreateReferenceListLayout(View view, AuditBaseItem item, Action<int, int> completion, int groupPosition, int childPosition)
-           : base(view.FindViewById<View>(Resource.Id.llAdd), item, completion, groupPosition, childPosition)
+           : base(view, item, completion, groupPosition, childPosition)
         {
          ToggleReferences = view.FindViewById<AndroidX.AppCompat.Widget.SwitchCompat>(Resource.Id.toggleRef);
         }
