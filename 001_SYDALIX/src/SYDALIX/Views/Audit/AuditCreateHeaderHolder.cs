@@ -85,7 +85,7 @@ namespace SYDALIX.Views.Audit
         }
         private bool IsAllMandatoryFieldsFilled(AuditCreateSectionHeaderCellViewModel model)
         {
-            bool ismand = false;
+            bool ismand = true;
             foreach (var item in model.Section.Fields)
             {
                 if (item.IsMandatory)
@@ -93,7 +93,7 @@ namespace SYDALIX.Views.Audit
                     string val = GetDisplayStringFromValue(item);
                     if (string.IsNullOrEmpty(val) || item.Value == null)
                     {
-                        ismand = true;
+                        ismand = false;
                         break;
                     }
                 }
