@@ -26,7 +26,7 @@ namespace SYDALIX.Views.Audit
             this.RadioButton.Visibility = ViewStates.Gone;
             this.CheckBox.Enabled = cellViewModel.IsEditable;
             var displayValue = cellViewModel.GetDisplayBoolFromValue();
-            this.CheckBox.Selected = displayValue;
+            this.CheckBox.Checked = displayValue;
         }
     }
 }
