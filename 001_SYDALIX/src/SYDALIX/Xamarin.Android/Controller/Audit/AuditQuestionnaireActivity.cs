@@ -95,9 +95,9 @@ namespace SYDALIX.Controller.Audit
             
             SetContentView(Resource.Layout.AuditOperation);
             IsViewOnly = Intent.GetBooleanExtra("IsViewOnly", false);
-            Initialize();
             if (ViewModel != null)
             {
+                Initialize();
                 ViewModel.AssignDisplayCellViewModels(null);
                 LoadQuestion();
                 LoadFilters();
@@ -236,6 +236,7 @@ namespace SYDALIX.Controller.Audit
             LinearLayoutManager LayoutManager = new LinearLayoutManager(this, LinearLayoutManager.Vertical, false);
             ListRecycler.AddOnScrollListener(new RecyclerviewScroll());
             ListRecycler.SetLayoutManager(LayoutManager);
+            ListLayoutManager = LayoutManager;
             ListAdapter = new ListAdapter<AuditQuestionBaseCellViewModel, Views.Audit.QuestionViewHolder>(ViewModel.DisplayCellViewModels, (AuditQuestionBaseCellViewModel questionViewModel, Views.Audit.QuestionViewHolder holder) =>
             {
                 holder.ViewOnly = IsViewOnly;
@@ -326,7 +327,11 @@ namespace SYDALIX.Controller.Audit
             }
             catch (Exception ex)
             {
-
+                RunOnUiThread(() =>
+                {
+                    HideLoading();
+                    CommonFunctionality.alertDialogShow(this, null, ex.Message, null);
+                });
             }
 
         }
