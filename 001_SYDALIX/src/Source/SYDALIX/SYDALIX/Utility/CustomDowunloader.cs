@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
@@ -23,6 +24,7 @@ namespace SYDALIX.Utility
 
         private static readonly Dictionary<string, byte[]> cache = new Dictionary<string, byte[]>();
         private static readonly HttpClient client = new HttpClient();
+        private static readonly ConditionalWeakTable<ImageView, object> requests = new ConditionalWeakTable<ImageView, object>();
 
         #endregion
 
@@ -63,8 +65,18 @@ namespace SYDALIX.Utility
         /// </summary>
         public static void LoadImagePicaso(Context context, string url, ImageView imageView, Action<bool> completion)
         {
+            var token = new object();
+            if (imageView != null)
+            {
+                requests.Remove(imageView);
+                requests.Add(imageView, token);
+            }
             LoadImages(url, data =>
             {
+                if (imageView != null && !(requests.TryGetValue(imageView, out object current) && current == token))
+                {
+                    return;
+                }
                 bool loaded = false;
                 if (data != null && data.Length > 0 && imageView != null)
                 {
