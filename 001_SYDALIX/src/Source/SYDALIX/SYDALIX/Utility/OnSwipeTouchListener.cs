@@ -45,6 +45,14 @@ namespace SYDALIX.Utility
         {
             return true;
         }
+        public override bool OnDown(MotionEvent e)
+        {
+            return onDown(e);
+        }
+        public override bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
+        {
+            return onFling(e1, e2, velocityX, velocityY);
+        }
         public bool onFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
         {
             bool result = false;
