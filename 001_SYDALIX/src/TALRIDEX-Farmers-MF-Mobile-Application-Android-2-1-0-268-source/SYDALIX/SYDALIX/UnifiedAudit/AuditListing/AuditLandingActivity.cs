@@ -270,6 +270,11 @@ namespace SYDALIX.Unified.AuditLanding
         {
             uniFiedAuditCreateViewModel = new UniFiedAuditCreateViewModel(id);
             unifiedAuditCreateResponse = uniFiedAuditCreateViewModel.GetObject(id);
+            if (unifiedAuditCreateResponse == null)
+            {
+                Alert(StringExtensionClass.Localised(DisplayStrings.Common.Error), StringExtensionClass.Localised(DisplayStrings.Common.SomthingWrong), 1);
+                return;
+            }
             if (Helper.CompareDate(unifiedAuditCreateResponse.AuditModel.LastUpdatedDateTime, unifiedAuditCreateResponse.AuditModel.MobileUpdatedDateTime) < 0)
             {
                 MobileHasChange();
@@ -344,6 +349,10 @@ namespace SYDALIX.Unified.AuditLanding
                     if (res)
                     {
                         UpdateSCM();
+                    }
+                    else
+                    {
+                        cShowProgressBar.hideProgress();
                     }
                 });
             };
@@ -525,6 +534,10 @@ namespace SYDALIX.Unified.AuditLanding
                     if (res)
                     {
                         UpdateSCMSubmit();
+                    }
+                    else
+                    {
+                        cShowProgressBar.hideProgress();
                     }
                 });
             };
