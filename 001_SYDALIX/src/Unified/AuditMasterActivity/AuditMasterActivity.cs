@@ -131,12 +131,14 @@ namespace SYDALIX.Unified.AuditMasterActivity
             if (pos == 0)
             {
                 prevRL.Visibility = ViewStates.Invisible;
+                nextRL.Visibility = unifiedAuditSectionsList.Count() > 1 ? ViewStates.Visible : ViewStates.Invisible;
                 return;
             }
 
             if ((unifiedAuditSectionsList.Count() - 1) == pos)
             {
                 nextRL.Visibility = ViewStates.Invisible;
+                prevRL.Visibility = ViewStates.Visible;
                 return;
             }
             prevRL.Visibility = ViewStates.Visible;
@@ -186,6 +188,10 @@ namespace SYDALIX.Unified.AuditMasterActivity
                             progress.hideProgress();
                             RealmManager.DeleteObject<UnifiedAuditCreateResponse>(id);
                             Alert(DisplayStrings.Common.AuditComepleteSucess.Localised(), 0);
+                        }
+                        else
+                        {
+                            progress.hideProgress();
                         }
                     }
                     else
