@@ -168,7 +168,7 @@ namespace SYDALIX.SwitchProfile
         }
         private void SetTab(List<MemberList> responseMemberList)
         {
-            memberList = responseMemberList;
+            memberList = responseMemberList.Where(x => x.Profiles?.Count() > 0).ToList();
             for (int i = 0; i < memberList.Count(); i++)
             {
                 var val = memberList.ElementAt(i);
@@ -263,6 +263,7 @@ namespace SYDALIX.SwitchProfile
             catch (Exception ex)
             {
                 Console.Write(ex);
+                cSProgress.hideProgress();
                 progressbar.Visibility = Android.Views.ViewStates.Gone;
                 errormessage.Visibility = Android.Views.ViewStates.Visible;
                 errormessage.Text = uIStyles.AddLangStringsMessage("MobileApp:SwitchProfile:Error");
