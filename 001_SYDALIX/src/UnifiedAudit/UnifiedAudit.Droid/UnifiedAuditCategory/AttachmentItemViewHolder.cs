@@ -239,13 +239,14 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
         public void SetGridRecycleView(IList<Actions> gridActions)
         {
             var adapter = new ListAdapter<Actions, EditCertificateViewHolder>(
-              gridActions.ToList(),
+              (gridActions ?? new List<Actions>()).ToList(),
               (item, holder) =>
               {
                   holder.SetData(item);
               },
               Resource.Layout.GridItemEditCertificate,
               SelectedGridAction);
+            gridrecycleview.SetAdapter(adapter);
         }
         private void SelectedGridAction(Actions arg1, ListAdapterClickEventArgs arg2)
         {
