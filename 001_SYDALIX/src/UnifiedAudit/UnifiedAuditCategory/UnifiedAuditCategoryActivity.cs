@@ -135,7 +135,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                         if (res)
                         {
                             deletePop = false;
-                            categoryViewModel.DeleteAttachmentDetails(EditDeleteItemSubPos, categoryViewModel.GetCategoryElements().ElementAt(pos), () =>
+                            categoryViewModel.DeleteAttachmentDetails(subPos, categoryViewModel.GetCategoryElements().ElementAt(pos), () =>
                             {
                                 adapter.NotifyItemChanged(pos);
                             });
@@ -509,10 +509,16 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                 cSProgress = CShowProgress.getInstance();
                 cSProgress.showProgress(this);
 
-                await Task.Factory.StartNew(() =>
+                try
                 {
-                    categoryAttachmentResponse = MediaUploadManager.CallAttachmentDataAPIAsync(attachmentUpload, auditDetailAttachments);
-                });
+                    await Task.Factory.StartNew(() =>
+                    {
+                        categoryAttachmentResponse = MediaUploadManager.CallAttachmentDataAPIAsync(attachmentUpload, auditDetailAttachments);
+                    });
+                }
+                catch (Exception)
+                {
+                }
 
                 if (categoryAttachmentResponse != null)
                 {
@@ -533,12 +539,12 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                         Alert(DisplayStrings.Common.Error.Localised(), categoryAttachmentResponse.Errors[0].Message);
                     }
 
-                    if (cSProgress != null)
-                    {
-                        cSProgress.hideProgress();
-                    }
                 }
 
+                if (cSProgress != null)
+                {
+                    cSProgress.hideProgress();
+                }
             }
         }
 
@@ -579,11 +585,13 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                 {
                     buttomLayout.Visibility = ViewStates.Visible;
                     prevRL.Visibility = ViewStates.Invisible;
+                    nextRL.Visibility = ViewStates.Visible;
                 }
                 else if (categoryViewModel.CustomSections.Sections.Count - 1 == pos)
                 {
                     buttomLayout.Visibility = ViewStates.Visible;
                     nextRL.Visibility = ViewStates.Invisible;
+                    prevRL.Visibility = ViewStates.Visible;
                 }
                 else
                 {
