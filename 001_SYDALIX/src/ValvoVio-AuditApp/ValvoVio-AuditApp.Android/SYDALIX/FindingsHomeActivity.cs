@@ -176,7 +176,9 @@ namespace SYDALIX
             }
             catch (Exception ex)
             {
-
+                Log.Error(nameof(FindingsHomeActivity), ex.ToString());
+                Finish();
+                return;
             }
             CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;
 
