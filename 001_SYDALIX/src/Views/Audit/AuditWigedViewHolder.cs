@@ -131,7 +131,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             int selectedItemposition = -1;
             for (int i = 0; i < auditDatafield.Options.Count; i++)
             {
-                if (auditDatafield.Value != null)
+                if (auditDatafield.Value != null && auditDatafield.Value.ValueDict != null)
                 {
                     if (auditDatafield.Options[i].DisplayValue.Equals(auditDatafield.Value.ValueDict.DisplayValue))
                     {
@@ -160,7 +160,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             int selectedItemposition = -1;
             for (int i = 0; i < auditDatafield.Options.Count; i++)
             {
-                if (auditDatafield.Value != null)
+                if (auditDatafield.Value != null && auditDatafield.Value.ValueDict != null)
                 {
                     if (auditDatafield.Options[i].DisplayValue.Equals(auditDatafield.Value.ValueDict.DisplayValue))
                     {
@@ -210,7 +210,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
                 freeTextEdit.SetRawInputType(InputTypes.ClassText);
             }
             freeTextEdit.Hint = auditDatafield.PlaceHolder;
-            freeTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter((int)auditDatafield.MaximumCharLimit.Value) });
+            if (auditDatafield.MaximumCharLimit.HasValue)
+                freeTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter((int)auditDatafield.MaximumCharLimit.Value) });
+            else
+                freeTextEdit.SetFilters(new IInputFilter[0]);
 
         }
         private void SetRichTextLayoutData()
@@ -239,7 +242,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
                 richTextEdit.SetRawInputType(InputTypes.ClassText);
             }
             richTextEdit.Hint = auditDatafield.PlaceHolder;
-            richTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter((int)auditDatafield.MaximumCharLimit.Value) });
+            if (auditDatafield.MaximumCharLimit.HasValue)
+                richTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter((int)auditDatafield.MaximumCharLimit.Value) });
+            else
+                richTextEdit.SetFilters(new IInputFilter[0]);
         }
     }
 }
