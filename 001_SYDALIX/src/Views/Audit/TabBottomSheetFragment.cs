@@ -139,7 +139,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
                     if (SaveFilters.Filter != null)
                     {
                         var savedFilter = SaveFilters.Filter.ToList().Find(item => item.Alias == fil.StatusString);
-                        if (savedFilter != null)
+                        if (savedFilter != null && savedFilter.Filter.appliedFilter?.Count > 0)
                             searchEditText.Text = savedFilter.Filter.appliedFilter[0].value;
                         else
                         {
@@ -241,11 +241,13 @@ namespace SYDALIX.UnifiedAudit.AuditListing
 
         private void CheckSavedFilter()
         {
+            var fil = _Filters[tabPosition] as FilterOption;
+            var savedFilter = SaveFilters.Filter?.ToList().Find(f => f.Alias == fil.StatusString);
             foreach (var item in data)
             {
-                if (SaveFilters.Filter != null && SaveFilters.Filter.Count > 0 && SaveFilters.Filter[0].Filter.appliedFilter != null && SaveFilters.Filter[0].Filter.appliedFilter.Count > 0 && item.key != "-")
+                if (savedFilter != null && savedFilter.Filter.appliedFilter != null && savedFilter.Filter.appliedFilter.Count > 0 && item.key != "-")
                 {
-                    if (SaveFilters.Filter[0].Filter.appliedFilter[0].arrValue.ToList().Contains(item.key))
+                    if (savedFilter.Filter.appliedFilter[0].arrValue.ToList().Contains(item.key))
                     {
                         RealmManager.Update(() => item.selected = true);
                     }
@@ -316,6 +318,8 @@ namespace SYDALIX.UnifiedAudit.AuditListing
             }
 
 
+            keys.Clear();
+            keys.AddRange(data.Where(x => x.selected && x.key != "-").Select(x => x.key));
             SelectedFilterValue(keys, tabPosition);
         }
         private void SelectedFilterValue(Object sender, int pos)
