@@ -33,6 +33,7 @@ namespace SYDALIX.Views.Fragments
         ProgressBar Loader, RecyclerprogressBar;
         bool CheckBoxVisible = false;
         AuditCheckListCellViewModel cellViewHolder;
+        Dictionary<CheckListViewHolder, EventHandler> checkBoxHandlers = new Dictionary<CheckListViewHolder, EventHandler>();
 
         public ChecklistDialogFragment(CIndexPath index)
         {
@@ -167,7 +168,13 @@ namespace SYDALIX.Views.Fragments
                             SelectButton.Enabled = true;
                         }
 
-                        holder.CheckListCheckBox.Click += (s, e) =>
+                        EventHandler checkBoxHandler;
+                        if (checkBoxHandlers.TryGetValue(holder, out checkBoxHandler))
+                        {
+                            holder.CheckListCheckBox.Click -= checkBoxHandler;
+                        }
+
+                        checkBoxHandler = (s, e) =>
                         {
                             if (holder.CheckListCheckBox.Checked == true)
                             {
@@ -196,6 +203,8 @@ namespace SYDALIX.Views.Fragments
                                 items.Remove(internalId);
                             }
                         };
+                        checkBoxHandlers[holder] = checkBoxHandler;
+                        holder.CheckListCheckBox.Click += checkBoxHandler;
 
                     }, Resource.Layout.checklist_dialog_viewholder, SelectedCheckList, false);
 
