@@ -183,7 +183,13 @@ namespace SYDALIX.Views.Audit
                     }
                     if (!ViewOnly && !_ViewModel.IsQuestionMadeNotApplicable)
                     {
-                        boolView.Item2.Answer.Touch += (sender, e) => BottomItemSelected?.Invoke(BottomItem.DropDown, AdapterPosition);
+                        boolView.Item2.Answer.Touch += (sender, e) =>
+                        {
+                            if (e.Event.Action == MotionEventActions.Up)
+                            {
+                                BottomItemSelected?.Invoke(BottomItem.DropDown, AdapterPosition);
+                            }
+                        };
                     }
                     boolView.Item2.SetData(ViewOnly);
                     break;
