@@ -144,6 +144,7 @@ namespace SYDALIX
         {
             // Clear previous cells
             CrumViewModels.Clear();
+            DataSource.Clear();
             if (response == null)
             {
                 var section = new FiltersSectionList();
