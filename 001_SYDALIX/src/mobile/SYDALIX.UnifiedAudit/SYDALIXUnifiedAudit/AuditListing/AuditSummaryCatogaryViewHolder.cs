@@ -128,7 +128,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
 
         internal void SelectedItem(object sender, ListAdapterClickEventArgs arg2)
         {
-            clickListener(new ListAdapterClickEventArgs() { SubPosition = arg2.Position, Sender = arg2.Sender, View = arg2.View, Position = base.AdapterPosition, ListAdapterClickEventArg = arg2 });
+            clickListener?.Invoke(new ListAdapterClickEventArgs() { SubPosition = arg2.Position, Sender = arg2.Sender, View = arg2.View, Position = base.AdapterPosition, ListAdapterClickEventArg = arg2 });
         }
         internal void SetAttachmentAction( Action ApplyChanges)
         {
