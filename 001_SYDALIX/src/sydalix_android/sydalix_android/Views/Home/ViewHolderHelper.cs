@@ -46,7 +46,7 @@ namespace SYDALIX.Views.Home
             adImageView = itemView.FindViewById<ImageView>(Resource.Id.adImageView);
             adCarousalTextView = itemView.FindViewById<TextView>(Resource.Id.adCarousalTextView);
 
-            itemView.Click += (sender, e) => clickListener(new ListAdapterClickEventArgs { View = itemView, Position = position });
+            itemView.Click += (sender, e) => clickListener(new ListAdapterClickEventArgs { View = itemView, Position = AdapterPosition });
         }
         public void SetImage(string url)
         {
