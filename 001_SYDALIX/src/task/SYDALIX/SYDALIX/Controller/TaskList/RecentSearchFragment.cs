@@ -30,6 +30,11 @@ namespace SYDALIX.Controller.TaskList
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
+            if (recentSearchViewModel == null)
+            {
+                FragmentManager.BeginTransaction().Remove(this).CommitAllowingStateLoss();
+                return;
+            }
             HeaderTitle.Text = DisplayStrings.Search.RecentSearch.Localised();
             var RecentSearchAdapter = new ListAdapter<RecentSearch,RecentSearchViewHolder>(recentSearchViewModel.RecentSearches, (TaskList, holder) =>
             {
