@@ -244,15 +244,12 @@ namespace SYDALIX.Controller.TaskList
                     ListRecycler.Visibility = ViewStates.Visible;
                     NoResults.Visibility = ViewStates.Gone;
                 }
-                if (errorList == null)
+                TaskAdapter = new ListAdapter<TaskListDetailsModel, AuditListViewHolder>(TaskListDetails, (TaskList, holder) =>
                 {
-                    TaskAdapter = new ListAdapter<TaskListDetailsModel, AuditListViewHolder>(TaskListDetails, (TaskList, holder) =>
-                    {
-                        holder.SetTask(ViewModel);
-                    }, SYDALIX.Resource.Layout.TaskListViewCell, SelectedItem);
-                    this.ListRecycler.SetAdapter(TaskAdapter);
-                }
-                else
+                    holder.SetTask(ViewModel);
+                }, SYDALIX.Resource.Layout.TaskListViewCell, SelectedItem);
+                this.ListRecycler.SetAdapter(TaskAdapter);
+                if (errorList != null)
                 {
                     string messsage = "";
                     for (int i = 0; i < errorList.Count; i++)
