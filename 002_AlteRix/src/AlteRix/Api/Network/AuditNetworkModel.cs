@@ -196,7 +196,7 @@ namespace AlteRix
                 {
                 }
 				
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel?.Count > 0)
                 {
                     foreach (AuditReferencesResponseModel reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
