@@ -140,22 +140,23 @@ namespace AlteRix
 
             try
             {
+                List<string> errors = null;
                 await Task.Factory.StartNew(() =>
                 {
                     var response = GetSystemRecordTypes();
                     if (response == null)
                     {
-                        completion(new List<string> { DisplayStrings.Common.ServerConnectionError.Localised() });
+                        errors = new List<string> { DisplayStrings.Common.ServerConnectionError.Localised() };
                         return;
                     }
                     if (response.Errors.Count > 0)
                     {
-                        completion(response.Errors.Select(item => item.Message).ToList());
+                        errors = response.Errors.Select(item => item.Message).ToList();
                         return;
                     }
                     RealmManager.Add(response);
                 });
-                completion(null);
+                completion(errors);
             }
             catch (Exception ex)
             {
@@ -194,22 +195,23 @@ namespace AlteRix
 
             try
             {
+                List<string> errors = null;
                 await Task.Factory.StartNew(() =>
                 {
                     var response = GetSystemRecordTypes(eventType);
                     if (response == null)
                     {
-                        completion(new List<string> { DisplayStrings.Common.ServerConnectionError.Localised() });
+                        errors = new List<string> { DisplayStrings.Common.ServerConnectionError.Localised() };
                         return;
                     }
                     if (response.Errors.Count > 0)
                     {
-                        completion(response.Errors.Select(item => item.Message).ToList());
+                        errors = response.Errors.Select(item => item.Message).ToList();
                         return;
                     }
                     RealmManager.Add(response);
                 });
-                completion(null);
+                completion(errors);
             }
             catch (Exception ex)
             {
@@ -315,7 +317,7 @@ namespace AlteRix
                     foreach (var removeDoc in RemovedDocumentReferences)
                     {
                         var isExist = _controller.DetailResponse.DocumentAttachment.ToList().FindAll(x => x.Title == removeDoc.Title && x.FileName == removeDoc.FileName);
-                        if (isExist.Count > 0 && !isExist[0].IsOffline)
+                        if (isExist.Count > 0)
                         {
                             RealmManager.Update(() => _controller.DetailResponse.DocumentAttachment.Remove(isExist[0]));
                         }
@@ -329,7 +331,7 @@ namespace AlteRix
                     foreach (var removeText in RemovedTextLinkReferences)
                     {
                         var isExist = _controller.DetailResponse.TextReferences.ToList().FindAll(x => x.Title == removeText.Title && x.FileName == removeText.FileName);
-                        if (isExist.Count > 0 && !isExist[0].IsOffline)
+                        if (isExist.Count > 0)
                         {
                             RealmManager.Update(() => _controller.DetailResponse.TextReferences.Remove(isExist[0]));
                         }
@@ -343,7 +345,7 @@ namespace AlteRix
                     foreach (var removeSys in RemovedSystemRecordReferences)
                     {
                         var isExist = _controller.DetailResponse.SystemReferences.ToList().FindAll(x => x.Title == removeSys.Title && x.State == removeSys.State);
-                        if (isExist.Count > 0 && !isExist[0].IsOffline)
+                        if (isExist.Count > 0)
                         {
                             RealmManager.Update(() => _controller.DetailResponse.SystemReferences.Remove(isExist[0]));
                         }
@@ -733,7 +735,7 @@ namespace AlteRix
                     var restResponse = restClient.Execute(request);
                     Console.WriteLine(restResponse.Content);
                     completion?.Invoke(restResponse != null);
-                    return restResponse.Content;
+                    return restResponse.IsSuccessful ? restResponse.Content : null;
                 }
                 catch (System.Exception ex) { throw ex; }
             }
@@ -1040,8 +1042,8 @@ namespace AlteRix
             {
                 var removeReferences = new List<object>();
 
-                removeReferences.AddRange(removeSystemReferences);
-                removeReferences.AddRange(removeDetailAttachments);
+                removeReferences.AddRange(removeSystemReferences ?? Enumerable.Empty<AuditSystemReferences>());
+                removeReferences.AddRange(removeDetailAttachments ?? Enumerable.Empty<AuditDetailAttachments>());
                 removeReferences.AddRange(mAssociatedActions?.Where(action => action.IsRemoved) ?? Enumerable.Empty<AuditSystemReferences>());
                 foreach (var removeAttachments in removeReferences)
                 {
