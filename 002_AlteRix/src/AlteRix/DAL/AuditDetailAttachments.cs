@@ -96,6 +96,12 @@ namespace AlteRix
             this.Title = attachment.Title;
             this.LastUpdated = attachment.LastUpdated;
             this.QuestionId = attachment.QuestionId;
+            this.ID = attachment.ID;
+            this.FilePath = attachment.FilePath;
+            this.DocPath = attachment.DocPath;
+            this.FileFrom = attachment.FileFrom;
+            this.IsCopiedToAppFolder = attachment.IsCopiedToAppFolder;
+            this.IsRemoved = attachment.IsRemoved;
             this.IsFocus = attachment.IsFocus;
             this.FileSize = attachment.FileSize;
             this.FileData = attachment.FileData;
