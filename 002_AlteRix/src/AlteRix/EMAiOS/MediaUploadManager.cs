@@ -53,8 +53,7 @@ namespace AlteRix
 
                 if (response == null || response.Errors?.Count > 0)
                 {
-                    completion();
-                    return;
+                    break;
                 }
 
                 removeList.Add(item);
