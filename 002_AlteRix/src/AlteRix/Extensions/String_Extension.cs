@@ -17,11 +17,11 @@ namespace AlteRix
             {
                 if (lastUpdatedDateTime.Contains("00:00") && !lastUpdatedDateTime.Contains("+00:00"))
                 {
-                    lastUpdatedDateTime = lastUpdatedDateTime.Replace("00:00", "+00:00");
+                    lastUpdatedDateTime = AddMissingUtcSign(lastUpdatedDateTime);
                 }
                 if (localDownloadedDateTime.Contains("00:00") && !localDownloadedDateTime.Contains("+00:00"))
                 {
-                    localDownloadedDateTime = localDownloadedDateTime.Replace("00:00", "+00:00");
+                    localDownloadedDateTime = AddMissingUtcSign(localDownloadedDateTime);
                 }
                 var localDate = DateTimeOffset.Parse(localDownloadedDateTime, CultureInfo.InvariantCulture);
                 var updatedLocalDate = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture);
@@ -49,11 +49,11 @@ namespace AlteRix
             {
                 if (lastUpdatedDateTime.Contains("00:00") && !lastUpdatedDateTime.Contains("+00:00"))
                 {
-                    lastUpdatedDateTime = lastUpdatedDateTime.Replace("00:00", "+00:00");
+                    lastUpdatedDateTime = AddMissingUtcSign(lastUpdatedDateTime);
                 }
                 if (mobileUpdatedDateTime.Contains("00:00") && !mobileUpdatedDateTime.Contains("+00:00"))
                 {
-                    mobileUpdatedDateTime = mobileUpdatedDateTime.Replace("00:00", "+00:00");
+                    mobileUpdatedDateTime = AddMissingUtcSign(mobileUpdatedDateTime);
                 }
                 var updatedLocalDate = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture);
                 var localDate = DateTimeOffset.Parse(mobileUpdatedDateTime, CultureInfo.InvariantCulture);
@@ -71,7 +71,7 @@ namespace AlteRix
                 {
                     if (lastDownloadedTime.Contains("00:00") && !lastDownloadedTime.Contains("+00:00"))
                     {
-                        lastDownloadedTime = lastDownloadedTime.Replace("00:00", "+00:00");
+                        lastDownloadedTime = AddMissingUtcSign(lastDownloadedTime);
                     }
                     var updatedServerDate = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture);
                     var lastDownloadedDate = DateTimeOffset.Parse(lastDownloadedTime, CultureInfo.InvariantCulture);
@@ -114,6 +114,16 @@ namespace AlteRix
                 tempTime = "UTC+" + tempTime;
             }
             return tempTime;
+        }
+
+        private static string AddMissingUtcSign(string dateTime)
+        {
+            var index = dateTime.Length - 5;
+            if (index > 0 && dateTime.EndsWith("00:00", StringComparison.Ordinal) && dateTime[index - 1] != ':' && dateTime[index - 1] != '+' && dateTime[index - 1] != '-')
+            {
+                return dateTime.Insert(index, "+");
+            }
+            return dateTime;
         }
 
         public static NodeType GetNodeTypeEnum(this string nodeType)
