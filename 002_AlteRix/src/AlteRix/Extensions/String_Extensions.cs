@@ -249,8 +249,11 @@ namespace AlteRix
 
         public static string betweenStrings(this string text, string start, string end)
         {
-            int p1 = text.IndexOf(start) + start.Length;
+            int i1 = text.IndexOf(start);
+            if (i1 < 0) return "";
+            int p1 = i1 + start.Length;
             int p2 = text.IndexOf(end, p1);
+            if (p2 < 0) return "";
             if (end == "") return (text.Substring(p1));
             else return text.Substring(p1, p2 - p1);
         }
