@@ -197,7 +197,7 @@ namespace AlteRix
             {
                 RealmManager.Update(() =>
                 {
-                    MediaAttachementList[SelectedIndex].IsFocus = isFocus;
+                    MediaAttachementList[index].IsFocus = isFocus;
                 });
                 if (previousIndex != -1 && previousIndex != index)
                 {
