@@ -58,7 +58,7 @@ namespace AlteRix
                 {
                     List<LocationsDetailAPI> subLocationsDetailed = convertFromCategories(item.SubCategories.ToList(), item.Id);
                     locationsDetailAPIs1.AddRange(subLocationsDetailed);
-                    foreach (LocationsDetailAPI sub in subLocationsDetailed)
+                    foreach (LocationsDetailAPI sub in subLocationsDetailed.Where(s => s.ParentId == item.Id))
                     {
                         locationsDetailAPI.SubLocations.Add(sub);
                     }
