@@ -273,7 +273,7 @@ namespace AlteRix
                 completion(response, new List<ErrorsModel>() { new ErrorsModel() { Code = "Refresh TableView", Message = response.Message } });
                 return;
             }
-            completion(null, null);
+            completion(response, null);
         }
 
         public static CorrectiveActionPlanShortFormResponse GetCorrectiveActionShortFormAPI(string internalGUID, ProgressChangedHandler handler = null)
