@@ -99,6 +99,7 @@ namespace AlteRix
             this.ValueStatusInfo = value.ValueStatusInfo;
             this.ValueDict = new DataFieldDict();
             this.ValueDict = value.ValueDict;
+            this.ValueChecklistDict = value.ValueChecklistDict;
             this.ValueGeoLocation = value.ValueGeoLocation;
             this.ValueList = new List<DataFieldListItem>();
             foreach (var item in value.ValueList)
@@ -226,7 +227,7 @@ namespace AlteRix
                 case DataFieldTypeEnum.eFTString:
                     return !string.IsNullOrEmpty(value.ValueStr);
                 case DataFieldTypeEnum.eFTDict:
-                    return value.ValueDict != null;
+                    return value.ValueDict != null || value.ValueChecklistDict != null;
                 default:
                     return true;
             }
