@@ -179,7 +179,7 @@ namespace AlteRix
                             foreach (var selOpt in outerQuestion.parentQuestion.Value)
                             {
                                 foreach (var matchCategory in parentSection.Sections.Select((Value, i) => new { i, Value }))
-                                    foreach (var matchQuestion in outerCategory.parentCategory.Elements.Select((Value, i) => new { i, Value }))
+                                    foreach (var matchQuestion in matchCategory.Value.Elements.Select((Value, i) => new { i, Value }))
                                     {
                                         foreach (var pOptionId in matchQuestion.Value.ParentElementOption_Ids)
                                         {
