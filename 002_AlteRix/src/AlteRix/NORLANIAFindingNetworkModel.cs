@@ -140,7 +140,7 @@ namespace AlteRix
 
         public static void AddCorrectiveActionPlanToNORLANIAFindings(NORLANIAFindingsDetailResponse detailModel, CorrectiveActionPlanHistoryResponse actionPlanResponse)
         {
-            if (actionPlanResponse.rows != null)
+            if (actionPlanResponse.rows != null && detailModel.Entity != null)
             {
                 RealmManager.Update(() =>
                 {
