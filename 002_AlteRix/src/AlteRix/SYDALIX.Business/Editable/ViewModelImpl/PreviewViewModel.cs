@@ -1098,7 +1098,7 @@ namespace AlteRix
 
                 IRestResponse response = client.Execute(request);
 
-                completion?.Invoke(response != null ? true : false);
+                completion?.Invoke(response != null && response.ResponseStatus == ResponseStatus.Completed && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300);
                 return response.Content;
 
             }
