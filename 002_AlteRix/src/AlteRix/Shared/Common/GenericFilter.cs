@@ -85,7 +85,7 @@ namespace AlteRix
                                     return false;
                                 }
 
-                                if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).CommentsRequired)
+                                if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).CommentsRequired))
                                 {
                                     if (element.Comments == null || element.Comments == "")
                                     {
@@ -93,7 +93,7 @@ namespace AlteRix
                                     }
                                 }
 
-                                if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).AttachmentsRequired)
+                                if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).AttachmentsRequired))
                                 {
                                     if (element.Attachments == null || element.Attachments.Count == 0)
                                     {
