@@ -121,6 +121,8 @@ namespace AlteRix
             QuestionId = data.QuestionId;
             ParentId = data.ParentId;
             QuestionOptionId = data.QuestionOptionId;
+            VersionItemId = data.VersionItemId;
+            Type = data.Type;
             DataFields = new List<AuditDatafield>();
 
             foreach (var item in data.DataFields)
@@ -147,6 +149,25 @@ namespace AlteRix
                 var childData = new AuditDetailAttachments(item);
                 MediaAttachment.Add(childData);
             }
+
+            DocumentAttachment = new List<AuditDetailAttachments>();
+
+            foreach (var item in data.DocumentAttachment)
+            {
+                var childData = new AuditDetailAttachments(item);
+                DocumentAttachment.Add(childData);
+            }
+
+            TextReferences = new List<AuditDetailAttachments>();
+
+            foreach (var item in data.TextReferences)
+            {
+                var childData = new AuditDetailAttachments(item);
+                TextReferences.Add(childData);
+            }
+
+            FileTextReferences = new List<ActionFileTextReferences>(data.FileTextReferences);
+            SystemReferences = new List<AuditActionSystemReferences>(data.SystemReferences);
 
             Title = data.Title;
             State = data.State;
