@@ -143,9 +143,13 @@ namespace AlteRix {
                 if (index < AuditDatafields.Count)
                 {
                     AuditDatafield dataField = AuditDatafields[index];
-                    DataFieldMeasureUnit  cost = new DataFieldMeasureUnit {Value = (float)Convert.ToDouble(selectedValues)};
-                    var fieldValues = new AuditDatafieldValues(cost);
-                    RealmManager.Update(() => dataField.Value = fieldValues);
+                    if(double.TryParse(selectedValues, out double costValue)) {
+                        DataFieldMeasureUnit  cost = new DataFieldMeasureUnit {Value = (float)costValue};
+                        var fieldValues = new AuditDatafieldValues(cost);
+                        RealmManager.Update(() => dataField.Value = fieldValues);
+                    } else {
+                        RealmManager.Update(() => dataField.Value = null);
+                    }
                 }
             }
         }
