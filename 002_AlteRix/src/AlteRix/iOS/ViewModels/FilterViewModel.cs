@@ -59,7 +59,7 @@ namespace AlteRix
                 {
                     foreach (FilterOption defaultValue in defaultValues)
                     {
-                        var filterItem = dataSource[0].Filters.Find(item => item.Name == defaultValue.Name && item.StatusString == defaultValue.StatusString);
+                        var filterItem = DataSource[0].Filters.Find(item => item.Name == defaultValue.Name && item.StatusString == defaultValue.StatusString);
                         if (filterItem != null)
                         {
                             UpdatedFilterList.Add(defaultValue);
@@ -186,7 +186,7 @@ namespace AlteRix
                             SaveFilters.Tag = SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString());
                             RealmManager.Add(SaveFilters);
                         }
-                        else
+                        if (SaveFilters != null)
                         {
                             List<string> whereValues = null;
                             SaveFilters.SaveUnifiedAppliedFilter(filterOptions.StatusString, (string)sender, "", whereValues);
@@ -200,7 +200,7 @@ namespace AlteRix
                             SaveFilters.Tag = SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString());
                             RealmManager.Add(SaveFilters);
                         }
-                        else
+                        if (SaveFilters != null)
                         {
                             List<string> whereValues = (List<string>)sender;
                             SaveFilters.SaveUnifiedAppliedFilter(filterOptions.StatusString, "", "", whereValues);
@@ -324,7 +324,7 @@ namespace AlteRix
                     SaveFilters.Tag = SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString());
                     RealmManager.Add(SaveFilters);
                 }
-                else
+                if (SaveFilters != null)
                 {
                     UnifiedAuditFilterListModel unifiedAuditFilterListModel = new UnifiedAuditFilterListModel();
                     unifiedAuditFilterListModel.Alias = filter.StatusString;
@@ -558,7 +558,7 @@ namespace AlteRix
                     sortDisplayPossibility.Filters = new List<FilterOption>();
                     foreach (string sortOption in sortingOptions)
                     {
-                        var selectedOption = responseModel.fields.ToList().Find(x => x.alias == sortOption);
+                        var selectedOption = responseModel?.fields.ToList().Find(x => x.alias == sortOption);
                         if (selectedOption != null)
                         {
                             if (selectedOption.alwaysHidden)
@@ -697,6 +697,7 @@ namespace AlteRix
                     var responseModel = RealmManager.GetObject<UnifiedAuditFilterResponse>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                     var sortDisplayPossibility = new FiltersSectionList();
                     sortDisplayPossibility.Filters = new List<FilterOption>();
+                    if (responseModel != null)
                     foreach (var metaData in responseModel.MetaDataList.Fields)
                     {
                         if (metaData.CanSortBy)
@@ -711,6 +712,7 @@ namespace AlteRix
                     var filterResponseModel = RealmManager.GetObject<UnifiedAuditFilterResponse>(SharedAppManager.Instance.GetUnifiedDatabaseTag(Constants.UnifiedAuditFilterTag.ToString()));
                     var filterDisplayPossibility = new FiltersSectionList();
                     filterDisplayPossibility.Filters = new List<FilterOption>();
+                    if (filterResponseModel != null)
                     foreach (var metaData in filterResponseModel.MetaDataList.Fields)
                     {
                         if (metaData.Filter != null)
@@ -738,7 +740,7 @@ namespace AlteRix
                     sortDisplayPossibility.Filters = new List<FilterOption>();
                     foreach (string sortOption in sortingOptions)
                     {
-                        var selectedOption = responseModel.fields.ToList().Find(x => x.alias == sortOption);
+                        var selectedOption = responseModel?.fields.ToList().Find(x => x.alias == sortOption);
                         if (selectedOption != null)
                         {
                             if (selectedOption.alwaysHidden)
