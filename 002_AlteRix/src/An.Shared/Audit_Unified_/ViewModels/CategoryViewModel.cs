@@ -117,7 +117,7 @@ namespace AlteRix
                 request.AddParameter("Audit_Id", uploadParams.Audit_Id);
                 request.AddParameter("EntityType", uploadParams.EntityType);
                 request.AddParameter("Entity_Id", "" + uploadParams.Entity_Id);
-                IRestResponse response = client.Post(request);
+                IRestResponse response = await System.Threading.Tasks.Task.Run(() => client.Post(request));
                 CategoryAttachmentResponse model = JsonConvert.DeserializeObject<CategoryAttachmentResponse>(response.Content);
                 return model;
             }
@@ -503,7 +503,7 @@ namespace AlteRix
                                         element.IsAnswered = false;
                                     }
                                 }
-                                item.value.IsChecked = !item.value.IsChecked;
+                                item.value.IsChecked = true;
                             });
                         }
                     }
@@ -539,7 +539,7 @@ namespace AlteRix
                             RealmManager.Update(() =>
                             {
                                 element.IsAnswered = true;
-                                item.value.IsChecked = !item.value.IsChecked;
+                                item.value.IsChecked = true;
                             });
                         }
                     }
