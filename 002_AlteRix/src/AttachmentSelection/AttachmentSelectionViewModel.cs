@@ -252,7 +252,7 @@ namespace AlteRix
             }
             else
             {
-                doneValue = GetRows().Any(x => x.Value == null && x.Mandatory);
+                doneValue = !GetRows().Any(x => x.Value == null && x.Mandatory);
             }
             return doneValue;
         }
