@@ -171,7 +171,7 @@ namespace AlteRix
                 if (element.IsAllAnswered())
                     dammyStatus = true;
                 else
-                    dammyStatus = false;
+                    return false;
             }
 
             return dammyStatus;
@@ -181,7 +181,7 @@ namespace AlteRix
         {
             foreach (var element in Elements)
             {
-                if (element.IsAnswered)
+                if (!element.IsAnswered)
                     return false;
             }
             return true;
