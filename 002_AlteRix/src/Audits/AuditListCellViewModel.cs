@@ -101,7 +101,11 @@ namespace AlteRix
                 if (DetailModel is AuditDetailModel)
                 {
                     var temp = DetailModel as AuditDetailModel;
-                    return temp?.DataFields?.FirstOrDefault((x) => x?.FieldName == DatafieldName.Title )?.Value?.ValueStr;
+                    string title = temp?.DataFields?.FirstOrDefault((x) => x?.FieldName == DatafieldName.Title )?.Value?.ValueStr;
+                    if (!string.IsNullOrEmpty(title))
+                    {
+                        return title;
+                    }
                 }
             }
             catch (Exception) { }
