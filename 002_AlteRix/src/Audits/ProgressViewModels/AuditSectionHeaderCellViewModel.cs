@@ -49,10 +49,10 @@ namespace AlteRix
                     isAllAnswered &= IsAllQuestionsFilled(auditElement.Elements);
                 }
             }
-            List<AuditElement> startQuestionCount = elements.ToList().FindAll((x) => { return (x.Answer != null && (x.Answer?.Value != null) || x.Answer?.NotApplicable == true || AuditDatafieldValues.IsNotNullOrEmpty(x.Answer?.Value) && x.ElementType == "Question"); });
+            List<AuditElement> startQuestionCount = elements.ToList().FindAll((x) => { return x.ElementType == "Question"; });
             if (startQuestionCount.Count > 0)
             {
-                int endQuestionCount = elements.ToList().FindAll((x) => x.Answer != null && x.Answer?.NotApplicable == true).Count;
+                int endQuestionCount = elements.ToList().FindAll((x) => x.ElementType == "Question" && x.Answer != null && (x.Answer?.NotApplicable == true || AuditDatafieldValues.IsNotNullOrEmpty(x.Answer?.Value))).Count;
                 if (endQuestionCount == startQuestionCount.Count)
                 {
                     isAllAnswered &= isAllAnswered;
