@@ -54,7 +54,7 @@ namespace AlteRix
 
         public int AFAuditID { get { return responseModel?.InternalId ?? 0; } }
         public int AFQuestionID { get { return SelectedQuestionID; } }
-        public int AFActionFindingID { get { return DrafActionFinding.InternalId ?? 0; } }
+        public int AFActionFindingID { get { return DrafActionFinding?.InternalId ?? 0; } }
         public ActionFindingType AFContentType { get { return this.contentType; } }
         public AccessType AFAccessType { get { return this.accessType; } }
 
@@ -1179,8 +1179,6 @@ namespace AlteRix
                 var path = ActionFindingUploadManager.GetAPIPath(ActionFindingType.Action);
                 this.UploadRecord(item, path, (isSucess, errorMessage, obj) =>
                 {
-                    actionsCount--;
-
                     if (isSucess)
                     {
                         int refrenceID = obj.GetDetailModel().InternalId ?? 0;
@@ -1202,18 +1200,18 @@ namespace AlteRix
                                         });
                                     }
                                 }
-                                CompletionBlock(actionsCount, MsgDictionary, isSucess, errorMessage, completion);
+                                CompletionBlock(--actionsCount, MsgDictionary, isSucess, errorMessage, completion);
                             });
 
                         }
                         else
                         {
-                            CompletionBlock(actionsCount, MsgDictionary, isSucess, errorMessage, completion);
+                            CompletionBlock(--actionsCount, MsgDictionary, isSucess, errorMessage, completion);
                         }
                     }
                     else
                     {
-                        CompletionBlock(actionsCount, MsgDictionary, isSucess, errorMessage, completion);
+                        CompletionBlock(--actionsCount, MsgDictionary, isSucess, errorMessage, completion);
                     }
                 });
             }
@@ -1264,7 +1262,7 @@ namespace AlteRix
             }
             catch (Exception e)
             {
-
+                completion(false, DisplayStrings.Common.ServerConnectionError.Localised(), null);
             }
         }
 
