@@ -66,7 +66,7 @@ namespace AlteRix
             set
             {
                 TitleModified = value;
-                DetailFieldsModel dataFieldTitle = this.Form.Header.ToList().Find(x => x.Name == "MidLayout").Fields.ToList().Find(x => x.FieldType == "DataFieldTitle");
+                DetailFieldsModel dataFieldTitle = this.Form.Header.ToList().Find(x => x.Name == "MidLayout")?.Fields.ToList().Find(x => x.FieldType == "DataFieldTitle");
                 if (dataFieldTitle != null)
                 {
                     dataFieldTitle.Value = new AuditDatafieldValues(value);
