@@ -61,15 +61,15 @@ namespace AlteRix
 
         private void DeleteThisEntry()
         {
-            string query = "DELETE FROM RecentSearch where Text=?";
-            sQLiteHelper.DeleteDataByQuery<RecentSearch>(query, Text);
+            string query = "DELETE FROM RecentSearch where Text=? AND RSScreenName=?";
+            sQLiteHelper.DeleteDataByQuery<RecentSearch>(query, Text, RSScreenName);
         }
 
         private void DeleteTop(List<RecentSearch> recentSearches)
         {
             var firstItem = recentSearches[0];
-            string query = "DELETE FROM RecentSearch where Text=?";
-            sQLiteHelper.DeleteDataByQuery<RecentSearch>(query, firstItem.Text);
+            string query = "DELETE FROM RecentSearch where Text=? AND RSScreenName=?";
+            sQLiteHelper.DeleteDataByQuery<RecentSearch>(query, firstItem.Text, firstItem.RSScreenName);
         }
     }
 }
