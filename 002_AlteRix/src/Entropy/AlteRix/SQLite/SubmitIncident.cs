@@ -20,7 +20,7 @@ namespace AlteRix
         public DateTime CreatedOn { get; set; }
         public DateTime ModifiedOn { get; set; }
         public int EntropyIncidentId { get; set; }
-        private readonly SQLiteHelper sQLiteHelper = new SQLiteHelper();
+        private static readonly SQLiteHelper sQLiteHelper = new SQLiteHelper();
 
 
         public int InsertData(SubmitIncident incident)
@@ -211,7 +211,10 @@ namespace AlteRix
             {
                 var query = "select seq as ID from sqlite_sequence where name='Incident'";
                 var incident = sQLiteHelper.QueryDatabase<SubmitIncident>(query);
-                ID = incident[0].ID;
+                if (incident != null && incident.Count > 0)
+                {
+                    ID = incident[0].ID;
+                }
             }
             catch (Exception ex)
             {
