@@ -116,6 +116,8 @@ namespace AlteRix
 			//Get AuditModel from database
 			var localAudit = RealmManager.GetObject<AuditDetailResponse>(SharedAppManager.Instance.GetDatabaseTag(auditID));
 			var responseModel = localAudit?.AuditModel;
+			if (responseModel == null)
+				return;
 
 			ActionFindingType contentType = path.ToLower().Contains("action") ? ActionFindingType.Action : ActionFindingType.Finding;
 
