@@ -122,7 +122,7 @@ namespace AlteRix
         public bool IsFingerPrintLoginEnabled()
         {   
             var isTouchON = false;
-            if (sQLiteHelper.TableExists<TouchId>("Tbl_TouchIdDetails"))
+            if (sQLiteHelper.TableExists<TouchId>("TouchId"))
             {
                 List<TouchId> listTouch = sQLiteHelper.QueryDatabase<TouchId>("Select * from TouchId where UserName is not null and CustomerLicenseId is not null");
                 if (listTouch != null && listTouch.Count > 0)
