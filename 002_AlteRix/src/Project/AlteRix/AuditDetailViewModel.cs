@@ -47,7 +47,7 @@ namespace AlteRix
             get
             {
                 AuditDatafield field = DetailResponse?.AuditModel?.DataFields?.FirstOrDefault(x => x?.FieldName == DatafieldName.Title);
-                if (field.Confidential)
+                if (field != null && field.Confidential)
                 {
                     return "*****";
                 }
@@ -470,7 +470,7 @@ namespace AlteRix
         private AuditDefaultFinding GetDefaultFinding(int QuestionOptionInternalId, List<AuditDefaultFinding> defaultFindings, int questionId)
         {
 
-            if (defaultFindings != null && defaultFindings.Any(item => item.QuestionOptionId == QuestionOptionInternalId))
+            if (defaultFindings != null && defaultFindings.Any(item => item.QuestionId == questionId && item.QuestionOptionId == QuestionOptionInternalId))
             {
                 AuditDefaultFinding finding = defaultFindings.First(item => item.QuestionId == questionId && item.QuestionOptionId == QuestionOptionInternalId);
                 return finding;
