@@ -85,7 +85,7 @@ namespace AlteRix
         public void UpdateFilterField(UnifiedAuditFilterListModel field)
         {
             var savedFilter = RealmManager.GetObject<UnifiedAuditSavedFilter>(Tag);
-            foreach (var item in savedFilter.Filter)
+            foreach (var item in savedFilter.Filter.ToList())
             {
                 if (item.Alias == field.Alias)
                 {
