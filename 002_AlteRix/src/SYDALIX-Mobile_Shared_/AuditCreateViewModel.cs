@@ -1595,7 +1595,7 @@ namespace AlteRix
                 return;
             }
 
-            completion(null, null);
+            completion(obj.Entity, null);
         }
 
         public static ActionShortFormResponse GetActionShortFormAPI(string url, ProgressChangedHandler handler = null)
@@ -1705,7 +1705,7 @@ namespace AlteRix
                 return;
             }
 
-            completion(null, null);
+            completion(obj, null);
         }
 
         public void SaveOfflineFindingsCreateForm(int recordId, Form detailResponse)
@@ -1870,7 +1870,7 @@ namespace AlteRix
                 {
                     detailResponse.DocumentAttachment.Clear();
                 });
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     foreach (var reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
@@ -1946,7 +1946,7 @@ namespace AlteRix
             if (detailResponse != null)
             {
 
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     RealmManager.Update(() => detailResponse.MediaAttachments.Clear());
 
@@ -2019,12 +2019,12 @@ namespace AlteRix
             try
             {
                 DateTimeOffset localTime = DateTimeOffset.Parse(localDownloadedDateTime, CultureInfo.InvariantCulture);
-                if (lastUpdatedDateTime.Contains("00:00") && !lastUpdatedDateTime.Contains("+00:00"))
+                if (lastUpdatedDateTime.EndsWith(" 00:00") && !lastUpdatedDateTime.Contains("+00:00"))
                 {
-                    lastUpdatedDateTime = lastUpdatedDateTime.Replace("00:00", "+00:00");
+                    lastUpdatedDateTime = lastUpdatedDateTime.Substring(0, lastUpdatedDateTime.Length - 6) + "+00:00";
                 }
-                DateTimeOffset serverTime = DateTimeOffset.Parse(lastUpdatedDateTime);
-                var utcCurrentTime = serverTime.LocalDateTime;
+                DateTimeOffset serverTime = DateTimeOffset.Parse(lastUpdatedDateTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+                var utcCurrentTime = serverTime.UtcDateTime;
 
                 if (DateTime.Compare(utcCurrentTime, localTime.UtcDateTime) > 0)
                 {
@@ -2161,7 +2161,7 @@ namespace AlteRix
                 var urlString = SharedAppManager.Instance.GetMSABaseURL() + String.Format(AppAPI.ActionTransitUrl, internalID, SharedAppManager.Instance.UserName, destinationState);
                 try
                 {
-                    string actionTypeURL = RealmManager.GetList<ActionsListResponse>().Where(x => (x.rows.ToList().Find(y => y.Id == internalID.ToString()).EditUrl != null)).ToList()[0].rows.ToList().Find(z => z.Id == internalID.ToString()).EditUrl.Split('/')[1];
+                    string actionTypeURL = RealmManager.GetList<ActionsListResponse>().Where(x => (x.rows.ToList().Find(y => y.Id == internalID.ToString())?.EditUrl != null)).ToList()[0].rows.ToList().Find(z => z.Id == internalID.ToString()).EditUrl.Split('/')[1];
                     urlString = SharedAppManager.Instance.GetMSABaseURL() + string.Format(AppAPI.CommonTransitUrl, actionTypeURL, internalID, SharedAppManager.Instance.UserName, destinationState);
                 }
                 catch (Exception)
@@ -2388,7 +2388,7 @@ namespace AlteRix
 
         AuditDefaultFinding GetDefaultFinding(int QuestionOptionInternalId, List<AuditDefaultFinding> defaultFindings, int questionId)
         {
-            if (defaultFindings != null && defaultFindings.Any(item => item.QuestionOptionId == QuestionOptionInternalId))
+            if (defaultFindings != null && defaultFindings.Any(item => item.QuestionId == questionId && item.QuestionOptionId == QuestionOptionInternalId))
             {
                 AuditDefaultFinding defaultFinding = defaultFindings.First(item => item.QuestionId == questionId && item.QuestionOptionId == QuestionOptionInternalId);
                 return defaultFinding;
