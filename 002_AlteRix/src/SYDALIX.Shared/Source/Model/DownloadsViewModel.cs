@@ -117,13 +117,13 @@ namespace AlteRix
 
                         if (list == null)
                         {
-                            return;
+                            continue;
                         }
 
                         var alreadyExist = list.rows.ToList().Find(x => x.Id == recordId.ToString());
                         if (alreadyExist == null)
                         {//not downloaded so no need of delete
-                            return;
+                            continue;
                         }
 
                         RealmManager.Update(() =>
@@ -140,13 +140,13 @@ namespace AlteRix
 
                         if (list == null)
                         {
-                            return;
+                            continue;
                         }
 
                         var alreadyExist = list.rows.ToList().Find(x => x.Id == recordId.ToString());
                         if (alreadyExist == null)
                         {//not downloaded so no need of delete
-                            return;
+                            continue;
                         }
 
                         RealmManager.Update(() =>
@@ -162,13 +162,13 @@ namespace AlteRix
 
                         if (list == null)
                         {
-                            return;
+                            continue;
                         }
 
                         var alreadyExist = list.rows.ToList().Find(x => x.InternalGUID == recordId.ToString());
                         if (alreadyExist == null)
                         {//not downloaded so no need of delete
-                            return;
+                            continue;
                         }
 
                         RealmManager.Update(() =>
@@ -184,13 +184,13 @@ namespace AlteRix
 
                         if (list == null)
                         {
-                            return;
+                            continue;
                         }
 
                         var alreadyExist = list.rows.ToList().Find(x => x.Id == recordId.ToString());
                         if (alreadyExist == null)
                         {//not downloaded so no need of delete
-                            return;
+                            continue;
                         }
 
                         RealmManager.Update(() =>
@@ -543,7 +543,7 @@ namespace AlteRix
 
                 var lastUpdatedTime = DateTimeOffset.Parse(lastUpdatedDateTime);
 
-                var toLocalTime = lastUpdatedTime.LocalDateTime;
+                var toLocalTime = lastUpdatedTime.UtcDateTime;
 
                 int res = DateTime.Compare(toLocalTime, lastDownloadedTime.UtcDateTime);
                 if (res > 0)
@@ -1253,9 +1253,11 @@ namespace AlteRix
                 {
                 }
 
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse?.RecordReferenceModel?.Count > 0)
                 {
 
+                    RealmManager.Update(() =>
+                    {
                     foreach (AuditReferencesResponseModel reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
                         if (reference.ReferenceType == "URL" || reference.ReferenceType == "Text")
@@ -1304,6 +1306,7 @@ namespace AlteRix
                             }
                         }
                     }
+                    });
                 }
             }
         }
@@ -1332,6 +1335,8 @@ namespace AlteRix
                         });
                     }
 
+                    RealmManager.Update(() =>
+                    {
                     foreach (AuditReferencesResponseModel reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
                         AuditDetailAttachments attachments = new AuditDetailAttachments() { Type = "File", Detail = reference };
@@ -1346,6 +1351,7 @@ namespace AlteRix
                         attachments.ThumbnailUrl = reference.ThumbnailURL;
                         detailResponse.MediaAttachments.Add(attachments);
                     }
+                    });
                 }
             }
         }
