@@ -117,6 +117,8 @@ namespace AlteRix
 
         public IList<RecordOptions> _Options { get { return this.Options.MSCategoryList.ToList().ConvertAll<RecordOptions>(x => x); } }
 
-        public IList<AuditDetailAttachments> Attachments { get { return this.Attachments.ToList().ConvertAll(x => (AuditDetailAttachments)x); } }
+        private IList<AuditDetailAttachments> attachments = new List<AuditDetailAttachments>();
+
+        public IList<AuditDetailAttachments> Attachments { get { return this.attachments; } }
     }
 }
