@@ -126,7 +126,7 @@ namespace AlteRix
 				try
 				{
 					string actionSource = "";
-					var data = RealmManager.GetList<ActionsListResponse>().Where(x => x.rows.ToList().Find(y => y.Id == actionsId.ToString()).EditUrl != null).ToList()[0].rows.ToList().Find(z => z.Id == actionsId.ToString()).EditUrl;
+					var data = RealmManager.GetList<ActionsListResponse>().Where(x => x.rows.ToList().Find(y => y.Id == actionsId.ToString())?.EditUrl != null).ToList()[0].rows.ToList().Find(z => z.Id == actionsId.ToString()).EditUrl;
 
 					actionSource = data.Split('/')[1];
 					url = SharedAppManager.Instance.GetMSABaseURL() + string.Format(AppAPI.ActionGenericDetailUrl, actionSource, recordId, SharedAppManager.Instance.UserName);
@@ -182,7 +182,7 @@ namespace AlteRix
 				{
 
 				}
-				if (referenceResponse.RecordReferenceModel.Count > 0)
+				if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
 				{
 					foreach (var reference in referenceResponse.RecordReferenceModel.RecordReferences)
 					{
@@ -281,7 +281,7 @@ namespace AlteRix
 				return;
 			if (detailResponse != null)
 			{
-				if (referenceResponse.RecordReferenceModel.Count > 0)
+				if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
 				{
 					try
 					{
