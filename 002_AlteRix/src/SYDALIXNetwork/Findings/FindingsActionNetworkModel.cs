@@ -52,14 +52,13 @@ namespace AlteRix
 				var result = await CheckRecordUpates(recordId, previewViewModel, false, (errorModel) =>
 				{
 					errors = errorModel;
-					completion(false, errorModel);
 				});
 
 				if (result != 0)
 				{
 					if (result > 0 && result != 99 || result == 99 && errors != null && errors.IsNoContentError())
 					{
-						completion(false, null);
+						completion(false, errors);
 						return result;
 					}
 				}
@@ -531,13 +530,14 @@ namespace AlteRix
 				ActionShortFormViewModel actionShortFormViewModel = new ActionShortFormViewModel(offlineRecordExist1?.Entity, "");
 				PreviewViewModel previewViewModel = new PreviewViewModel(actionShortFormViewModel, SegementedType.Edit);
 				previewViewModel.PreviewViewModelPopUpDelegate = previewViewModelPopUpDelegate;
+				List<ErrorsModel> checkErrors = null;
 				var result = await CheckRecordUpates(internalId, previewViewModel, true, (errorModel) =>
 				{
-					completion(null, errorModel);
+					checkErrors = errorModel;
 				});
 				if (result != 0)
 				{
-					completion(null, null);
+					completion(null, checkErrors);
 					return;
 				}
 				
@@ -593,7 +593,7 @@ namespace AlteRix
 			}
 			else
 			{
-				completion(null, null);
+				completion(obj, null);
 			}
 		}
 
