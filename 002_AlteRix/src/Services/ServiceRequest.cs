@@ -33,7 +33,10 @@ namespace AlteRix.Services
         {
             try
             {
-                using HttpClient client = clientsOnRequest[ReqParamsUrl];
+                HttpClient found;
+                lock (clientsOnRequest)
+                    found = clientsOnRequest[ReqParamsUrl];
+                using HttpClient client = found;
                 client.CancelPendingRequests();
                 client.Dispose();
             }
@@ -51,7 +54,8 @@ namespace AlteRix.Services
                 httpClientHandler.AutomaticDecompression = DecompressionMethods.GZip;
                 using HttpClient client = new HttpClient(httpClientHandler);
                 {
-                    clientsOnRequest[ReqParams.Url] = client;
+                    lock (clientsOnRequest)
+                        clientsOnRequest[ReqParams.Url] = client;
 
                     client.Timeout = TimeSpan.FromMinutes(3);
                     client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
@@ -108,7 +112,7 @@ namespace AlteRix.Services
                     }
                     try
                     {
-                        var response = SendAsyncRequest(client, request).Result;
+                        var response = Task.Run(() => SendAsyncRequest(client, request)).Result;
                         return (response);
                     }
                     catch (Exception ex)
