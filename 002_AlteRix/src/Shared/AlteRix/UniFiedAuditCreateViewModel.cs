@@ -66,7 +66,7 @@ namespace AlteRix
                 foreach (var section in Response.AuditModel?.Sections)
                 {
 
-                    if (section.SectionID == "Question")
+                    if (section.SectionID == "Questions")
                     {
                         foreach (var datafield in section.Sections)
                         {
@@ -86,7 +86,7 @@ namespace AlteRix
                         {
                             foreach (var df in datafield.Datafields)
                             {
-                                if (datafield.IsMandatory && datafield.Value != null)
+                                if (!df.IsMandatory || df.Value != null)
                                 {
                                     answered = true;
                                 }
@@ -101,7 +101,7 @@ namespace AlteRix
                     {
                         foreach (var datafield in section.DataFields)
                         {
-                            if (datafield.IsMandatory && datafield.Value != null)
+                            if (!datafield.IsMandatory || datafield.Value != null)
                             {
                                 answered =  true;
                             }
@@ -716,7 +716,7 @@ namespace AlteRix
                 request.AddParameter("Audit_Id", uploadParams.Audit_Id);
                 request.AddParameter("EntityType", "Question");
                 request.AddParameter("Entity_Id", uploadParams.Entity_Id.ToString());
-                var response = client.Post(request);
+                var response = await Task.Run(() => client.Post(request));
                 
                 var model = JsonConvert.DeserializeObject<CategoryAttachmentResponse>(response.Content);
 
