@@ -228,11 +228,6 @@ namespace AlteRix
         public void UpdateValuesForConsolidate(int index, string value)
         {
             var dataField = CustomSections?.DataFields[index];
-
-            if (dataField.SelectedPercentageOfTime != null)
-            {
-                RealmManager.Update(() => dataField.SelectedPercentageOfTime = value);
-            }
             if (!value.Equals(dataField.SelectedPercentageOfTime))
             {
                 updateMobileDateTime.UpdateLocalMobileDateTime();
@@ -421,6 +416,10 @@ namespace AlteRix
             var result = false;
             foreach (var datafields in CustomSections.DataFields)
             {
+                if (datafields.IsMandatory && datafields.Value == null)
+                {
+                    return false;
+                }
                 if (datafields.IsMandatory && datafields.Value != null)
                 {
                     if(datafields.FieldType == "OutsourceServices" && datafields.Value.ValueInt == 0)
