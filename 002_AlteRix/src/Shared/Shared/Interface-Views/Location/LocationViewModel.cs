@@ -26,10 +26,16 @@ namespace AlteRix
                     IncidenceResponseModel = captureEventHandler.GetEvents();
                 });
 
-                if (IncidenceResponseModel != null && IncidenceResponseModel.EventTypes.Count > 0)
+                if (IncidenceResponseModel != null && IncidenceResponseModel.EventTypes != null && IncidenceResponseModel.EventTypes.Count > 0)
                 {
                     eventData = captureEventHandler.InsertData(IncidenceResponseModel);
                     completion(eventData);
+                }
+                else
+                {
+                    var cachedEvents = captureEventHandler.FetchEventsData();
+                    if (cachedEvents != null && cachedEvents.Count > 0)
+                        completion(cachedEvents);
                 }
             }
             else
