@@ -31,7 +31,7 @@ namespace AlteRix
                 extension = extensionStr;
             }
 
-            if (extension.Equals("jpeg", StringComparison.OrdinalIgnoreCase))
+            if (extension.Equals("jpeg", StringComparison.OrdinalIgnoreCase) || extension.Equals("jpg", StringComparison.OrdinalIgnoreCase))
             {
                 mimeType = "image/jpeg";
             }
