@@ -89,21 +89,11 @@ namespace AlteRix
 		{
 			try
 			{
-				if (this.actionShortForm.Properties == null &&
-					!string.IsNullOrEmpty(this.defaultTitle))
-				{
-					return this.defaultTitle;
-				}
-
-				var field = this.actionShortForm.Fields.ToList().Find((x) => x.Name == "Title");
-				var title = field.Value.ValueStr;
-
-				return String.IsNullOrEmpty(title) ?
-						(string.IsNullOrEmpty(this.defaultTitle) ? "" : this.defaultTitle) : title;
+				return string.IsNullOrEmpty(this.recordType) ? "" : this.recordType;
 			}
 			catch (Exception e)
 			{
-				return string.IsNullOrEmpty(defaultTitle) ? "" : defaultTitle;
+				return "";
 			}
 		}
 
