@@ -532,7 +532,7 @@ namespace AlteRix
 
             List<Task> allTasks = new List<Task>();
             allTasks.Add(Task.Run(async () => { await GetAuditFilterApi(); }));
-            allTasks.Add(Task.Run(() => GetAuditDependencyApi()));
+            allTasks.Add(LoadAuditDependencyApi());
             await Task.WhenAll(allTasks);
 
         }
@@ -553,23 +553,23 @@ namespace AlteRix
                     case "String":
                         if(field.Filter.appliedFilter != null)
                         if (field.Filter.appliedFilter[0].value == "")
-                            return false;
+                            continue;
                         else
                                 return true;
                         else
-                            return false;
+                            continue;
                     case "flatList":
                         if(field.Filter.appliedFilter != null)
                         if (field.Filter.appliedFilter[0].arrValue.Count == 0)
-                            return false;
+                            continue;
                         else
                             return true;
                         else
-                            return false;
+                            continue;
                 }
                 else
                 {
-                    return false;
+                    continue;
                 }
                 
             }
@@ -593,7 +593,7 @@ namespace AlteRix
                                 if (field.Filter.appliedFilter[0].value == "")
                                     anyFilterApplied = false;
                                 else
-                                    anyFilterApplied = true;
+                                    return true;
                             }
                             else
                                 anyFilterApplied= false;
@@ -604,7 +604,7 @@ namespace AlteRix
                                 if (field.Filter.appliedFilter[0].arrValue.Count == 0)
                                     anyFilterApplied = false;
                                 else
-                                    anyFilterApplied = true;
+                                    return true;
                             }
                             else
                                 anyFilterApplied = false;
@@ -954,6 +954,11 @@ namespace AlteRix
         }
 
         public async void GetAuditDependencyApi()
+        {
+            await LoadAuditDependencyApi();
+        }
+
+        private async Task LoadAuditDependencyApi()
         {
             ManagementSystemModel managementSystemModel = null;
             CategoryModel categoryModel = null;
@@ -1482,7 +1487,8 @@ namespace AlteRix
 
         public void UpdateChooseActiontitle(string title)
         {
-            chooseActionViewModel.Title = title;
+            if (chooseActionViewModel != null)
+                chooseActionViewModel.Title = title;
         }
 
         public ChooseActionViewModel GetChooseActionViewModel()
@@ -1497,6 +1503,7 @@ namespace AlteRix
 
             ChooseActionViewModel chooseActionViewModelTemp = new ChooseActionViewModel(chooseActionTexts);
             chooseActionViewModelTemp.Title = DisplayStrings.Common.ChooseAction.Localised();
+            chooseActionViewModel = chooseActionViewModelTemp;
             return chooseActionViewModelTemp;
         }
 
