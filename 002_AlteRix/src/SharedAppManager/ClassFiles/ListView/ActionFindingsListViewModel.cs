@@ -1146,7 +1146,11 @@ namespace AlteRix
                  var findingFilterSavedData = RealmManager.GetObject<SavedFilter>(SharedAppManager.Instance.GetDatabaseTag(Constants.FindingFilterTag));
                  if (!((IsSearchCleared || IsClearedAllFilters) && (string.IsNullOrEmpty(findingFilterSavedData.Card) && findingFilterSavedData.GetRecordSortingField().Count <= 0 && findingFilterSavedData.GetFilterField().Count <= 0)) || IsFromCards)
                 {
-                     if (!string.IsNullOrEmpty(findingFilterSavedData.Card))
+                     if (IsFromCards)
+                     {
+                         json.Add("headerCard", CardType);
+                     }
+                     else if (!string.IsNullOrEmpty(findingFilterSavedData.Card))
                      {
                          json.Add("headerCard", findingFilterSavedData.Card);
                      }
@@ -1966,6 +1970,7 @@ namespace AlteRix
             }
             else if (RecordListType == FilterTypes.Actions)
             {
+                RealmManager.DeleteObject<ActionCreateResponse>(recordTag);
                 RealmManager.DeleteObject<ActionsDetailResponse>(recordTag);
 
                 Int32 internalId = Int32.Parse(recordId);
