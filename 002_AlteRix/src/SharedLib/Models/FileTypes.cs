@@ -75,8 +75,8 @@ namespace AlteRix
                 return false;
             }
             var parts = size.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (!double.TryParse(parts[0], NumberStyles.Any, CultureInfo.CurrentCulture, out var number)
-                && !double.TryParse(parts[0], NumberStyles.Any, CultureInfo.InvariantCulture, out number))
+            if (!double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var number)
+                && !double.TryParse(parts[0], NumberStyles.Any, CultureInfo.CurrentCulture, out number))
             {
                 return false;
             }
