@@ -203,7 +203,7 @@ namespace AlteRix
                 request.AddParameter("Entity_Id", uploadParams.Entity_Id.ToString());
 
 
-                IRestResponse response = client.Post(request);
+                IRestResponse response = await Task.Run(() => client.Post(request));
                 CategoryAttachmentResponse model = JsonConvert.DeserializeObject<CategoryAttachmentResponse>(response.Content);
                 return model;
             }
@@ -291,7 +291,8 @@ namespace AlteRix
             {
                 updateMobileDateTime.UpdateLocalMobileDateTime();
             }
-            RealmManager.Update(() => auditDatafield.Value.ValueStr = auditDatafield.Value.ValueStr+" "+value);
+            RealmManager.Update(() => auditDatafield.Value.ValueStr = string.IsNullOrEmpty(auditDatafield.Value.ValueStr) || auditDatafield.Value.ValueStr == value
+                ? value : auditDatafield.Value.ValueStr + " " + value);
             RealmManager.Update(() => auditDatafield.IsAnswered = value.Trim().Length > 0 || !auditDatafield.IsMandatory);
         }
 
