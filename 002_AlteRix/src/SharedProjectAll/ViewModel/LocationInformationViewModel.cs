@@ -52,6 +52,7 @@ namespace AlteRix
             {
                 var auditValues = new AuditDatafieldValues(selectedValues);
                 RealmManager.Update(()=> dataField.Value = auditValues);
+                updateMobileDateTime.UpdateLocalMobileDateTime();
             }
             if (!selectedValues.Equals(dataField.Value.ValueStr))
             {
@@ -62,12 +63,13 @@ namespace AlteRix
         public void UpdateLatStringField(int index, string selectedValues)
         {
             var dataField = LocationAuditSectionModel.DataFields[index];
-            if (dataField.Value.ValueGeoLocation == null)
+            if (dataField.Value?.ValueGeoLocation == null)
             {
                 var geoLocation = new GeoLocation();
                 RealmManager.Update(()=> geoLocation.Latitude = selectedValues);
                 var auditValues = new AuditDatafieldValues(geoLocation);
                 RealmManager.Update(()=> dataField.Value = auditValues);
+                updateMobileDateTime.UpdateLocalMobileDateTime();
             }
             else
             {
@@ -83,12 +85,13 @@ namespace AlteRix
         public void UpdateLongStringField(int index, string selectedValues)
         {
             var dataField = LocationAuditSectionModel.DataFields[index];
-            if (dataField.Value.ValueGeoLocation == null)
+            if (dataField.Value?.ValueGeoLocation == null)
             {
                 var geoLocation = new GeoLocation();
                 RealmManager.Update(()=> geoLocation.Longitude= selectedValues);
                 var auditValues = new AuditDatafieldValues(geoLocation);
                 RealmManager.Update(()=> dataField.Value = auditValues);
+                updateMobileDateTime.UpdateLocalMobileDateTime();
             }
             else
             {
@@ -131,7 +134,7 @@ namespace AlteRix
                 options.DisplayValue = data;
                 
                 RealmManager.Update(() =>
-                { if (!dataField.Options.Any(x => x.DisplayValue.Contains(data)))
+                { if (data != "" && !dataField.Options.Any(x => x.DisplayValue == data))
                     {
                         dataField.Options.Add(options);
                         var dataFieldDict = new DataFieldDict
