@@ -166,7 +166,7 @@ namespace AlteRix
 
         public AuditDefaultFinding GetDefaultFinding(int QuestionOptionInternalId)
         {
-            if (DefaulFindings != null && DefaulFindings.Any(item => item.QuestionOptionId == QuestionOptionInternalId))
+            if (DefaulFindings != null && DefaulFindings.Any(item => item.QuestionId == QuestionId && item.QuestionOptionId == QuestionOptionInternalId))
             {
                 return DefaulFindings.First(item => item.QuestionId == QuestionId && item.QuestionOptionId == QuestionOptionInternalId);
             }
@@ -174,7 +174,7 @@ namespace AlteRix
         }
         public AuditDefaultFinding GetDefaultAction(int QuestionOptionInternalId)
         {
-            if (DefaulActions != null && DefaulActions.Any(item => item.QuestionOptionId == QuestionOptionInternalId))
+            if (DefaulActions != null && DefaulActions.Any(item => item.QuestionId == QuestionId && item.QuestionOptionId == QuestionOptionInternalId))
             {
                 return DefaulActions.First(item => item.QuestionId == QuestionId && item.QuestionOptionId == QuestionOptionInternalId);
             }
