@@ -254,7 +254,7 @@ namespace AlteRix
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    return null;
                 }
             }
         }
