@@ -171,7 +171,7 @@ namespace AlteRix
 
         private bool IsTaskListIndexValid(int index)
         {
-            return index >= 0 && FilteredListArray != null && responseModel != null && FilteredListArray.Count >= 1;
+            return index >= 0 && FilteredListArray != null && responseModel != null && index < FilteredListArray.Count;
         }
 
         public SYDALIX.TaskListCellViewModel TaskListCellViewModel(int index)
@@ -372,7 +372,7 @@ namespace AlteRix
         {
             if (detailResponse != null)
             {
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     foreach (AuditReferencesResponseModel reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
