@@ -49,6 +49,12 @@ namespace AlteRix
 
             var responseDetailModel = tempResp;
 
+            if (responseDetailModel.AuditModel == null)
+            {
+                completion?.Invoke(false, new List<string> { DisplayStrings.Common.ServerConnectionError.Localised() }, responseDetailModel);
+                return;
+            }
+
             try
             {
                 responseDetailModel.AuditModel.MobileUpdatedDateTime = tempResp.AuditModel.LastUpdatedDateTime;
