@@ -224,6 +224,10 @@ namespace AlteRix
                     var pageNumber = response.currentPage;
                     CheckListPages.Add(pageNumber);
                 }
+                else if (NextPage == 1)
+                {
+                    CheckListModelArray = new List<AuditCheckListModel>();
+                }
 
                 CheckListPages.Sort((a, b) => a.CompareTo(b));
 
