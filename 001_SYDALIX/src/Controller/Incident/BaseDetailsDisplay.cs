@@ -402,8 +402,8 @@ namespace SYDALIX
                 {
                     AttachImageTV.Text = DisplayStrings.Attachments.PhotosAttached.Localised();
 
-                    ListLayoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
-                    PhotoRecycler.SetLayoutManager(ListLayoutManager);
+                    var photoLayoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
+                    PhotoRecycler.SetLayoutManager(photoLayoutManager);
                     PhotoAdapter = new ListAdapter<AuditDetailAttachments, PhotoViewHolder>(BaseViewModel.GetMediaList().ToList(), (media, holder) =>
                     {
                         holder.ItemInteracted = ItemInteracted;

@@ -443,8 +443,8 @@ namespace SYDALIX.Controller.ActionFindings
                 if (BaseViewModel.GetMediaRowCount() > 0)
                 {
                     AttachImageTV.Text = DisplayStrings.Attachments.PhotosAttached.Localised();
-                    ListLayoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
-                    PhotoRecycler.SetLayoutManager(ListLayoutManager);
+                    var photoLayoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
+                    PhotoRecycler.SetLayoutManager(photoLayoutManager);
 
                     PhotoAdapter = new ListAdapter<AuditDetailAttachments, PhotoViewHolder>(BaseViewModel.GetMediaList().ToList(), (media, holder) =>
                     {
