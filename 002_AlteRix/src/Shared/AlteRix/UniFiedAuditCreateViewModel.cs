@@ -604,14 +604,14 @@ namespace AlteRix
                                         return false;
                                     else
                                     {
-                                        if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).CommentsRequired)
+                                        if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).CommentsRequired))
                                         {
                                             if (element.Comments == null || element.Comments == "")
                                             {
                                                 return false;
                                             }
                                         }
-                                        if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).AttachmentsRequired)
+                                        if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).AttachmentsRequired))
                                         {
                                             if (element.Attachments == null)
                                             {

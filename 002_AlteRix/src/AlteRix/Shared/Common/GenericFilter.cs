@@ -200,7 +200,7 @@ namespace AlteRix
                                 return false;
                             }
 
-                            if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).CommentsRequired)
+                            if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).CommentsRequired))
                             {
                                 if (element.Comments == null || element.Comments == "")
                                 {
@@ -208,7 +208,7 @@ namespace AlteRix
                                 }
                             }
 
-                            if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).AttachmentsRequired)
+                            if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).AttachmentsRequired))
                             {
                                 if (element.Attachments == null || element.Attachments.Count == 0)
                                 {

@@ -194,14 +194,14 @@ namespace SYDALIX.UnifiedAudit.AuditListing
                                     }
                                     else
                                     {
-                                        if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).CommentsRequired == true)
+                                        if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).CommentsRequired == true))
                                         {
                                             if (element.Comments == null || element.Comments == "")
                                             {
                                                 return false;
                                             }
                                         }
-                                        if (element.Options.ToList().Find(x => x.InternalId == element.Value[0].Id).AttachmentsRequired == true)
+                                        if (element.Value.Any(v => element.Options.ToList().Find(x => x.InternalId == v.Id).AttachmentsRequired == true))
                                         {
                                             if (element.Attachments == null || element.Attachments.Count == 0)
                                             {
