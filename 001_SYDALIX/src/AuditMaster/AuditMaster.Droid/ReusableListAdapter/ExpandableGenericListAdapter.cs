@@ -218,7 +218,11 @@ namespace SYDALIX.ReusableListAdapter
                     holder.ItemSelected = internalItemChanged;
                     if((datasource.SectionDisplayDatasource[childPosition] as AuditDataFieldItem).Field.FieldType == "DataFieldPickList")
                     {
-                        holder.Answer.Touch += (s, e)=>_completion?.Invoke(groupPosition,childPosition);
+                        holder.Answer.Touch += (s, e) =>
+                        {
+                            if (e.Event.Action == MotionEventActions.Up)
+                                _completion?.Invoke(groupPosition, childPosition);
+                        };
                     }
                 }
                 holder.AuditCreateViewModel = _ViewModel;
