@@ -895,7 +895,7 @@ namespace SYDALIX.Controller.ActionFindings
 
         void CreateFile(AuditDetailAttachments auditDetailAttachments)
         {
-            var fName = auditDetailAttachments.FileName;
+            var fName = auditDetailAttachments.FileName?.Replace("/", "-");
             string extDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
              fName ??= "";
             var recordId = !string.IsNullOrEmpty(ViewModel.RecordId) ? ViewModel.RecordId ?? "" : Constants.RecordTempAttachmentsDir;
