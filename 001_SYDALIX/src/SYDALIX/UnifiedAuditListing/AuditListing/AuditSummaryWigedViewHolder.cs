@@ -320,7 +320,10 @@ namespace SYDALIX.UnifiedAudit.AuditListing
                 richTextEdit.SetRawInputType(Android.Text.InputTypes.ClassText);
             }
             richTextEdit.Hint = auditDatafield.PlaceHolder;
-            richTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value) });
+            if (auditDatafield.MaximumCharLimit.HasValue)
+                richTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value) });
+            else
+                richTextEdit.SetFilters(new IInputFilter[0]);
             
 
 

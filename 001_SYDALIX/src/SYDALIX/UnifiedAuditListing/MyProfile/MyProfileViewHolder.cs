@@ -188,7 +188,10 @@ namespace SYDALIX.UnifiedAudit.MyProfile
                 DisplayTextMyprof.SetBackgroundResource(Resource.Drawable.EditTextLine);
                 DisplayTextMyprof.SetPadding(35, 25, 15, 25);
 
-                DisplayTextMyprof.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(myprof_result.MaximumCharLimit.Value) });
+                if (myprof_result.MaximumCharLimit.HasValue)
+                    DisplayTextMyprof.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(myprof_result.MaximumCharLimit.Value) });
+                else
+                    DisplayTextMyprof.SetFilters(new IInputFilter[0]);
 
 
 

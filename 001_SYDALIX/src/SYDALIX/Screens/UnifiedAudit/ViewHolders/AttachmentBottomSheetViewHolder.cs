@@ -198,9 +198,12 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
 				freeTextEdit.SetFocusable(ViewFocusability.Focusable);
 			}
 			freeTextEdit.Hint = auditDatafield.PlaceHolder;
-			freeTextEdit.SetFilters(new Android.Text.IInputFilter[] {
-				new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value)
-			});
+			if (auditDatafield.MaximumCharLimit.HasValue)
+				freeTextEdit.SetFilters(new Android.Text.IInputFilter[] {
+					new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value)
+				});
+			else
+				freeTextEdit.SetFilters(new Android.Text.IInputFilter[0]);
 		}
 
 		private void SetPickListData()
@@ -314,9 +317,12 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
 				freeTextEdit.SetFocusable(ViewFocusability.Focusable);
 			}
 			freeTextEdit.Hint = auditDatafield.PlaceHolder;
-			freeTextEdit.SetFilters(new Android.Text.IInputFilter[] {
-				new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value)
-			});
+			if (auditDatafield.MaximumCharLimit.HasValue)
+				freeTextEdit.SetFilters(new Android.Text.IInputFilter[] {
+					new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value)
+				});
+			else
+				freeTextEdit.SetFilters(new Android.Text.IInputFilter[0]);
 		}
 
 		private void setattachment(IOnAttachmentClick attachmentListner)

@@ -644,7 +644,10 @@ namespace SYDALIX.Unified.AuditMaster.ViewHolders
             }
 
             freeTextEdit.Hint = auditDatafield.PlaceHolder;
-            freeTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value) });
+            if (auditDatafield.MaximumCharLimit.HasValue)
+                freeTextEdit.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(auditDatafield.MaximumCharLimit.Value) });
+            else
+                freeTextEdit.SetFilters(new IInputFilter[0]);
 
         }
         private void Popupmenu_MenuItemClick(object sender, AndroidX.AppCompat.Widget.PopupMenu.MenuItemClickEventArgs e)
