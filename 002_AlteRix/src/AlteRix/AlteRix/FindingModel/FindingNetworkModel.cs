@@ -248,7 +248,7 @@ namespace AlteRix
                 {
 
                 }
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     foreach (AuditReferencesResponseModel reference in referenceResponse.RecordReferenceModel.RecordReferences)
                     {
@@ -348,7 +348,7 @@ namespace AlteRix
             }
             if (detailResponse != null)
             {
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     try
                     {

@@ -1321,7 +1321,7 @@ namespace AlteRix
             if (detailResponse != null)
             {
                 //Clear any existing one
-                if (referenceResponse.RecordReferenceModel.Count > 0)
+                if (referenceResponse.RecordReferenceModel != null && referenceResponse.RecordReferenceModel.Count > 0)
                 {
                     try
                     {
