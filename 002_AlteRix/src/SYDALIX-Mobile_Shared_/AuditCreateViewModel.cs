@@ -680,7 +680,7 @@ namespace AlteRix
             foreach (var removeDoc in RefViewModel.RemovedDocumentReferences)
             {
                 List<AuditDetailAttachments> isExist = DetailResponse.DocumentAttachment.ToList().FindAll(x => x.Title == removeDoc.Title && x.FileName == removeDoc.FileName);
-                if (isExist.Count > 0 && !isExist[0].IsOffline)
+                if (isExist.Count > 0)
                 {
                     RealmManager.Update(() => DetailResponse.DocumentAttachment.Remove(isExist[0]));
                 }
@@ -695,7 +695,7 @@ namespace AlteRix
             foreach (var removeText in RefViewModel.RemovedTextLinkReferences)
             {
                 List<AuditDetailAttachments> isExist = DetailResponse.TextReferences.ToList().FindAll(x => x.Title == removeText.Title && x.FileName == removeText.FileName);
-                if (isExist.Count > 0 && !isExist[0].IsOffline)
+                if (isExist.Count > 0)
                 {
                     RealmManager.Update(() => DetailResponse.TextReferences.Remove(isExist[0]));
                 }
@@ -710,7 +710,7 @@ namespace AlteRix
             foreach (var removeSys in RefViewModel.RemovedSystemRecordReferences)
             {
                 List<AuditSystemReferences> isExist = DetailResponse.SystemReferences.ToList().FindAll(x => x.Title == removeSys.Title && x.State == removeSys.State);
-                if (isExist.Count > 0 && !isExist[0].IsOffline)
+                if (isExist.Count > 0)
                 {
                     RealmManager.Update(() => DetailResponse.SystemReferences.Remove(isExist[0]));
                 }
