@@ -158,7 +158,7 @@ namespace AlteRix
 
                         subCategory.AddRange(children);
 
-                        foreach (var child in children)
+                        foreach (var child in children.Where(c => c.ParentId == subParent))
                         {
                             category.SubLocations.Add(child);
                         }
@@ -180,7 +180,7 @@ namespace AlteRix
                         List<LocationsDetailAPI> children = convertFromCategories(node.children.ToList(), node.id);
                         subCategory.AddRange(children);
 
-                        foreach (var child in children)
+                        foreach (var child in children.Where(c => c.ParentId == node.id))
                         {
                             category.SubLocations.Add(child);
                         }

@@ -68,7 +68,7 @@ namespace AlteRix
                 {
                     List<LocationsDetailAPI> subLocationsDetailed = convertFromCauses(item.children.ToList(), item.Id, isSelectable);
                     locationsDetailAPIs.AddRange(subLocationsDetailed);
-                    foreach(LocationsDetailAPI sub in subLocationsDetailed)
+                    foreach(LocationsDetailAPI sub in subLocationsDetailed.Where(s => s.ParentId == item.Id))
                     {
                         locationsDetailAPI.SubLocations.Add(sub);
                     }
@@ -100,7 +100,7 @@ namespace AlteRix
                 {
                     List<LocationsDetailAPI> subLocationsDetailed = convertFromCauses(item.children.ToList(), item.Id);
                     locationsDetailAPIs.AddRange(subLocationsDetailed);
-                    foreach (LocationsDetailAPI sub in subLocationsDetailed)
+                    foreach (LocationsDetailAPI sub in subLocationsDetailed.Where(s => s.ParentId == item.Id))
                     {
                         locationsDetailAPI.SubLocations.Add(sub);
                     }
