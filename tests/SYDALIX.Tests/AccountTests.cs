@@ -141,6 +141,7 @@ namespace SYDALIX.Tests
 
             app.Device.Tap("imgTouchid");
             Assert.Equal("TouchidScreen", app.Device.Current.GetType().Name);
+            Assert.Single(Android.App.Dialog.Showing);
             app.Device.Fingerprint(false);
             Assert.NotEqual("HomeActivity", app.Device.Current.GetType().Name);
             app.Device.Fingerprint(true);

@@ -223,6 +223,12 @@ namespace SYDALIX.Tests
             app.Device.Picture(file);
             app.Device.Wait(1500);
             Assert.Contains("summaryAttachmentName TextView \"hygiene-report.pdf\"", app.Device.Screen());
+            // The conclusion takes spoken text once, and a second dictation adds to it.
+            app.Device.Item("expandableList", 1, "summaryMic");
+            app.Device.Say("Clean");
+            app.Device.Item("expandableList", 1, "summaryMic");
+            app.Device.Say("and tidy");
+            Assert.Contains("summaryValue EditText \"Clean and tidy\"", app.Device.Screen());
 
             var audit = SYDALIX.Server.ServerHost.GetStore(app.Server).GetTenant("151515").UnifiedAudits.SelectToken("Audits[?(@.Id == '7102')]");
             Assert.Equal("BRC-4471", (string)audit.SelectToken("Certifications[0].Certificate.CertificateNumber"));
