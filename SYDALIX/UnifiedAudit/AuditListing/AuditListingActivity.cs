@@ -351,7 +351,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
         {
             try
             {
-                if (requestCode == 10 && data != null)
+                if (requestCode == VOICE && data != null)
                 {
                     var speech = data.GetStringArrayListExtra(RecognizerIntent.ExtraResults);
                     if (speech != null && speech.Count != 0)

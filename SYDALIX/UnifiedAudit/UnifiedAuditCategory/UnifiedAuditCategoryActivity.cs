@@ -360,7 +360,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
         {
             try
             {
-                if (requestCode == 10)
+                if (requestCode == VOICE)
                 {
                     IList<string> matches = data.GetStringArrayListExtra(RecognizerIntent.ExtraResults);
                     if (matches.Count != 0)
