@@ -57,7 +57,7 @@ namespace SYDALIX.Controller.ActionFindings
             TickBox = itemView.FindViewById<CheckBox>(Resource.Id.checkbox);
             Layout = itemView.FindViewById<RelativeLayout>(Resource.Id.tableViewCell_layout);
             Layout3 = itemView.FindViewById<RelativeLayout>(Resource.Id.tableViewCell_layout3);
-            MultiTextLayout = itemView.FindViewById<RelativeLayout>(Resource.Id.multitextitem);
+            MultiTextLayout = itemView.FindViewById<RelativeLayout>(Resource.Id.multiTextLayout);
             HeaderText = itemView.FindViewById<TextView>(Resource.Id.tableViewCell_headerLabel);
             MultiText = itemView.FindViewById<LinearLayout>(Resource.Id.multitextitem);
             ItemText = MultiText.FindViewById<TextView>(Resource.Id.multiTextItemLabel);
