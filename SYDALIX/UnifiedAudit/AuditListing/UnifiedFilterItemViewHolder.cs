@@ -32,6 +32,9 @@ namespace SYDALIX.UnifiedAudit.AuditListing
 			title = (TextView)itemView.FindViewById(Resource.Id.title);
 			sort_icon = (ImageView)itemView.FindViewById(Resource.Id.sort_icon);
 			sort_layout = (LinearLayout)itemView.FindViewById(Resource.Id.sort_layout);
+			filter_string_layout = (LinearLayout)itemView.FindViewById(Resource.Id.filter_string_layout);
+			filter_flatlist_layout = (LinearLayout)itemView.FindViewById(Resource.Id.filter_flatlist_layout);
+			flatlist_recyclerview = (RecyclerView)itemView.FindViewById(Resource.Id.flatlist_recyclerview);
 			itemView.Click += (sender, e) => clickListener(new ListAdapterClickEventArgs { View = itemView, Position = AdapterPosition });
 		}
 
