@@ -36,13 +36,13 @@ namespace SYDALIX.Controller.BaseActivity
             switch (state)
             {
                 case -1:
-                    state = PARTIALLYCHECKED;
+                    state = CHECKED;
                     break;
                 case 0:
-                    state = UNCHECKED;
+                    state = CHECKED;
                     break;
                 case 1:
-                    state = CHECKED;
+                    state = UNCHECKED;
                     break;
             }
             updateBtn();
