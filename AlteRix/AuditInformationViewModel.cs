@@ -15,9 +15,10 @@ namespace AlteRix
         public string filter = "";
         public int filterState = 100;
 
-        public AuditInformationViewModel(UnifiedAuditSections _viewModel)
+        public AuditInformationViewModel(UnifiedAuditSections _viewModel, UpdateMobileDateTime updateMobileDateTime)
         {
             CustomSections = _viewModel;
+            this.updateMobileDateTime = updateMobileDateTime;
             displayData = CustomSections.Sections.ToList();
             getFilterData();
         }

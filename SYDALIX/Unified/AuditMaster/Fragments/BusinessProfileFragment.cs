@@ -77,7 +77,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             unifiedAuditSectionsList = uniFiedAuditCreateViewModel.GetSectionList().ToList();
             updateMobileDateTime = new UpdateMobileDateTime(id);
             businessProfileViewModel = new BusinessProfileViewModel(updateMobileDateTime, unifiedAuditSectionsList[pos]);
-            auditInformationViewModel = new AuditInformationViewModel(unifiedAuditSectionsList[pos]);
+            auditInformationViewModel = new AuditInformationViewModel(unifiedAuditSectionsList[pos], updateMobileDateTime);
             SetDataFields();
         }
 

@@ -83,7 +83,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             UnifiedAuditCreateResponse unifiedAuditCreateResponse = uniFiedAuditCreateViewModel.GetObjectFromRealm(id);
             UnifiedAuditSections auditDetailResponse = unifiedAuditCreateResponse.AuditModel.Sections[position];
 
-            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse);
+            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse, new UpdateMobileDateTime(id));
             auditInformationViewModel.filterState = 100;
         }
 

@@ -64,7 +64,7 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             uniFiedAuditCreateViewModel = new UniFiedAuditCreateViewModel(id);
             unifiedAuditCreateResponse = uniFiedAuditCreateViewModel.GetObjectFromRealm(id);
             auditDetailResponse = unifiedAuditCreateResponse.AuditModel.Sections[position];
-            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse);
+            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse, new UpdateMobileDateTime(id));
             updateMobileDateTime = new UpdateMobileDateTime(id);
             summaryViewModel = new SummaryViewModel(updateMobileDateTime, id);
             summaryViewModel.GetUnifiedAuditCreateResponse();
