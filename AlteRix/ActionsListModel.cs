@@ -174,7 +174,7 @@ namespace AlteRix
                 item.Title = title.Value.ValueStr;
             }
 
-            var personInvolved = model.Entity.Fields.ToList().Find(x => x.Name == DatafieldName.Title);
+            var personInvolved = model.Entity.Fields.ToList().Find(x => x.Name == DatafieldName.Owner);
             if (personInvolved != null && personInvolved.Value != null && personInvolved.Value.ValueList != null)
             {
                 foreach (DataFieldListItem v in personInvolved.Value.ValueList)
