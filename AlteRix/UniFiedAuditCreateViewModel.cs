@@ -296,7 +296,7 @@ namespace AlteRix
 
         public bool IsAllAnsweredSummarySection(int sectionPos,int subSection)
         {
-            bool answered = false;
+            bool answered = true;
 
             try
             {

@@ -137,7 +137,7 @@ namespace SYDALIX.UnifiedAudit.AuditListing
 
         public bool IsAllAnsweredSummarySection()
         {
-            bool isAllAnswred = false;
+            bool isAllAnswred = true;
             try
             {
 
