@@ -327,7 +327,6 @@ namespace SYDALIX {
 		/// <param name="context"></param>
 		/// <param name="completion"></param>
 		private async void GetGalleryMediaAsync(Context context, Action completion) {
-            if (CrossConnectivity.Current.IsConnected) {
 
                 mediaList.Clear();
 
@@ -355,7 +354,6 @@ namespace SYDALIX {
                         }
                     }
                 }
-            }
 			completion();
 
 		}
