@@ -318,7 +318,7 @@ namespace SYDALIX {
 				bytearrayoutputstream.Write(buffer, 0, length);
 			fis.Close();
 			var videodata = bytearrayoutputstream.ToByteArray();
-			return new ImageData(new Random().ToString(), videodata, filetype, Marshal.AllocHGlobal(videodata.Length), videodata.Length, "");
+			return new ImageData(new Random().ToString(), videodata, filetype, IntPtr.Zero, videodata.Length, "");
 		}
 
 		/// <summary>
@@ -348,7 +348,7 @@ namespace SYDALIX {
 
                         } else {
                             var bitmapData = ConvertBitMapToByteArray(videoOrimage);
-                            var imageInfo = new ImageData("Image", bitmapData, filepath.getMimeType(), Marshal.AllocHGlobal(bitmapData.Length), bitmapData.Length, Android.Net.Uri.FromFile(file).Path);
+                            var imageInfo = new ImageData("Image", bitmapData, filepath.getMimeType(), IntPtr.Zero, bitmapData.Length, Android.Net.Uri.FromFile(file).Path);
                             imageInfo.MediaBitmap = videoOrimage;
                             mediaList.Add(imageInfo);
                         }
@@ -422,9 +422,9 @@ namespace SYDALIX {
 							byte[] bitmapdata = ConvertBitMapToByteArray(bitmap);
 							ImageData imageInfo;
 							if (Build.VERSION.SdkInt > BuildVersionCodes.OMr1) {
-								imageInfo = new ImageData("Image", bitmapdata, extension, Marshal.AllocHGlobal(bitmapdata.Length), bitmapdata.Length, FilePathManager.GetMediaFilePath(context, contentURI, false));
+								imageInfo = new ImageData("Image", bitmapdata, extension, IntPtr.Zero, bitmapdata.Length, FilePathManager.GetMediaFilePath(context, contentURI, false));
 							} else {
-								imageInfo = new ImageData("Image", bitmapdata, extension, Marshal.AllocHGlobal(bitmapdata.Length), bitmapdata.Length, FilePathManager.GetMediaFilePath2(context, contentURI, false));
+								imageInfo = new ImageData("Image", bitmapdata, extension, IntPtr.Zero, bitmapdata.Length, FilePathManager.GetMediaFilePath2(context, contentURI, false));
 							}
 							imageInfo.MediaBitmap = bitmap;
 							imageInfo.Url = photoPath;
@@ -457,9 +457,9 @@ namespace SYDALIX {
 					byte[] bitmapdata = ConvertBitMapToByteArray(bitmap);
 					ImageData imageInfo;
 					if (Build.VERSION.SdkInt > BuildVersionCodes.OMr1) {
-						imageInfo = new ImageData("Image", bitmapdata, extension, Marshal.AllocHGlobal(bitmapdata.Length), bitmapdata.Length, FilePathManager.GetMediaFilePath(context, contentURI, false));
+						imageInfo = new ImageData("Image", bitmapdata, extension, IntPtr.Zero, bitmapdata.Length, FilePathManager.GetMediaFilePath(context, contentURI, false));
 					} else {
-						imageInfo = new ImageData("Image", bitmapdata, extension, Marshal.AllocHGlobal(bitmapdata.Length), bitmapdata.Length, FilePathManager.GetMediaFilePath2(context, contentURI, false));
+						imageInfo = new ImageData("Image", bitmapdata, extension, IntPtr.Zero, bitmapdata.Length, FilePathManager.GetMediaFilePath2(context, contentURI, false));
 					}
 					imageInfo.MediaBitmap = bitmap;
 					imageInfo.Url = photoPath;

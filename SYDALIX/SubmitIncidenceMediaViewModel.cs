@@ -79,7 +79,7 @@ namespace SYDALIX
                     ext = ext.Length > 0 ? ext : auditDetailAttachment.FileExtension;
                 }
                ImageData image = new ImageData(auditDetailAttachment.FileName, auditDetailAttachment.MediaData,
-                ext, System.Runtime.InteropServices.Marshal.AllocHGlobal(auditDetailAttachment.MediaData.Length),
+                ext, IntPtr.Zero,
                 auditDetailAttachment.MediaData.Length, auditDetailAttachment.ThumbnailUrl);
 
                 image.Title = auditDetailAttachment.Title;
