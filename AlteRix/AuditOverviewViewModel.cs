@@ -251,9 +251,9 @@ namespace AlteRix
 
         void GetMenuItemsAsync(HomeMenuModel MenuResponse)
         {
+            listMenu = new List<HomeMenuAPI>();
             for (int i = 0; i < 3; i++)
             {
-                    listMenu = new List<HomeMenuAPI>();
                     HomeMenuAPI homemenu = new HomeMenuAPI();
                     listMenu.Add(homemenu);
             }
