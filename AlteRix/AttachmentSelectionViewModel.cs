@@ -727,15 +727,16 @@ namespace AlteRix
                     }
                 case "Consolidated":
                     var consolidatedForm = Datafield.ConsolidatedForm;
-                    var values = new List<Field>();
-                    values.Add(consolidatedForm.Field);
+                    var values = new List<Fields>();
+                    var field = consolidatedForm.Field;
+                    values.Add(new Fields { DisplayName = field.DisplayName, Value = new AuditDatafieldValues(field.Value), Name = field.Name, FieldType = field.FieldType, Mandatory = field.Mandatory, ReadOnly = field.ReadOnly, PlaceHolder = field.PlaceHolder, Range = field.Range });
                     if (Type == AttachmentType.Edit)
                     {
                         return Datafield.SelectedCertifications[SelectedIndex].tempFields;
                     }
                     else
                     {
-                        return (IList<Fields>)values;
+                        return values;
                     }
 
             }
