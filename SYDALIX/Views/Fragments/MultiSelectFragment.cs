@@ -76,6 +76,11 @@ namespace SYDALIX.Views.Fragments
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
+            if (ViewModel == null)
+            {
+                FragmentManager.BeginTransaction().Remove(this).CommitAllowingStateLoss();
+                return;
+            }
             LoadBreadCrumData();
             LoadHorizontalList();
         }
