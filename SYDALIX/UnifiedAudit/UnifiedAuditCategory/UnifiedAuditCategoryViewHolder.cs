@@ -554,7 +554,7 @@ namespace SYDALIX.UnifiedAudit.UnifiedAuditCategory
                         {
                             RealmManager.Update(() =>
                             {
-                                item.IsAnswered = false;
+                                item.IsAnswered = item.Comments?.Length > 0;
                             });
                         }
                         break;
