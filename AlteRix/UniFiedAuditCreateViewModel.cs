@@ -420,7 +420,7 @@ namespace AlteRix
                                     else
                                     {
                                         var item = datafield.Options.ToList().Find(x => x.ActionRequired == true);
-                                        if (item.IsChecked || datafield.Value.ValueInt == item.Id)
+                                        if (item != null && (item.IsChecked || datafield.Value.ValueInt == item.Id))
                                         {
                                             if (datafield.SelectedExternalCompanies == null || datafield.SelectedExternalCompanies.Count == 0)
                                             {
@@ -439,7 +439,7 @@ namespace AlteRix
                                     else
                                     {
                                         var item = datafield.Options.ToList().Find(x => x.ActionRequired == true);
-                                        if (item.IsChecked || datafield.Value.ValueInt == item.Id)
+                                        if (item != null && (item.IsChecked || datafield.Value.ValueInt == item.Id))
                                         {
                                             if (datafield.SelectedCertifications == null || datafield.SelectedCertifications.Count == 0)
                                             {
@@ -459,7 +459,7 @@ namespace AlteRix
                                     else
                                     {
                                         var item = datafield.Options.ToList().Find(x => x.ActionRequired == true);
-                                        if (item.IsChecked || datafield.Value.ValueInt == item.Id)
+                                        if (item != null && (item.IsChecked || datafield.Value.ValueInt == item.Id))
                                         {
                                             if (datafield.SelectedPercentageOfTime == null || datafield.SelectedPercentageOfTime == "")
                                             {

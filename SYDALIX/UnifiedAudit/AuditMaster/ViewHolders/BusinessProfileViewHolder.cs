@@ -251,7 +251,7 @@ namespace SYDALIX.UnifiedAudit.AuditMaster.ViewHolders
                         if (auditDatafield.SelectedCertifications != null && auditDatafield.SelectedCertifications.Count > 0)
                         {
                             AuditOptions auditOptions = auditDatafield.Options.ToList().Find(x => x.ActionRequired);
-                            if (auditOptions.IsDefault || ((AuditDatafieldValues)auditDatafield.Value).ValueInt == auditOptions.Id)
+                            if (auditOptions != null && (auditOptions.IsDefault || ((AuditDatafieldValues)auditDatafield.Value).ValueInt == auditOptions.Id))
                             {
                                 SetNoteLayout(auditDatafield.SelectedCertifications.Any(x => x.CanBypassAudit));
                             }
