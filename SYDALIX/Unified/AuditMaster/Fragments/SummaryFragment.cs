@@ -64,8 +64,8 @@ namespace SYDALIX.Unified.AuditMaster.Fragments
             uniFiedAuditCreateViewModel = new UniFiedAuditCreateViewModel(id);
             unifiedAuditCreateResponse = uniFiedAuditCreateViewModel.GetObjectFromRealm(id);
             auditDetailResponse = unifiedAuditCreateResponse.AuditModel.Sections[position];
-            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse, new UpdateMobileDateTime(id));
             updateMobileDateTime = new UpdateMobileDateTime(id);
+            auditInformationViewModel = new AuditInformationViewModel(auditDetailResponse, updateMobileDateTime);
             summaryViewModel = new SummaryViewModel(updateMobileDateTime, id);
             summaryViewModel.GetUnifiedAuditCreateResponse();
             summaryViewModel.GetUnifiedAuditSections(position);
